@@ -1,0 +1,9 @@
+public enum ATVPlayerType
+{
+    /// <summary>
+    /// None is 0, so an unset field of this type reads as None.
+    /// </summary>
+    None,
+    FettyWap,
+    Monty
+}

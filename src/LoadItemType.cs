@@ -1,0 +1,8 @@
+public enum LoadItemType
+{
+	/// <summary>
+	/// Scene is 0, so an unset load item reads as Scene.
+	/// </summary>
+	Scene,
+	ServerConnect
+}

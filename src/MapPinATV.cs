@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class MapPinATV : MapPin {
+
+    /// <summary>
+    /// Behaves the same as the base MapPin availability check.
+    /// </summary>
+    public override bool isAvailable
+    {
+        get
+        {
+            var avail = base.isAvailable;
+            return avail;
+        }
+    }
+}
