@@ -36,7 +36,7 @@ public class AmmoClip : MonoBehaviour {
 	public void Reload () {
 		ammo.ForEach (p => {
 			// Restarts the effect on every sprite, including the uncounted one.
-			p.GetComponent<Animation>().PlayExt(ammoFx, restart: true);
+			p.GetComponent<Animation>().PlayExt(ammoFx, false);
 		});
 		usedAmmoCount = 0;
 	}

@@ -121,7 +121,7 @@ public class BarrelRoll : CarController
         // eulerAngles.z lies in 0..360, so the 5..355 range means at least 5 degrees of tilt to
         // either side.
         bool isSideJump = rotation.z > needStartRotation && rotation.z < 360 - needStartRotation;
-        if (isSideJump && car.pelvaLix.speedKMH >= minSpeedKMH)
+        if (isSideJump && car.carX.speedKMH >= minSpeedKMH)
         {
             enabled = true;
             started = true;

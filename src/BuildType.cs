@@ -3,6 +3,7 @@ using System;
 [Flags]
 public enum BuildType
 {
+	None = 0,
 	CarAmbient = 1,
 	StaticScene = 2,
 	Splines = 4,

@@ -99,7 +99,7 @@ public class DecalsList : MonoBehaviour
 		topPrice = new Money(0,0);
 
 		decalPlacer = this.gameObject.GetComponent<DecalPlacer>();
-		StartCoroutine(CenterOnSelection(), ref centerSelectionRoutine);
+		this.StartCoroutine(CenterOnSelection(), ref centerSelectionRoutine);
 
 
 		if(Settings.TvVersion){
@@ -620,7 +620,7 @@ public class DecalsList : MonoBehaviour
 		}
 		this._selectedDecal.SetSelection(true);
 		decalPlacer.SetCarDecalDesc(_selectedDecal.decalDesc, activeLayer);
-		StartCoroutine(CenterOnSelection(), ref centerSelectionRoutine);
+		this.StartCoroutine(CenterOnSelection(), ref centerSelectionRoutine);
 	}
 
 	void Update(){

@@ -5,17 +5,6 @@ using com.selsario.services;
 using UnityEngine;
 
 /// <summary>
-/// Selects how GSChangeAccountScreen validates input and which server flow Done starts; set through
-/// Setup before the screen is pushed.
-/// </summary>
-public enum GSChangeAccountScreenMode 
-{
-    ChangeAccount,
-    TiedAccount,
-    CreateNewAccount,
-}
-
-/// <summary>
 /// Email and password form shared by three account flows; the mode is static, so it has to be set
 /// with Setup before OnEnable runs.
 /// </summary>

@@ -1,3 +1,7 @@
+/// <summary>
+/// Selects how GSChangeAccountScreen validates input and which server flow Done starts; set through
+/// Setup before the screen is pushed.
+/// </summary>
 public enum GSChangeAccountScreenMode
 {
 	/// <summary>

@@ -554,6 +554,11 @@ public static class ObjectExtensions
 		return true;
 	}
 
+	public static bool AddOnClick(this UIButton btn, EventDelegate.Callback handler)
+	{
+		return btn.AddOnClick(new EventDelegate(handler));
+	}
+
 	public static void RemoveOnClick(this UIButton btn, EventDelegate handler)
 	{
 		btn.onClick.Remove(handler);

@@ -589,13 +589,13 @@ public class Opponents : ScriptableObject
     public float GetBaseRating(string name, bool raceCar) {
         // Race cars always use both nitro and turbo; other cars use turbo only if their info marks
         // them as TC.
-        return GetPlayerRating(name, 0f, raceCar, raceCar || GameAssetLoader.Instance.PelvaLixInfo(name).isTC);
+        return GetPlayerRating(name, 0f, raceCar, raceCar || GameAssetLoader.Instance.CarXInfo(name).isTC);
     }
     public float GetTurboRating(string name) {
         return GetPlayerRating(name, 0f, false, true);
     }
     public float GetNitroRating(string name) {
-        return GetPlayerRating(name, 0f, true, GameAssetLoader.Instance.PelvaLixInfo(name).isTC);
+        return GetPlayerRating(name, 0f, true, GameAssetLoader.Instance.CarXInfo(name).isTC);
     }
     public float GetMaxRating(string name) {
         return GetPlayerRating(name, 1f, true, true);

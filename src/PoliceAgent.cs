@@ -5,7 +5,6 @@ using CarX;
 using dependency;
 using HudParts;
 using Engine.UserLog;
-using Physics;
 
 using System;
 using System.Linq;

@@ -181,8 +181,8 @@ public static class PositionCodec {
 
       for (uint i = 0; i < vertexCount; i++) {
         // Bytes are assembled little-endian to match BinaryWriter's output.
-        var i0 = (int)(srcData[byteOffset + 0] | (srcData[byteOffset + 1] << 8) | (srcData[byteOffset + 2] << 16) | (srcData[byteOffset + 3] << 24));
-        var i1 = (int)(srcData[byteOffset + 4] | (srcData[byteOffset + 5] << 8) | (srcData[byteOffset + 6] << 16) | (srcData[byteOffset + 7] << 24));
+        var i0 = (uint)(srcData[byteOffset + 0] | (srcData[byteOffset + 1] << 8) | (srcData[byteOffset + 2] << 16) | (srcData[byteOffset + 3] << 24));
+        var i1 = (uint)(srcData[byteOffset + 4] | (srcData[byteOffset + 5] << 8) | (srcData[byteOffset + 6] << 16) | (srcData[byteOffset + 7] << 24));
 
         byteOffset += 8;
 

@@ -227,7 +227,7 @@ public class SmokeOnStart : MonoBehaviour
 
             // Reading .material gives this renderer its own material instance, so per-layer
             // settings do not leak to other renderers.
-            Material material = layer.meshRenderer.material;
+            UnityEngine.Material material = layer.meshRenderer.material;
             material.SetTexture("_LifeTimeTex", texture);
             material.SetVector("_MainTex_ST", new Vector4(1,1,layer.uShift,0));
             material.SetVector("_LifeTimeTex_ST", new Vector4(1-layer.uShiftOffset, 1, layer.uShiftOffset, 0));
@@ -247,8 +247,8 @@ public class SmokeOnStart : MonoBehaviour
     {
         foreach (Layer layer in layers)
         {
-            Material[] materials = layer.meshRenderer.materials;
-            Material[] sharedMaterials = layer.meshRenderer.sharedMaterials;
+            UnityEngine.Material[] materials = layer.meshRenderer.materials;
+            UnityEngine.Material[] sharedMaterials = layer.meshRenderer.sharedMaterials;
             for (int i = 0; i < materials.Length; ++i)
             {
                 materials[i].renderQueue = sharedMaterials[i].renderQueue + layer.renderingOrder;

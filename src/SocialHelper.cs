@@ -233,7 +233,7 @@ public class SocialHelper : MonoBehaviour {
         {
 			Debug.Log("Cann`t sign in...");
         	if(ScreenController.instance)
-          		MsgBox.ShowMsgBox("You should authorize to proceed.", null);
+          		MsgBox.ShowMsgBox("You should authorize to proceed.");
         }
     }
 

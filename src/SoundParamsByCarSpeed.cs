@@ -16,7 +16,7 @@ public class SoundParamsByCarSpeed : MonoBehaviour {
 		}
 
 		CarDragRace player = CarDragRace.holder.Resolve("player");
-		float speed = player.pelvaLix.speedKMH;
+		float speed = player.carX.speedKMH;
 		
         // With no clips the source is stopped so a Play On Awake clip doesn't sound.
         if(sounds.Count < 1)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PelvaLix;
 
 /// <summary>
 /// Registers a physics-based road collision provider for wheels, built from the inspector settings
@@ -103,10 +102,10 @@ public class SplinesCollision : MonoBehaviour
             return fixedLevel;
         }
 
-        public float PossibleWheelDeformation(PelvaLix.WheelIndex wheel)
+        public float PossibleWheelDeformation(CarX.WheelIndex wheel)
         {
             // Wheel indices up to FR use the front value, all later indices use the rear value.
-            return wheel <= PelvaLix.WheelIndex.FR ? possibleWheelsDeformationFront : possibleWheelsDeformationRear;
+            return wheel <= CarX.WheelIndex.FR ? possibleWheelsDeformationFront : possibleWheelsDeformationRear;
         }
 
         public void SetCollisionCacheState(bool state)

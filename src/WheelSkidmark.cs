@@ -19,7 +19,7 @@ public class WheelSkidmark : MonoBehaviour
     const float AlphaFilterTime = 0.2f;
 
     [SerializeField]
-    Material _material;
+    UnityEngine.Material _material;
 
     float _alpha;
     bool _isFirstPatch = true;
@@ -29,7 +29,7 @@ public class WheelSkidmark : MonoBehaviour
     int _insertIndexForVertex;
     WheelAccessor _wheelAccessor;
 
-    public void Init(Material material)
+    public void Init(UnityEngine.Material material)
     {
         _material = material;
     }

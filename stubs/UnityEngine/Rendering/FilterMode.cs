@@ -1,0 +1,9 @@
+// Stand-in for Unity's FilterMode: how a texture is sampled.
+namespace UnityEngine
+{
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1
+    }
+}

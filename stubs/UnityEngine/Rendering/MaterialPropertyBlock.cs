@@ -1,0 +1,28 @@
+// Stand-in for Unity's MaterialPropertyBlock: per-renderer property values, kept as set.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class MaterialPropertyBlock
+    {
+        readonly Dictionary<int, object> values;
+
+        public MaterialPropertyBlock()
+        {
+            values = new Dictionary<int, object>();
+        }
+
+        internal MaterialPropertyBlock(MaterialPropertyBlock source)
+        {
+            values = new Dictionary<int, object>(source.values);
+        }
+
+        public void AddFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
+        public void AddVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
+
+        public void Clear()
+        {
+            values.Clear();
+        }
+    }
+}

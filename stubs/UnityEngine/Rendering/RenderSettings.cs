@@ -1,0 +1,12 @@
+// Stand-in for Unity's RenderSettings: the scene's fog settings, kept as set.
+namespace UnityEngine
+{
+    public static class RenderSettings
+    {
+        public static bool fog { get; set; }
+        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static float fogDensity { get; set; } = 0.01f;
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; } = 300f;
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for Unity's Touch: one finger on the screen; none is ever reported here.
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+        public float pressure { get; set; }
+    }
+}
