@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using common.tree;
 using RaceLite;
 using CarX;
 using Opponents;

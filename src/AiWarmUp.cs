@@ -1,7 +1,6 @@
 using UnityEngine;
 using RaceLite;
 using CarX;
-using common.tree;
 
 /// <summary>
 /// Holds engine revs just below a target on the start line during warm-up, with the clutch fully

@@ -1,6 +1,5 @@
 using UnityEngine;
 using AudienceNetwork;
-using UnityEngine.UI;
 using System;
 
 public class AudienceNetworkBanner : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using dependency;
-using gamekit;
 
 public class CarReceiver : MonoBehaviour {
 

@@ -1,4 +1,3 @@
-using Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using Thrift.Transport;
 using UnityEngine;
 using NetworkModel;
 using com.selsario.services;
-using com.cyrevex.DragRacing;
 
 /// <summary>
 /// Singleton component that keeps the championship status, the timers and the rank table alive

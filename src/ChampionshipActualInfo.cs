@@ -1,4 +1,3 @@
-using com.cyrevex.utils;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections;
-using CyreVex.DragRacing.Network.Managers;
 using UnityEngine;
 using System.Collections.Generic;
-using com.cyrevex.DragRacing;
 using NetworkModel;
 
 /// <summary>

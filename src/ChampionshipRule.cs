@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.cyrevex.dragracing.api.greetings;
 using com.cyrevex.dragracing.protocol.championship;
 using UnityEngine;
 

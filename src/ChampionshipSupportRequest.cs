@@ -3,7 +3,6 @@ using UnityEngine;
 using Thrift.Transport;
 using com.selsario.services;
 using NetworkModel;
-using com.cyrevex.DragRacing;
 
 /// <summary>
 /// Sends one support request for a finished championship at a time; another send is blocked until

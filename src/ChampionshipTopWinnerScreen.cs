@@ -1,5 +1,4 @@
 using System.IO;
-using com.cyrevex.dragracing.api.greetings;
 using UnityEngine;
 
 public class ChampionshipTopWinnerScreen : IScreen

@@ -1,4 +1,3 @@
-using Support;
 using UnityEngine;
 
 public class ConfirmSolutionScreen : IScreen

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameKitSDKCS;
 
 using SplinePosition = CachedSpline.SplinePosition;
 

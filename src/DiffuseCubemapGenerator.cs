@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Albeza.PostAssert;
 
 /// <summary>
 /// Builds diffuse lighting cubemaps from up to three scene lights plus ambient, tinted per color

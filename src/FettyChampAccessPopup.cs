@@ -1,6 +1,3 @@
-using com.cyrevex.dragracing.api.greetings;
-using com.cyrevex.dragracing.downloadable;
-using com.cyrevex.dragracing.protocol.quests;
 using UnityEngine;
 
 

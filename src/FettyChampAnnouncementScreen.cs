@@ -1,4 +1,3 @@
-using com.cyrevex.dragracing.api.greetings;
 using UnityEngine;
 
 public class FettyChampAnnouncementScreen : IScreen

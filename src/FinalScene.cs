@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pathologic;
 using dependency;
 using System.Collections;
-using common.tree;
 
 /// <summary>
 /// Boss-race ending: it stages both cars, stops the listed traffic, moves the camera and then

@@ -1,6 +1,5 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

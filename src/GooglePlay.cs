@@ -4,10 +4,8 @@ using System.Collections;
 using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi.SavedGame;
 using Thrift.Transport;
-using AsyncIO;
 
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using dr;
 
 /// <summary>
 /// Singleton that maps key text to an index, and that index into the selected language's

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using com.cyrevex.dragracing.protocol.common;
-using com.cyrevex.dragracing.protocol.common.auth;
 using com.cyrevex.dragracing.protocol.ladder;
 using dependency;
 using Thrift;

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using CyreVex.DragRacing;
-using CyreVex.DragRacing.Model;
-using Welvolix.Networking.Chat;
 using UnityEngine;
 
 public class ShopMenu : IScreen

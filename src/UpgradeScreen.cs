@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using CarX;
-using Gamekit;
 using UnityEngine;
 
 /// <summary>
