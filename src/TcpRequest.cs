@@ -136,7 +136,7 @@ public class TcpRequest
 		return requestResult;
 	}
 
-	public IEnumerator DoRequest(Thrift.Protocol.TAbstractBase data, bool waitForAnswer, bool leaveConnection, OnResponse onResponse = null)
+	public IEnumerator DoRequest(Thrift.Protocol.TAbstractBase data, bool waitForAnswer, bool leaveConnection = false, OnResponse onResponse = null)
 	{
 		return DoRequest(Thrift.Transport.TMemoryBuffer.SerializeCompact(data), waitForAnswer, leaveConnection, onResponse);
 	}
