@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public sealed class MaterialPropertyBlock
     {
-        readonly Dictionary<int, object> values;
+        internal readonly Dictionary<int, object> values;
 
         public MaterialPropertyBlock()
         {
@@ -19,6 +19,7 @@ namespace UnityEngine
 
         public void AddFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void AddVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
+        public Vector4 GetVector(string name) => values.TryGetValue(Shader.PropertyToID(name), out object value) ? (Vector4)value : Vector4.zero;
 
         public void Clear()
         {

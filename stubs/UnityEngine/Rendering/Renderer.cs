@@ -62,6 +62,15 @@ namespace UnityEngine
             block = properties == null ? null : new MaterialPropertyBlock(properties);
         }
 
+        // Copies the values set on this renderer into properties (none when no block was set).
+        public void GetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            properties.Clear();
+            if (block != null)
+                foreach (var pair in block.values)
+                    properties.values[pair.Key] = pair.Value;
+        }
+
         // The mesh's bounds carried into world space by the transform.
         public Bounds bounds
         {
