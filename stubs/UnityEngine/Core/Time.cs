@@ -5,7 +5,13 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float deltaTime { get; internal set; }
+        // Inside FixedUpdate the step is the fixed one, as in the engine.
+        public static float deltaTime
+        {
+            get { return inFixedStep ? fixedDeltaTime : frameDelta; }
+            internal set { frameDelta = value; }
+        }
+        static float frameDelta;
         public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime => deltaTime;
         public static float fixedTime { get; internal set; }
