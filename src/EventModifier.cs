@@ -1,4 +1,3 @@
-using GameEventsData;
 using UnityEngine;
 
 public class EventModifier : MonoBehaviour

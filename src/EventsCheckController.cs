@@ -1,6 +1,5 @@
 using UnityEngine;
 using CarX;
-using GameEventsData;
 using Race;
 using Car = Race.Car;
 

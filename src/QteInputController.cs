@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using CarX;
-using GameEventsData;
 using Race;
 using Car = Race.Car;
 

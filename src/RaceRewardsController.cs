@@ -236,7 +236,7 @@ public class RaceRewardsController : MonoBehaviour, IRaceRewardsController {
 
 	public float GetRaceRewardMoney() {
 		if (_winController.CheckWinConditionals()) {
-			Reward totalReward = Settings.Instance.levelData.rewards;
+			List<Reward> totalReward = Settings.Instance.levelData.rewards;
 			return Reward.GetSumReward(totalReward).money;
 		}
 		return 0.0f;

@@ -14,6 +14,15 @@ namespace NetworkModel
     public OnlineTimer() {
     }
 
+    public OnlineTimer(long endTime) : this() {
+      this.EndTime = endTime;
+    }
+
+    /// <summary>
+    /// Global time, in seconds, at which the timer ends
+    /// </summary>
+    public long EndTime { get; set; }
+
     public void Read (TProtocol iprot)
     {
       TField field;
@@ -26,6 +35,13 @@ namespace NetworkModel
         }
         switch (field.ID)
         {
+          case 1:
+            if (field.Type == TType.I64) {
+              EndTime = iprot.ReadI64();
+            } else { 
+              TProtocolUtil.Skip(iprot, field.Type);
+            }
+            break;
           default: 
             TProtocolUtil.Skip(iprot, field.Type);
             break;
@@ -38,12 +54,21 @@ namespace NetworkModel
     public void Write(TProtocol oprot) {
       TStruct struc = new TStruct("OnlineTimer");
       oprot.WriteStructBegin(struc);
+      TField field = new TField();
+      field.Name = "endTime";
+      field.Type = TType.I64;
+      field.ID = 1;
+      oprot.WriteFieldBegin(field);
+      oprot.WriteI64(EndTime);
+      oprot.WriteFieldEnd();
       oprot.WriteFieldStop();
       oprot.WriteStructEnd();
     }
 
     public override string ToString() {
       StringBuilder __sb = new StringBuilder("OnlineTimer(");
+      __sb.Append("EndTime: ");
+      __sb.Append(EndTime);
       __sb.Append(")");
       return __sb.ToString();
     }
