@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using CarX;
 using dependency;
 using HudParts;
-using Engine.UserLog;
 
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameEvents = Engine.UserLog.GameEvents;
 
 using UnityEngine;
 
