@@ -4,7 +4,6 @@ using dependency;
 using UnityEngine;
 using CarX;
 using dependency;
-using dependency.impl;
 
 /// <summary>
 /// Car driver for drag and slalom races: keeps the car on its lane spline, switches nitro torque

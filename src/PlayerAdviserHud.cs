@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using dependency;
 
 /// <summary>
 /// Decides which tips to show for one player from the race stage, the car state and how long each

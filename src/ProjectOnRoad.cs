@@ -1,5 +1,4 @@
 using dependency;
-using extensions;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using dependency;
-using platform;
 using UnityEngine;
 
 public class RaceOver : StageBase

@@ -33,8 +33,8 @@ public class ShootTrafficTarget : CarInputController
     {
       race = Race.Instance;
 
-      // The traffic target is required, while sight and clip are resolved as optional, yet both
-      // are used without null checks elsewhere.
+      // The traffic target is resolved as optional, while sight and clip are required; none of
+      // them is null-checked below.
       this.ResolveObject<TrafficTarget>(out targetCar, trafficTarget, true);
       this.ResolveObject<TargetSight>(out targetSight, string.Empty, false);
       this.ResolveObject<AmmoClip>(out ammoClip, string.Empty, false);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Database.ProgressionQuests;
 using OfferBase;
 
 public class UpgradeCarLureButton : MonoBehaviour

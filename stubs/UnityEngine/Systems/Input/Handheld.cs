@@ -1,4 +1,4 @@
-// Stand-in for Unity's Handheld: a movie is only logged, never shown; the shader cache has nothing to clear.
+// Stand-in for Unity's Handheld: a movie is only logged, never shown; the shader cache has nothing to clear; there is no vibrator.
 namespace UnityEngine
 {
     public enum FullScreenMovieControlMode
@@ -20,6 +20,10 @@ namespace UnityEngine
         }
 
         public static void ClearShaderCache()
+        {
+        }
+
+        public static void Vibrate()
         {
         }
     }
