@@ -8,7 +8,6 @@ namespace Soomla.Store
     // What the game registers with the store.
     public interface IStoreAssets
     {
-        int GetVersion();
         VirtualCurrency[] GetCurrencies();
         PurchasableVirtualItem[] GetGoods();
     }
