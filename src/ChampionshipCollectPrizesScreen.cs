@@ -91,11 +91,11 @@ public class ChampionshipCollectPrizesScreen : IScreen
         if (isWinCar(prize))
         {
             ShopMenu.CarToSelect = Championship.Instance.LastResult.Prize.Car;
-            sc.PushScreen<ShopMenu>(isSingleStanding: true);
+            sc.PushScreen<ShopMenu>(hideOtherScreens: true);
         }
         else
         {
-            sc.PushScreen<BlackMarketScreen>(isSingleStanding: true);
+            sc.PushScreen<BlackMarketScreen>(hideOtherScreens: true);
         }
     }
 

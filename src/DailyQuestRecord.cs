@@ -80,7 +80,7 @@ public class DailyQuestRecord : MonoBehaviour
 			moneyCount += (float)moneyReward.money;
 		}
 
-		moneyLabel.text = new Money(moneyCount).ToStringCommon();
+		moneyLabel.text = new Money(moneyCount, 0).ToStringCommon();
 		moneyLabel.gameObject.SetActive(moneyCount > 0);
 
 		var uncommonPart = quest.rewards.Find(a => a.upgradeGrade == UpgradeData2.UpgradeGrade.Uncommon);

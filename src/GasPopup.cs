@@ -261,7 +261,7 @@ public class GasPopup : IScreen
         else
         {
             ScreenController.instance.ShowBank(
-                type == AddType.Refill ? ScreenController.Transition2Bank.GasRefill : ScreenController.Transition2Bank.GasTank,
+                type == AddType.Refill ? ScreenController.Transition2Bank.RefillGas : ScreenController.Transition2Bank.AddTank,
                 gasData.price);
         }
     }

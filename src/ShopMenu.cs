@@ -377,7 +377,7 @@ public class ShopMenu : IScreen
         {
             // Unlocking from blueprints takes precedence; otherwise raceMod picks the street or
             // race bank context.
-            ScreenController.Transition2Bank bankType = (!unlockCar) ? ((!raceMod) ? ScreenController.Transition2Bank.ShopBuyingStreet : ScreenController.Transition2Bank.ShopBuyingRace) : ScreenController.Transition2Bank.ShopUnlockingFromBlueprints;
+            ScreenController.Transition2Bank bankType = (!unlockCar) ? ((!raceMod) ? ScreenController.Transition2Bank.ShopCommon : ScreenController.Transition2Bank.ShopRaceMod) : ScreenController.Transition2Bank.ShopUnlock;
             ScreenController.instance.ShowBank(bankType, price);
         }
     }

@@ -125,6 +125,12 @@ namespace Soomla.Store
             return balance;
         }
 
+        // Nothing can be paid here: the purchase is logged and left unpaid, so the balance stays.
+        public void Buy(string payload)
+        {
+            UnityEngine.Debug.Log("Billing: purchase of " + ItemId + " (" + payload + ") not paid");
+        }
+
         // Consumes owned units; it can only lower the balance. Returns the new balance.
         public int Take(int amount, bool notify = true)
         {
