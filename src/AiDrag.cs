@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RaceLite;
 using CarX;
-using Opponents;
+using Distance = Opponents.Distance;
 
 /// <summary>
 /// Computer-driven drag opponent that shifts up near the optimal rev band, fires nitro once a set
@@ -132,13 +131,13 @@ public class AiDrag : CarController
         LevelData.DragDistance ld = Race.IsTestRace() ? (LevelData.DragDistance)_distance : Settings.Instance.levelData.raceType == LevelData.RaceType.Custom ? Settings.Instance.levelData.dragDistance : (LevelData.DragDistance)_distance;
         switch ((int)ld)
         {
-                case (int)LevelData.DragDistance.QuarterMile:
+                case (int)LevelData.DragDistance.mile_1_4:
                     _nitroGear = 2;
                     break;
-                case (int)LevelData.DragDistance.EightMile:
+                case (int)LevelData.DragDistance.mile_1_2:
                     _nitroGear = 3;
                     break;
-                case (int)LevelData.DragDistance.SixteenMile:
+                case (int)LevelData.DragDistance.mile_1:
                     _nitroGear = 5;
                     break;
                 default:

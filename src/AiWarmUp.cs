@@ -1,5 +1,4 @@
 using UnityEngine;
-using RaceLite;
 using CarX;
 
 /// <summary>

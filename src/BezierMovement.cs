@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CarX;
-using Race;
 
 public class BezierMovement : MonoBehaviour
 {

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Proxy;
-
 using dependency;
 
 /// <summary>

@@ -9,8 +9,6 @@ using System.Diagnostics;
 
 using dependency;
 
-using gk.extensions.unity.math;
-
 /// <summary>
 /// Awake and OnEnable also run in the editor, so caches are rebuilt there.
 /// </summary>
@@ -37,6 +35,10 @@ public class CachedSpline : MonoBehaviour
 
     [SerializeField]
     public float hackLength = 4f;
+
+    public CachedSpline()
+    {
+    }
 
     public CachedSpline(Spline spline, LinearApproximation linearPoints)
     {
@@ -652,6 +654,25 @@ public class CachedSpline : MonoBehaviour
         return prevPosition != null ?
         _GetPositionOnGoingBackSpline(point, out signedDistance, out position, out tangent, prevPosition) :
         _GetPositionOnGoingBackSpline(point, out signedDistance, out position, out tangent);
+    }
+
+    public SplinePosition GetPositionOnSpline(Vector3 point, SplinePosition prevPosition = null)
+    {
+        float signedDistance;
+        Vector3 position, tangent;
+        return GetPositionOnSpline(point, out signedDistance, out position, out tangent, prevPosition);
+    }
+
+    /// <summary>
+    /// Signed distance of point from the spline, positive to the right; position is the search start
+    /// and comes back as the spline position found.
+    /// </summary>
+    public float SignedDistanceToSpline(Vector3 point, ref SplinePosition position)
+    {
+        float signedDistance;
+        Vector3 onSpline, tangent;
+        position = GetPositionOnSpline(point, out signedDistance, out onSpline, out tangent, position);
+        return signedDistance;
     }
 
     public void GetPositionOnSpline(float originalSplinePosition, out Vector3 position, out Vector3 tangent, SplinePosition positionContainer = null)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Race;
 
 public class CameraHolderUpdater : MonoBehaviour
 {

@@ -145,7 +145,7 @@ public class CarDragRace : MonoBehaviour
 	/// With no spline position given, it is looked up from the car's current world position.
 	/// Controllers that cache a lane position are reset so they don't steer toward the old lane.
 	/// </summary>
-	public void SetTrackId(int track, CachedSpline.SplinePosition pos, float distance)
+	public void SetTrackId(int track, CachedSpline.SplinePosition pos = null, float distance = 0f)
 	{
 		if (pos == null && track != -1)
 		{
@@ -726,7 +726,7 @@ public class CarDragRace : MonoBehaviour
 	/// <summary>
 	/// A null stageOwner means no stage tracks the controller.
 	/// </summary>
-	public void AddController(CarController ctrl, StageBase stageOwner)
+	public void AddController(CarController ctrl, StageBase stageOwner = null)
 	{
 		ctrl.SetActive(true);
 		ctrl.OnRaceStart();
@@ -739,7 +739,7 @@ public class CarDragRace : MonoBehaviour
 		if (stageOwner != null)
 			stageOwner.controllers.Remove (ctrl);
 	}
-	public void DelController<T>(StageBase stageOwner) where T : CarController
+	public void DelController<T>(StageBase stageOwner = null) where T : CarController
 	{
 		T ctrl = GetController<T> ();
 		if (ctrl)

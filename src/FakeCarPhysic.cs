@@ -117,7 +117,7 @@ public class FakeCarPhysic : PhysicsHandler
     {
         base.Start();
         ResolveDependencies();
-        this.wheelTermEnabled = race != null && (race.raceType == RaceType.DRAG || Settings.Instance.levelData.forceWarmUpWheels);
+        this.wheelTermEnabled = race != null && (race.raceType == Race.RaceType.Drag || Settings.Instance.levelData.forceWarmUpWheels);
 
         this.car = GetComponent<CarDragRace>();
         this.rpmInter = this.car.rpmInterpolator;
@@ -160,7 +160,7 @@ public class FakeCarPhysic : PhysicsHandler
         // wheels free to spin against the held car.
         this.car.carX.brakeFrontBalance = this.isRWD ? 100.0f : 0.0f;
         //hack! for setup path in island only (3 creek)
-        this.processWheelsWarmUp = !IsOpponent && (Settings.Instance.levelData.raceType == RaceType.DRAG || Settings.Instance.levelData.forceWarmUpWheels);
+        this.processWheelsWarmUp = !IsOpponent && (Settings.Instance.levelData.raceType == LevelData.RaceType.DRAG || Settings.Instance.levelData.forceWarmUpWheels);
     }
     private void UpdateOnStart()
     {

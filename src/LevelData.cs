@@ -24,7 +24,11 @@ public class LevelData : MonoBehaviour, ISerializationCallbackReceiver
         Drag,
         Slalom,
         Custom,
-        Tutorial
+        Tutorial,
+        drag = Drag,
+        DRAG = Drag,
+        DragRace = Drag,
+        Normal = Drag
     }
 
     public enum Difficulty

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CarX;
 using dependency;
-using HudParts;
-using Engine.UserLog;
 
 using System;
 using System.Linq;
@@ -17,6 +15,7 @@ public class PoliceAgent : CarController
         ShutSide,
         SideCollision,
         ShutSideForcedSpeed,
+        BlockLine = ShutForward,
     }
     public enum State
     {
@@ -114,7 +113,7 @@ public class PoliceAgent : CarController
             i.forced = true;
         }
 
-        var hudPart = DependencyInjectionExt.ResolveType<HudUIPart>(this, iconName);
+        var hudPart = DependencyInjectionExt.ResolveType<HudParts.HudUIPart>(this, iconName);
 
         var icon = hudPart.part.GetComponent<SnappedIcon>();
         if (icon)

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using CarX;
 using GameEventsData;
-using Race;
-using Car = Race.Car;
 
 public class QteInputController : CarInputController
 {

@@ -205,7 +205,7 @@ public class QteManager : CarController
             {
                 //try make next animation happen before action given sufficient time for camera change
                 QteAction action = this.queued[this.queued.Count - 1];
-                settingsReceiver(new FixedCamera.CamPOIInfo(new Vector4?(action.camera.ppParams), new float?(action.camera.heightOffset), new float?(0f), action.CameraPoi, new float?(action.camera.switchTimeIn), new float?(0f), this.car.transform, null, null));
+                settingsReceiver(new FixedCamera.CamPOIInfo(action.camera.ppParams, action.camera.heightOffset, 0f, action.CameraPoi, action.camera.switchTimeIn, 0f, this.car.transform, null, null));
             }
         }
         // Runs every frame. When nothing new is due, prev is the current action, and SwitchTo
@@ -301,7 +301,7 @@ public class QteManager : CarController
 
         if (next != null && next.CameraPoi != null)
         {
-            camInfo = new FixedCamera.CamPOIInfo(new Vector4?(next.camera.ppParams), new float?(next.camera.heightOffset), new float?(0f), next.CameraPoi, new float?(next.camera.switchTimeIn), camInfo.delay, this.car.transform, null, null);
+            camInfo = new FixedCamera.CamPOIInfo(next.camera.ppParams, next.camera.heightOffset, 0f, next.CameraPoi, next.camera.switchTimeIn, camInfo.delay, this.car.transform, null, null);
         }
 
         if (this.current != null)
@@ -328,7 +328,7 @@ public class QteManager : CarController
                 // view moves straight on.
                 if (temp != null && temp.CameraPoi != null)
                 {
-                    camInfo = new FixedCamera.CamPOIInfo(new Vector4?(temp.camera.ppParams), new float?(temp.camera.heightOffset), new float?(0f), temp.CameraPoi, new float?(temp.camera.switchTimeIn), new float?(0f), this.car.transform, null, null);
+                    camInfo = new FixedCamera.CamPOIInfo(temp.camera.ppParams, temp.camera.heightOffset, 0f, temp.CameraPoi, temp.camera.switchTimeIn, 0f, this.car.transform, null, null);
                 }
             }
         }

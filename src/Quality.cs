@@ -1,6 +1,4 @@
 using UnityEngine;
-using Albeza.Graphics;
-using Albeza.Graphics.PostProcessing;
 
 public class Quality {
     public const int LevelCount = 4;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Albeza.Graphics;
-using Albeza.Graphics.PostProcessing;
 
 /// <summary>
 /// Lazily created singleton that picks per-device render sizes and shader keywords once, on first

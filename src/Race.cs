@@ -24,6 +24,8 @@ public class Race : MonoBehaviour
         STEER_RIGHT,
         SVETOFOR,
         PSEUDO_GAS,
+        Left = STEER_L,
+        Right = STEER_R,
         NONE = 0xff
     }
 

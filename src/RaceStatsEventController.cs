@@ -335,7 +335,7 @@ using UnityEngine;
                 Tuple.Create("AiTimeDifference", (rs.raceTime - data.CurrentRaceBaseTime()).ToString()),
             };
 
-            if (data.raceType == LevelData.ERaceType.eDrag)
+            if (data.raceType == LevelData.RaceType.Drag)
             {
                 string burn = "no";
 
@@ -371,7 +371,7 @@ using UnityEngine;
             parameters.Add(Tuple.Create("Nitro", !nitroAvailable ? "not installed" : nitroAt <= 0 ? "not used" : "gear" + nitroAt));
 
 
-            GameEvents.Push(data.raceType == LevelData.ERaceType.eDrag ? GameEvents.Event.RaceLoseDrag : GameEvents.Event.RaceLoseInsideCircuit, parameters, false);
+            GameEvents.Push(data.raceType == LevelData.RaceType.Drag ? GameEvents.Event.RaceLoseDrag : GameEvents.Event.RaceLoseInsideCircuit, parameters, false);
 
         }
     }

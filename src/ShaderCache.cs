@@ -1,5 +1,4 @@
 using UnityEngine;
-using Albeza.Graphics;
 
 /// <summary>
 /// This script should be put on the very first scene that will

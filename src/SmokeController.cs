@@ -1,8 +1,6 @@
 using UnityEngine;
 using CarX;
 using GameEventsData;
-using Race;
-using Car = Race.Car;
 
 public class SmokeController : CarController
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Albeza.Graphics.PostProcessing;
-
 /// <summary>
 /// Lazily created holder of shader property ids. Ids are computed once per instance, so use these
 /// fields instead of calling PropertyToID with strings each frame. Each field name must match the

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Spline;
 using dependency;
 
 public class TrackControl : MonoBehaviour {
@@ -1196,7 +1195,9 @@ public class TrackControl : MonoBehaviour {
 		None = 0x0,
 		Right = 0x1,
 		Left = 0x2,
-		Both = 0x3
+		Both = 0x3,
+		right = Right,
+		left = Left,
 	}
 
 	void DrawAllow(Vector3 from, Vector3 to, bool allowed)

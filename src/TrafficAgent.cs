@@ -559,16 +559,16 @@ public class TrafficAgent : MonoBehaviour, IObstacle
     {
         Vector3 playerVect;
         Vector3 newPosition = Vector3.zero;
-        CachedSpline.SplinePosition position = theWay.GetPositionOnSpline(pos);
+        Vector3 position = theWay.GetPositionOnSpline(pos);
         // The second pillar sits pillarsDist behind, and the heading runs from it to the first
         // pillar.
-        CachedSpline.SplinePosition position2 = theWay.GetPositionOnSpline(pos - pillarsDist);
+        Vector3 position2 = theWay.GetPositionOnSpline(pos - pillarsDist);
         Quaternion rotation = Quaternion.identity;
         if (pillarConnection)
         {
-            playerVect = (position.position - position2.position).normalized;
+            playerVect = (position - position2).normalized;
             rotation = Quaternion.LookRotation(playerVect);
-            newPosition = position.position + rotation * toCenterFromPillar;
+            newPosition = position + rotation * toCenterFromPillar;
         }
         else
         {

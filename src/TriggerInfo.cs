@@ -356,6 +356,11 @@ public class TriggerInfo : MonoBehaviour {
 		case State.SoundAction:
 			ProcessSoundAction(cdr);
 			break;
+		case State.ActionCallback:
+			if (this.DoAction(cdr, this.actionProcessed) && this.actionCallabck) {
+				this.actionCallabck.Run(this.actionName);
+			}
+			break;
 		}
 	}
 
