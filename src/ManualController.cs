@@ -1,7 +1,5 @@
 using UnityEngine;
 using CarX;
-using Race;
-using Car = Race.Car;
 
 public class ManualController : CarController
 {

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using CarX;
-using Race;
-using Car = Race.Car;
 
 public class QteInputController : CarInputController
 {
