@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using CarList;
+using static CarList;
 
 
 public class ATVSelectPlayerScreen : IScreen 

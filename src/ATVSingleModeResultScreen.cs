@@ -1,5 +1,5 @@
 using UnityEngine;
-using CarList;
+using static CarList;
 
 public class ATVSingleModeResultScreen : IScreen {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using CarVisual;
-using MaterialSetup;
 
 public class CarRimsAsset : ScriptableObject
 {

@@ -550,7 +550,7 @@ public class CarSound : MonoBehaviour
 			// The pass sources start without clips; StartPass gives them clips, so missing-clip
 			// warnings are turned off.
 			for (int i = 0; i < additionalSounds.passSoundsCount; i++)
-				_sources.passSounds.Add(CreateSound("PassSound_" + i, null, false, settings, null, true));
+				_sources.passSounds.Add(CreateSound("PassSound_" + i, (AudioClipExt)null, false, settings, null, true));
 
 			_sources.nearMissSound = CreateSound("NearMissSound", additionalSounds.nearMiss, false, settings);
 			_sources.JumpSounds = CreateSound("JumpSound", additionalSounds.jumpSounds, false, settings);

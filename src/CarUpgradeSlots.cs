@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UpgradeData2;
+using static UpgradeData2;
 
 /// <summary>
 /// Slot panel for one car: the player's pending installs live in upgradeList, while fixedUpgrades

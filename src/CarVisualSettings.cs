@@ -1,9 +1,9 @@
-using Ext;
 using NetworkModel;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using CarVisual;
 
 /// <summary>
 /// Class for CarPaintDesc storage. ScriptableObject for each car.

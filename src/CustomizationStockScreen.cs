@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using CarVisual;
 
 /// <summary>
 /// Garage screen that previews a stock paint and decal preset on the current car and sells it;

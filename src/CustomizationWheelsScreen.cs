@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using CarVisual;
 
 /// <summary>
 /// Garage screen with two views: a brand picker and a rim list with colour or preset-colour

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CarVisual;
 
 [System.Serializable]
 public class Decal

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using CarVisual;
 
 /// <summary>
 /// Renders decal layers into the paint-map RenderTexture, one submesh per view, using caches of the

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CarVisual;
 
 public partial class DecalPlacer : MonoBehaviour {
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using CarVisual;
 
 /// <summary>
 /// Shows the decals of the pack chosen in DecalSetList and hands a copy of a tapped decal to the

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UpgradeData2;
+using static UpgradeData2;
 
 /// <summary>
 /// Shows one coloured marker per slot for the current car's parts in one category.

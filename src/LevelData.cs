@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using NetworkModel;
 using UnityEngine;
+using CarVisual;
 
 public class LevelData : MonoBehaviour, ISerializationCallbackReceiver
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using dependency;
 using CarX;
+using CarVisual;
 
 public class Race : MonoBehaviour
 {

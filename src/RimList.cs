@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using System;
-using StockCustom.RMS;
 using UnityEngine;
 
 /// <summary>
@@ -174,7 +173,7 @@ public class RimList : MonoBehaviour
 	{
 		// The stock rim is not looked up in the library and always costs StockRimCommonPrice.
 		if (rimId == CarWheels.StockRimId)
-			return new Money(StockRimCommonPrice);
+			return new Money(StockRimCommonPrice, 0);
 
 		// Matching is case-insensitive; an id not in the library leaves rim null.
 		rimId = rimId.ToLower();

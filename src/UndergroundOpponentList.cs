@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using CarVisual;
 
 /// <summary>
 /// Opponent selector whose toggle list is rebuilt from the icons on every Setup.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UpgradeData2;
+using static UpgradeData2;
 
 /// <summary>
 /// Category tabs: each section draws one point per slot coloured by grade, plus a badge when an

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UpgradeData2;
+using static UpgradeData2;
 
 /// <summary>
 /// One draggable part card, painted from the paint data for its category and grade.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UpgradeData2;
+using static UpgradeData2;
 
 /// <summary>
 /// Looks up sprite names and colours by category and by grade.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StockCustom.RMS;
 
 /// <summary>
 /// Shows or hides the garage car's "shadow_garage" child according to disableShadow, retrying each

@@ -125,6 +125,12 @@ namespace Soomla.Store
             return balance;
         }
 
+        // Starts a market purchase. No market answers here, so the purchase never completes and the
+        // balance stays as it is.
+        public void Buy(string payload)
+        {
+        }
+
         // Consumes owned units; it can only lower the balance. Returns the new balance.
         public int Take(int amount, bool notify = true)
         {
