@@ -21,7 +21,7 @@ public static class FettyChampOfferManager
 			{
 				CarVisualSettings visualSettings = CarVisualSettings.LoadSettingsByCarName(weekCar.id, true);
 				int presetId = visualSettings.Presets.Find(p => !p.RaceOnly).Id;
-				Settings.Instance.AddCar(weekCar.id, presetId, UpgradeData2.UpgradeGrade.Nothing, false);
+				Settings.Instance.AddCar(weekCar.id, presetId, UpgradeData2.UpgradeGrade.Nothing, false, false);
 				Settings.Instance.profile.CurrentCar = weekCar.id;
 				Settings.Instance.SaveProfile();
 				bought = true;

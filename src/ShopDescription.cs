@@ -31,11 +31,6 @@ public class ShopDescription : IStoreAssets
 		SoomlaStore.Initialize(new ShopDescription());
 	}
 
-	public int GetVersion()
-	{
-		return 1;
-	}
-
 	public VirtualCurrency[] GetCurrencies()
 	{
 		return Array.ConvertAll(currencies, id => new VirtualCurrency(id, string.Empty, id));
