@@ -72,6 +72,15 @@ public class InfoCarData : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The shape of the car table in Resources/InfoCarData.
+	/// </summary>
+	[Serializable]
+	private class CarTable
+	{
+		public List<CarInfo> carInfo = new List<CarInfo>();
+	}
+
 	private static readonly Dictionary<CarClass, string> classNames = new Dictionary<CarClass, string>
 	{
 		{ CarClass.Chapter1, "C" },
@@ -96,7 +105,7 @@ public class InfoCarData : MonoBehaviour
 		instance = this;
 		if (carInfo.Count == 0)
 		{
-			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("InfoCarData").text, this);
+			carInfo = JsonUtility.FromJson<CarTable>(Resources.Load<TextAsset>("InfoCarData").text).carInfo;
 		}
 		if (gasData == null)
 		{
