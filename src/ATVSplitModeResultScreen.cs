@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using CarList;
+using static CarList;
 
 public class ATVSplitModeResultScreen : IScreen {
 

@@ -10,8 +10,8 @@ public class BustScene: FinalScene
 
     protected bool Busted(CarDragRace a, StageBase.StageEvent sevent)
     {
-    	// Runs only once, after the finish event, and only if the named officer car is found.
-    	if(activated != StageBase.StageEvent.OnFinish) return false;
+    	// Runs only while no ending has run yet, and only if the named officer car is found.
+    	if(activated != StageBase.StageEvent.None) return false;
 
     	boss = CarDragRace.holder.Resolve("bust_officier"); 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using NetworkModel = com.cyrevex.dragracing.protocol.championship;
 
 /// <summary>
 /// Top bar singleton showing current car rating, class, gas, fame, the double-drop timer and the

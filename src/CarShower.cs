@@ -44,7 +44,7 @@ public class CarShower : CarShowerBase
 		}
 	}
 
-	public CarVisual carVisual { get; set; }
+	public CarVisual.CarVisual carVisual { get; set; }
 
 	public GameObject car
 	{
@@ -57,7 +57,7 @@ public class CarShower : CarShowerBase
 		set
 		{
 			_car = value;
-			carVisual = ((!_car) ? null : _car.GetComponent<CarVisual>());
+			carVisual = ((!_car) ? null : _car.GetComponent<CarVisual.CarVisual>());
 			wheelRotation.car = _car;
 		}
 	}

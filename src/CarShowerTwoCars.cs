@@ -131,13 +131,13 @@ public class CarShowerTwoCars : CarShowerBase
 			if ((bool)carLeft && presetIdLeftDesired != presetIdLeft)
 			{
 				presetIdLeft = presetIdLeftDesired;
-				carLeft.GetComponent<CarVisual>().ApplyPreset(presetIdLeft);
+				carLeft.GetComponent<CarVisual.CarVisual>().ApplyPreset(presetIdLeft);
 			}
 			else if ((bool)carRight && presetIdRightDesired != presetIdRight)
 			{
 				presetIdRight = presetIdRightDesired;
-				carRight.GetComponent<CarVisual>().settings.isPlayerCar = presetIdRightDesired == Settings.customPresetId;
-				carRight.GetComponent<CarVisual>().ApplyPreset(presetIdRight);
+				carRight.GetComponent<CarVisual.CarVisual>().settings.isPlayerCar = presetIdRightDesired == Settings.customPresetId;
+				carRight.GetComponent<CarVisual.CarVisual>().ApplyPreset(presetIdRight);
 			}
 		}
 		// Fading is treated as done at 0.98, or at once when there is no active fader.
@@ -263,7 +263,7 @@ public class CarShowerTwoCars : CarShowerBase
 
 	private void SetCarVisual(CarVisualSettings visualSettings, GameObject car, int presetId)
 	{
-		CarVisual component = car.GetComponent<CarVisual>();
+		CarVisual.CarVisual component = car.GetComponent<CarVisual.CarVisual>();
 		// Each car gets its own copy of the settings, so painting one does not change the other.
 		component.carPaint.Settings = UnityEngine.Object.Instantiate(visualSettings);
 		component.settings.isPlayerCar = presetId == Settings.customPresetId;

@@ -160,7 +160,7 @@ public class CarThumbnails : MonoBehaviour
 
 		wheelRotation.car = car;
 
-		CarVisual carVisual = car.GetComponent<CarVisual>();
+		CarVisual.CarVisual carVisual = car.GetComponent<CarVisual.CarVisual>();
 		carVisual.settings.Paints = new List<CarPaintDesc> { paintDesc };
 		carVisual.settings.Paint = paintDesc;
 		carVisual.settings.WheelPaints = new List<WheelPaintDesc> { wheelPaintDesc };

@@ -51,7 +51,7 @@ public class ChampionshipCarPopUP : IScreen
 		{
 			return false;
 		}
-		Tournament.PrepareOpponents (Tournament.current);
+		Tournament.PrepareOpponents (Tournament.current, false);
 		if (ScreenController.instance.ScreenInStack<UndergroundScreen> ())
 		{
 			ScreenController.instance.PopScreenTo<UndergroundScreen> ();

@@ -29,7 +29,7 @@ public static class ChampionshipPrizeManager
 			yield break;
 		yield return new WaitForSeconds(0.5f);
 
-		screenController.PushScreen<ChampionshipCollectPrizesScreen>(isSingleStanding: false);
+		screenController.PushScreen<ChampionshipCollectPrizesScreen>(hideOtherScreens: false);
 
 		while (screenController.ScreenInStack<ChampionshipCollectPrizesScreen>())
 			yield return Championship.WAIT_FOR_SECOND;

@@ -725,7 +725,7 @@ public class CollisionAvoid : CarController
     {
         // Only the latest call removes auto gear; older coroutines see that workerId has changed.
         var currId = ++workerId;
-        car.SetAutoGear(this, crazy: false, keepRPM: true);
+        car.SetAutoGear(this);
 
         yield return new WaitForSeconds(4f);
         if (currId == workerId) {

@@ -483,7 +483,7 @@ MonoBehaviour
 		}
 
 
-		UnityEngine.Color paintColor = _playerCar.GetComponent<CarVisual>().carPaint.Settings.Paint[CarPaintDetail.DOORS];
+		UnityEngine.Color paintColor = _playerCar.GetComponent<CarVisual.CarVisual>().carPaint.Settings.Paint[CarPaintDetail.DOORS];
 		for (int i = 0; i < cache.paintsMaterials.Count; i++)
 		{
 			// Paint debris takes the colour of the player's door paint; the materials are this

@@ -214,7 +214,7 @@ public class CustomizationWheelsScreen : IScreen
         savePresetId = Settings.Instance.currentCar.PaintId;
         saveWheelId = Settings.Instance.currentCar.CustomPresetInfo.WheelPaintId;
 
-        CarVisual carVisual = carShower.carVisual;
+        CarVisual.CarVisual carVisual = carShower.carVisual;
 
         string rimId = customWheelPaint.RimId;
         originalPreset = paintData.GetPresetById(Settings.Instance.currentCar.CustomPresetInfo.OriginalPresetId);
@@ -281,7 +281,7 @@ public class CustomizationWheelsScreen : IScreen
     void UpdateCar()
     {
         UpdateCustomWheelPaint();
-        CarVisual carVisual = carShower.carVisual;
+        CarVisual.CarVisual carVisual = carShower.carVisual;
         SetRimId(selectedRimId);
         carVisual.ApplyPreset(Settings.customPresetId);
     }

@@ -256,6 +256,13 @@ public partial class DecalPlacer : MonoBehaviour {
 		public float rotate {
 			get { return _rotate; }
 		}
+
+		// The drag of this update, from the previous to the current first-finger position.
+		public bool Move(out Vector2 from, out Vector2 to) {
+			from = _prevPosition;
+			to = finger1_position;
+			return _move;
+		}
 		
 		public void Update() {
 			// In the editor the right mouse button stands in for a second finger and the wheel for

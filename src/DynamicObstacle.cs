@@ -63,7 +63,7 @@ public class DynamicObstacle : MonoBehaviour, IObstacle
     {
         while(started)
         {
-			var newTrack = track.GetTrack(parent.position, -1, eqDistanceCheck: false);
+			var newTrack = track.GetTrack(parent.position, -1);
 
             // Keeps the last known position when no spline position comes back.
             if (newTrack._2 != null)

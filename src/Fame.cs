@@ -37,7 +37,7 @@ public class Fame : MonoBehaviour
 			// enable stays false so none is recreated during shutdown.
 			if(_instance == null && enable)
 			{
-				GameObject fameTemplate = ResourcesLoader.Load("Fame");
+				GameObject fameTemplate = ResourcesLoader.Load("Fame") as GameObject;
 				GameObject go = Instantiate(fameTemplate, Vector3.zero, Quaternion.identity) as GameObject;
 				DontDestroyOnLoad(go); 
 				_instance = go.GetComponent<Fame>();

@@ -87,7 +87,6 @@ public class GarageFreeViewCameraController : MonoBehaviour
 
 	private bool _randomAnimMode;
 
-	[SerializeField]
 	private float startEffectDistance
 	{
 		get

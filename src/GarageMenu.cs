@@ -178,7 +178,7 @@ public class GarageMenu : IScreen
 		yield return new WaitForSeconds(0.3f);
 		if(rid == requestId)
 		{
-			TvOsMenuButtonAsHomeButton.AllowExit();
+			TvOsMenuButtonAsHomeButton.AllowExit(false);
 		}
 	}
 
@@ -186,7 +186,7 @@ public class GarageMenu : IScreen
 	{
 		base.OnLoseFocus();
 		// The menu button stops acting as home while another screen has focus.
-		TvOsMenuButtonAsHomeButton.ResetAllowExit();
+		TvOsMenuButtonAsHomeButton.ResetAllowExit(false);
 	}
 
 

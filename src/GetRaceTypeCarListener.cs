@@ -30,7 +30,7 @@ public class GetRaceTypeCarListener : MonoBehaviour
         if (ScreenController.instance.ScreenInStack<NewCarUpgradePopup>())
             yield break;
 
-        var screen = ScreenController.instance.PushScreen<GetRaceTypeCarScreen>(pushVignette: true, hideScreens: true);
+        var screen = ScreenController.instance.PushScreen<GetRaceTypeCarScreen>(hideOtherScreens: true);
 
         screen.Repaint(carName);
     }

@@ -135,7 +135,7 @@ public class LocalMultiplayerResultScreen : IScreen
 		}
 		else
 		{
-			return (stats.crashed) ? CarTextureWinScreen.RaceResultType.CrashedOut : CarTextureWinScreen.RaceResultType.DNF;
+			return (stats.crashed) ? CarTextureWinScreen.RaceResultType.Crash : CarTextureWinScreen.RaceResultType.Lose;
 		}
 	}
 	

@@ -554,6 +554,12 @@ public static class ObjectExtensions
 		return true;
 	}
 
+	public static void SafetyInvoke<T>(this Action<T> action, T arg)
+	{
+		if (action != null)
+			action(arg);
+	}
+
 	public static bool AddOnClick(this UIButton btn, EventDelegate.Callback handler)
 	{
 		return btn.AddOnClick(new EventDelegate(handler));

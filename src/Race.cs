@@ -474,7 +474,7 @@ public class Race : MonoBehaviour
 
         var player = CreateCar(playerCar.Model, "player", 0, playerCar.PaintId);
         var puData = player.GetComponent<CarUpgradeData>();
-        puData.raiting = playerCar.Rating;
+        puData.raiting = (float)playerCar.Rating;
         puData.ApplyPlayer();
     }
 
@@ -497,7 +497,7 @@ public class Race : MonoBehaviour
                 var currentCar = Settings.Instance.GetMyCar(playerData.car);
                 if (currentCar != null)
                 {
-                    puData.raiting = currentCar.Rating;
+                    puData.raiting = (float)currentCar.Rating;
                 }
             }
 
@@ -964,7 +964,7 @@ public class Race : MonoBehaviour
 
         car.InitCarX();
 
-        var visual = car.GetComponent<CarVisual>();
+        var visual = car.GetComponent<CarVisual.CarVisual>();
 
         // A custom paint applies only to player cars using Settings.customPresetId. Opponents pass
         // -1 and keep their prefab paint here.

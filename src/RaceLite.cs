@@ -307,9 +307,9 @@ public class RaceLite : MonoBehaviour
                 
                 Opponents.Stats stats = new Opponents.Stats();
                 stats.Time = time;
-                stats.Speed = player.FinishSpeed;
-                stats.Accel = player.FinishAccel;
-                stats.Accel2 = player.FinishAccel2;
+                stats.Speed = (float)player.FinishSpeed;
+                stats.Accel = (float)player.FinishAccel;
+                stats.Accel2 = (float)player.FinishAccel2;
                 stats.SpeedByTime = player.speedByTime;
                 stats.raceFail = !carStats.success;
 

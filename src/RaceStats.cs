@@ -28,7 +28,7 @@ public class RaceStats : MonoBehaviour
 			carName = car.name;
 			driverName = car.driverName;
 			raiting = car.GetComponent <CarUpgradeData>().raiting;
-			CarVisual cv = car.GetComponent<CarVisual>();
+			CarVisual.CarVisual cv = car.GetComponent<CarVisual.CarVisual>();
 			carPresetId = !cv ? 1 : cv.carPaint.Settings.GetCurrentPreset();
 		}
 

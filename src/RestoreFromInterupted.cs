@@ -63,13 +63,13 @@ public class RestoreFromInterupted : IScreen
 		}
 		if (restartPrice.SpendIt(Money.SpendType.RestoreUndeground))
 		{
-			// The popup closes before the tournament is restored, and only an underground
-			// tournament pushes a screen afterwards.
+			// The popup closes before the tournament is restored, and only a restored tournament
+			// pushes the underground screen afterwards.
 			ScreenController.instance.PopScreen();
 			Tournament.RestoreTournamentData();
 			switch (Tournament.RestoreTournament(data, tournamentMusic))
 			{
-			case Tournament.TournamentType.Undeground:
+			case Tournament.RestoreResult.Restored:
 				ScreenController.instance.PushScreen<UndergroundScreen>(true);
 				break;
 			}

@@ -1062,7 +1062,7 @@ public class ResultScreen : IScreen
             // Otherwise the winner goes on top: the player after a win, the enemy after a loss.
             if (playerCarStats.falseStart || num == 1)
             {
-                playerRecords[0].Setup(modificator, playerDriverState, playerCarStats, Settings.Instance.currentCar.Rating, false, raceResult, playerName);
+                playerRecords[0].Setup(modificator, playerDriverState, playerCarStats, (float)Settings.Instance.currentCar.Rating, false, raceResult, playerName);
                 
             }
             else
@@ -1079,13 +1079,13 @@ public class ResultScreen : IScreen
 
                 if (raceResult)
                 {
-                    playerRecords[0].Setup(modificator, playerDriverState, playerCarStats, Settings.Instance.currentCar.Rating, false, raceResult, playerName);
+                    playerRecords[0].Setup(modificator, playerDriverState, playerCarStats, (float)Settings.Instance.currentCar.Rating, false, raceResult, playerName);
                     playerRecords[1].Setup(modificator, enemyDriverState, enemyCarStats, enemyRating, false, raceResult, enemyName);
                 }
                 else
                 {
                     playerRecords[0].Setup(modificator, enemyDriverState, enemyCarStats, enemyRating, false, raceResult, enemyName);
-                    playerRecords[1].Setup(modificator, playerDriverState, playerCarStats, Settings.Instance.currentCar.Rating, false, raceResult, playerName);
+                    playerRecords[1].Setup(modificator, playerDriverState, playerCarStats, (float)Settings.Instance.currentCar.Rating, false, raceResult, playerName);
                 }
             }
 

@@ -84,7 +84,7 @@ public class ResultScreenPlayerRecord : MonoBehaviour {
 		// Cleared first so a row reused for another car never shows the old icon while the
 		// thumbnail loads.
 		carIcon.mainTexture = null;
-		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (stats.carName, resourcesOnly: true);
+		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (stats.carName);
 		if (settings != null) {
 			CarVisualPreset preset;
 
@@ -171,7 +171,7 @@ public class ResultScreenPlayerRecord : MonoBehaviour {
 		classLabel.carClass = info.carClass;
 		
 		carIcon.mainTexture = null;
-		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (car.Model, resourcesOnly: true);
+		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (car.Model);
 		if (settings != null) {
 
 			// A custom paint is replaced by a random-eligible preset unless setupCustom is true.
@@ -256,7 +256,7 @@ public class ResultScreenPlayerRecord : MonoBehaviour {
 		classLabel.carClass = info.carClass;
 		
 		carIcon.mainTexture = null;
-		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (carNameKey, resourcesOnly: true);
+		CarVisualSettings settings = CarVisualSettings.LoadSettingsByCarName (carNameKey);
 		if (settings != null) {
 			InfoCarData.instance.carThumbnails.GetThumbnailForCar (carNameKey, carPresetId, res => {
 				carIcon.mainTexture = res;

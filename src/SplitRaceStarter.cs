@@ -37,7 +37,7 @@ public class SplitRaceStarter : MonoBehaviour
         playerCar.DefinePaint = true;
         playerCar.PresetId = car.PaintId;
         playerCar.upgrades = new UpgradeData2.UpgradeList(car.Upgrades);
-        playerCar.RuntimeRating = car.Rating;
+        playerCar.RuntimeRating = (float)car.Rating;
         currentLevel.playerData.Add(playerCar);
     }
 }

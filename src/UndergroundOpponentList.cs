@@ -91,7 +91,7 @@ public class UndergroundOpponentList : ToggleSelector
 			{
 				carClass.carClass = (InfoCarData.CarClass)opData.CarClass;
 			}
-			carRaiting.rating = opData.FakeRating;
+			carRaiting.rating = (float)opData.FakeRating;
 		}
 
 		public void OnDisable()
@@ -147,7 +147,7 @@ public class UndergroundOpponentList : ToggleSelector
 					// count keep their previous boosters.
 					if (current != null && current.fakeInfo.Count > i)
 					{
-						opponentIcon.boosters.SetBoosters(current.fakeInfo[i].boosters, animated: false);
+						opponentIcon.boosters.SetBoosters(current.fakeInfo[i].boosters);
 					}
 				}
 			}

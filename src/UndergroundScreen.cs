@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BoosterData;
+using static BoosterData;
 
 /// <summary>
 /// Main underground tournament screen: opponent list, round reward icons, prize bank and next
@@ -139,7 +139,7 @@ public class UndergroundScreen : IScreen
             championship.onStatusUpdate += RepaintChampionship;
 
             // only update status
-            championship.Connect(forceConnect: false, updateStatus: true);
+            championship.Connect(false);
 		}
 
 		// The championship subscription above runs even when DelayedEnable defers the rest of this
@@ -194,11 +194,11 @@ public class UndergroundScreen : IScreen
 			// opponent still waiting is picked. If none is waiting, the selection is left
 			// unchanged.
 			if (tournament.opponentSelected < 0 ||
-			    Tournament.GetRoundState(tournament.opponentSelected) != Tournament.RoundState.Waiting)
+			    Tournament.GetRoundState(tournament.opponentSelected) != Tournament.RoundState.NotPlayedYet)
 			{
 			    for (int i = 0; i < Tournament.current.Profile.Opponents.Count; i++)
 			    {
-			        if (Tournament.GetRoundState(i) == Tournament.RoundState.Waiting)
+			        if (Tournament.GetRoundState(i) == Tournament.RoundState.NotPlayedYet)
 			        {
 			            Tournament.current.opponentSelected = i;
 			            break;
@@ -479,7 +479,7 @@ public class UndergroundScreen : IScreen
         // GetResultRewards(-1) read tournament data that the clear removes.
         var rewards = tournament.tournamentData.GetRandomCardRewards(prizeScreen.boxesCount);
 
-        prizeScreen.SetupRewards(rewards, resultRewards: tournament.GetResultRewards(-1), stageNum: stage);
+        prizeScreen.SetupRewards(rewards, resultRewards: tournament.GetResultRewards(-1), wins: stage);
 
         Tournament.ClearTournamentData();
         ScreenController.instance.PushScreen(prizeScreen.name);
