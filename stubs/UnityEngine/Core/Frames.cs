@@ -105,9 +105,9 @@ namespace UnityEngine
                 MonoBehaviour mb = starts[0];
                 starts.RemoveAt(0);
                 mb.startQueued = false;
-                if (!mb || mb.started || !mb.isActiveAndEnabled)
+                if (!mb || mb.startCalled || !mb.isActiveAndEnabled)
                     continue;
-                mb.started = true;
+                mb.startCalled = true;
                 Lifecycle.Call(mb, "Start");
             }
         }
@@ -119,7 +119,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy)
                     continue;
                 foreach (Component c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.started && mb.enabled && !mb.destroyed && Lifecycle.Has(mb, message))
+                    if (c is MonoBehaviour mb && mb.startCalled && mb.enabled && !mb.destroyed && Lifecycle.Has(mb, message))
                         Lifecycle.Call(mb, message);
             }
         }

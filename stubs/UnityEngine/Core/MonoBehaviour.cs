@@ -8,7 +8,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken;
-        internal bool started;
+        internal bool startCalled;
         internal bool startQueued;
 
         public bool useGUILayout { get; set; } = true;
@@ -16,7 +16,7 @@ namespace UnityEngine
         internal override Component ComponentCopy()
         {
             MonoBehaviour copy = (MonoBehaviour)base.ComponentCopy();
-            copy.awoken = copy.started = copy.startQueued = false;
+            copy.awoken = copy.startCalled = copy.startQueued = false;
             return copy;
         }
 
@@ -47,7 +47,7 @@ namespace UnityEngine
             if (on)
             {
                 Lifecycle.Call(this, "OnEnable");
-                if (!started && !startQueued)
+                if (!startCalled && !startQueued)
                 {
                     startQueued = true;
                     Frames.QueueStart(this);
