@@ -10,7 +10,8 @@ public class NetworkHelper : MonoBehaviour
 {
     static bool _internetReachability;
     static float maxPingTime = 2f;
-    static string pingAddress = "8.8.8.8";
+    // The address pinged comes from the game's settings (Resources/PingAddress).
+    static string pingAddress = (Resources.Load("PingAddress") as TextAsset).text.Trim();
 
     public static bool internetReachability
     {
