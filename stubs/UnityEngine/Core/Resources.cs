@@ -29,7 +29,7 @@ namespace UnityEngine
                 if (File.Exists(file + ext) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                     return new TextAsset(File.ReadAllBytes(file + ext)) { name = Path.GetFileName(path) };
             if (File.Exists(file + ".json"))
-                return LoadAsset(file + ".json", Path.GetFileName(path), systemTypeInstance);
+                return LoadAsset(file + ".json", path, systemTypeInstance);
             Type placeholder = art.FirstOrDefault(t => systemTypeInstance.IsAssignableFrom(t) && systemTypeInstance != typeof(Object));
             if (placeholder == typeof(Texture))
                 placeholder = typeof(Texture2D);
@@ -40,13 +40,18 @@ namespace UnityEngine
             return blank;
         }
 
-        // A data asset: its type is the one asked for, or, for a plain Load, the class named like the file.
-        static Object LoadAsset(string file, string assetName, Type asked)
+        // A data asset: its type is the one asked for, or, for a plain Load, the class named like the file,
+        // else like its folder (CarVisualSettings/hatch_settings).
+        static Object LoadAsset(string file, string path, Type asked)
         {
+            string assetName = Path.GetFileName(path);
+            string folder = Path.GetFileName(Path.GetDirectoryName(path));
             Type type = asked;
             if (type.IsAbstract || type == typeof(Object) || type == typeof(ScriptableObject))
-                type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                    .FirstOrDefault(t => t.Name == assetName && asked.IsAssignableFrom(t));
+            {
+                Type[] types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).Where(t => asked.IsAssignableFrom(t)).ToArray();
+                type = types.FirstOrDefault(t => t.Name == assetName) ?? types.FirstOrDefault(t => t.Name == folder);
+            }
             if (type == null)
                 return null;
             Object asset = typeof(ScriptableObject).IsAssignableFrom(type)
