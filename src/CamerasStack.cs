@@ -21,6 +21,7 @@ public static class CamerasStack
     }
 
     static readonly Dictionary<int, List<Entry>> stacks = new Dictionary<int, List<Entry>>();
+    static Camera lastMain;
 
     public static CameraVirtualState Push(Camera cam, int playerId, PostProcessorParams ppParams = null, Action onDeactivate = null, bool virtualCamera = false)
     {
@@ -58,6 +59,8 @@ public static class CamerasStack
             return;
         var entry = stack[i];
         stack.RemoveAt(i);
+        if (entry.camera != main)
+            Show(entry.camera, false);
         if (entry.state.virtualState && main != null)
         {
             // The next virtual entry up saved the place this one gave the main camera, so it takes
@@ -96,7 +99,10 @@ public static class CamerasStack
         var race = Race.Instance;
         if (race && race.MainCameras != null && playerId < race.MainCameras.Length)
             return race.MainCameras[playerId];
-        return Camera.main;
+        // Camera.main skips a disabled camera, and the main camera is disabled while a pushed one shows.
+        if (Camera.main != null)
+            lastMain = Camera.main;
+        return lastMain;
     }
 
     static bool SplitScreen()
