@@ -59,7 +59,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
         public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessageUpwards(methodName, value, options);
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.BroadcastMessage(methodName, parameter, options);
 
         internal virtual Component ComponentCopy()

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
         public GameObject gameObject => this;
         public Transform transform => ownTransform;
         public Renderer renderer => GetComponent<Renderer>();
@@ -259,12 +258,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = ownTransform; t != null; t = t.parent)
-                t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (GameObject go in SelfAndChildren(false).ToArray())
@@ -291,11 +284,6 @@ namespace UnityEngine
                 return null;
             }
             return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -329,7 +317,7 @@ namespace UnityEngine
 
         GameObject CopyTree(Transform parent, Dictionary<Object, Object> map, string copyName)
         {
-            var go = new GameObject(copyName) { activeFlag = false, layer = layer, tag = tag, isStatic = isStatic };
+            var go = new GameObject(copyName) { activeFlag = false, layer = layer, tag = tag };
             map[this] = go;
             map[ownTransform] = go.ownTransform;
             go.ownTransform.CopyLocalFrom(ownTransform);

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool startCalled;
         internal bool startQueued;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override Component ComponentCopy()
         {
             MonoBehaviour copy = (MonoBehaviour)base.ComponentCopy();
@@ -134,16 +132,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Frames.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Frames.IsInvoking(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Frames.IsInvoking(this, null);
         }
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine
         Quaternion localRot = Quaternion.identity;
         Vector3 localScl = Vector3.one;
 
-        public bool hasChanged { get; set; }
-
         internal Transform()
         {
         }
@@ -35,19 +33,19 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return localPos; }
-            set { localPos = value; hasChanged = true; }
+            set { localPos = value; }
         }
 
         public Quaternion localRotation
         {
             get { return localRot; }
-            set { localRot = value; hasChanged = true; }
+            set { localRot = value; }
         }
 
         public Vector3 localScale
         {
             get { return localScl; }
-            set { localScl = value; hasChanged = true; }
+            set { localScl = value; }
         }
 
         public Vector3 localEulerAngles
@@ -171,13 +169,6 @@ namespace UnityEngine
             parentTransform?.children.Remove(this);
             parentTransform = p;
             p?.children.Add(this);
-            hasChanged = true;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-                child.SetParent(null);
         }
 
         public Transform Find(string path)
@@ -218,16 +209,6 @@ namespace UnityEngine
             parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
@@ -236,8 +217,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -271,13 +250,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-            rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
             rotation = q * rotation;
         }
 

@@ -48,7 +48,6 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                 Object.DestroyImmediate(go);
             active = new Scene { name = sceneName };
-            Time.levelLoadTime = Time.time;
             Debug.Log("SceneManager: loaded scene '" + sceneName + "' (no scene content in the stand-in)");
             op.Finish();
             foreach (GameObject go in GameObject.all.ToArray())
