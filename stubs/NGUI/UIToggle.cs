@@ -22,14 +22,6 @@ public class UIToggle : MonoBehaviour
         set { Set(value); }
     }
 
-    public static UIToggle GetActiveToggle(int group)
-    {
-        foreach (UIToggle t in active)
-            if (t != null && t.group == group && t.isOn)
-                return t;
-        return null;
-    }
-
     void OnEnable()
     {
         active.Add(this);

@@ -39,34 +39,6 @@ public abstract class UITweener : MonoBehaviour
             OnUpdate(factor, false);
     }
 
-    public void PlayForward()
-    {
-        Play(1f);
-    }
-
-    public void PlayReverse()
-    {
-        Play(-1f);
-    }
-
-    void Play(float dir)
-    {
-        direction = dir;
-        if (!enabled)
-        {
-            started = false;
-            enabled = true;
-        }
-    }
-
-    // Puts the tween back at the start of its current direction.
-    public void ResetToBeginning()
-    {
-        started = false;
-        factor = direction < 0f ? 1f : 0f;
-        OnUpdate(factor, false);
-    }
-
     // The tween of type T on the object, added if missing, set to play forward from the start.
     protected static T Begin<T>(GameObject go, float duration) where T : UITweener
     {

@@ -76,10 +76,6 @@ namespace Thrift.Protocol
         {
         }
 
-        public virtual void WriteSetEnd()
-        {
-        }
-
         public virtual void ReadMessageEnd()
         {
         }

@@ -188,14 +188,6 @@ namespace UnityEngine
             return Find(path);
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-                if (t == p)
-                    return true;
-            return false;
-        }
-
         public int GetSiblingIndex()
         {
             return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
