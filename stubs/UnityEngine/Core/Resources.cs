@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources: files the game ships under src/Resources/ (copied beside the built game);
 // art with no file is a blank placeholder, a prefab or scene with no file is null.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -22,8 +23,26 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
+        // The project's prefabs are engine assets that do not exist here: a test hands one over as the scene's part.
+        static readonly Dictionary<string, Object> handed = new Dictionary<string, Object>();
+
+        public static void Hand(string path, Object prefab)
+        {
+            if (prefab == null)
+                handed.Remove(path);
+            else
+                handed[path] = prefab;
+        }
+
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (handed.TryGetValue(path, out Object given) && given)
+            {
+                if (given is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance))
+                    return go.GetComponent(systemTypeInstance);
+                if (systemTypeInstance.IsInstanceOfType(given))
+                    return given;
+            }
             string file = Path.Combine(Folder, path);
             foreach (string ext in new[] { ".txt", ".xml", ".bytes" })
                 if (File.Exists(file + ext) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
