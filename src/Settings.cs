@@ -124,7 +124,7 @@ public class Settings : MonoBehaviour
     /// Optional parts of the profile whose null means "none" (no tournament running, no workshop
     /// job, ...); completing a profile leaves them null.
     /// </summary>
-    private static readonly HashSet<string> noneWhenNull = new HashSet<string> { "CurrentTournament", "Workshop", "Selected", "FettyPrize", "FettyChampWinerPrize" };
+    private static readonly HashSet<string> noneWhenNull = new HashSet<string> { "CurrentTournament", "Workshop", "Selected", "FettyPrize", "FettyChampWinerPrize", "LastAction" };
 
     private static Settings instance;
 
@@ -347,11 +347,16 @@ public class Settings : MonoBehaviour
 
     /// <summary>
     /// Fills what a profile lacks: missing lists, maps and parts get empty ones, missing required
-    /// strings and byte strings become empty, and the chapter progress gets a slot per career mode.
+    /// strings and byte strings become empty, the version gets its online and string ids, and the
+    /// chapter progress gets a slot per career mode.
     /// </summary>
     private static void Complete(Profile profile)
     {
         Complete((object)profile);
+        if (profile.Version.OnlineUid == null)
+            profile.Version.OnlineUid = CreateNetworkId();
+        if (profile.Version.StrId == null)
+            profile.Version.StrId = Guid.NewGuid().ToString();
         var modes = profile.CareerData.CurrentChapter.ModeProgress;
         while (modes.Count < ModeSlots)
             modes.Add(0);
