@@ -225,6 +225,8 @@ public static class GameEvents
 			Settings.Instance.profile.ProgressEvents.LastTutorEvent = (int)evt;
 		}
 		JAnalytics.SendEvent(evt, parms);
+		if (FlurryBridge.Instance)
+			FlurryBridge.Instance.LogEvent(evt.ToString(), parms);
 	}
 
 	/// <summary>
