@@ -773,13 +773,14 @@ public class Settings : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the sound option in force for the interface and notification sounds; car sounds and
-    /// music read the options each frame.
+    /// Puts the sound option in force for the interface, notification and checked object sounds;
+    /// car sounds and music read the options each frame.
     /// </summary>
     public void Apply()
     {
         PlaySound2.disableSound = !soundEnabled;
         Notifications.SetSound(soundEnabled);
+        SoundSettingChecker.SetSound(soundEnabled);
     }
 
     public string GiftGamingPlayerKey
