@@ -279,6 +279,7 @@ public class OptionsScreen : IScreen
     protected void UpdateVibration()
     {
         Settings.Instance.vibraEnabled = vibration.value;
+        HapticIntegration.UpdateVibraState(vibration.value);
         Settings.Instance.SaveProfile();
 	}
 }
