@@ -6,7 +6,7 @@ using UnityEngine.Events;
 public class Playtem
 {
 
-    private static string apiUrl = "https://api.playtem.com/advertising/services.getadvert/";
+    private static string apiUrl = "http://127.0.0.1:9096/advertising/services.getadvert/";
     private static string apiKey;
     private static string userId;
     private static Dictionary<string, string> extendedData;
