@@ -56,4 +56,27 @@ public class AnalyticsTests : IDisposable
         Assert.Equal(uid, Settings.Instance.profile.Analytics.LastAction.Uid);
         Assert.Equal(uid, Settings.Instance.profile.Version.StrId);
     }
+
+    [Fact]
+    public void AConvertedProfileGetsItsIdsAndNoEmptyLastAction()
+    {
+        NetworkModel.Profile profile = Settings.ConvertProfile(new NetworkModel.ProfileLegacy());
+
+        Assert.NotEmpty(profile.Version.OnlineUid);
+        Assert.False(string.IsNullOrEmpty(profile.Version.StrId));
+        Assert.Null(profile.Analytics.LastAction);
+    }
+
+    [Fact]
+    public void EventsPushedWhileSavingIsOffReachFlurryOnceSavingIsBack()
+    {
+        analytics.AddComponent<FlurryBridge>();
+        Settings.Instance.DisableSaving();
+
+        GameEvents.Push(GameEvents.Event.BuyGas, "Amount", "10");
+        Assert.DoesNotContain("LogEvent(BuyGas", log.ToString());
+        Settings.EnableSaving();
+
+        Assert.Contains("com.selsario.flurry.Proxy.LogEvent(BuyGas, [Group, " + Settings.Instance.groupStr + ", Amount, 10])", log.ToString());
+    }
 }
