@@ -1,7 +1,7 @@
 /// <summary>
 /// Grades a launch or a gear shift by the rpm at that moment against the optimal rpm: the green
 /// zone is the width below the optimal point that the tachometers show; its upper half is PERFECT,
-/// its lower half GOOD, and anything below it or past the optimal point is BAD.
+/// its lower half GOOD, below it is not graded yet (NA), and past the optimal point is BAD.
 /// </summary>
 public static class StatisticsUtils
 {
@@ -23,8 +23,10 @@ public static class StatisticsUtils
 
     static Grade GradeInZone(float rpm, float optimal, float width)
     {
-        if (rpm > optimal || rpm <= optimal - width)
+        if (rpm > optimal)
             return Grade.BAD;
+        if (rpm <= optimal - width)
+            return Grade.NA;
         return rpm > optimal - width * 0.5f ? Grade.PERFECT : Grade.GOOD;
     }
 }

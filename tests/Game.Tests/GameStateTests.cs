@@ -160,9 +160,10 @@ public class GameStateTests
         float[] points = { 5000f, 6000f, 6500f };
         Assert.Equal(Grade.PERFECT, StatisticsUtils.ShiftGrade(5900f, 1, points));
         Assert.Equal(Grade.GOOD, StatisticsUtils.ShiftGrade(5800f, 1, points));
-        Assert.Equal(Grade.BAD, StatisticsUtils.ShiftGrade(5600f, 1, points));
+        Assert.Equal(Grade.NA, StatisticsUtils.ShiftGrade(5600f, 1, points));
         Assert.Equal(Grade.BAD, StatisticsUtils.ShiftGrade(6100f, 1, points));
         Assert.Equal(Grade.NA, StatisticsUtils.ShiftGrade(6400f, 3, points));
         Assert.Equal(Grade.GOOD, StatisticsUtils.LaunchGrade(4500f, 5000f));
+        Assert.Equal(Grade.NA, StatisticsUtils.LaunchGrade(4000f, 5000f));
     }
 }
