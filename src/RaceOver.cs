@@ -52,7 +52,7 @@ public class RaceOver : StageBase
 
 		// Only a win that has a next submenu goes straight to the garage. That return skips
 		// OnRaceFinish and every results screen.
-		if (Settings.Instance.levelData != null && Settings.Instance.levelData.nextSubmenu != null)
+		if (Settings.Instance.levelData != null && Settings.Instance.levelData.nextSubmenu)
 		{
 			if (playerWon)
 			{
