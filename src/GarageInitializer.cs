@@ -186,6 +186,7 @@ public class GarageInitializer : MonoBehaviour
     void Start()
     {
         inited = false;
+        GasData.ResetGasSpendedState();
         StartCoroutine(Init());
         screenController.onScreenStackChanged.Add(new EventDelegate(OnScreenChanged));
     }
