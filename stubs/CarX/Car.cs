@@ -69,6 +69,9 @@ namespace CarX
         // And how slowly it revs up on spinning tyres, which still load it.
         const float SpinRevTime = 1.5f;
         const float MaxSteerAngle = 30f;
+        // Degrees a second the travel turns toward the car's heading: gripping, and sliding in drift mode.
+        const float GripTurnRate = 120f;
+        const float DriftTurnRate = 25f;
         const float SteerSpeed = 3f;
         // Metres a wheel's trace reaches above its centre and below its tyre.
         const float Travel = 0.3f;
@@ -107,8 +110,9 @@ namespace CarX
         public bool autoClutch { get; set; } = true;
         // Traction control: the drive never exceeds the tyres' grip, so the wheels do not spin.
         public bool useTC { get; set; }
-        // Kept for the callers; the plain model does not use them (the car is always moved by its speed).
+        // Kept for the callers; the plain model does not use it.
         public bool useABS { get; set; }
+        // The travel follows the heading more slowly, so a car turned for a drift keeps sliding along its path.
         public bool driftMode { get; set; }
         public float brakeFrontBalance { get; set; } = 50f;
         public bool positionIntegration { get; set; }
@@ -383,14 +387,14 @@ namespace CarX
             }
         }
 
-        // One step of the engine and the speed along the car's forward axis.
+        // One step of the engine and the speed along the car's travel (negative when it rolls backward).
         internal void Step(float dt)
         {
             if (dt <= 0f)
                 return;
             CarDesc.Engine e = carDesc.engine;
             float mass = Mathf.Max(1f, carDesc.weight.mass);
-            float v = Vector3.Dot(velocity, transform.forward);
+            float v = velocity.magnitude * Mathf.Sign(Vector3.Dot(velocity, transform.forward));
             float ratio = GearRatio();
             float radius = DriveRadius();
             float wheelRpm = Mathf.Abs(v) / radius * RadSToRpm * ratio;
@@ -477,6 +481,7 @@ namespace CarX
         }
 
         // Turns the car by its steering, moves it by its speed (and its platform's), and keeps it on the road the wheels found.
+        // The travel turns toward the heading at a limited rate: a plain lateral slip, no tyre model.
         internal void Move(float dt)
         {
             Transform t = transform;
@@ -489,6 +494,14 @@ namespace CarX
             }
 
             Vector3 newVelocity = t.forward * forwardSpeed;
+            Vector3 travel = velocity;
+            float slip = Vector3.Angle(travel, newVelocity);
+            Vector3 axis = Vector3.Cross(travel, newVelocity);
+            if (slip > 0.01f && axis.sqrMagnitude > 1e-8f)
+            {
+                float turn = Mathf.Min(slip, (driftMode ? DriftTurnRate : GripTurnRate) * dt);
+                newVelocity = Quaternion.AngleAxis(turn, axis) * travel.normalized * Mathf.Abs(forwardSpeed);
+            }
             movingPlatform.Update();
             Vector3 carried = movingPlatform.isActive ? movingPlatform.desired : Vector3.zero;
             if (!body || !body.isKinematic)

@@ -150,4 +150,63 @@ public class RaceTests : IDisposable
         }
         Assert.Equal(new[] { Grade.PERFECT, Grade.PERFECT }, grades);
     }
+
+    // A lane curving left on a circle of the given radius, from the origin heading along x, a node every 10 degrees.
+    CachedSpline Arc(Transform parent, float radius, float degrees)
+    {
+        var lane = Make("arc", parent);
+        for (float d = 0f; d <= degrees; d += 10f)
+        {
+            float a = d * Mathf.Deg2Rad;
+            Make("node", lane.transform).transform.position = new Vector3(radius * Mathf.Sin(a), 0f, radius * (1f - Mathf.Cos(a)));
+        }
+        var cached = lane.AddComponent<CachedSpline>();
+        cached.spline = lane.AddComponent<Spline>();
+        return cached;
+    }
+
+    [Fact]
+    public void ADriftingCarSlidesAlongTheCurveWithItsBodyTurnedAndNoAccident()
+    {
+        var root = Make("track");
+        root.AddComponent<TrackProgress>();
+        Make("start").AddComponent<StartMarker>();
+        Make("end", root.transform).AddComponent<EndMarker>();
+        var track = root.AddComponent<TrackControl>();
+        track.enabled = false;
+        track.tracks = new[] { Arc(root.transform, 150f, 180f) };
+        track.InitRaceDistance(300f);
+        CarDragRace car = RacingCar("hatch", "player");
+        car.SetPosition(Vector3.zero, Vector3.right);
+        car.SetTrackId(0);
+        car.onStart = false;
+        car.carX.brake = 0f;
+        car.carX.gear = 3;
+        car.carX.accelerate = 1f;
+        ((Car)car.carX).autoClutch = true;
+        car.rigidbody.velocity = 30f * Vector3.right;
+
+        var steering = Add<TrackSteering>("steering", null);
+        steering.carName = "player";
+        steering.checkSpeed = true;
+        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 10f));
+        steering.poiOffsetForced = steering.poiOffset;
+        steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
+        steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
+        steering.SetActive(true);
+        steering.SetDriftMode(true);
+
+        // Four seconds of the drift: the body swings off the travel, the car keeps on the lane round the curve.
+        float slip = 0f;
+        for (int i = 0; i < 200; i++)
+        {
+            Frames.Step();
+            slip = Mathf.Max(slip, Vector3.Angle(car.transform.forward, car.rigidbody.velocity));
+        }
+        Assert.False(steering.IsFinished());
+        Assert.True(slip > 30f);
+        Assert.InRange(steering.Position(), 0.15f, 0.3f);
+        Assert.InRange((car.transform.position - new Vector3(0f, 0f, 150f)).magnitude, 147f, 153f);
+        Assert.True(car.rigidbody.velocity.magnitude > 15f);
+    }
 }
