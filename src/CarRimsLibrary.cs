@@ -15,7 +15,7 @@ public class CarRimsLibrary : ScriptableObject
 		public int pricePremium;
 		public bool isBBS;
 		public bool isExclusive;
-		public bool isSelectable = true;
+		public bool isSelectable;
 
 		[NonSerialized]
 		private Texture _icon;
