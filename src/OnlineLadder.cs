@@ -93,6 +93,7 @@ public class OnlineLadder : MonoBehaviour
 
     public void Connect(bool force, bool clear = true)
     {
+        StartCoroutine(ConnectRoutine());
     }
 
     private int topRankOnThisDevice = int.MaxValue;
