@@ -117,9 +117,13 @@ public class LocalMultiplayerSelectCarScreen : IScreen
         car.upgrades = new UpgradeData2.UpgradeList(false);
         foreach (var c in selected.categories)
         {
+            int slot = 0;
             foreach (var u in c.upgrades)
             {
-                car.upgrades.SetUpgrade(c.cat, u.grade, u.count);
+                for (int i = 0; i < u.count; i++)
+                {
+                    car.upgrades.SetUpgrade(c.cat, u.grade, slot++);
+                }
             }
         }
         car.RuntimeRating = selected.forcedRating; 
