@@ -43,18 +43,15 @@ public class EventDelegate
         return true;
     }
 
-    // Runs each delegate of the list; one may remove itself or others while the list runs.
+    // Runs once each delegate the list holds when it starts; one may change the list while it runs.
     public static void Execute(List<EventDelegate> list)
     {
         if (list == null)
             return;
-        for (int i = 0; i < list.Count; )
+        foreach (EventDelegate del in list.ToArray())
         {
-            EventDelegate del = list[i];
             if (del != null)
                 del.Execute();
-            if (i < list.Count && list[i] == del)
-                ++i;
         }
     }
 
