@@ -163,11 +163,17 @@ public static class UpgradeData2
 			_values[(int)category][slot] = new NetworkModel.UpgradeCard((int)category, (int)grade);
 		}
 
+		/// <summary>
+		/// Every slot at one grade, in new lists: a list handed out before keeps its cards.
+		/// </summary>
 		public void Fill(UpgradeGrade grade)
 		{
 			for (UpgradeCategory category = UpgradeCategory.Engine; category < UpgradeCategory.Max; category++)
+			{
+				_values[(int)category] = new List<NetworkModel.UpgradeCard>(_values[(int)category]);
 				for (int i = 0; i < maxRaceUpgrades; i++)
 					SetUpgrade(category, grade, i);
+			}
 		}
 
 		public int Count(UpgradeCategory category, UpgradeGrade grade)
