@@ -1,4 +1,4 @@
-// Stand-in for Unity's Touch: one finger on the screen; none is ever reported here.
+// Stand-in for Unity's Touch: one finger on the screen, as a test sets it.
 namespace UnityEngine
 {
     public enum TouchPhase
