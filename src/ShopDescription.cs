@@ -29,6 +29,9 @@ public class ShopDescription : IStoreAssets
 	static ShopDescription()
 	{
 		SoomlaStore.Initialize(new ShopDescription());
+		PurchaseCheck check = new GameObject("PurchaseCheck").AddComponent<PurchaseCheck>();
+		UnityEngine.Object.DontDestroyOnLoad(check.gameObject);
+		StoreEvents.OnMarketPurchase += (item, payload, extra) => check.AfterPurchaseCheck(item.ItemId, payload, extra);
 	}
 
 	public VirtualCurrency[] GetCurrencies()

@@ -1,7 +1,8 @@
-// Stand-in for the Soomla store (Soomla.Store): holds the currencies and goods the game registers; currency balances are kept in KeyValueStorage; nothing can be bought, so a purchasable item's balance stays 0.
+// Stand-in for the Soomla store (Soomla.Store): holds the currencies and goods the game registers; currency balances are kept in KeyValueStorage; nothing can be bought, so a purchasable item's balance stays 0 and the market reports a purchase as paid only when a test's own call pays it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.Json;
 
 namespace Soomla.Store
 {
@@ -18,6 +19,13 @@ namespace Soomla.Store
         {
             StoreInfo.SetStoreAssets(storeAssets);
         }
+    }
+
+    public static class StoreEvents
+    {
+        // The market reports a purchase as paid: the item, the game's payload and the market's receipt
+        // ("originalJson", "signature").
+        public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
     }
 
     public static class StoreInfo
@@ -113,6 +121,7 @@ namespace Soomla.Store
     public class PurchasableVirtualItem : VirtualItem
     {
         int balance;
+        string pendingPayload;
 
         public PurchasableVirtualItem(string name, string description, string itemId)
             : base(name, description, itemId)
@@ -127,7 +136,22 @@ namespace Soomla.Store
         // Nothing can be paid here: the purchase is logged and left unpaid, so the balance stays.
         public void Buy(string payload)
         {
+            pendingPayload = payload;
             UnityEngine.Debug.Log("Billing: purchase of " + ItemId + " (" + payload + ") not paid");
+        }
+
+        /// <summary>
+        /// For tests only: the market reports the purchase Buy started as paid, with its receipt,
+        /// which nobody signs here. The balance stays as it is.
+        /// </summary>
+        public void PayForTestsOnly()
+        {
+            if (pendingPayload == null)
+                return;
+            string payload = pendingPayload;
+            pendingPayload = null;
+            string receipt = JsonSerializer.Serialize(new Dictionary<string, string> { { "productId", ItemId }, { "developerPayload", payload } });
+            StoreEvents.OnMarketPurchase(this, payload, new Dictionary<string, string> { { "originalJson", receipt }, { "signature", string.Empty } });
         }
 
         // Consumes owned units; it can only lower the balance. Returns the new balance.
