@@ -264,6 +264,7 @@ public class GarageInitializer : MonoBehaviour
         }
         destroyOnLoad.Clear();
 
+        SupportRequest.CheckForSolution();
         if (SupportRequest.CheckSolution())
         {
             yield return StartCoroutine(TutorialBase.WaitForAnotherScreen<ConfirmSolutionScreen>());

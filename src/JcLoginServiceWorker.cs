@@ -263,11 +263,6 @@ public class JcLoginServiceWorker : MonoBehaviour
 
     void StartPingAsync()
     {
-        if (_pingThread != null)
-        {
-            _pingThread.Abort();
-        }
-
         _pingThread = new Thread(Ping);
         _pingThread.Priority = ThreadPriority.Lowest;
         _pingThread.Start();
@@ -279,6 +274,12 @@ public class JcLoginServiceWorker : MonoBehaviour
         do
         {
             Thread.Sleep(PingSleepTimeMs);
+
+            // A thread that is no longer the ping thread has been stopped.
+            if (_pingThread != Thread.CurrentThread)
+            {
+                return;
+            }
 
             if (Instance == null)
             {
@@ -303,8 +304,6 @@ public class JcLoginServiceWorker : MonoBehaviour
             }
         }
         while (pingResult);
-
-        _pingThread = null;
     }
 
     private static void Disconnect(bool forceStopPing = true)
@@ -316,7 +315,6 @@ public class JcLoginServiceWorker : MonoBehaviour
 
         if (forceStopPing && _pingThread != null && _pingThread.IsAlive)
         {
-            _pingThread.Abort();
             _pingThread = null;
         }
     }
@@ -327,7 +325,7 @@ public class JcLoginServiceWorker : MonoBehaviour
     {
         if (_pingThread != null && _pingThread.IsAlive)
         {
-            _pingThread.Abort();
+            _pingThread = null;
         }
 
         JcLoginServiceManager.Disconnect();

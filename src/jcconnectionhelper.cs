@@ -8,7 +8,7 @@ public class JcConnectionHelper : MonoBehaviour
 {
     #region Instnace
 
-    private const string FakeEmailNamePostfix = "@fake.example";
+    private const string FakeEmailNamePostfix = JcLogin.FakeLoginPostfix;
 
     private bool _needInvokeDisconnect;
     private static JcLogin _jcLogin;
