@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class ProgressTests : IDisposable
+{
+    // Screen prototypes sit under an inactive holder, as prefabs do: they wake only when copied.
+    readonly GameObject prefabs = new GameObject("ProgressTestsPrefabs");
+    readonly List<GameObject> made = new List<GameObject>();
+    ScreenController controller;
+
+    public ProgressTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+        DropSettings();
+        prefabs.SetActive(false);
+        // The store registers its currencies on first use; a new data folder holds no money.
+        ShopDescription.ClearObsoleteCurrencies();
+    }
+
+    public void Dispose()
+    {
+        if (controller)
+            UnityEngine.Object.DestroyImmediate(controller.gameObject);
+        foreach (GameObject go in made)
+            if (go)
+                UnityEngine.Object.DestroyImmediate(go);
+        UnityEngine.Object.DestroyImmediate(prefabs);
+        DropSettings();
+    }
+
+    static void DropSettings()
+    {
+        if (Settings.WeakInstance)
+            UnityEngine.Object.DestroyImmediate(Settings.WeakInstance.gameObject);
+    }
+
+    GameObject Make(string name, Component parent = null)
+    {
+        var go = new GameObject(name);
+        if (parent)
+            go.transform.parent = parent.transform;
+        else
+            made.Add(go);
+        return go;
+    }
+
+    static T Child<T>(Component parent, string name = null) where T : Component
+    {
+        var go = new GameObject(name ?? typeof(T).Name);
+        go.transform.parent = parent.transform;
+        return go.AddComponent<T>();
+    }
+
+    T Prefab<T>(string name) where T : IScreen
+    {
+        var go = new GameObject(name);
+        go.transform.parent = prefabs.transform;
+        return go.AddComponent<T>();
+    }
+
+    // What a prefab holds in a non-public serialized field.
+    static void Wire(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy).SetValue(target, value);
+    }
+
+    // The screen controller with its prototypes linked as in the inspector; screens are made when first asked for.
+    ScreenController Controller(params IScreen[] screens)
+    {
+        var go = new GameObject("ProgressTestsUI");
+        go.SetActive(false);
+        controller = go.AddComponent<ScreenController>();
+        controller.lazyInitialization = true;
+        Wire(controller, "_preloadList", new List<string>());
+        foreach (var screen in screens)
+            controller.linked_prefabs_screens.Add(screen.gameObject);
+        go.SetActive(true);
+        return controller;
+    }
+
+    static void Press(Component button)
+    {
+        button.gameObject.SendMessage("OnClick");
+    }
+
+    static LevelsSequence Chapter(GameObject go)
+    {
+        return go.AddComponent<LevelsSequence>();
+    }
+
+    [Fact]
+    public void DailyQuestsCountTheirEventsPayOnceEachAndTheBoxForAllOnlyWhenAllAreDone()
+    {
+        GameObject holder = Make("DailyQuests");
+        holder.SetActive(false);
+        var tournaments = Child<DailyQuestUndergroud>(holder.transform, "underground");
+        tournaments.levels.Add(Chapter(Make("Underground")));
+        tournaments.__rewards = new List<Reward> { new Reward(Reward.Type.Premium) { premium = 2 } };
+        var boxes = Child<DailyQuestOpenBlackMarket>(holder.transform, "boxes");
+        boxes.blackMarket = Chapter(Make("BlackMarket"));
+        boxes.__rewards = new List<Reward>();
+        boxes.addMoneyCommonPerCity = 100;
+        var all = Child<DailyQuestCompletedAll>(holder.transform, "all");
+        all.__rewards = new List<Reward>();
+        Wire(tournaments, "_count", 1);
+        Wire(boxes, "_count", 2);
+        holder.AddComponent<DailyQuestManager>();
+        holder.SetActive(true);
+
+        var screen = Prefab<DailyQuestScreen>("DailyQuestScreen");
+        screen.grid = Child<UIGrid>(screen);
+        screen.prototype = Child<DailyQuestRecord>(screen);
+        screen.prototype.gameObject.SetActive(false);
+        DailyQuestRecord row = screen.prototype;
+        row.descriptionLabel = Child<UILabel>(row);
+        row.progressLabel = Child<UILabel>(row);
+        row.moneyLabel = Child<UILabel>(row);
+        row.uncommonPartSprite = Child<UISprite>(row);
+        row.streetPartSprite = Child<UISprite>(row);
+        row.questButton = Child<UIButton>(row);
+        row.getRewardButton = Child<UIButton>(row);
+        row.okSprite = Child<UISprite>(row);
+        screen.allDescriptonLabel = Child<UILabel>(screen);
+        screen.allProgressLabel = Child<UILabel>(screen);
+        screen.allProgressBar = Child<UISprite>(screen);
+        screen.allProgressBarBgk = Child<UISprite>(screen);
+        screen.getSuperBoxButton = Child<UIButton>(screen);
+        screen.doneLabel = Child<UILabel>(screen);
+        screen.timer = Child<TimerContainer>(screen);
+        screen.timer.label = Child<UILabel>(screen.timer);
+        Controller(screen);
+        screen = controller.PushScreen<DailyQuestScreen>();
+        Assert.Equal(2, screen.grid.transform.childCount);
+        Assert.Equal("0/2", screen.allProgressLabel.text);
+
+        EventsServer.onStartTournament();
+        EventsServer.onOpenBlackMarketBox(new BlackMarketPack { priceType = Money.Type.Premium, count = 1 });
+        EventsServer.onOpenBlackMarketBox(new BlackMarketPack { priceType = Money.Type.Common, count = 10 });
+        DailyQuestRecord first = screen.grid.transform.GetChild(0).GetComponent<DailyQuestRecord>();
+        Press(first.getRewardButton);
+        Press(first.getRewardButton);
+        Assert.Equal(new Money(0, 2), Settings.Instance.fund);
+        Assert.False(first.getRewardButton.gameObject.activeSelf);
+        Assert.True(first.okSprite.gameObject.activeSelf);
+
+        // The box for all quests, pressed while one quest is still open, gives nothing.
+        Press(screen.getSuperBoxButton);
+        Assert.Equal(0, Settings.Instance.profile.CareerData.DailyQuest.PlatinumCrates);
+        Assert.False(screen.getSuperBoxButton.gameObject.activeSelf);
+
+        EventsServer.onOpenBlackMarketBox(new BlackMarketPack { priceType = Money.Type.Premium, count = 1 });
+        controller.PopScreen();
+        screen = controller.PushScreen<DailyQuestScreen>();
+        Press(screen.grid.transform.GetChild(1).GetComponent<DailyQuestRecord>().getRewardButton);
+        Assert.Equal(new Money(100, 2), Settings.Instance.fund);
+        Assert.Equal("2/2", screen.allProgressLabel.text);
+        Assert.True(screen.getSuperBoxButton.gameObject.activeSelf);
+        Press(screen.getSuperBoxButton);
+        Press(screen.getSuperBoxButton);
+        Assert.Equal(1, Settings.Instance.profile.CareerData.DailyQuest.PlatinumCrates);
+        Assert.True(screen.doneLabel.gameObject.activeSelf);
+        Assert.Equal(new Money(100, 2), Settings.Instance.fund);
+    }
+}
