@@ -165,4 +165,67 @@ public class ProgressTests : IDisposable
         Assert.True(screen.doneLabel.gameObject.activeSelf);
         Assert.Equal(new Money(100, 2), Settings.Instance.fund);
     }
+
+    [Fact]
+    public void AchievementsReportMoneyCarsAndRaceWinsOnSaveAndARefusedSignInHidesTheButtonAndSaysSo()
+    {
+        GameObject holder = Make("Achievements");
+        holder.SetActive(false);
+        var all = holder.AddComponent<AllAchievements>();
+        var money = Child<AchievMoney>(holder.transform, "money");
+        money.id = "money";
+        money.needCommonValue = 1000;
+        var cars = Child<AchievCarNum>(holder.transform, "cars");
+        cars.id = "cars";
+        cars.carNum = 2;
+        var wins = Child<AchievWinRace>(holder.transform, "wins");
+        wins.id = "wins";
+        wins.winRaceCount = 1;
+        holder.SetActive(true);
+        var social = Make("Social").AddComponent<SocialHelper>();
+        var msgBox = Prefab<MsgBox>("WarningPopup");
+        msgBox.label = Child<UILabel>(msgBox);
+        msgBox.button = Child<UIButton>(msgBox);
+        Controller(msgBox);
+        var button = Child<UIButton>(Make("AchievementButton").AddComponent<AchievementButton>());
+        Wire(button.transform.parent.GetComponent<AchievementButton>(), "button", button);
+
+        // A race the player wins: the race (its scene is not loaded) with its judge and stats.
+        GameObject raceGo = Make("Race");
+        raceGo.SetActive(false);
+        var race = raceGo.AddComponent<Race>();
+        race.skip = true;
+        race.enabled = false;
+        raceGo.AddComponent<WinConditionalController>();
+        var stats = raceGo.AddComponent<RaceStats>();
+        raceGo.AddComponent<StagesManager>();
+        raceGo.SetActive(true);
+        GameObject carGo = Make("player_car");
+        carGo.SetActive(false);
+        carGo.AddComponent<CarUpgradeData>();
+        var car = carGo.AddComponent<CarDragRace>();
+        car.driverName = "player";
+        car.notifyAsPlayerCar(0);
+        Frames.Step();
+        Assert.False(button.gameObject.activeSelf);
+
+        Money.AddIt(new Money(999, 0));
+        Settings.Instance.AddCar("hatch", 1, UpgradeData2.UpgradeGrade.Nothing);
+        AllAchievements.OnRaceStart();
+        stats.OnStageStart(car);
+        stats.OnStageComplete(car, true);
+        StagesManager.ProcessEvent(StageBase.StageEvent.Finished, car);
+        Settings.Instance.SaveProfile();
+        FieldInfo reported = typeof(SocialHelper).GetField("achievementsData", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.Equal(new[] { "wins" }, ((Dictionary<string, float>)reported.GetValue(social)).Keys);
+
+        Money.AddIt(new Money(1, 0));
+        Settings.Instance.AddCar("muscle", 1, UpgradeData2.UpgradeGrade.Nothing);
+        Settings.Instance.SaveProfile();
+        Assert.Equal(new Dictionary<string, float> { { "money", 100 }, { "cars", 100 }, { "wins", 100 } }, reported.GetValue(social));
+
+        Press(button);
+        Assert.Equal("WarningPopup", controller.currentScreen);
+        Assert.Equal("You should authorize to proceed.", controller.GetScreen<MsgBox>().label.text);
+    }
 }
