@@ -6,7 +6,8 @@ using UnityEngine.Events;
 public class Playtem
 {
 
-    private static string apiUrl = "http://127.0.0.1:9096/advertising/services.getadvert/";
+    // The advert service's address comes from the game's settings (Resources/PlaytemApiUrl).
+    private static string apiUrl = (Resources.Load("PlaytemApiUrl") as TextAsset).text.Trim();
     private static string apiKey;
     private static string userId;
     private static Dictionary<string, string> extendedData;
