@@ -23,6 +23,12 @@ namespace GameServers
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
+            // The first handshake of a process is slow while the TLS stack loads: one made here keeps
+            // that out of the game's short timeouts.
+            using (var first = new TTLSSocket(IPAddress.Loopback.ToString(), Port, 10000, null, (sender, cert, chain, errors) => true))
+            {
+                first.Open();
+            }
         }
 
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
