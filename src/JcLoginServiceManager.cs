@@ -13,7 +13,7 @@ public class JcLoginServiceManager
     #endregion
 
     #region Constants
-    public readonly static LoginServiceResponse FailResponse = new LoginServiceResponse { LoginResult = LoginServiceResult.Fail };
+    public static LoginServiceResponse FailResponse { get { return new LoginServiceResponse { LoginResult = LoginServiceResult.Fail }; } }
     private const string MD5Salt = "<MD5_SALT>";
     #endregion
 
@@ -96,7 +96,10 @@ public class JcLoginServiceManager
         var response = FailResponse;
         try
         {
-            response = _client.ChangeUserNameOrPassword(newLogin, newHashPassword, lastPasswordHash);
+            lock (_client)
+            {
+                response = _client.ChangeUserNameOrPassword(newLogin, newHashPassword, lastPasswordHash);
+            }
         }
         catch (System.Net.Sockets.SocketException socketEx)
         {

@@ -153,7 +153,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void TheAccountScreenCreatesAnAccountAndLogsIntoItAgain()
+    public void TheAccountScreenCreatesAnAccountLogsIntoItAgainAndChangesIt()
     {
         Done(GSChangeAccountScreenMode.CreateNewAccount, "racer@example.com", "secret12");
         Until(() => JcConnectionHelper.IsConnected());
@@ -163,6 +163,11 @@ public class ServerTests : IDisposable
 
         Done(GSChangeAccountScreenMode.ChangeAccount, "racer@example.com", "secret12");
         Until(() => JcLoginServiceWorker.GetAccessToken() != token && JcConnectionHelper.IsConnected());
+
+        Done(GSChangeAccountScreenMode.TiedAccount, "driver@example.com", "secret34");
+        Until(() => controller.current is GSConnectionErrorScreen);
+        Assert.Equal("driver@example.com", JcConnectionHelper.JcLogin.Login);
+        Assert.Equal("secret34", JcConnectionHelper.JcLogin.Password);
     }
 
     [Fact]
