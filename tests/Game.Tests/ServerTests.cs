@@ -146,7 +146,6 @@ public class ServerTests : IDisposable
 
     static string Requested()
     {
-        Settings.Instance.profile.ServiceData.RequestId = null;
         SupportRequest.OnSendRequestNoParams();
         Until(() => Settings.Instance.profile.ServiceData.RequestId != null);
         return Settings.Instance.profile.ServiceData.RequestId;
@@ -182,7 +181,7 @@ public class ServerTests : IDisposable
         Until(() => Warning(screen) == "CURRENT EMAIL ALLREADY IN USE");
         controller.PopScreen();
         servers.Dispose();
-        screen = Done(GSChangeAccountScreenMode.ChangeAccount, "taken@example.com", "secret12");
+        screen = Done(GSChangeAccountScreenMode.ChangeAccount, "other@example.com", "secret12");
         Until(() => Warning(screen) == "CONNECTION ERROR");
         Assert.Equal("taken@example.com", JcConnectionHelper.JcLogin.Login);
     }
