@@ -19,6 +19,18 @@ public class ProgressTests : IDisposable
         prefabs.SetActive(false);
         // The store registers its currencies on first use; a new data folder holds no money.
         ShopDescription.ClearObsoleteCurrencies();
+        ResetStatics();
+    }
+
+    // What the game keeps in statics between screens and races.
+    static void ResetStatics()
+    {
+        MapScreen.prevMapIdx = -1;
+        MapScreen.initialSwipe = true;
+        MapLevelSelector.firstLaunch = true;
+        ToggleSelector.savedPositions.Clear();
+        LoadingScreen.loadingQueue.Clear();
+        GasData.ResetGasSpendedState();
     }
 
     public void Dispose()
@@ -29,7 +41,10 @@ public class ProgressTests : IDisposable
             if (go)
                 UnityEngine.Object.DestroyImmediate(go);
         UnityEngine.Object.DestroyImmediate(prefabs);
+        if (GameObject.Find("LoadingScreen2(Clone)"))
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
         DropSettings();
+        ResetStatics();
     }
 
     static void DropSettings()
@@ -69,7 +84,7 @@ public class ProgressTests : IDisposable
     }
 
     // The screen controller with its prototypes linked as in the inspector; screens are made when first asked for.
-    ScreenController Controller(params IScreen[] screens)
+    ScreenController Controller(params Component[] screens)
     {
         var go = new GameObject("ProgressTestsUI");
         go.SetActive(false);
@@ -90,6 +105,108 @@ public class ProgressTests : IDisposable
     static LevelsSequence Chapter(GameObject go)
     {
         return go.AddComponent<LevelsSequence>();
+    }
+
+    // A chapter as a scene holds it: the sequence object with its levels as children, listed in order.
+    LevelsSequence Chapter(string name, InfoCarData.CarClass carClass, params string[] levels)
+    {
+        var chapter = Make(name).AddComponent<LevelsSequence>();
+        chapter.chapterName = name;
+        foreach (string level in levels)
+        {
+            var data = Child<LevelData>(chapter, level);
+            data.carClass = carClass;
+            data.sceneName = "Drag_" + level;
+            data.showDifficultyInMenu = false;
+            chapter.levelsSequence.Add(data);
+        }
+        return chapter;
+    }
+
+    static void Won(string level)
+    {
+        Settings.Instance.profile.Stats[level] = new NetworkModel.LevelStats { IsWon = true, WinCount = 1 };
+    }
+
+    // The map screen with one page a map; each map holds the given pins, each pin the chapter it shows.
+    MapScreen Map(params MapPin[][] maps)
+    {
+        var screen = Prefab<MapScreen>("MapScreen_3dmap");
+        screen.mapSelector = Child<MapSelector>(screen);
+        foreach (MapPin[] pins in maps)
+        {
+            var page = Child<UIWidget>(screen.mapSelector, "map");
+            page.width = 1000;
+            var map = page.gameObject.AddComponent<MapLevelSelector>();
+            foreach (MapPin pin in pins)
+            {
+                pin.transform.parent = map.transform;
+                map.pins.Add(pin);
+            }
+            screen.mapSelector.pages.Add(page);
+        }
+        screen.raceButton = Child<UIButton>(screen, "race");
+        screen.garageButton = Child<UIButton>(screen);
+        screen.shopButton = Child<UIButton>(screen, "shop");
+        screen.upgradeShopButton = Child<UIButton>(screen);
+        screen.getPrizeButton = Child<UIButton>(screen);
+        screen.workshopButton = Child<UIButton>(screen);
+        screen.title = Child<UILabel>(screen);
+        screen.description = Child<UILabel>(screen);
+        screen.distanceLabel = Child<UILabel>(screen);
+        screen.wrongCarClassLabel = Child<UILabel>(screen);
+        screen.bossRaceLabel = Child<UILabel>(screen);
+        screen.levelPicture = Child<UITexture>(screen);
+        screen.difficultyIndicator = Make("difficulty", screen);
+        screen.difficultySelector = Child<ToggleSelector>(screen);
+        screen.rewardGroup = Child<UIWidget>(screen);
+        screen.levelsCounter = Child<LevelsCounter>(screen);
+        screen.levelsCounterBkg = Child<LevelsCounter>(screen);
+        foreach (LevelsCounter counter in new[] { screen.levelsCounter, screen.levelsCounterBkg })
+        {
+            counter.texture = Child<UITexture>(counter);
+            counter.texture.mainTexture = new Texture2D(32, 32);
+            counter.texture.material = new Material((Shader)null);
+        }
+        screen.levelsCounterLabel = Child<UILabel>(screen);
+        screen.levelsCounterFx = Child<UISprite>(screen);
+        var bar = screen.tournamentBar = Child<TournamentBar>(screen);
+        bar.descriptionLabel = Child<UILabel>(bar);
+        bar.actionButtonLabel = Child<UILabel>(bar);
+        bar.actionButton = Child<UIButton>(bar);
+        bar.payRaceGroup = Make("pay", bar);
+        bar.racePriceLabel = Child<UILabel>(bar);
+        bar.raceBuyButton = Child<UIButton>(bar);
+        Wire(bar, "fettyRoot", Make("fetty", bar));
+        Wire(bar, "champRoot", Make("champ", bar));
+        Wire(bar, "timer", Child<TimerContainer>(bar));
+        Wire(bar, "timerChampProgress", Child<TimerContainer>(bar));
+        var daily = screen.dailyProgressBar = Child<DailyProgressBar>(screen);
+        daily.messageLabel = Child<UILabel>(daily);
+        daily.progressGroup = Make("progress", daily);
+        daily.timerGroup = Make("timer", daily);
+        daily.onlineSyncGroup = Make("sync", daily);
+        daily.signInGroup = Make("signIn", daily);
+        daily.recolors = new List<AnimatedColor>();
+        daily.recolorWidgets = new List<UIWidget>();
+        daily.items = new List<DailyProgressBar.ProgressItem>();
+        for (int i = 0; i < 3; i++)
+            daily.items.Add(new DailyProgressBar.ProgressItem { group = Child<UIWidget>(daily), reward = new List<UISprite>(), win = Child<UISprite>(daily, "win"), lose = Child<UISprite>(daily, "lose") });
+        var timer = Child<TimerContainer>(daily);
+        timer.label = Child<UILabel>(timer);
+        Wire(daily, "timer", timer);
+        return screen;
+    }
+
+    MapPin Pin<T>(MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
+    {
+        GameObject go = Make(mode.ToString(), prefabs.transform);
+        go.AddComponent<UIWidget>();
+        go.AddComponent<UIToggle>();
+        var pin = go.AddComponent<T>();
+        pin.gameMode = mode;
+        pin.levels = levels;
+        return pin;
     }
 
     [Fact]
@@ -227,5 +344,46 @@ public class ProgressTests : IDisposable
         Press(button);
         Assert.Equal("WarningPopup", controller.currentScreen);
         Assert.Equal("You should authorize to proceed.", controller.GetScreen<MsgBox>().label.text);
+    }
+
+    [Fact]
+    public void TheMapOffersTheChaptersNextLevelAndItsRaceSpendsGasAndAChapterForAnotherClassNamesIt()
+    {
+        GameObject data = Make("InfoCarData");
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        Settings.Instance.AddCar("hatch", 1, UpgradeData2.UpgradeGrade.Nothing);
+        Settings.Instance.profile.CurrentCar = "hatch";
+        LevelsSequence city = Chapter("City", InfoCarData.CarClass.Chapter1, "Race1", "Race2");
+        LevelsSequence port = Chapter("Port", InfoCarData.CarClass.Chapter2, "Race3");
+        port.openAfter.Add(city.levelsSequence[0]);
+        Won("Race1");
+        MapScreen proto = Map(new[] { Pin<MapPin>(MapPin.GameMode.Story, city) }, new[] { Pin<MapPin>(MapPin.GameMode.Story, port) });
+        // The loading screen, linked as the garage links it, stands in for the level's scene.
+        Controller(proto, Make("LoadingScreen2", prefabs.transform).transform);
+
+        // The map was seen before: it opens on the chapter of the current car's class.
+        MapScreen.prevMapIdx = 0;
+        MapScreen map = controller.PushScreen<MapScreen>();
+        Frames.Step();
+        Assert.Equal("City", map.title.text);
+        Assert.Equal("2/2", map.levelsCounterLabel.text);
+        Assert.True(map.raceButton.gameObject.activeSelf);
+        Assert.False(map.wrongCarClassLabel.gameObject.activeSelf);
+        int gas = InfoCarData.instance.gasData.GetAmountInt();
+
+        Press(map.raceButton);
+        Assert.Same(city.levelsSequence[1], Settings.Instance.levelData);
+        Assert.Contains(LoadingScreen.loadingQueue, item => item.Data == "Drag_Race2");
+        Assert.Equal(gas - 1, InfoCarData.instance.gasData.GetAmountInt());
+
+        // The next map's chapter, open after the first race, wants a class B car, which the player lacks.
+        map.mapSelector.GotoPage(1, 0.1f);
+        Frames.RunFor(0.3f);
+        Assert.True(map.currentPin.gameObject.activeSelf);
+        Assert.Equal("Port", map.title.text);
+        Assert.False(map.raceButton.gameObject.activeSelf);
+        Assert.Equal("B REQUIRED", map.wrongCarClassLabel.text);
+        Assert.True(map.shopButton.gameObject.activeSelf);
     }
 }
