@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -198,6 +199,29 @@ public class ProgressTests : IDisposable
         return screen;
     }
 
+    // The race's part of a level's scene (not loaded here): the race, its judge and stats, and the
+    // player's car, asleep as a car is between races.
+    RaceStats RaceScene(out CarDragRace car)
+    {
+        GameObject raceGo = Make("Race");
+        raceGo.SetActive(false);
+        var race = raceGo.AddComponent<Race>();
+        race.skip = true;
+        race.enabled = false;
+        raceGo.AddComponent<WinConditionalController>();
+        var stats = raceGo.AddComponent<RaceStats>();
+        raceGo.AddComponent<StagesManager>();
+        raceGo.SetActive(true);
+        GameObject carGo = Make("player_car");
+        carGo.SetActive(false);
+        carGo.AddComponent<CarUpgradeData>();
+        car = carGo.AddComponent<CarDragRace>();
+        car.driverName = "player";
+        car.notifyAsPlayerCar(0);
+        CarDragRace.holder.Register(car, car.driverName);
+        return stats;
+    }
+
     MapPin Pin<T>(MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
     {
         GameObject go = Make(mode.ToString(), prefabs.transform);
@@ -307,22 +331,8 @@ public class ProgressTests : IDisposable
         var button = Child<UIButton>(Make("AchievementButton").AddComponent<AchievementButton>());
         Wire(button.transform.parent.GetComponent<AchievementButton>(), "button", button);
 
-        // A race the player wins: the race (its scene is not loaded) with its judge and stats.
-        GameObject raceGo = Make("Race");
-        raceGo.SetActive(false);
-        var race = raceGo.AddComponent<Race>();
-        race.skip = true;
-        race.enabled = false;
-        raceGo.AddComponent<WinConditionalController>();
-        var stats = raceGo.AddComponent<RaceStats>();
-        raceGo.AddComponent<StagesManager>();
-        raceGo.SetActive(true);
-        GameObject carGo = Make("player_car");
-        carGo.SetActive(false);
-        carGo.AddComponent<CarUpgradeData>();
-        var car = carGo.AddComponent<CarDragRace>();
-        car.driverName = "player";
-        car.notifyAsPlayerCar(0);
+        CarDragRace car;
+        RaceStats stats = RaceScene(out car);
         Frames.Step();
         Assert.False(button.gameObject.activeSelf);
 
@@ -385,5 +395,73 @@ public class ProgressTests : IDisposable
         Assert.False(map.raceButton.gameObject.activeSelf);
         Assert.Equal("B REQUIRED", map.wrongCarClassLabel.text);
         Assert.True(map.shopButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DailyRacesOpenAfterTheirLevelKeepStagesWonAndLostAndLockUntilTheNextDay()
+    {
+        Notifications.InitTimes(1000000);
+        GameObject data = Make("InfoCarData");
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        Make("Timers").AddComponent<TimerEventsContainer>();
+        Settings.Instance.AddCar("hatch", 1, UpgradeData2.UpgradeGrade.Nothing);
+        Settings.Instance.profile.CurrentCar = "hatch";
+        LevelsSequence city = Chapter("City", InfoCarData.CarClass.Chapter1, "Race1", "Race2");
+        LevelsSequence daily = Chapter("Daily", InfoCarData.CarClass.Chapter1, "Daily1", "Daily2", "Daily3");
+        daily.mode = LevelsSequence.RaceEventMode.DailyRaces;
+        daily.openAfter.Add(city.levelsSequence[0]);
+        var pin = (MapPinDailyRace)Pin<MapPinDailyRace>(MapPin.GameMode.DailyRace, daily);
+        pin.timerGroup = Make("timer", pin);
+        MapScreen proto = Map(new[] { Pin<MapPin>(MapPin.GameMode.Story, city), pin });
+        Controller(proto, Make("LoadingScreen2", prefabs.transform).transform);
+        MapScreen.prevMapIdx = 0;
+        MapScreen map = controller.PushScreen<MapScreen>();
+        Frames.Step();
+        pin = (MapPinDailyRace)map.mapSelector.currentMap.GetPinByMode(MapPin.GameMode.DailyRace);
+        Assert.False(pin.gameObject.activeSelf);
+        Assert.Empty(Settings.Instance.profile.ProgressEvents.DailyRace.Elements);
+
+        Won("Race1");
+        controller.PopScreen();
+        controller.PushScreen<MapScreen>();
+        map.mapSelector.currentMap.SelectPinByMode(MapPin.GameMode.DailyRace);
+        Frames.Step();
+        Assert.True(pin.gameObject.activeSelf);
+        Assert.Equal(3, Settings.Instance.profile.ProgressEvents.DailyRace.Elements.Count);
+
+        CarDragRace car;
+        RaceStats stats = RaceScene(out car);
+        var stage = Make("daily_controller").AddComponent<DailyRaceController>();
+        stage.carName = "player";
+        foreach (bool won in new[] { true, false, true })
+        {
+            GasData.ResetGasSpendedState();
+            Press(map.raceButton);
+            stats.Reset();
+            stage.OnRaceStart();
+            stats.OnStageStart(car);
+            stats.OnStageComplete(car, won);
+            stage.SetActive(false);
+            stage.SetActive(true);
+            controller.PopScreen();
+            controller.PushScreen<MapScreen>();
+            Frames.Step();
+        }
+        Assert.Equal("Daily2", map.currentLevelData.name);
+        Assert.True(map.dailyProgressBar.items[0].win.gameObject.activeSelf);
+        Assert.True(map.dailyProgressBar.items[1].lose.gameObject.activeSelf);
+        Assert.Equal(new[] { "Drag_Daily1", "Drag_Daily2", "Drag_Daily2" }, LoadingScreen.loadingQueue.Select(item => item.Data));
+        Assert.True(pin.isLocked);
+        Assert.False(map.raceButton.isEnabled);
+
+        // The next day, back on the map.
+        Notifications.InitTimes(1000000 + NotificationEventsRunner.DailyRaceInterval);
+        controller.PopScreen();
+        controller.PushScreen<MapScreen>();
+        Frames.Run(2);
+        Assert.False(pin.isLocked);
+        Assert.True(map.raceButton.isEnabled);
+        Assert.All(Settings.Instance.profile.ProgressEvents.DailyRace.Elements, element => Assert.False(element.Played));
     }
 }
