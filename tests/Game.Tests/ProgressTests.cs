@@ -44,6 +44,11 @@ public class ProgressTests : IDisposable
         UnityEngine.Object.DestroyImmediate(prefabs);
         if (GameObject.Find("LoadingScreen2(Clone)"))
             UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
+        Resources.Hand("Fame", null);
+        if (GameObject.Find("Fame(Clone)"))
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("Fame(Clone)"));
+        // The game makes one fame keeper a run; the next test may make its own.
+        typeof(Fame).GetField("enable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
         DropSettings();
         ResetStatics();
     }
@@ -220,6 +225,31 @@ public class ProgressTests : IDisposable
         car.notifyAsPlayerCar(0);
         CarDragRace.holder.Register(car, car.driverName);
         return stats;
+    }
+
+    // The bank and its lack-of-money popup, as the garage links them.
+    Component[] Bank()
+    {
+        var bank = Prefab<BankScreen>("Bank");
+        bank.commonRoot = Make("common", bank);
+        bank.premiumRoot = Make("premium", bank);
+        bank.commonTab = Child<UIButton>(bank);
+        bank.premiumTab = Child<UIButton>(bank);
+        bank.closeButton = Child<UIButton>(bank);
+        return new Component[] { bank, Prefab<GoToBank>("LackOfMoneyPopup") };
+    }
+
+    static ToggleSelector Toggles(Component parent, int count)
+    {
+        var selector = Child<ToggleSelector>(parent);
+        selector.savePosition = false;
+        for (int i = 0; i < count; i++)
+        {
+            var toggle = Child<UIToggle>(selector);
+            toggle.gameObject.AddComponent<AnimatedColor>();
+            selector.toggles.Add(toggle);
+        }
+        return selector;
     }
 
     MapPin Pin<T>(MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
@@ -463,5 +493,92 @@ public class ProgressTests : IDisposable
         Assert.False(pin.isLocked);
         Assert.True(map.raceButton.isEnabled);
         Assert.All(Settings.Instance.profile.ProgressEvents.DailyRace.Elements, element => Assert.False(element.Played));
+    }
+
+    [Fact]
+    public void TwoCarsBoughtForCashBecomeCurrentWithTheirPaintAndARaceVersionWithoutGoldOpensTheBank()
+    {
+        CarVisualSettings.CleanupSettingsCache();
+        ShopDescription.ClearListeners();
+        GameObject data = Make("InfoCarData");
+        data.AddComponent<CarThumbnails>();
+        data.AddComponent<InfoCarData>();
+        // The garage scene's part: its camera, root and showroom, and the fame keeper the game loads.
+        GameObject camera = Make("Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<ScreenFade>();
+        Make("CameraCenter", Make("Root").transform);
+        GameObject showroom = Make("CarShower");
+        showroom.SetActive(false);
+        var shower = showroom.AddComponent<CarShowerTwoCars>();
+        shower.carPlaceLeft = Make("left", showroom.transform);
+        CarShowerTwoCars.holder.Register(shower, "CarShower");
+        GameObject fame = Make("Fame", prefabs.transform);
+        fame.AddComponent<Fame>();
+        Resources.Hand("Fame", fame);
+
+        var shop = Prefab<ShopMenu>("ShopListScreen2");
+        shop.carList = Child<CarList>(shop);
+        shop.classFilter = Toggles(shop, 3);
+        InfoCarData.CarClass[] classes = { InfoCarData.CarClass.All, InfoCarData.CarClass.Chapter1, InfoCarData.CarClass.Chapter2 };
+        for (int i = 0; i < 3; i++)
+            shop.carClasses.Add(new ShopMenu.CarClassToggle { toggle = shop.classFilter.toggles[i], carClass = classes[i] });
+        shop.carColorMobile = Toggles(shop, 2);
+        shop.carRacePresetMobile = Toggles(shop, 6);
+        foreach (string name in new[] { "buyCommonGroup", "comingSoonLeft", "comingSoonChampLeft", "buyPremiumGroup", "comingSoonRight", "comingSoonChampRight",
+            "blueprintPanelStreet", "blackMarketStreet", "blueprintPanelRace", "blackMarketRace", "messageStreetTypeNeeded" })
+            Wire(shop, name, Make(name, shop));
+        foreach (string name in new[] { "blueprintPanelStreet", "blueprintPanelRace" })
+            Child<UILabel>(shop.transform.Find(name), "count");
+        foreach (string name in new[] { "blueprintGetStreet", "blueprintGetRace", "blueprintUpgradeRace" })
+            Wire(shop, name, Child<UIButton>(shop, name).gameObject);
+        foreach (string name in new[] { "buyButtonCommon", "leftTapZone", "raceButtonCommon", "buyButtonPremium", "rightTapZone", "raceButtonPremium" })
+            Wire(shop, name, Child<UIButton>(shop, name));
+        foreach (string name in new[] { "buyCommonPriceLabel", "ownedLabelCommon", "buyPremiumPriceLabel", "ownedLabelPremium", "messageBuyUpgrade" })
+            Wire(shop, name, Child<UILabel>(shop, name));
+        shop.stockCarParams = Child<ShopCarParams>(shop);
+        shop.raceCarParams = Child<ShopCarParams>(shop);
+        foreach (ShopCarParams side in new[] { shop.stockCarParams, shop.raceCarParams })
+        {
+            side.rating = Child<CarRaitingLabel>(side);
+            side.carClass = Child<CarClassLabel>(side);
+        }
+        var garage = Prefab<GarageMenu>("GarageScreen");
+        garage.blueprintPanel = Make("blueprint", garage);
+        garage.blueprintBuyButton = Child<UIButton>(garage);
+        garage.blueprintUpgradeButton = Child<UIButton>(garage);
+        Component[] bank = Bank();
+        Controller(shop, garage, bank[0], bank[1]);
+        // The player's first car, of class C.
+        Settings.Instance.AddCar("coupe", 6, UpgradeData2.UpgradeGrade.Nothing);
+        Settings.Instance.profile.CurrentCar = "coupe";
+        Money.AddIt(new Money(50000, 0));
+
+        foreach (string car in new[] { "hatch", "muscle" })
+        {
+            shop = controller.PushScreen<ShopMenu>();
+            Frames.Step();
+            shop.carList.SelectCar(car);
+            Frames.Step();
+            // The second paint's toggle tapped.
+            shop.carColorMobile.toggles[1].value = true;
+            Frames.Step();
+            Press(shop.buyButtonCommon);
+            Assert.Equal(car, Settings.Instance.profile.CurrentCar);
+            Assert.Equal(7, Settings.Instance.currentCar.CustomPresetInfo.OriginalPresetId);
+            Assert.Equal(7, Settings.Instance.currentCar.PaintId);
+            Assert.Null(controller.current);
+        }
+        Assert.Equal(new Money(0, 0), Settings.Instance.fund);
+
+        shop = controller.PushScreen<ShopMenu>();
+        Frames.Step();
+        Assert.False(shop.buyButtonCommon.gameObject.activeSelf);
+        Press(shop.buyButtonPremium);
+        Assert.IsType<GoToBank>(controller.current);
+        Assert.Equal(Money.Type.Premium, controller.GetScreen<BankScreen>().moneyType);
+        Assert.False(Settings.Instance.GetMyCar("muscle").Upgrades.RaceMod);
+        Assert.Equal(3, Settings.Instance.profile.Cars.Count);
     }
 }
