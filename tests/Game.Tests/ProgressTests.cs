@@ -49,6 +49,10 @@ public class ProgressTests : IDisposable
             UnityEngine.Object.DestroyImmediate(GameObject.Find("Fame(Clone)"));
         // The game makes one fame keeper a run; the next test may make its own.
         typeof(Fame).GetField("enable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        if (Championship.NonsafeInstance)
+            UnityEngine.Object.DestroyImmediate(Championship.NonsafeInstance.gameObject);
+        typeof(Championship).GetField("_exit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Championship).GetProperty("fettyChampSettings").SetValue(null, null);
         DropSettings();
         ResetStatics();
     }
@@ -250,6 +254,18 @@ public class ProgressTests : IDisposable
             selector.toggles.Add(toggle);
         }
         return selector;
+    }
+
+    // The car offer a prefab holds: the car's picture, its cash and gold prices and buttons.
+    static CarBuyNotInStore CarOffer(Component parent)
+    {
+        var offer = Child<CarBuyNotInStore>(parent);
+        foreach (string name in new[] { "cashBtn", "goldBtn" })
+            Wire(offer, name, Child<UIButton>(offer, name));
+        foreach (string name in new[] { "cashTxt", "goldTxt" })
+            Wire(offer, name, Child<UILabel>(offer, name));
+        Wire(offer, "carTexture", Child<CarTexture>(offer));
+        return offer;
     }
 
     MapPin Pin<T>(MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
@@ -580,5 +596,65 @@ public class ProgressTests : IDisposable
         Assert.Equal(Money.Type.Premium, controller.GetScreen<BankScreen>().moneyType);
         Assert.False(Settings.Instance.GetMyCar("muscle").Upgrades.RaceMod);
         Assert.Equal(3, Settings.Instance.profile.Cars.Count);
+    }
+
+    [Fact]
+    public void TheChampionshipStaysUnconnectedWithoutSignInAndItsScreensOfferTheWeeksCarForMoneyOnly()
+    {
+        GameObject data = Make("InfoCarData");
+        data.AddComponent<CarThumbnails>();
+        data.AddComponent<InfoCarData>();
+        Make("Timers").AddComponent<TimerEventsContainer>();
+        Make("Social").AddComponent<SocialHelper>();
+        Championship championship = Championship.Instance;
+        int updates = 0;
+        championship.onStatusUpdate += () => updates++;
+        Frames.Step();
+        championship.Connect(true);
+        Frames.Run(5);
+        Assert.False(championship.Connected);
+        Assert.Equal(2, updates);
+
+        var rules = Prefab<ChampionshipRulesScreen>("championship_rules");
+        Wire(rules, "carTexture", Child<UITexture>(rules));
+        Wire(rules, "carNameTxt", Child<UILabel>(rules, "carName"));
+        var needCar = Prefab<FettyChampNeedCarScreen>("FattyChamp1_CarPopUp");
+        Wire(needCar, "carNotInStore", CarOffer(needCar));
+        Wire(needCar, "carOfferRoot", Make("offer", needCar));
+        var popup = Prefab<ChampionshipCarPopUP>("championship_rules_buy");
+        Wire(popup, "carBuy", CarOffer(popup));
+        Wire(popup, "selectBtn", Child<UIButton>(popup, "select"));
+        Component[] bank = Bank();
+        Controller(rules, needCar, popup, bank[0], bank[1]);
+
+        // The status a server would send: the main prize is the muscle car, which is also the week's car.
+        var status = new com.cyrevex.dragracing.protocol.championship.ChampionshipStatus
+        {
+            Day = 0,
+            Days = new List<com.cyrevex.dragracing.protocol.championship.ChampionshipDay> { new com.cyrevex.dragracing.protocol.championship.ChampionshipDay() },
+            Prizes = new List<com.cyrevex.dragracing.protocol.championship.ChampionshipPrize> { new com.cyrevex.dragracing.protocol.championship.ChampionshipPrize { RankInPercent = 1, Car = "muscle" } },
+        };
+        typeof(Championship).GetProperty("Status").SetValue(championship, status);
+        var week = new FettyChampSetting { weekCar0 = new FettyChampSetting.WeekCar { id = "muscle" } };
+        typeof(Championship).GetProperty("fettyChampSettings").SetValue(null, week);
+
+        rules = controller.PushScreen<ChampionshipRulesScreen>();
+        Assert.Equal(InfoCarData.instance.CarInfoByName("muscle").fullName, ((UILabel)typeof(ChampionshipRulesScreen).GetField("carNameTxt", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rules)).text);
+
+        needCar = controller.PushScreen<FettyChampNeedCarScreen>();
+        var offer = (CarBuyNotInStore)typeof(FettyChampNeedCarScreen).GetField("carNotInStore", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(needCar);
+        Press(offer.transform.Find("cashBtn"));
+        Assert.IsType<GoToBank>(controller.current);
+        Assert.False(Settings.Instance.HasCar("muscle"));
+        controller.PopScreen();
+
+        Money.AddIt(new Money(40000, 0));
+        controller.PopScreen();
+        popup = controller.PushScreen<ChampionshipCarPopUP>();
+        popup.Repaint("muscle");
+        Press(popup.transform.Find("CarBuyNotInStore/cashBtn"));
+        Assert.Equal("muscle", Settings.Instance.profile.CurrentCar);
+        Assert.Equal(new Money(0, 0), Settings.Instance.fund);
+        Assert.Same(rules, controller.current);
     }
 }
