@@ -32,6 +32,7 @@ public class ProgressTests : IDisposable
         ToggleSelector.savedPositions.Clear();
         LoadingScreen.loadingQueue.Clear();
         GasData.ResetGasSpendedState();
+        PlayerDataLabel.fakeDelta = new Money();
     }
 
     public void Dispose()
@@ -49,6 +50,9 @@ public class ProgressTests : IDisposable
             UnityEngine.Object.DestroyImmediate(GameObject.Find("Fame(Clone)"));
         // The game makes one fame keeper a run; the next test may make its own.
         typeof(Fame).GetField("enable", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        if (Tournament.current)
+            UnityEngine.Object.DestroyImmediate(Tournament.current.gameObject);
+        Tournament.ResetData();
         if (Championship.NonsafeInstance)
             UnityEngine.Object.DestroyImmediate(Championship.NonsafeInstance.gameObject);
         typeof(Championship).GetField("_exit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
@@ -266,6 +270,109 @@ public class ProgressTests : IDisposable
             Wire(offer, name, Child<UILabel>(offer, name));
         Wire(offer, "carTexture", Child<CarTexture>(offer));
         return offer;
+    }
+
+    // A button that animates its locked state, as the underground's buttons do.
+    static UIButton AnimatedButton(Component parent, string name)
+    {
+        var button = Child<UIButton>(parent, name);
+        button.gameObject.AddComponent<Animator>();
+        button.gameObject.AddComponent<AnimatorState>().animator = button.GetComponent<Animator>();
+        return button;
+    }
+
+    UndergroundOpponentList.OpponentIcon Icon(Component parent)
+    {
+        var icon = new UndergroundOpponentList.OpponentIcon { root = Make("icon", parent) };
+        icon.toggle = icon.root.AddComponent<UIToggle>();
+        icon.name = Child<UILabel>(icon.root.transform, "name");
+        icon.icon = Child<UITexture>(icon.root.transform);
+        icon.carRaiting = Child<CarRaitingLabel>(icon.root.transform);
+        icon.boosters = Child<CarBooster>(icon.root.transform);
+        return icon;
+    }
+
+    static UndergroundScreen.RewardBox RewardBox(Component parent)
+    {
+        var box = new UndergroundScreen.RewardBox { prizeLabelState = Child<Animator>(parent) };
+        box.prizeMoneyLabel1 = Child<UILabel>(parent);
+        box.prizeMoneyLabel2 = Child<UILabel>(parent);
+        box.prizePartsLabel = Child<UILabel>(parent);
+        return box;
+    }
+
+    // The underground screens as the garage links them: the list of opponents with its bank, the
+    // head-to-head before a round, the exit popup and the prize boxes.
+    Component[] Underground()
+    {
+        var screen = Prefab<UndergroundScreen>("underground2");
+        screen.opponentList = Child<UndergroundOpponentList>(screen);
+        for (int i = 0; i < 3; i++)
+        {
+            screen.opponentList.icons.Add(Icon(screen.opponentList));
+            screen.opponentList.toggles.Add(screen.opponentList.icons[i].toggle);
+        }
+        screen.opponentListLoading = Make("loading", screen);
+        screen.getButton = AnimatedButton(screen, "get");
+        screen.raceButton = AnimatedButton(screen, "race");
+        screen.boosterButton = AnimatedButton(screen, "booster");
+        screen.backButton = Child<UIButton>(screen);
+        screen.bank = RewardBox(screen);
+        screen.nextReward = RewardBox(screen);
+        foreach (string name in new[] { "champDaysRoot", "rulesBtn", "FettyChampRoot" })
+            Wire(screen, name, Make(name, screen));
+        foreach (string name in new[] { "champRemainTimer", "champNextTimer", "fettyChampRemainTimer" })
+            Wire(screen, name, Child<TimerContainer>(screen, name));
+
+        var versus = Prefab<UndergroundVsScreen>("underground_VS");
+        Wire(versus, "boosterBottom", Child<CarBooster>(versus));
+        versus.boosterButton = Child<UIButton>(versus);
+        versus.raceButton = Child<UIButton>(versus, "race");
+        versus.playerCarIcon = Icon(versus);
+        versus.opponentCarIcon = Icon(versus);
+
+        var prizes = Prefab<UndergroundPrizeScreen>("underground_reward2");
+        prizes.boxesHorz = 2;
+        prizes.boxesVert = 2;
+        prizes.infoLabel = Child<UILabel>(prizes);
+        prizes.moneyLabel = Child<UILabel>(prizes);
+        prizes.getButton = AnimatedButton(prizes, "get");
+        prizes.nextButton = Child<UIButton>(prizes);
+        prizes.buyAdditional = AnimatedButton(prizes, "buy");
+        prizes.additionalPrice = Child<UILabel>(prizes);
+        prizes.additionalAmount = Child<UILabel>(prizes);
+        var box = prizes.boxProto = Child<UndegroundPrizeBox>(Make("boxes", prizes).transform, "box");
+        box.gameObject.SetActive(false);
+        box.animator = box.gameObject.AddComponent<Animator>();
+        box.moneyLabel = Child<UILabel>(box);
+        box.premiumLabel = Child<UILabel>(box);
+        box.buttonSelect = Make("select", box);
+        box.buttonSelect.AddComponent<UIKeyNavigation>();
+        return new Component[] { screen, versus, prizes, Prefab<IScreen>("Underground_exit_Popup") };
+    }
+
+    // The garage's top bar: the underground takes over its back button.
+    void TopBar()
+    {
+        GameObject bar = Make("TopBar");
+        bar.SetActive(false);
+        var desk = bar.AddComponent<CarInfoDesk>();
+        foreach (string name in new[] { "raitingLabel", "raitingLabelEnd", "fullName", "backTxt", "backToGarageTxt", "gasCountTxt", "fameLabel" })
+            Wire(desk, name, Child<UILabel>(desk, name));
+        foreach (string name in new[] { "backButton", "optionsButton", "bankButton", "bankCommonButton", "gasButton" })
+            Wire(desk, name, Child<UIButton>(desk, name));
+        foreach (string name in new[] { "hideOnCloudOperations", "showOnCloudOperations" })
+            Wire(desk, name, Make(name, desk));
+        desk.ratingUpdateAnim = Child<UIWidget>(desk);
+        desk.fameSlider = Child<UISlider>(desk);
+        bar.SetActive(true);
+    }
+
+    void HandFame()
+    {
+        GameObject fame = Make("Fame", prefabs.transform);
+        fame.AddComponent<Fame>();
+        Resources.Hand("Fame", fame);
     }
 
     MapPin Pin<T>(MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
@@ -530,9 +637,7 @@ public class ProgressTests : IDisposable
         var shower = showroom.AddComponent<CarShowerTwoCars>();
         shower.carPlaceLeft = Make("left", showroom.transform);
         CarShowerTwoCars.holder.Register(shower, "CarShower");
-        GameObject fame = Make("Fame", prefabs.transform);
-        fame.AddComponent<Fame>();
-        Resources.Hand("Fame", fame);
+        HandFame();
 
         var shop = Prefab<ShopMenu>("ShopListScreen2");
         shop.carList = Child<CarList>(shop);
@@ -656,5 +761,82 @@ public class ProgressTests : IDisposable
         Assert.Equal("muscle", Settings.Instance.profile.CurrentCar);
         Assert.Equal(new Money(0, 0), Settings.Instance.fund);
         Assert.Same(rules, controller.current);
+    }
+
+    [Fact]
+    public void AnUndergroundRoundWonFillsTheBankWhoseCardsOpenPrizeBoxesAndABoxWithoutACardStaysShut()
+    {
+        GameObject data = Make("InfoCarData");
+        data.AddComponent<CarThumbnails>();
+        data.AddComponent<GasData>();
+        data.AddComponent<DriverNames>();
+        data.AddComponent<InfoCarData>();
+        Make("Timers").AddComponent<TimerEventsContainer>();
+        Make("LevelDataCommon").AddComponent<LevelDataCommon>();
+        Make("Social").AddComponent<SocialHelper>();
+        HandFame();
+        Settings.Instance.AddCar("hatch", 6, UpgradeData2.UpgradeGrade.Nothing);
+        Settings.Instance.profile.CurrentCar = "hatch";
+        Component[] underground = Underground();
+        Controller(underground[0], underground[1], underground[2], underground[3], Prefab<IScreen>("map"), Make("LoadingScreen2", prefabs.transform).transform);
+        TopBar();
+
+        // The chapter's underground: three opponents; a round won pays a part card, each prize box holds $500.
+        var level = Chapter("Underground", InfoCarData.CarClass.Chapter1, "UndergroundRace").levelsSequence[0];
+        level.winConditionals.Add(new SettingWinConditional { type = WinConditionalController.Type.Race });
+        var tournamentData = level.gameObject.AddComponent<TournamentData>();
+        tournamentData.tournamentLevel = level;
+        tournamentData.cardRewards.Add(new Reward(Reward.Type.Money) { money = 500 });
+        var opponents = new List<NetworkModel.TournamentOpponent>();
+        for (int i = 0; i < 3; i++)
+        {
+            level.opponentData.Add(new LevelData.OpponentCar("opponent" + i, "hatch", "Rival" + i));
+            var round = new TournamentData.RoundReward();
+            round.rewards.Add(new Reward(Reward.Type.UpgradeCard) { carClass = InfoCarData.CarClass.Chapter1, upgradeCategory = UpgradeData2.UpgradeCategory.Engine, upgradeGrade = UpgradeData2.UpgradeGrade.Street });
+            tournamentData.roundRewards.Add(round);
+            opponents.Add(new NetworkModel.TournamentOpponent("hatch", "Rival" + i, false, false, 12 + i, 100, new List<int>(), 6, 0.2, 0.4, 11));
+        }
+        // The tournament as the map restores it after its ticket was paid.
+        Settings.Instance.profile.CurrentTournament = new NetworkModel.TournamentInfo(tournamentData.name, opponents, -1);
+        Assert.Equal(Tournament.RestoreResult.Restored, Tournament.RestoreTournament(tournamentData, null));
+        controller.PushScreen("map");
+        var screen = controller.PushScreen<UndergroundScreen>();
+        Frames.Step();
+
+        screen.opponentList.icons[1].toggle.value = true;
+        Frames.Step();
+        Assert.Equal(1, Tournament.current.opponentSelected);
+        Press(screen.raceButton);
+        var versus = Assert.IsType<UndergroundVsScreen>(controller.current);
+        Frames.Step();
+        Press(versus.raceButton);
+        Assert.Contains(LoadingScreen.loadingQueue, item => item.Data == "Drag_UndergroundRace");
+
+        CarDragRace car;
+        RaceStats stats = RaceScene(out car);
+        Frames.Step();
+        stats.OnStageStart(car);
+        stats.OnStageComplete(car, true);
+        stats.SaveStatsToProfile();
+        Assert.Equal(1, Tournament.current.RoundWon());
+
+        controller.PopScreen();
+        Assert.Same(screen, controller.current);
+        // Collecting the bank asks first; yes closes the question and the underground.
+        Press(screen.getButton);
+        Assert.Equal("Underground_exit_Popup", controller.currentScreen);
+        controller.PopScreen();
+        controller.PopScreen();
+        var prizes = Assert.IsType<UndergroundPrizeScreen>(controller.current);
+        Assert.Null(Tournament.current);
+        Assert.Equal(4, prizes.boxes.Count);
+        Frames.RunFor(6f);
+
+        Press(prizes.boxes[2]);
+        Press(prizes.boxes[3]);
+        Assert.True(prizes.boxes[2].opened);
+        Assert.False(prizes.boxes[3].opened);
+        Assert.Equal(500, Settings.Instance.fund.common);
+        Assert.Equal(1, Settings.Instance.GetFreeUpgradeCardsByClass(InfoCarData.CarClass.Chapter1.ToString())[UpgradeData2.UpgradeCategory.Engine][UpgradeData2.UpgradeGrade.Street]);
     }
 }
