@@ -116,11 +116,6 @@ public class ProgressTests : IDisposable
         button.gameObject.SendMessage("OnClick");
     }
 
-    static LevelsSequence Chapter(GameObject go)
-    {
-        return go.AddComponent<LevelsSequence>();
-    }
-
     // A chapter as a scene holds it: the sequence object with its levels as children, listed in order.
     LevelsSequence Chapter(string name, InfoCarData.CarClass carClass, params string[] levels)
     {
@@ -392,10 +387,10 @@ public class ProgressTests : IDisposable
         GameObject holder = Make("DailyQuests");
         holder.SetActive(false);
         var tournaments = Child<DailyQuestUndergroud>(holder.transform, "underground");
-        tournaments.levels.Add(Chapter(Make("Underground")));
+        tournaments.levels.Add(Chapter("Underground", InfoCarData.CarClass.Chapter1));
         tournaments.__rewards = new List<Reward> { new Reward(Reward.Type.Premium) { premium = 2 } };
         var boxes = Child<DailyQuestOpenBlackMarket>(holder.transform, "boxes");
-        boxes.blackMarket = Chapter(Make("BlackMarket"));
+        boxes.blackMarket = Chapter("BlackMarket", InfoCarData.CarClass.Chapter1);
         boxes.__rewards = new List<Reward>();
         boxes.addMoneyCommonPerCity = 100;
         var all = Child<DailyQuestCompletedAll>(holder.transform, "all");
