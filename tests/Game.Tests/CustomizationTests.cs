@@ -111,4 +111,37 @@ public class CustomizationTests : IDisposable
         Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
         Assert.Equal(0, pack.GetBalance());
     }
+
+    static Touch Finger(TouchPhase phase, float x)
+    {
+        return new Touch { fingerId = 1, phase = phase, position = new Vector2(x, 360), pressure = 1 };
+    }
+
+    [Fact]
+    public void DraggingAFingerAcrossTheGarageTurnsTheCameraAroundTheCar()
+    {
+        GameObject rig = Make("GarageCamera", false);
+        Camera camera = Child<Camera>(rig);
+        var mover = rig.AddComponent<GarageCameraMover>();
+        typeof(GarageCameraMover).GetField("mainCamera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mover, camera);
+        var view = rig.AddComponent<GarageFreeViewCameraController>();
+        view.cameraMover = mover;
+        view.pointOfInterest = Make("car").transform;
+        rig.SetActive(true);
+        Frames.Run(2);
+        Assert.Equal(new Vector3(-5, 0, 0), camera.transform.position);
+
+        // Half the screen's width to the right turns the azimuth by half of its speed, 10.
+        Input.touches = new[] { Finger(TouchPhase.Began, 320) };
+        Frames.Step();
+        Input.touches = new[] { Finger(TouchPhase.Moved, 960) };
+        Frames.Step();
+        Input.touches = new[] { Finger(TouchPhase.Ended, 960) };
+        Frames.Step();
+        Input.touches = new Touch[0];
+        Frames.RunFor(2f);
+
+        Vector3 expected = -(Quaternion.AngleAxis(5, Vector3.up) * Vector3.right) * 5;
+        Assert.True(Vector3.Distance(expected, camera.transform.position) < 0.05f, camera.transform.position.ToString());
+    }
 }
