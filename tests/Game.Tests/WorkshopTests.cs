@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Reflection;
+using CarX;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +37,11 @@ public class WorkshopTests : IDisposable
         else
             made.Add(go);
         return go;
+    }
+
+    static void Press(Component button)
+    {
+        button.gameObject.SendMessage("OnClick");
     }
 
     static T Child<T>(GameObject parent) where T : Component
@@ -174,5 +181,182 @@ public class WorkshopTests : IDisposable
         prize.getButton = Child<UIButton>(prizes);
         prize.SetupRewards(data.GetRandomCardRewards(prize.boxesCount), tournament.GetResultRewards(-1), tournament.RoundWon());
         Assert.Equal(new Money(3000, 0), Settings.Instance.UpdateAndGetFund());
+    }
+
+    // Links every unset widget, button, sprite or object field of target, as the prefab does, to a new
+    // child of owner; serializable classes of such fields (bar data, slots) are made and linked the same way,
+    // and unset texts are empty.
+    static void Link(GameObject owner, object target)
+    {
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))
+                continue;
+            Type t = f.FieldType;
+            object value = f.GetValue(target);
+            if ((typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject)) && !t.IsAbstract && value as UnityEngine.Object == null)
+            {
+                var go = new GameObject(f.Name);
+                go.transform.parent = owner.transform;
+                f.SetValue(target, t == typeof(GameObject) ? go : go.AddComponent(t));
+            }
+            else if (t == typeof(string) && value == null)
+                f.SetValue(target, string.Empty);
+            else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute)) && t.DeclaringType != null)
+            {
+                if (value == null)
+                    f.SetValue(target, value = Activator.CreateInstance(t));
+                Link(owner, value);
+            }
+        }
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    // Sprites and colours of every category and grade.
+    static UpgradePartPaintData PaintData(GameObject owner)
+    {
+        var paint = Child<UpgradePartPaintData>(owner);
+        for (var c = UpgradeData2.UpgradeCategory.Engine; c < UpgradeData2.UpgradeCategory.Max; c++)
+            paint.categoryData.Add(new UpgradePartPaintData.CategoryData { category = c, icon = c.ToString() });
+        for (var g = UpgradeData2.UpgradeGrade.Nothing; g < UpgradeData2.UpgradeGrade.Max; g++)
+            paint.gradeData.Add(new UpgradePartPaintData.GradeData { grade = g, bkg = g.ToString() });
+        return paint;
+    }
+
+    static UIToggle Toggle(GameObject parent, string name, Vector3 position)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Animator>();
+        return go.AddComponent<UIToggle>();
+    }
+
+    // The upgrade screen of the garage for the engine: its part cards, the car's six slots around the
+    // screen's centre, the figures and the install button.
+    UpgradeScreen UpgradeScreen(Vector3 slotsAt)
+    {
+        GameObject go = Make("UpgradeScreen4", false);
+        var screen = go.AddComponent<UpgradeScreen>();
+        UpgradePartPaintData paint = PaintData(go);
+        screen.upgradeCategorySelector = Child<UpgradeCategorySelector>(go);
+        screen.upgradeCategorySelector.savePosition = false;
+        screen.upgradeCategorySelector.categories.Add(UpgradeData2.UpgradeCategory.Engine);
+        screen.upgradeCategorySelector.toggles.Add(Toggle(go, "engine", Vector3.zero));
+        screen.upgradePartSelector = Child<UpgradePartSelector>(go);
+        screen.upgradePartSelector.savePosition = false;
+        screen.carUpgradeSlots = Child<CarUpgradeSlots>(go);
+        screen.carUpgradeSlots.savePosition = false;
+        foreach (string field in new[] { "upgradeScreen", "upgradeCategorySelector", "carUpgradeSlots" })
+            Set(screen.upgradePartSelector, field, field == "upgradeScreen" ? screen : field == "carUpgradeSlots" ? screen.carUpgradeSlots : screen.upgradeCategorySelector);
+        screen.carUpgradeSlots.upgradeCategorySelector = screen.upgradeCategorySelector;
+        screen.carUpgradeSlots.upgradePartSelector = screen.upgradePartSelector;
+        screen.carUpgradeSlots.paintData = paint;
+        for (int i = 0; i < 4; i++)
+        {
+            UIToggle card = Toggle(go, "card" + i, Vector3.zero);
+            Set(card.gameObject.AddComponent<UpgradePart>(), "paintData", paint);
+            screen.upgradePartSelector.toggles.Add(card);
+            screen.upgradePartSelector.priceLabels.Add(Child<UILabel>(card.gameObject));
+            screen.upgradePartSelector.priceLabels[i].gameObject.AddComponent<AnimatedColor>();
+        }
+        var slots = new List<UpgradeSlot>();
+        for (int i = 0; i < 6; i++)
+        {
+            UIToggle slot = Toggle(go, "slot" + i, slotsAt);
+            slot.GetComponent<BoxCollider>().size = new Vector3(10, 10, 10);
+            screen.carUpgradeSlots.toggles.Add(slot);
+            slots.Add(new UpgradeSlot());
+            Link(slot.gameObject, slots[i]);
+        }
+        Set(screen.carUpgradeSlots, "slots", slots);
+        Link(go, screen.carUpgradeSlots);
+        screen.carParamsView = Child<CarParamsView>(go);
+        screen.carParamsView.powerBar = new CarParamsView.BarData { format = "{0}", max = 1000 };
+        Link(go, screen.carParamsView);
+        Link(go, screen);
+        foreach (MapPin pin in new MapPin[] { screen.pinBlackMarket, screen.pinWorkShop })
+        {
+            pin.gameObject.AddComponent<UIWidget>();
+            Link(pin.gameObject, pin);
+        }
+        return screen;
+    }
+
+    // The garage's screen controller with the bank and its lack-of-money popup.
+    ScreenController BankScreens()
+    {
+        GameObject bank = Make("Bank", false);
+        var bankScreen = bank.AddComponent<BankScreen>();
+        Link(bank, bankScreen);
+        GameObject popup = Make("LackOfMoneyPopup", false);
+        popup.AddComponent<GoToBank>();
+        return Screens(bank, popup);
+    }
+
+    [Fact]
+    public void APartDraggedOntoTheCarIsInstalledForItsPriceAndRaisesTheCarsFigures()
+    {
+        Make("InfoCarData").AddComponent<InfoCarData>();
+        PlayerCar("hatch", 150);
+        // The car as the figures read it.
+        GameObject carX = Make("hatch", false);
+        carX.AddComponent<Rigidbody>();
+        carX.AddComponent<CARXCar>();
+        Resources.Hand("CarX/hatch", carX);
+        // The player's fame, which the install reports; the game keeps the one it makes.
+        Resources.Hand("Fame", Make("Fame", false).AddComponent<Fame>().gameObject);
+        Settings.Instance.AddUpgradeCard(InfoCarData.CarClass.Chapter1, UpgradeData2.UpgradeCategory.Engine, UpgradeData2.UpgradeGrade.Uncommon);
+        Money.AddIt(new Money(500, 0));
+        var installed = new List<NetworkModel.UpgradeCard>();
+        Action<List<NetworkModel.UpgradeCard>> onInstall = cards => installed.AddRange(cards.FindAll(c => c.Grade != 0));
+        EventsServer.onInstallParts += onInstall;
+        ScreenController screens = BankScreens();
+        Camera camera = Make("UICamera").AddComponent<Camera>();
+        camera.gameObject.AddComponent<UICamera>();
+        Frames.Step();
+        UpgradeScreen screen = UpgradeScreen(camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0)));
+        try
+        {
+            screen.gameObject.SetActive(true);
+            Frames.Run(3);
+            UpgradePart card = screen.upgradePartSelector.toggles[0].GetComponent<UpgradePart>();
+            Assert.Equal(UpgradeData2.UpgradeGrade.Uncommon, card.grade);
+            string stock = screen.carParamsView.powerBar.label.text;
+
+            // The card is pressed and dragged to the car's slots in the middle of the screen.
+            Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Moved, position = new Vector2(640, 360) } };
+            card.gameObject.SendMessage("OnPress", true);
+            Frames.Step();
+            Input.touches = new Touch[0];
+            Frames.Step();
+            Assert.Equal((int)UpgradeData2.UpgradeGrade.Uncommon, screen.carUpgradeSlots.upgradeList.values(UpgradeData2.UpgradeCategory.Engine)[0].Grade);
+            Assert.Equal("$ 1,000", screen.installButtonLabel.text);
+
+            // 500 is not enough: the lack-of-money popup opens and the car keeps its stock engine.
+            Press(screen.installButton);
+            Assert.IsType<GoToBank>(screens.current);
+            Assert.Equal(0, Settings.Instance.currentCar.Upgrades.Engine[0].Grade);
+
+            Money.AddIt(new Money(500, 0));
+            Press(screen.installButton);
+            Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+            Assert.Equal((int)UpgradeData2.UpgradeGrade.Uncommon, Settings.Instance.currentCar.Upgrades.Engine[0].Grade);
+            Assert.Equal(0, Settings.Instance.GetFreeUpgradeCardsByClass("Chapter1")[UpgradeData2.UpgradeCategory.Engine][UpgradeData2.UpgradeGrade.Uncommon]);
+            Assert.Single(installed);
+            Assert.True(float.Parse(screen.carParamsView.powerBar.label.text, CultureInfo.InvariantCulture) > float.Parse(stock, CultureInfo.InvariantCulture));
+        }
+        finally
+        {
+            EventsServer.onInstallParts -= onInstall;
+            Resources.Hand("CarX/hatch", null);
+            Resources.Hand("Fame", null);
+            Input.touches = new Touch[0];
+        }
     }
 }
