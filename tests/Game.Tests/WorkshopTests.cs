@@ -177,6 +177,7 @@ public class WorkshopTests : IDisposable
         var prize = prizes.AddComponent<UndergroundPrizeScreen>();
         prize.boxesHorz = prize.boxesVert = 2;
         prize.boxProto = Make("box", true, prizes).AddComponent<UndegroundPrizeBox>();
+        prize.boxProto.animator = prize.boxProto.gameObject.AddComponent<Animator>();
         prize.buyAdditional = Child<UIButton>(prizes);
         prize.getButton = Child<UIButton>(prizes);
         prize.SetupRewards(data.GetRandomCardRewards(prize.boxesCount), tournament.GetResultRewards(-1), tournament.RoundWon());
@@ -190,7 +191,7 @@ public class WorkshopTests : IDisposable
     {
         foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
-            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))
+            if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField)))
                 continue;
             Type t = f.FieldType;
             object value = f.GetValue(target);
@@ -356,6 +357,108 @@ public class WorkshopTests : IDisposable
             EventsServer.onInstallParts -= onInstall;
             Resources.Hand("CarX/hatch", null);
             Resources.Hand("Fame", null);
+            Input.touches = new Touch[0];
+        }
+    }
+
+    static UpgradeSlot Slot(GameObject parent, string name)
+    {
+        var slot = new UpgradeSlot();
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        Link(go, slot);
+        return slot;
+    }
+
+    // The workshop: its card strip, and the stack's slot around the screen's centre.
+    WorkshopScreen Workshop(Vector3 slotAt)
+    {
+        GameObject go = Make("UpgradeWorkShop", false);
+        var screen = go.AddComponent<WorkshopScreen>();
+        UpgradePartPaintData paint = PaintData(go);
+        screen.partSelector = Child<WorkShopPartSelector>(go);
+        screen.workShopSlots = Child<WorkShopSlots>(go);
+        GameObject card = Make("part", true, screen.partSelector.gameObject);
+        card.AddComponent<BoxCollider>();
+        Set(card.AddComponent<UpgradePart>(), "paintData", paint);
+        Set(screen.partSelector, "firstPart", card.GetComponent<UpgradePart>());
+        Set(screen.partSelector, "workShopSlots", screen.workShopSlots);
+        Link(screen.partSelector.gameObject, screen.partSelector);
+        var drop = Make("slotCollider", true, go).AddComponent<BoxCollider>();
+        drop.transform.position = slotAt;
+        drop.size = new Vector3(10, 10, 10);
+        foreach (var field in new[] { ("slotCollider", (object)drop), ("partSelector", screen.partSelector), ("paintData", paint),
+            ("leftSlot", Slot(go, "left")), ("middleSlot", Slot(go, "middle")), ("rightSlot", Slot(go, "right")) })
+            Set(screen.workShopSlots, field.Item1, field.Item2);
+        Link(screen.workShopSlots.gameObject, screen.workShopSlots);
+        Link(go, screen);
+        return screen;
+    }
+
+    // A card of the strip dragged onto the stack in the middle of the screen.
+    static void DragOntoStack(UpgradePart part)
+    {
+        Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Moved, position = new Vector2(640, 360) } };
+        part.gameObject.SendMessage("OnDragStart");
+        Frames.Step();
+        Input.touches = new Touch[0];
+        Frames.Run(3);
+    }
+
+    [Fact]
+    public void CardsStackedInTheWorkshopUpgradeAPartThroughItsTimerWhichGoldSkipsAndThePartIsCollected()
+    {
+        Make("InfoCarData").AddComponent<InfoCarData>();
+        PlayerCar("hatch", 150);
+        var engine = UpgradeData2.UpgradeCategory.Engine;
+        Settings.Instance.AddUpgradeCard(InfoCarData.CarClass.Chapter1, engine, UpgradeData2.UpgradeGrade.Common);
+        Settings.Instance.AddUpgradeCard(InfoCarData.CarClass.Chapter1, engine, UpgradeData2.UpgradeGrade.Pro);
+        ScreenController screens = BankScreens();
+        Camera camera = Make("UICamera").AddComponent<Camera>();
+        camera.gameObject.AddComponent<UICamera>();
+        Frames.Step();
+        WorkshopScreen workshop = Workshop(camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0)));
+        UICamera.currentTouch = new UICamera.MouseOrTouch();
+        try
+        {
+            workshop.gameObject.SetActive(true);
+            Frames.Run(3);
+
+            // The common card is the one upgraded; the pro card adds 16 of the 10 it needs.
+            DragOntoStack(workshop.partSelector.partList[0]);
+            Assert.False(workshop.menuUpButton.gameObject.activeSelf);
+            DragOntoStack(workshop.partSelector.partList[0]);
+            Assert.Equal(2, workshop.workShopSlots.stackCards.Count);
+            Assert.True(workshop.menuUpButton.gameObject.activeSelf);
+
+            // Both cards are used and the upgrade takes the common grade's 600 s.
+            Press(workshop.menuUpButton);
+            Frames.Run(3);
+            Dictionary<UpgradeData2.UpgradeGrade, int> cards = Settings.Instance.GetFreeUpgradeCardsByClass("Chapter1")[engine];
+            Assert.Equal(0, cards[UpgradeData2.UpgradeGrade.Common] + cards[UpgradeData2.UpgradeGrade.Pro]);
+            UILabel timer = (UILabel)typeof(WorkshopScreen).GetField("timerTxtLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(workshop);
+            Assert.Equal("00:09:59", timer.text);
+            Frames.RunFor(1.5f);
+            Assert.Equal("00:09:58", timer.text);
+            // Skipping the rest costs a gold per full 300 s left: without gold the bank is offered.
+            Assert.Equal(new Money(0, 1), workshop.GetCurrentCost());
+            Press(workshop.timeGoldButton);
+            Assert.IsType<GoToBank>(screens.current);
+            Assert.False(workshop.completeBtn.gameObject.activeSelf);
+
+            Money.AddIt(new Money(0, 1));
+            Press(workshop.timeGoldButton);
+            Frames.Run(3);
+            Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+            Assert.True(workshop.completeBtn.gameObject.activeSelf);
+
+            Press(workshop.completeBtn);
+            Assert.Equal(1, Settings.Instance.GetFreeUpgradeCardsByClass("Chapter1")[engine][UpgradeData2.UpgradeGrade.Uncommon]);
+            Assert.Null(Settings.Instance.profile.ProgressEvents.Workshop);
+        }
+        finally
+        {
+            UICamera.currentTouch = null;
             Input.touches = new Touch[0];
         }
     }
