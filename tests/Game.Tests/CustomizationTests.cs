@@ -49,6 +49,20 @@ public class CustomizationTests : IDisposable
         return go.AddComponent<T>();
     }
 
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    // The clear coats as the library asset holds them: one of each type, with their defaults.
+    class ClearCoats : ClearCoatLibrary.InstanceFactory
+    {
+        public ClearCoatLibrary Create()
+        {
+            return ScriptableObject.CreateInstance<ClearCoatLibrary>();
+        }
+    }
+
     static void Press(Component button)
     {
         button.gameObject.SendMessage("OnClick");
@@ -143,5 +157,99 @@ public class CustomizationTests : IDisposable
 
         Vector3 expected = -(Quaternion.AngleAxis(5, Vector3.up) * Vector3.right) * 5;
         Assert.True(Vector3.Distance(expected, camera.transform.position) < 0.05f, camera.transform.position.ToString());
+    }
+
+    // The garage's car: the shower loads the hatch as the garage prefab holds it, painted by its visual settings.
+    CarShower Garage()
+    {
+        Make("InfoCarData").AddComponent<InfoCarData>();
+        var car = new NetworkModel.Car("hatch", 6, new UpgradeData2.UpgradeList(false).ToNetworkModel(), new List<NetworkModel.DragTime>(), 100) { CustomPresetInfo = null };
+        Settings.Instance.profile.Cars.Add(car);
+        Settings.Instance.profile.CurrentCar = "hatch";
+        // Prefabs are held under an inactive holder: they wake only when copied.
+        GameObject prefabs = Make("Prefabs", false);
+        GameObject prefab = Make("hatch", true, prefabs);
+        prefab.AddComponent<CarVisual.CarVisual>();
+        foreach (string wheel in CarWheels.wheelToNodeName)
+            Make(wheel, true, prefab);
+        // The body: its mesh, material and paint.
+        GameObject paint = Make("paint", true, prefab);
+        paint.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Car"));
+        var body = paint.AddComponent<CarVisual.CarPaint>();
+        Set(body, "_staticPaintMap", paint.AddComponent<CarStaticPaintMap>());
+        var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+        Set(body, "_carPaintFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
+        Set(body, "_decalFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
+        Resources.Hand("CarGarage/hatch", prefab);
+        ClearCoatLibrary.SetCustomInstanceFactory(new ClearCoats());
+        // The player's fame, which purchases report; the game keeps the one it makes.
+        Resources.Hand("Fame", Make("Fame", true, prefabs).AddComponent<Fame>().gameObject);
+        GameObject decals = Make("DecalLibrary", true, prefabs);
+        decals.AddComponent<DecalLibrary>().Init(new DecalPack[0]);
+        Resources.Hand("Decals/DecalLibrary", decals);
+        Make("Location").AddComponent<LocationRenderSettings>();
+        GameObject go = Make("CarShower", false);
+        var shower = go.AddComponent<CarShower>();
+        shower.withFading = false;
+        shower.wheelRotation = go.AddComponent<WheelRotation>();
+        go.SetActive(true);
+        Frames.Run(3);
+        return shower;
+    }
+
+    static UIToggle Toggle(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        Child<UIWidget>(go);
+        return go.AddComponent<UIToggle>();
+    }
+
+    [Fact]
+    public void AStockPaintIsRefusedWithoutMoneyThenBoughtAndSaved()
+    {
+        GameObject go = Make("Customisation_stock", false);
+        var stock = go.AddComponent<CustomizationStockScreen>();
+        stock.carColor = Child<CarColorList>(go);
+        stock.carColor.savePosition = false;
+        for (int i = 0; i < 3; i++)
+            stock.carColor.toggles.Add(Toggle(stock.carColor.gameObject, "color" + i));
+        stock.buyButton = Child<UIButton>(go);
+        stock.commonPriceLabel = Child<UILabel>(go);
+        stock.premiumPriceLabel = Child<UILabel>(go);
+        stock.paintPrice = Child<PaintPrice>(go);
+        stock.paintPrice.paintPrices.Add(new PaintPrice.PaintPriceData("hatch") { stockPrice = new Money(2000, 0) });
+        ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject, go);
+        Garage();
+        try
+        {
+            stock = screens.PushScreen<CustomizationStockScreen>();
+            Frames.Step();
+            // The white preset, for 2000 the player lacks.
+            stock.carColor.presetId = 7;
+            Frames.Step();
+            Assert.True(stock.buyButton.isEnabled);
+            Press(stock.buyButton);
+            Assert.IsType<GoToBank>(screens.current);
+            Assert.Equal(6, Settings.Instance.currentCar.PaintId);
+
+            Money.AddIt(new Money(2000, 0));
+            Press(stock.buyButton);
+            NetworkModel.Car car = Settings.Instance.currentCar;
+            Assert.Equal(Settings.customPresetId, car.PaintId);
+            Assert.Equal(7, car.CustomPresetInfo.OriginalPresetId);
+            Assert.Equal(1.0, car.CustomPaint.G);
+            Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+            // The saved profile keeps it.
+            UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
+            Assert.Equal(7, Settings.Instance.GetMyCar("hatch").CustomPresetInfo.OriginalPresetId);
+        }
+        finally
+        {
+            Resources.Hand("CarGarage/hatch", null);
+            Resources.Hand("Decals/DecalLibrary", null);
+            Resources.Hand("Fame", null);
+            UnityEngine.Object.DestroyImmediate(DecalLibrary.instance.gameObject);
+        }
     }
 }
