@@ -104,7 +104,18 @@ namespace UnityEngine
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null)
                         AddComponent(t);
-            Component c = (Component)Activator.CreateInstance(componentType, true);
+            Component c;
+            if (componentType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                c = (Component)Activator.CreateInstance(componentType, true);
+            else
+            {
+                // The engine makes a script whose only constructors take arguments without calling them; its engine part is still set up.
+                c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(componentType);
+                Type engineType = componentType;
+                while (engineType.Assembly != typeof(Component).Assembly)
+                    engineType = engineType.BaseType;
+                engineType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null);
+            }
             c.Attach(this);
             components.Add(c);
             if (c is MonoBehaviour mb && activeInHierarchy)
