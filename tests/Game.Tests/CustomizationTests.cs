@@ -11,6 +11,7 @@ using Xunit;
 public class CustomizationTests : IDisposable
 {
     readonly List<GameObject> made = new List<GameObject>();
+    bool garage;
 
     public CustomizationTests()
     {
@@ -29,6 +30,13 @@ public class CustomizationTests : IDisposable
             UnityEngine.Object.DestroyImmediate(Settings.WeakInstance.gameObject);
         ShopDescription.ClearListeners();
         Input.touches = new Touch[0];
+        if (garage)
+        {
+            Resources.Hand("CarGarage/hatch", null);
+            Resources.Hand("Decals/DecalLibrary", null);
+            Resources.Hand("Fame", null);
+            UnityEngine.Object.DestroyImmediate(DecalLibrary.instance.gameObject);
+        }
     }
 
     GameObject Make(string name, bool active = true, GameObject parent = null)
@@ -171,7 +179,7 @@ public class CustomizationTests : IDisposable
         GameObject prefab = Make("hatch", true, prefabs);
         prefab.AddComponent<CarVisual.CarVisual>();
         foreach (string wheel in CarWheels.wheelToNodeName)
-            Make(wheel, true, prefab);
+            Make("locator_" + wheel, true, prefab);
         // The body: its mesh, material and paint.
         GameObject paint = Make("paint", true, prefab);
         paint.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Car"));
@@ -181,6 +189,7 @@ public class CustomizationTests : IDisposable
         Set(body, "_carPaintFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
         Set(body, "_decalFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
         Resources.Hand("CarGarage/hatch", prefab);
+        garage = true;
         ClearCoatLibrary.SetCustomInstanceFactory(new ClearCoats());
         // The player's fame, which purchases report; the game keeps the one it makes.
         Resources.Hand("Fame", Make("Fame", true, prefabs).AddComponent<Fame>().gameObject);
@@ -221,35 +230,79 @@ public class CustomizationTests : IDisposable
         stock.paintPrice.paintPrices.Add(new PaintPrice.PaintPriceData("hatch") { stockPrice = new Money(2000, 0) });
         ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject, go);
         Garage();
-        try
-        {
-            stock = screens.PushScreen<CustomizationStockScreen>();
-            Frames.Step();
-            // The white preset, for 2000 the player lacks.
-            stock.carColor.presetId = 7;
-            Frames.Step();
-            Assert.True(stock.buyButton.isEnabled);
-            Press(stock.buyButton);
-            Assert.IsType<GoToBank>(screens.current);
-            Assert.Equal(6, Settings.Instance.currentCar.PaintId);
+        stock = screens.PushScreen<CustomizationStockScreen>();
+        Frames.Step();
+        // The white preset, for 2000 the player lacks.
+        stock.carColor.presetId = 7;
+        Frames.Step();
+        Assert.True(stock.buyButton.isEnabled);
+        Press(stock.buyButton);
+        Assert.IsType<GoToBank>(screens.current);
+        Assert.Equal(6, Settings.Instance.currentCar.PaintId);
 
-            Money.AddIt(new Money(2000, 0));
-            Press(stock.buyButton);
-            NetworkModel.Car car = Settings.Instance.currentCar;
-            Assert.Equal(Settings.customPresetId, car.PaintId);
-            Assert.Equal(7, car.CustomPresetInfo.OriginalPresetId);
-            Assert.Equal(1.0, car.CustomPaint.G);
-            Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
-            // The saved profile keeps it.
-            UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
-            Assert.Equal(7, Settings.Instance.GetMyCar("hatch").CustomPresetInfo.OriginalPresetId);
-        }
-        finally
-        {
-            Resources.Hand("CarGarage/hatch", null);
-            Resources.Hand("Decals/DecalLibrary", null);
-            Resources.Hand("Fame", null);
-            UnityEngine.Object.DestroyImmediate(DecalLibrary.instance.gameObject);
-        }
+        Money.AddIt(new Money(2000, 0));
+        Press(stock.buyButton);
+        NetworkModel.Car car = Settings.Instance.currentCar;
+        Assert.Equal(Settings.customPresetId, car.PaintId);
+        Assert.Equal(7, car.CustomPresetInfo.OriginalPresetId);
+        Assert.Equal(1.0, car.CustomPaint.G);
+        Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+        // The saved profile keeps it.
+        UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
+        Assert.Equal(7, Settings.Instance.GetMyCar("hatch").CustomPresetInfo.OriginalPresetId);
+    }
+
+    // A rim icon of the list as its prototype holds it.
+    static GameObject RimIcon(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.AddComponent<Animator>();
+        go.AddComponent<UIWidget>();
+        go.AddComponent<UIToggle>();
+        go.AddComponent<RimListElement>().icon = Child<UITexture>(go);
+        return go;
+    }
+
+    [Fact]
+    public void ARimIsRefusedWithoutMoneyThenBoughtAndSaved()
+    {
+        GameObject go = Make("Customisation_wheels", false);
+        var wheels = go.AddComponent<CustomizationWheelsScreen>();
+        go.AddComponent<CameraPlacer>().CameraPoints.Add(new CameraPlacer.CameraPoint());
+        GameObject wheelsRoot = Make("wheelsRoot", true, go);
+        var rims = Child<RimList>(wheelsRoot);
+        GameObject grid = Make("grid", true, rims.gameObject);
+        Set(rims, "grid", grid.AddComponent<UIGrid>());
+        Set(rims, "centerOnChild", grid.AddComponent<UICenterOnChild>());
+        Set(rims, "childProto", RimIcon(grid, "rimIcon"));
+        RimIcon(grid, "rimIcon_Stock");
+        Set(rims, "toggleSelector", Child<ToggleSelector>(rims.gameObject));
+        Set(wheels, "rimList", rims);
+        Set(wheels, "wheelsRoot", wheelsRoot);
+        WorkshopTests.Link(go, wheels);
+        ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject);
+        Garage();
+        go.SetActive(true);
+        wheels.OnPush();
+        Frames.Step();
+        Press((UIButton)typeof(CustomizationWheelsScreen).GetField("nnsCustomBrandBtn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wheels));
+        Frames.Run(3);
+
+        // The list holds the stock rim and the plain Spoke5; Mesh is a BBS rim.
+        rims.SelectItem("Spoke5");
+        Frames.Run(3);
+        Assert.Equal("Spoke5", rims.selectedRimId);
+        var buy = (UIButton)typeof(CustomizationWheelsScreen).GetField("buyButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wheels);
+        Assert.True(buy.isEnabled);
+        Press(buy);
+        Assert.IsType<GoToBank>(screens.current);
+        Assert.NotEqual("Spoke5", Settings.Instance.currentCar.CustomWheelPaint.RimId);
+
+        Money.AddIt(new Money(3000, 0));
+        Press(buy);
+        Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+        UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
+        Assert.Equal("Spoke5", Settings.Instance.GetMyCar("hatch").CustomWheelPaint.RimId);
     }
 }

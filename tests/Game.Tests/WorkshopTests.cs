@@ -187,7 +187,7 @@ public class WorkshopTests : IDisposable
     // Links every unset widget, button, sprite or object field of target, as the prefab does, to a new
     // child of owner; serializable classes of such fields (bar data, slots) are made and linked the same way,
     // and unset texts are empty.
-    static void Link(GameObject owner, object target)
+    internal static void Link(GameObject owner, object target)
     {
         foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
