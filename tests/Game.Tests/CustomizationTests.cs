@@ -305,4 +305,43 @@ public class CustomizationTests : IDisposable
         UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
         Assert.Equal("Spoke5", Settings.Instance.GetMyCar("hatch").CustomWheelPaint.RimId);
     }
+
+    [Fact]
+    public void ACustomPaintWithAClearCoatIsRefusedWithoutGoldThenBoughtAndSaved()
+    {
+        GameObject go = Make("Customisation_custom", false);
+        var custom = go.AddComponent<CustomizationCustomScreen>();
+        custom.materialSelector = Child<CarMaterialList>(go);
+        custom.materialSelector.savePosition = false;
+        custom.materialSelector.materials.AddRange(new[] { ClearCoatType.GLOSS, ClearCoatType.METALLIC });
+        custom.materialSelector.toggles.Add(Toggle(custom.materialSelector.gameObject, "gloss"));
+        custom.materialSelector.toggles.Add(Toggle(custom.materialSelector.gameObject, "metallic"));
+        WorkshopTests.Link(go, custom);
+        // A custom colour costs 3000; the metallic coat 10 gold more.
+        var price = new PaintPrice.PaintPriceData("hatch") { customPrice = new Money(3000, 0) };
+        price.materialPrices.Add(new PaintPrice.PaintPriceData.MaterialPrice(ClearCoatType.METALLIC) { price = new Money(0, 10) });
+        custom.paintPrice.paintPrices.Add(price);
+        ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject, go);
+        Garage();
+        Money.AddIt(new Money(3000, 0));
+        custom = screens.PushScreen<CustomizationCustomScreen>();
+        Frames.Step();
+
+        custom.colorPicker.color = Color.green;
+        custom.materialSelector.selected = 1;
+        Frames.Step();
+        Assert.True(custom.buyButton.isEnabled);
+        Press(custom.buyButton);
+        Assert.IsType<GoToBank>(screens.current);
+        Assert.Equal(Money.Type.Premium, screens.GetScreen<BankScreen>().moneyType);
+
+        Money.AddIt(new Money(0, 10));
+        Press(custom.buyButton);
+        Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+        UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
+        NetworkModel.Car car = Settings.Instance.GetMyCar("hatch");
+        Assert.Equal(Settings.customPresetId, car.PaintId);
+        Assert.Equal((int)ClearCoatType.METALLIC, car.CustomPaint.Coat);
+        Assert.Equal(new[] { 0.0, 1.0, 0.0 }, new[] { car.CustomPaint.R, car.CustomPaint.G, car.CustomPaint.B });
+    }
 }
