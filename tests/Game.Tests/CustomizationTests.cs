@@ -194,7 +194,12 @@ public class CustomizationTests : IDisposable
         // The player's fame, which purchases report; the game keeps the one it makes.
         Resources.Hand("Fame", Make("Fame", true, prefabs).AddComponent<Fame>().gameObject);
         GameObject decals = Make("DecalLibrary", true, prefabs);
-        decals.AddComponent<DecalLibrary>().Init(new DecalPack[0]);
+        // One pack holding one decal for 5 gold.
+        var decal = new Decal();
+        decal.Init(0, "decal000001", DecalDesc.DecalType.Image, "Decals/Icons/decal000001", 0, 1, new Money(0, 5));
+        var pack = new DecalPack();
+        pack.Init(null, "pack1", "Pack", new[] { decal });
+        decals.AddComponent<DecalLibrary>().Init(new[] { pack });
         Resources.Hand("Decals/DecalLibrary", decals);
         Make("Location").AddComponent<LocationRenderSettings>();
         GameObject go = Make("CarShower", false);
@@ -343,5 +348,78 @@ public class CustomizationTests : IDisposable
         Assert.Equal(Settings.customPresetId, car.PaintId);
         Assert.Equal((int)ClearCoatType.METALLIC, car.CustomPaint.Coat);
         Assert.Equal(new[] { 0.0, 1.0, 0.0 }, new[] { car.CustomPaint.R, car.CustomPaint.G, car.CustomPaint.B });
+    }
+
+    static GameObject DecalElement(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.AddComponent<Animator>();
+        go.AddComponent<UIWidget>();
+        var element = go.AddComponent<DecalsListElement>();
+        element.icon = Child<UITexture>(go);
+        // The prefab holds an empty description, as the engine makes serialized classes.
+        element.decalDesc = new CarVisual.CarDecalDesc();
+        return go;
+    }
+
+    [Fact]
+    public void ADecalPinchedToSizeIsRefusedWithoutGoldThenBoughtAndSaved()
+    {
+        GameObject go = Make("Customisation_decals", false);
+        var screen = go.AddComponent<CustomizationDecalsScreen>();
+        screen.LIMIT_DECALS_PER_SIDE = 5;
+        GameObject list = Make("decalsList", true, go);
+        screen.decalsList = list.AddComponent<DecalsList>();
+        DecalPlacer placer = list.AddComponent<DecalPlacer>();
+        placer.tapZone = Child<UIWidget>(list);
+        foreach (string side in new[] { "leftScrollView", "rightScrollView", "topScrollView" })
+        {
+            var view = Child<UIScrollView>(list);
+            view.gameObject.AddComponent<UICenterOnChild>();
+            Set(screen.decalsList, side, view);
+        }
+        screen.decalsList.childProto = DecalElement(list, "decal");
+        DecalElement(list, DecalsList.ADD_NEW_DECAL);
+        foreach (string flag in new[] { "leftDecalsFlag", "rightDecalsFlag", "topDecalsFlag" })
+        {
+            GameObject view = Make(flag, true, go);
+            view.AddComponent<CameraPlacer>().CameraPoints.Add(new CameraPlacer.CameraPoint());
+            Set(screen, flag, view);
+        }
+        WorkshopTests.Link(go, screen);
+        WorkshopTests.Link(list, screen.decalsList);
+        ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject);
+        Garage();
+        go.SetActive(true);
+        Frames.Run(5);
+
+        // The decal picked from the pack goes on the car's left side.
+        var desc = new CarVisual.CarDecalDesc();
+        desc.Init("pack1", "decal000001");
+        screen.AddDecal(desc);
+        Frames.Run(3);
+        Assert.Equal("5", screen.priceLabel.text.Trim());
+
+        // Two fingers spread from 200 to 400 pixels apart double its size.
+        Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Began, position = new Vector2(500, 360) }, new Touch { fingerId = 2, phase = TouchPhase.Began, position = new Vector2(700, 360) } };
+        Frames.Step();
+        Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Stationary, position = new Vector2(500, 360) }, new Touch { fingerId = 2, phase = TouchPhase.Moved, position = new Vector2(900, 360) } };
+        Frames.Step();
+        Input.touches = new Touch[0];
+        Frames.Step();
+        Assert.Equal(2f, desc.scale, 3);
+
+        Press(screen.buyButton);
+        Assert.IsType<GoToBank>(screens.current);
+        Assert.Null(Settings.Instance.currentCar.CustomDecals);
+
+        Money.AddIt(new Money(0, 5));
+        Press(screen.buyButton);
+        Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
+        UnityEngine.Object.DestroyImmediate(Settings.Instance.gameObject);
+        NetworkModel.Decal saved = Assert.Single(Settings.Instance.GetMyCar("hatch").CustomDecals.LeftLayer);
+        Assert.Equal(1, saved.ShortDecalId);
+        Assert.Equal(2000, saved.Scale);
     }
 }
