@@ -330,11 +330,12 @@ public class WorkshopTests : IDisposable
             Assert.Equal(UpgradeData2.UpgradeGrade.Uncommon, card.grade);
             string stock = screen.carParamsView.powerBar.label.text;
 
-            // The card is pressed and dragged to the car's slots in the middle of the screen.
-            Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Moved, position = new Vector2(640, 360) } };
+            // The card is pressed with the mouse and dragged to the car's slots in the middle of the screen.
+            Input.mousePosition = new Vector3(640, 360, 0);
+            Input.SetMouseButton(0, true);
             card.gameObject.SendMessage("OnPress", true);
             Frames.Step();
-            Input.touches = new Touch[0];
+            Input.SetMouseButton(0, false);
             Frames.Step();
             Assert.Equal((int)UpgradeData2.UpgradeGrade.Uncommon, screen.carUpgradeSlots.upgradeList.values(UpgradeData2.UpgradeCategory.Engine)[0].Grade);
             Assert.Equal("$ 1,000", screen.installButtonLabel.text);
@@ -357,7 +358,8 @@ public class WorkshopTests : IDisposable
             EventsServer.onInstallParts -= onInstall;
             Resources.Hand("CarX/hatch", null);
             Resources.Hand("Fame", null);
-            Input.touches = new Touch[0];
+            Input.SetMouseButton(0, false);
+            Input.mousePosition = Vector3.zero;
         }
     }
 
@@ -461,5 +463,22 @@ public class WorkshopTests : IDisposable
             UICamera.currentTouch = null;
             Input.touches = new Touch[0];
         }
+    }
+
+    [Fact]
+    public void ASplitScreenCarHasEachUpgradeCountAsThatManyCards()
+    {
+        var info = new LocalMultiplayerCarSettings.CarInfo { carName = "hatch", ratingRuntime = 250 };
+        var engine = new LocalMultiplayerCarSettings.UpgradeInfo { cat = UpgradeData2.UpgradeCategory.Engine };
+        engine.upgrades.Add(new LocalMultiplayerCarSettings.CategoryInfo { grade = UpgradeData2.UpgradeGrade.Common, count = 3 });
+        engine.upgrades.Add(new LocalMultiplayerCarSettings.CategoryInfo { grade = UpgradeData2.UpgradeGrade.Street, count = 1 });
+        info.categories.Add(engine);
+        LevelData level = Make("SplitScreenLevel").AddComponent<LevelData>();
+
+        LocalMultiplayerSelectCarScreen.AddCar(level, "Player 1", new CarList.CarData(info));
+
+        LevelData.OpponentCar car = Assert.Single(level.playerData);
+        Assert.Equal(new[] { 1, 1, 1, 3, 0, 0 }, car.upgrades.values(UpgradeData2.UpgradeCategory.Engine).ConvertAll(c => c.Grade));
+        Assert.Equal(250f, car.RuntimeRating);
     }
 }
