@@ -36,6 +36,8 @@ public class CustomizationTests : IDisposable
             Resources.Hand("Decals/DecalLibrary", null);
             Resources.Hand("Fame", null);
             UnityEngine.Object.DestroyImmediate(DecalLibrary.instance.gameObject);
+            // The car's visual settings loaded for this player's custom look.
+            CarVisualSettings.CleanupSettingsCache();
         }
     }
 

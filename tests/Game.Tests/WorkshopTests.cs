@@ -357,6 +357,8 @@ public class WorkshopTests : IDisposable
         {
             EventsServer.onInstallParts -= onInstall;
             Resources.Hand("CarX/hatch", null);
+            // The loader keeps what it loaded, the handed car included.
+            UnityEngine.Object.DestroyImmediate(GameAssetLoader.Instance.gameObject);
             Resources.Hand("Fame", null);
             Input.SetMouseButton(0, false);
             Input.mousePosition = Vector3.zero;
