@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using CarX;
 using UnityEngine;
@@ -51,7 +51,7 @@ public class WorkshopTests : IDisposable
         return go.AddComponent<T>();
     }
 
-    // The screen controller with the given prototypes, held under an inactive holder as prefabs are.
+    // The screen controller with the given prototypes, held inactive as prefabs are.
     ScreenController Screens(params GameObject[] prefabs)
     {
         GameObject go = Make("UI", false);
