@@ -32,6 +32,7 @@ public class RaceTests : IDisposable
             UnityEngine.Object.DestroyImmediate(GameObject.Find("__GameAssetLoader"));
         DropSettings();
         Time.timeScale = 1f;
+        typeof(Opponents).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     static void DropSettings()
@@ -55,19 +56,32 @@ public class RaceTests : IDisposable
         return Make(name, parent).AddComponent<T>();
     }
 
+    // What a prefab holds in a private serialized field.
+    static void Wire(object component, string field, object value)
+    {
+        component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
+    }
+
     // A race car prefab as the race loads it by model name: body, CarX car and tachometer.
-    void CarPrefab(string model)
+    void CarPrefab(string model, bool raceParts = false, float torque = 400f)
     {
         GameObject go = Make(model, prefabs.transform);
         go.AddComponent<Rigidbody>();
         go.AddComponent<BoxCollider>();
-        go.AddComponent<CARXCar>();
+        go.AddComponent<CARXCar>().GetCarDescRef().engine.maxTorque = torque;
         go.AddComponent<CarUpgradeData>();
         var car = go.AddComponent<CarDragRace>();
         car.setFrontPoint(Make("front", go.transform).transform);
         car.frontPoint.localPosition = new Vector3(0f, 0f, 2f);
         car.setWheelsLocators(Make("fl", go.transform).transform, Make("fr", go.transform).transform, Make("rl", go.transform).transform, Make("rr", go.transform).transform);
         go.AddComponent<CarRpmInterpolator>();
+        if (raceParts)
+        {
+            go.AddComponent<FakeCarPhysic>();
+            var paint = Add<CarVisual.CarPaint>("paint", go.transform);
+            paint.Settings = CarVisualSettings.LoadSettingsByCarName(model);
+            Wire(paint, "_staticPaintMap", paint.gameObject.AddComponent<CarStaticPaintMap>());
+        }
         string path = "CarDragRace/" + model;
         Resources.Hand(path, go);
         handed.Add(path);
@@ -186,13 +200,9 @@ public class RaceTests : IDisposable
         ((Car)car.carX).autoClutch = true;
         car.rigidbody.velocity = 30f * Vector3.right;
 
-        var steering = Add<TrackSteering>("steering", null);
+        TrackSteering steering = Steering(Add<TrackSteering>("steering", null));
         steering.carName = "player";
         steering.checkSpeed = true;
-        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 10f));
-        steering.poiOffsetForced = steering.poiOffset;
-        steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
-        steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
         steering.SetActive(true);
         steering.SetDriftMode(true);
 
@@ -208,5 +218,249 @@ public class RaceTests : IDisposable
         Assert.InRange(steering.Position(), 0.15f, 0.3f);
         Assert.InRange((car.transform.position - new Vector3(0f, 0f, 150f)).magnitude, 147f, 153f);
         Assert.True(car.rigidbody.velocity.magnitude > 15f);
+    }
+
+    // The opponents' table: the coupe's quarter- and half-mile times against its upgrade share.
+    void OpponentsTable()
+    {
+        var table = ScriptableObject.CreateInstance<Opponents>();
+        var coupe = new Opponents.Car { Name = "coupe" };
+        foreach (int d in new[] { Opponents.Distance.Half, Opponents.Distance.Quart })
+        {
+            float scale = d == Opponents.Distance.Half ? 1.6f : 1f;
+            coupe.RaceData[d].raceCache.Add(new Opponents.QuotaStat { time = 20f * scale, overallValue = 0f });
+            coupe.RaceData[d].raceCache.Add(new Opponents.QuotaStat { time = 12f * scale, overallValue = 1f });
+        }
+        table.Cars = new List<Opponents.Car> { coupe };
+        Resources.Hand("Opponents/Opponents", table);
+        handed.Add("Opponents/Opponents");
+    }
+
+    // Fills the UI references a scene part holds, as the scene does: a child for each widget, button or object left empty.
+    void FillUi(Component part, params string[] leave)
+    {
+        foreach (var field in part.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+        {
+            Type t = field.FieldType;
+            if (Array.IndexOf(leave, field.Name) >= 0 || field.GetValue(part) is UnityEngine.Object o && o)
+                continue;
+            if (t == typeof(GameObject))
+                field.SetValue(part, Make(field.Name, part.transform));
+            else if (typeof(UIWidget).IsAssignableFrom(t) || t == typeof(UIButton) || t == typeof(UISlider) || t == typeof(CarRaitingLabel) || t == typeof(CarClassLabel))
+                field.SetValue(part, Make(field.Name, part.transform).AddComponent(t));
+        }
+    }
+
+    // The result screen's prototype: its title, the drivers' rows, the money rows (race, launch, shift) and its buttons.
+    ResultScreen ResultPrototype()
+    {
+        var screen = Add<ResultScreen>("ResultScreen3", prefabs.transform);
+        Wire(screen, "_activateDelay", 0.5f);
+        Add<Camera>("camera", screen.transform);
+        screen.shield = Add<UIWidget>("shield", screen.transform);
+        screen.titleAnimator = Add<Animator>("title", screen.transform);
+        screen.playerRecordsAnimator = Add<Animator>("records", screen.transform);
+        screen.startAnim = Add<Programator>("anim", screen.transform);
+        screen.driverNames = Add<DriverNames>("names", screen.transform);
+        screen.driverNames.playerName = "You";
+        for (int i = 0; i < 3; i++)
+            screen.moneyRewards.Add(new ResultScreen.MoneyReward { root = Make("reward", screen.transform), rewardValue = Add<UILabel>("value", screen.transform) });
+        for (int i = 0; i < 2; i++)
+        {
+            screen.playerRecords.Add(Add<ResultScreenPlayerRecord>("record", screen.transform));
+            FillUi(screen.playerRecords[i]);
+        }
+        screen.buttonNext = Add<UIButton>("next", screen.transform);
+        screen.restartButton = Add<UIButton>("restart", screen.transform);
+        return screen;
+    }
+
+    // The race's UI: the screen controller with the result screen's prototype.
+    ScreenController Screens()
+    {
+        ResultScreen result = ResultPrototype();
+        GameObject go = Make("RaceUI", null, false);
+        var controller = go.AddComponent<ScreenController>();
+        FillUi(Add<CarInfoDesk>("TopInfoDesk", go.transform), "champRoot");
+        controller.linked_prefabs_screens.Add(result.gameObject);
+        controller.lazyInitialization = true;
+        typeof(ScreenController).GetField("_preloadList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, new List<string>());
+        go.SetActive(true);
+        return controller;
+    }
+
+    // The crash pieces the race warms up: one fragment, one paint piece and one sparkle.
+    void CrashPrefab()
+    {
+        GameObject go = Make("CrashController", prefabs.transform);
+        var pieces = new CrashFragmentsParams();
+        GameObject piece = Make("piece", go.transform);
+        piece.AddComponent<MeshRenderer>().sharedMaterial = new UnityEngine.Material(Shader.Find("paint"));
+        var one = new[] { piece };
+        foreach (string group in new[] { "frag", "paints", "sparkles" })
+        {
+            Wire(pieces, group == "frag" ? "_fragments" : "_" + group, one);
+            Wire(pieces, "_" + group + "MaxCount", 1);
+        }
+        Wire(go.AddComponent<CrashController>(), "_crashFragmentsParams", pieces);
+        Resources.Hand("CrashController", go);
+        handed.Add("CrashController");
+    }
+
+    // The fame table the race's end updates.
+    void FamePrefab()
+    {
+        GameObject go = Make("Fame", prefabs.transform);
+        go.AddComponent<Fame>();
+        Resources.Hand("Fame", go);
+        handed.Add("Fame");
+    }
+
+    // The level, the first of a career chapter of two: a quarter-mile drag race against one opponent in the coupe.
+    LevelData Level()
+    {
+        var chapter = Make("Chapter1").AddComponent<LevelsSequence>();
+        foreach (string name in new[] { "Race1", "Race2" })
+            chapter.levelsSequence.Add(Make(name, chapter.transform).AddComponent<LevelData>());
+        LevelData level = chapter.levelsSequence[0];
+        level.levelsSequence = chapter;
+        level.raceType = LevelData.RaceType.Drag;
+        level.dragDistance = LevelData.DragDistance.mile_1_4;
+        level.sceneName = "Race";
+        level.opponentData.Add(new LevelData.OpponentCar { name = "rival", storyName = "Rival", car = "coupe", Time = 20f });
+        level.winConditionals.Add(new SettingWinConditional { type = WinConditionalController.Type.Race });
+        return level;
+    }
+
+    T Controller<T>(StageBase stage, string carName, bool raceCtrl = false) where T : CarController
+    {
+        var ctrl = Add<T>(typeof(T).Name + "_" + carName, stage.transform);
+        ctrl.carName = carName;
+        ctrl.raceCtrl = raceCtrl;
+        stage.controllers.Add(ctrl);
+        return ctrl;
+    }
+
+    // The lane keeping's tuning: look 10 m ahead, take lateral speed off at 5 m/s a second.
+    static TrackSteering Steering(TrackSteering steering)
+    {
+        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 10f));
+        steering.poiOffsetForced = steering.poiOffset;
+        steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
+        steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
+        return steering;
+    }
+
+    T Stage<T>(GameObject race, string name) where T : StageBase
+    {
+        var stage = Add<T>(name, race.transform);
+        stage.controllers = new List<CarController>();
+        stage.generators = new List<ControllerGenerator>();
+        stage.gameObject.SetActive(false);
+        return stage;
+    }
+
+    // The race scene: the player's hatch against the level's opponent, through Countdown, RaceStage and RaceOver.
+    Race RaceScene(LevelData level)
+    {
+        Settings settings = Settings.Instance;
+        Soomla.Store.SoomlaStore.Initialize(new ShopDescription());
+        var upgrades = new UpgradeData2.UpgradeList(false);
+        upgrades.Fill(UpgradeData2.UpgradeGrade.Nothing);
+        var times = new List<NetworkModel.DragTime>();
+        foreach (float length in Opponents.Distance.Lengths)
+            times.Add(new NetworkModel.DragTime(new List<double> { length / 30f, 0, 0, 0 }));
+        settings.profile.Cars.Add(new NetworkModel.Car("hatch", 0, upgrades.ToNetworkModel(), times, 400));
+        settings.profile.CurrentCar = "hatch";
+        settings.levelData = level;
+        CarPrefab("hatch", true);
+        CarPrefab("coupe", true, 300f);
+        OpponentsTable();
+        CrashPrefab();
+        FamePrefab();
+        Make("LevelDataCommon").AddComponent<LevelDataCommon>();
+        GameObject data = Make("InfoCarData", null, false);
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        data.SetActive(true);
+        Track(402f);
+        GameObject input = Make("player_input", null, false);
+        input.AddComponent<EventsProxy>().proxyName = "player";
+        input.SetActive(true);
+        Screens();
+
+        GameObject go = Make("Race", null, false);
+        go.AddComponent<StagesManager>();
+        go.AddComponent<RaceStats>();
+        go.AddComponent<WinConditionalController>();
+        var race = go.AddComponent<Race>();
+        var rewards = ScriptableObject.CreateInstance<RaceRewardsData>();
+        rewards.ClassRewardsData.Find(c => c.Class == InfoCarData.CarClassByName("hatch")).SkillReward = 600f;
+        Wire(go.AddComponent<RaceRewardsController>(), "_raceRewardsData", rewards);
+        race.startTracks = new[] { 0, 1 };
+        race.raceMaterials = new PhysicMaterial[0];
+        var countdown = Stage<Countdown>(go, "Countdown");
+        countdown.counerInitialValue = 3;
+        var raceStage = Stage<RaceStage>(go, "RaceStage");
+        var over = Stage<RaceOver>(go, "RaceOver");
+        countdown.next = raceStage;
+        raceStage.next = over;
+        race.stage = countdown;
+        Controller<WarmUp>(countdown, "player");
+        Controller<AiWarmUp>(countdown, "rival");
+        Controller<CarInputController>(raceStage, "player", true);
+        Controller<AiDrag>(raceStage, "rival", true);
+        Steering(Controller<TrackSteering>(raceStage, "player"));
+        Steering(Controller<TrackSteering>(raceStage, "rival"));
+        go.SetActive(true);
+        // The HUD's tachometer lights follow the player's shift grade each frame.
+        GameObject tacho = Make("Tacho", null, false);
+        var lights = tacho.AddComponent<TachoWarning>();
+        for (int i = 0; i < 4; i++)
+            (i < 3 ? lights.lights : lights.redLights).Add(Make("light", tacho.transform));
+        lights.lights.ForEach(l => l.AddComponent<UISprite>());
+        lights.redLights[0].AddComponent<UISprite>();
+        tacho.SetActive(true);
+        return race;
+    }
+
+    // Drives the player's car as a player would: the gas held at the launch point through the countdown, then each upshift
+    // made at the tachometer's optimum; runs until the result screen is up.
+    static ResultScreen Drive(CarDragRace player, float gas = 0.72f)
+    {
+        EventsProxy input = EventsProxy.holder.Resolve("player");
+        Frames.Step();
+        input.OnPress(EventIds.GAS, true, gas);
+        for (int i = 0; i < 2500; i++)
+        {
+            Frames.Step();
+            CarRpmInterpolator tacho = player.rpmInterpolator;
+            if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && tacho.rpm > tacho.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
+            {
+                input.OnPress(EventIds.GEAR, true, 1f);
+                input.OnPress(EventIds.GEAR, false, 0f);
+            }
+            var screen = ScreenController.instance.current as ResultScreen;
+            if (screen && screen.activated)
+                return screen;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void ADragRaceIsLaunchedShiftedAtTheOptimumWonAndItsShiftMoneyShown()
+    {
+        RaceScene(Level());
+        ResultScreen screen = Drive(CarDragRace.holder.Resolve("player"));
+
+        Assert.NotNull(screen);
+        List<RaceStats.DriverStats> drivers = RaceStats.Instance.GetDriversStats();
+        Assert.Equal(new[] { "player", "rival" }, drivers.ConvertAll(d => d.driverName));
+        Assert.True(screen.raceResult);
+        // A perfect launch and three perfect shifts of six gears, against the most a race can earn (launch and one shift
+        // a gear, weight 1 each, up to the fourth gear): 600 * 1 / 5 and 600 * 3/3 * 6 / 5.
+        Assert.Equal("$ 120", screen.moneyRewards[1].rewardValue.text);
+        Assert.Equal("$ 720", screen.moneyRewards[2].rewardValue.text);
+        Assert.Equal(840, Settings.Instance.fund.common);
     }
 }
