@@ -22,6 +22,14 @@ public class RaceTests : IDisposable
 
     public void Dispose()
     {
+        // The race's cars and the controllers it made, which a scene load would take away.
+        if (Race.Instance)
+        {
+            foreach (CarDragRace car in Race.Instance.cars)
+                made.Add(car.gameObject);
+            for (StageBase stage = Race.Instance.stage; stage; stage = stage.next)
+                stage.controllers.ForEach(c => made.Add(c.gameObject));
+        }
         foreach (GameObject go in made)
             if (go)
                 UnityEngine.Object.DestroyImmediate(go);
@@ -139,30 +147,6 @@ public class RaceTests : IDisposable
         CarDragRace.holder.Register(car, driver);
         car.InitCarX();
         return car;
-    }
-
-    [Fact]
-    public void ShiftsMadeAtTheTachometersOptimumAreGradedPerfectAsTheRpmClimbs()
-    {
-        CarDragRace car = RacingCar("hatch", "player");
-        CarRpmInterpolator tacho = car.rpmInterpolator;
-        Frames.Step();
-        car.onStart = false;
-        car.carX.brake = 0f;
-        car.carX.accelerate = 1f;
-        ((Car)car.carX).autoClutch = true;
-        var grades = new List<Grade>();
-        for (int i = 0; i < 3000 && car.carX.gear < 3; i++)
-        {
-            Frames.Step();
-            Grade grade = tacho.UpdateAndGetShiftGrade();
-            if (!car.carX.isShifting && tacho.rpm > tacho.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
-            {
-                grades.Add(grade);
-                car.carX.GearUp();
-            }
-        }
-        Assert.Equal(new[] { Grade.PERFECT, Grade.PERFECT }, grades);
     }
 
     // A lane curving left on a circle of the given radius, from the origin heading along x, a node every 10 degrees.
@@ -327,7 +311,7 @@ public class RaceTests : IDisposable
         level.raceType = LevelData.RaceType.Drag;
         level.dragDistance = LevelData.DragDistance.mile_1_4;
         level.sceneName = "Race";
-        level.opponentData.Add(new LevelData.OpponentCar { name = "rival", storyName = "Rival", car = "coupe", Time = 20f });
+        level.opponentData.Add(new LevelData.OpponentCar { name = "opponent1", storyName = "Rival", car = "coupe", Time = 20f });
         level.winConditionals.Add(new SettingWinConditional { type = WinConditionalController.Type.Race });
         return level;
     }
@@ -357,6 +341,8 @@ public class RaceTests : IDisposable
         stage.controllers = new List<CarController>();
         stage.generators = new List<ControllerGenerator>();
         stage.gameObject.SetActive(false);
+        // Each stage holds the controls it enables.
+        stage.gameObject.AddComponent<EnabledControls>();
         return stage;
     }
 
@@ -407,11 +393,18 @@ public class RaceTests : IDisposable
         raceStage.next = over;
         race.stage = countdown;
         Controller<WarmUp>(countdown, "player");
-        Controller<AiWarmUp>(countdown, "rival");
+        Controller<AiWarmUp>(countdown, "opponent1");
         Controller<CarInputController>(raceStage, "player", true);
-        Controller<AiDrag>(raceStage, "rival", true);
+        Controller<AiDrag>(raceStage, "opponent1", true);
         Steering(Controller<TrackSteering>(raceStage, "player"));
-        Steering(Controller<TrackSteering>(raceStage, "rival"));
+        Steering(Controller<TrackSteering>(raceStage, "opponent1"));
+        // The start lights.
+        GameObject lights3d = Make("Svetofor", null, false);
+        var svetofor = lights3d.AddComponent<Svetofor>();
+        svetofor.owner3d = lights3d.transform;
+        svetofor.sounds = new List<Svetofor.Sound>();
+        svetofor.redLightSound = new CarSound.AudioClipExt(null);
+        lights3d.SetActive(true);
         go.SetActive(true);
         // The HUD's tachometer lights follow the player's shift grade each frame.
         GameObject tacho = Make("Tacho", null, false);
@@ -448,19 +441,46 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
-    public void ADragRaceIsLaunchedShiftedAtTheOptimumWonAndItsShiftMoneyShown()
+    public void AWonDragRaceIsLaunchedAndShiftedAtTheOptimumShowsItsShiftMoneyAndOpensTheNextLevel()
     {
         RaceScene(Level());
         ResultScreen screen = Drive(CarDragRace.holder.Resolve("player"));
 
         Assert.NotNull(screen);
         List<RaceStats.DriverStats> drivers = RaceStats.Instance.GetDriversStats();
-        Assert.Equal(new[] { "player", "rival" }, drivers.ConvertAll(d => d.driverName));
+        Assert.Equal(new[] { "player", "opponent1" }, drivers.ConvertAll(d => d.driverName));
         Assert.True(screen.raceResult);
         // A perfect launch and three perfect shifts of six gears, against the most a race can earn (launch and one shift
         // a gear, weight 1 each, up to the fourth gear): 600 * 1 / 5 and 600 * 3/3 * 6 / 5.
         Assert.Equal("$ 120", screen.moneyRewards[1].rewardValue.text);
         Assert.Equal("$ 720", screen.moneyRewards[2].rewardValue.text);
         Assert.Equal(840, Settings.Instance.fund.common);
+        // A level that names no next submenu stays on the result screen: nothing is handed to the garage.
+        Assert.False(Settings.Instance.SharedData.Contains("submenu"));
+        // The won career level opens the chapter's next one.
+        Assert.True(LevelsSequence.LevelIsComplete("Race1"));
+        Assert.Equal("Race2", Settings.Instance.levelData.levelsSequence.LastAvailableLevel().name);
+    }
+
+    [Fact]
+    public void LaunchingBeforeTheLightsIsAFalseStartThatEndsTheRace()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        RaceScene(level);
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        Frames.Step();
+        EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
+        ResultScreen screen = null;
+        for (int i = 0; i < 1000 && !(screen && screen.activated); i++)
+        {
+            Frames.Step();
+            screen = ScreenController.instance.current as ResultScreen;
+        }
+
+        Assert.True(player.isFalseStart);
+        Assert.True(RaceStats.Instance.GetCarStats("player").falseStart);
+        Assert.False(screen.raceResult);
+        Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
     }
 }
