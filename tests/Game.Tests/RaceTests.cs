@@ -89,6 +89,7 @@ public class RaceTests : IDisposable
             var paint = Add<CarVisual.CarPaint>("paint", go.transform);
             paint.Settings = CarVisualSettings.LoadSettingsByCarName(model);
             Wire(paint, "_staticPaintMap", paint.gameObject.AddComponent<CarStaticPaintMap>());
+            Wire(paint, "_carPaintFillMeshCompact", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CarCompactMesh)));
         }
         string path = "CarDragRace/" + model;
         Resources.Hand(path, go);
