@@ -11,12 +11,14 @@ public class RaceTests : IDisposable
     readonly GameObject prefabs = new GameObject("RaceTestsPrefabs");
     readonly List<GameObject> made = new List<GameObject>();
     readonly List<string> handed = new List<string>();
+    readonly float frameTime = Frames.FrameTime;
 
     public RaceTests()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
         DropSettings();
         prefabs.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs);
         Frames.FrameTime = Time.fixedDeltaTime;
     }
 
@@ -40,6 +42,10 @@ public class RaceTests : IDisposable
             UnityEngine.Object.DestroyImmediate(GameObject.Find("__GameAssetLoader"));
         DropSettings();
         Time.timeScale = 1f;
+        Frames.FrameTime = frameTime;
+        LoadingScreen.loadingQueue.Clear();
+        while (GameObject.Find("LoadingScreen2(Clone)"))
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
         typeof(Opponents).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
@@ -260,18 +266,65 @@ public class RaceTests : IDisposable
         return screen;
     }
 
-    // The race's UI: the screen controller with the result screen's prototype.
-    ScreenController Screens()
+    // The pause menu's prototype: restart, leave (to the garage) and options, each with its animator.
+    PauseScreen PausePrototype()
     {
-        ResultScreen result = ResultPrototype();
-        GameObject go = Make("RaceUI", null, false);
+        var screen = Add<PauseScreen>("PauseInGame", prefabs.transform);
+        Wire(screen, "toggleSelector", Add<ToggleSelector>("toggles", screen.transform));
+        foreach (string button in new[] { "restartButton", "exitButton", "optionsBtn" })
+        {
+            var b = Add<UIButton>(button, screen.transform);
+            b.gameObject.AddComponent<Animator>();
+            Wire(screen, button, b);
+        }
+        Wire(screen, "exitButton", null);
+        var exit = Add<UIButton>("exit", screen.transform);
+        exit.gameObject.AddComponent<Animator>();
+        exit.gameObject.AddComponent<ActionButton>().action = ActionButton.Action.LoadGarage;
+        Wire(screen, "exitButton", exit);
+        return screen;
+    }
+
+    // A scene's UI: the screen controller with its screens' prototypes, made when first asked for.
+    ScreenController Screens(string name, params IScreen[] prototypes)
+    {
+        GameObject go = Make(name, null, false);
         var controller = go.AddComponent<ScreenController>();
-        FillUi(Add<CarInfoDesk>("TopInfoDesk", go.transform), "champRoot");
-        controller.linked_prefabs_screens.Add(result.gameObject);
+        foreach (IScreen screen in prototypes)
+            controller.linked_prefabs_screens.Add(screen.gameObject);
         controller.lazyInitialization = true;
         typeof(ScreenController).GetField("_preloadList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, new List<string>());
         go.SetActive(true);
         return controller;
+    }
+
+    // The race's UI: the top info desk, the result screen and the pause menu.
+    ScreenController Screens()
+    {
+        ScreenController controller = Screens("RaceUI", ResultPrototype(), PausePrototype());
+        GameObject desk = Make("TopInfoDesk", null, false);
+        FillUi(desk.AddComponent<CarInfoDesk>(), "champRoot");
+        desk.SetActive(true);
+        return controller;
+    }
+
+    // A screen the garage starts on.
+    class GarageStart : IScreen
+    {
+    }
+
+    // The garage scene's start: its initializer with its UI, as the player comes back from a race or opens the game.
+    void Garage()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Garage");
+        Frames.Step();
+        CarData();
+        ScreenController screens = Screens("GarageUI", Add<GarageStart>("GarageMenu", prefabs.transform));
+        var garage = Make("Garage", null, false).AddComponent<GarageInitializer>();
+        garage.screenController = screens;
+        garage.startScreen = prefabs.transform.Find("GarageMenu").gameObject;
+        garage.gameObject.SetActive(true);
+        Frames.Step();
     }
 
     // The crash pieces the race warms up: one fragment, one paint piece and one sparkle.
@@ -304,7 +357,9 @@ public class RaceTests : IDisposable
     // The level, the first of a career chapter of two: a quarter-mile drag race against one opponent in the coupe.
     LevelData Level()
     {
+        // The chapters are kept from the map's scene into the race's.
         var chapter = Make("Chapter1").AddComponent<LevelsSequence>();
+        UnityEngine.Object.DontDestroyOnLoad(chapter.gameObject);
         foreach (string name in new[] { "Race1", "Race2" })
             chapter.levelsSequence.Add(Make(name, chapter.transform).AddComponent<LevelData>());
         LevelData level = chapter.levelsSequence[0];
@@ -347,9 +402,23 @@ public class RaceTests : IDisposable
         return stage;
     }
 
+    // The car table with the gas tank, kept from scene to scene.
+    void CarData()
+    {
+        if (InfoCarData.instance)
+            return;
+        GameObject data = Make("InfoCarData", null, false);
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        UnityEngine.Object.DontDestroyOnLoad(data);
+        data.SetActive(true);
+    }
+
     // The race scene: the player's hatch against the level's opponent, through Countdown, RaceStage and RaceOver.
     Race RaceScene(LevelData level)
     {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Race");
+        Frames.Step();
         Settings settings = Settings.Instance;
         Soomla.Store.SoomlaStore.Initialize(new ShopDescription());
         var upgrades = new UpgradeData2.UpgradeList(false);
@@ -366,10 +435,7 @@ public class RaceTests : IDisposable
         CrashPrefab();
         FamePrefab();
         Make("LevelDataCommon").AddComponent<LevelDataCommon>();
-        GameObject data = Make("InfoCarData", null, false);
-        data.AddComponent<GasData>();
-        data.AddComponent<InfoCarData>();
-        data.SetActive(true);
+        CarData();
         Track(402f);
         GameObject input = Make("player_input", null, false);
         input.AddComponent<EventsProxy>().proxyName = "player";
@@ -483,5 +549,48 @@ public class RaceTests : IDisposable
         Assert.True(RaceStats.Instance.GetCarStats("player").falseStart);
         Assert.False(screen.raceResult);
         Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
+    }
+
+    // The loading screen a scene change shows; it is taken from the screens' cache, which is emptied of it first.
+    void LoadingScreenPrefab()
+    {
+        var cache = (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        cache.Remove("LoadingScreen2");
+        Resources.Hand("LoadingScreen2", Make("LoadingScreen2", prefabs.transform));
+        handed.Add("LoadingScreen2");
+    }
+
+    static void Press(Component button)
+    {
+        button.gameObject.SendMessage("OnClick");
+    }
+
+    [Fact]
+    public void TwoRacesFromTheMapCostTwoGasUnitsAndARestartFromThePauseMenuNone()
+    {
+        LoadingScreenPrefab();
+        Settings.Instance.profile.Inventory.Gas = 5;
+        Settings.Instance.SetTimeStamp();
+        Garage();
+        LevelData level = Level();
+        RaceScene(level);
+        GasData gas = InfoCarData.instance.gasData;
+        // The map's race button spends the race's gas before loading it.
+        Assert.True(GasData.SpendGasForRace());
+        Assert.Equal(4, gas.GetAmountInt());
+        Frames.RunFor(4f);
+
+        var pause = ScreenController.instance.PushScreen<PauseScreen>();
+        Frames.Step();
+        Assert.Equal(0f, Time.timeScale);
+        Press(pause.transform.Find("restartButton"));
+        Assert.Equal(4, gas.GetAmountInt());
+        Assert.Equal("Race", LoadingScreen.loadingQueue.ToArray()[0].Data);
+        Press(pause.transform.Find("exit"));
+        Assert.Equal("Garage", LoadingScreen.loadingQueue.ToArray()[1].Data);
+
+        Garage();
+        Assert.True(GasData.SpendGasForRace());
+        Assert.Equal(3, gas.GetAmountInt());
     }
 }
