@@ -490,6 +490,9 @@ namespace CarX
             if (Mathf.Abs(steer) > 0.001f && Mathf.Abs(forwardSpeed) > 0.01f)
             {
                 float yawRate = forwardSpeed * Mathf.Tan(steer * MaxSteerAngle * Mathf.Deg2Rad) / wheelBase;
+                // The tyres' grip limits how fast the car can turn at speed (lateral acceleration v * yaw rate).
+                float maxYaw = TyreGrip * G / Mathf.Abs(forwardSpeed);
+                yawRate = Mathf.Clamp(yawRate, -maxYaw, maxYaw);
                 t.rotation = Quaternion.AngleAxis(yawRate * dt * Mathf.Rad2Deg, t.up) * t.rotation;
             }
 

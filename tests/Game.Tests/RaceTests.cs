@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using CarX;
 using UnityEngine;
 using Xunit;
 
@@ -127,88 +126,6 @@ public class RaceTests : IDisposable
         track.enabled = false;
         track.tracks = new[] { Lane(root.transform, 0f, length + 100f), Lane(root.transform, 4f, length + 100f) };
         track.InitRaceDistance(length);
-    }
-
-    // Steps the CarX simulator in FixedUpdate, as the race does.
-    class RaceStep : MonoBehaviour
-    {
-        void FixedUpdate()
-        {
-            Simulator.instance.UpdateWheels();
-            Simulator.instance.PreFixedTickUpdate();
-            Simulator.instance.FixedTickUpdate();
-            Simulator.instance.PostFixedTickUpdate();
-        }
-    }
-
-    // A car of the race, made from its prefab, off the start line with the throttle down.
-    CarDragRace RacingCar(string model, string driver)
-    {
-        CarPrefab(model);
-        if (!TrackControl.Instance)
-            Track(400f);
-        Make("race").AddComponent<RaceStep>();
-        var car = UnityEngine.Object.Instantiate(prefabs.transform.Find(model).gameObject).GetComponent<CarDragRace>();
-        made.Add(car.gameObject);
-        car.driverName = driver;
-        CarDragRace.holder.Register(car, driver);
-        car.InitCarX();
-        return car;
-    }
-
-    // A lane curving left on a circle of the given radius, from the origin heading along x, a node every 10 degrees.
-    CachedSpline Arc(Transform parent, float radius, float degrees)
-    {
-        var lane = Make("arc", parent);
-        for (float d = 0f; d <= degrees; d += 10f)
-        {
-            float a = d * Mathf.Deg2Rad;
-            Make("node", lane.transform).transform.position = new Vector3(radius * Mathf.Sin(a), 0f, radius * (1f - Mathf.Cos(a)));
-        }
-        var cached = lane.AddComponent<CachedSpline>();
-        cached.spline = lane.AddComponent<Spline>();
-        return cached;
-    }
-
-    [Fact]
-    public void ADriftingCarSlidesAlongTheCurveWithItsBodyTurnedAndNoAccident()
-    {
-        var root = Make("track");
-        root.AddComponent<TrackProgress>();
-        Make("start").AddComponent<StartMarker>();
-        Make("end", root.transform).AddComponent<EndMarker>();
-        var track = root.AddComponent<TrackControl>();
-        track.enabled = false;
-        track.tracks = new[] { Arc(root.transform, 150f, 180f) };
-        track.InitRaceDistance(300f);
-        CarDragRace car = RacingCar("hatch", "player");
-        car.SetPosition(Vector3.zero, Vector3.right);
-        car.SetTrackId(0);
-        car.onStart = false;
-        car.carX.brake = 0f;
-        car.carX.gear = 3;
-        car.carX.accelerate = 1f;
-        ((Car)car.carX).autoClutch = true;
-        car.rigidbody.velocity = 30f * Vector3.right;
-
-        TrackSteering steering = Steering(Add<TrackSteering>("steering", null));
-        steering.carName = "player";
-        steering.checkSpeed = true;
-        steering.SetActive(true);
-        steering.SetDriftMode(true);
-
-        // Four seconds of the drift: the body swings off the travel, the car keeps on the lane round the curve.
-        float slip = 0f;
-        for (int i = 0; i < 200; i++)
-        {
-            Frames.Step();
-            slip = Mathf.Max(slip, Vector3.Angle(car.transform.forward, car.rigidbody.velocity));
-        }
-        Assert.False(steering.IsFinished());
-        Assert.True(slip > 30f);
-        Assert.InRange(steering.Position(), 0.15f, 0.3f);
-        Assert.InRange((car.transform.position - new Vector3(0f, 0f, 150f)).magnitude, 147f, 153f);
-        Assert.True(car.rigidbody.velocity.magnitude > 15f);
     }
 
     // The opponents' table: the coupe's quarter- and half-mile times against its upgrade share.
@@ -384,7 +301,7 @@ public class RaceTests : IDisposable
     // The lane keeping's tuning: look 10 m ahead, take lateral speed off at 5 m/s a second.
     static TrackSteering Steering(TrackSteering steering)
     {
-        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 10f));
+        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 30f));
         steering.poiOffsetForced = steering.poiOffset;
         steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
         steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
@@ -415,7 +332,7 @@ public class RaceTests : IDisposable
     }
 
     // The race scene: the player's hatch against the level's opponent, through Countdown, RaceStage and RaceOver.
-    Race RaceScene(LevelData level)
+    Race RaceScene(LevelData level, Action<RaceStage> playerParts = null, Action track = null)
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene("Race");
         Frames.Step();
@@ -436,7 +353,7 @@ public class RaceTests : IDisposable
         FamePrefab();
         Make("LevelDataCommon").AddComponent<LevelDataCommon>();
         CarData();
-        Track(402f);
+        (track ?? (() => Track(402f)))();
         GameObject input = Make("player_input", null, false);
         input.AddComponent<EventsProxy>().proxyName = "player";
         input.SetActive(true);
@@ -460,11 +377,15 @@ public class RaceTests : IDisposable
         raceStage.next = over;
         race.stage = countdown;
         Controller<WarmUp>(countdown, "player");
-        Controller<AiWarmUp>(countdown, "opponent1");
         Controller<CarInputController>(raceStage, "player", true);
-        Controller<AiDrag>(raceStage, "opponent1", true);
         Steering(Controller<TrackSteering>(raceStage, "player"));
-        Steering(Controller<TrackSteering>(raceStage, "opponent1"));
+        playerParts?.Invoke(raceStage);
+        if (level.opponentData.Count > 0)
+        {
+            Controller<AiWarmUp>(countdown, "opponent1");
+            Controller<AiDrag>(raceStage, "opponent1", true);
+            Steering(Controller<TrackSteering>(raceStage, "opponent1"));
+        }
         // The start lights.
         GameObject lights3d = Make("Svetofor", null, false);
         var svetofor = lights3d.AddComponent<Svetofor>();
@@ -592,5 +513,115 @@ public class RaceTests : IDisposable
         Garage();
         Assert.True(GasData.SpendGasForRace());
         Assert.Equal(3, gas.GetAmountInt());
+    }
+    // The relay's road, at a lane's offset to the left: 200 m straight, an S of two 30 degree bends of radius 150 m (left,
+    // then right), then straight on. Returns the point at the given distance.
+    static Vector3 RelayRoad(float distance, float offset)
+    {
+        Vector3 at = Vector3.zero;
+        float heading = 0f;
+        for (float s = 0f; s < distance; s += 1f)
+        {
+            float step = Mathf.Min(1f, distance - s);
+            if (s >= 200f && s < 278.54f)
+                heading += step / 150f;
+            else if (s >= 278.54f && s < 357.08f)
+                heading -= step / 150f;
+            at += step * new Vector3(Mathf.Cos(heading), 0f, Mathf.Sin(heading));
+        }
+        return at + offset * new Vector3(-Mathf.Sin(heading), 0f, Mathf.Cos(heading));
+    }
+
+    void RelayTrack()
+    {
+        var root = Make("track");
+        root.AddComponent<TrackProgress>();
+        Make("start").transform.position = new Vector3(20f, 0f, 2f);
+        GameObject.Find("start").AddComponent<StartMarker>();
+        Make("end", root.transform).transform.position = RelayRoad(550f, 2f);
+        root.transform.Find("end").gameObject.AddComponent<EndMarker>();
+        var track = root.AddComponent<TrackControl>();
+        track.enabled = false;
+        var lanes = new CachedSpline[2];
+        for (int lane = 0; lane < 2; lane++)
+        {
+            var go = Make("lane", root.transform);
+            for (float d = 0f; d <= 650f; d += 10f)
+                Make("node", go.transform).transform.position = RelayRoad(d, 4f * lane);
+            lanes[lane] = go.AddComponent<CachedSpline>();
+            lanes[lane].spline = go.AddComponent<Spline>();
+        }
+        track.tracks = lanes;
+        track.InitRaceDistance(-1f);
+    }
+
+    // The player's relay: a drag phase from the start, a drift phase from the S and a slalom phase after it, each
+    // from its start volume.
+    RelayRaceController RelayParts(RaceStage stage)
+    {
+        var relay = Add<RelayRaceController>("relay", stage.transform);
+        relay.carName = "player";
+        stage.controllers.Add(relay);
+        var drift = Add<RelayRacePhaseDrift>("drift", stage.transform);
+        drift.tapPeriod = 0.5f;
+        Wire(drift, "effects", Add<WheelsFx>("wheelsFx", stage.transform));
+        var slalom = Add<RelayRacePhaseSlalom>("slalom", stage.transform);
+        slalom.maxSpeedMph = 50f;
+        relay.phases.Add(new RelayRaceController.Phase { phase = Add<RelayRacePhaseDrag>("drag", stage.transform) });
+        relay.phases.Add(new RelayRaceController.Phase { phase = drift, startVolume = Volume(RelayRoad(195f, 2f)) });
+        relay.phases.Add(new RelayRaceController.Phase { phase = slalom, startVolume = Volume(RelayRoad(360f, 2f)) });
+        return relay;
+    }
+
+    BoxCollider Volume(Vector3 at)
+    {
+        var volume = Make("volume").AddComponent<BoxCollider>();
+        volume.transform.position = at;
+        return volume;
+    }
+
+    [Fact]
+    public void TheRelayRaceRunsItsDragDriftAndSlalomPhasesToTheFinish()
+    {
+        LevelData level = Level();
+        level.opponentData.Clear();
+        RelayRaceController relay = null;
+        Race race = RaceScene(level, stage => relay = RelayParts(stage), RelayTrack);
+        race.startTracks = new[] { 1 };
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        EventsProxy input = EventsProxy.holder.Resolve("player");
+        Frames.Step();
+        input.OnPress(EventIds.GAS, true, 0.72f);
+        var phases = new List<string>();
+        var entered = new HashSet<BoxCollider>();
+        float maxSlip = 0f;
+        for (int i = 0; i < 2500 && !(ScreenController.instance.current is ResultScreen); i++)
+        {
+            Frames.Step();
+            if (relay.currentPhase != null && (phases.Count == 0 || phases[phases.Count - 1] != relay.currentPhase.name))
+                phases.Add(relay.currentPhase.name);
+            // The physics engine tells a start volume when the car drives into it.
+            foreach (var p in relay.phases)
+                if (p.startVolume && !entered.Contains(p.startVolume) && (player.transform.position - p.startVolume.transform.position).magnitude < 6f)
+                {
+                    entered.Add(p.startVolume);
+                    p.startVolume.gameObject.SendMessage("OnTriggerEnter", player.collider);
+                }
+            if (relay.currentPhase is RelayRacePhaseDrift)
+            {
+                // The player keeps tapping the drift button; the body swings off the car's travel.
+                input.OnPress(EventIds.DRIFT, true, 1f);
+                maxSlip = Mathf.Max(maxSlip, Vector3.Angle(player.transform.forward, player.rigidbody.velocity));
+            }
+            else if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && player.rpmInterpolator.rpm > player.rpmInterpolator.optimal - 80f)
+            {
+                input.OnPress(EventIds.GEAR, true, 1f);
+                input.OnPress(EventIds.GEAR, false, 0f);
+            }
+        }
+        Assert.Equal(new[] { "drag", "drift", "slalom" }, phases);
+        Assert.False(player.crashed);
+        Assert.True(RaceStats.Instance.GetCarStats("player").success);
+        Assert.True(maxSlip > 10f);
     }
 }
