@@ -298,13 +298,15 @@ public class RaceTests : IDisposable
         return ctrl;
     }
 
-    // The lane keeping's tuning: look 10 m ahead, take lateral speed off at 5 m/s a second.
+    // The lane keeping's tuning: look 30 m ahead, take lateral speed off at 5 m/s a second, none of it turned into speed
+    // along the lane.
     static TrackSteering Steering(TrackSteering steering)
     {
         steering.poiOffset = new AnimationCurve(new Keyframe(0f, 30f));
         steering.poiOffsetForced = steering.poiOffset;
         steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
         steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
+        steering.energyTransformation = 0f;
         return steering;
     }
 
@@ -407,11 +409,11 @@ public class RaceTests : IDisposable
 
     // Drives the player's car as a player would: the gas held at the launch point through the countdown, then each upshift
     // made at the tachometer's optimum; runs until the result screen is up.
-    static ResultScreen Drive(CarDragRace player, float gas = 0.72f)
+    static ResultScreen Drive(CarDragRace player)
     {
         EventsProxy input = EventsProxy.holder.Resolve("player");
         Frames.Step();
-        input.OnPress(EventIds.GAS, true, gas);
+        input.OnPress(EventIds.GAS, true, 0.72f);
         for (int i = 0; i < 2500; i++)
         {
             Frames.Step();
@@ -514,6 +516,7 @@ public class RaceTests : IDisposable
         Assert.True(GasData.SpendGasForRace());
         Assert.Equal(3, gas.GetAmountInt());
     }
+
     // The relay's road, at a lane's offset to the left: 200 m straight, an S of two 30 degree bends of radius 150 m (left,
     // then right), then straight on. Returns the point at the given distance.
     static Vector3 RelayRoad(float distance, float offset)
@@ -613,7 +616,7 @@ public class RaceTests : IDisposable
                 input.OnPress(EventIds.DRIFT, true, 1f);
                 maxSlip = Mathf.Max(maxSlip, Vector3.Angle(player.transform.forward, player.rigidbody.velocity));
             }
-            else if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && player.rpmInterpolator.rpm > player.rpmInterpolator.optimal - 80f)
+            else if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && player.rpmInterpolator.rpm > player.rpmInterpolator.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
             {
                 input.OnPress(EventIds.GEAR, true, 1f);
                 input.OnPress(EventIds.GEAR, false, 0f);
