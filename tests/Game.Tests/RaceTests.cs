@@ -34,6 +34,11 @@ public class RaceTests : IDisposable
         foreach (GameObject go in made)
             if (go)
                 UnityEngine.Object.DestroyImmediate(go);
+        // The screens' shared cache keeps the prototypes it was given; they go with the holder.
+        var cache = ScreenCache();
+        foreach (string name in new List<string>(cache.Keys))
+            if (cache[name] && cache[name].transform.parent == prefabs.transform)
+                cache.Remove(name);
         UnityEngine.Object.DestroyImmediate(prefabs);
         foreach (string path in handed)
             Resources.Hand(path, null);
@@ -43,6 +48,7 @@ public class RaceTests : IDisposable
         Time.timeScale = 1f;
         Frames.FrameTime = frameTime;
         LoadingScreen.loadingQueue.Clear();
+        GasData.ResetGasSpendedState();
         while (GameObject.Find("LoadingScreen2(Clone)"))
             UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
         typeof(Opponents).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
@@ -474,11 +480,15 @@ public class RaceTests : IDisposable
         Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
     }
 
+    static Dictionary<string, GameObject> ScreenCache()
+    {
+        return (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+    }
+
     // The loading screen a scene change shows; it is taken from the screens' cache, which is emptied of it first.
     void LoadingScreenPrefab()
     {
-        var cache = (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-        cache.Remove("LoadingScreen2");
+        ScreenCache().Remove("LoadingScreen2");
         Resources.Hand("LoadingScreen2", Make("LoadingScreen2", prefabs.transform));
         handed.Add("LoadingScreen2");
     }
