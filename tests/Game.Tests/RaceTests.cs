@@ -414,13 +414,13 @@ public class RaceTests : IDisposable
     }
 
     // Drives the player's car as a player would: the gas held at the launch point through the countdown, then each upshift
-    // made at the tachometer's optimum; runs until the result screen is up.
-    static ResultScreen Drive(CarDragRace player)
+    // made at the tachometer's optimum; runs until done.
+    static void Drive(CarDragRace player, Func<bool> done)
     {
         EventsProxy input = EventsProxy.holder.Resolve("player");
         Frames.Step();
         input.OnPress(EventIds.GAS, true, 0.72f);
-        for (int i = 0; i < 2500; i++)
+        for (int i = 0; i < 2500 && !done(); i++)
         {
             Frames.Step();
             CarRpmInterpolator tacho = player.rpmInterpolator;
@@ -429,18 +429,22 @@ public class RaceTests : IDisposable
                 input.OnPress(EventIds.GEAR, true, 1f);
                 input.OnPress(EventIds.GEAR, false, 0f);
             }
-            var screen = ScreenController.instance.current as ResultScreen;
-            if (screen && screen.activated)
-                return screen;
         }
-        return null;
+    }
+
+    // The result screen once it has shown the race's results.
+    static ResultScreen ShownResults()
+    {
+        var screen = ScreenController.instance.current as ResultScreen;
+        return screen && screen.activated ? screen : null;
     }
 
     [Fact]
     public void AWonDragRaceIsLaunchedAndShiftedAtTheOptimumShowsItsShiftMoneyAndOpensTheNextLevel()
     {
         RaceScene(Level());
-        ResultScreen screen = Drive(CarDragRace.holder.Resolve("player"));
+        Drive(CarDragRace.holder.Resolve("player"), () => ShownResults());
+        ResultScreen screen = ShownResults();
 
         Assert.NotNull(screen);
         List<RaceStats.DriverStats> drivers = RaceStats.Instance.GetDriversStats();
@@ -496,6 +500,19 @@ public class RaceTests : IDisposable
     static void Press(Component button)
     {
         button.gameObject.SendMessage("OnClick");
+    }
+
+    [Fact]
+    public void AWonLevelThatNamesTheNextSubmenuGoesStraightToItInTheGarage()
+    {
+        LoadingScreenPrefab();
+        LevelData level = Level();
+        level.nextSubmenu.submenu = "UpgradeScreen4";
+        RaceScene(level);
+        Drive(CarDragRace.holder.Resolve("player"), () => LoadingScreen.loadingQueue.Count > 0);
+
+        Assert.Equal("Garage", LoadingScreen.loadingQueue.Peek().Data);
+        Assert.Equal("UpgradeScreen4", Settings.Instance.SharedData.Pop<GarageInitializer.SubMenu>("submenu").submenu);
     }
 
     [Fact]
