@@ -19,6 +19,7 @@ public class RaceTests : IDisposable
         prefabs.SetActive(false);
         UnityEngine.Object.DontDestroyOnLoad(prefabs);
         Frames.FrameTime = Time.fixedDeltaTime;
+        DropOpponents();
     }
 
     public void Dispose()
@@ -51,6 +52,12 @@ public class RaceTests : IDisposable
         GasData.ResetGasSpendedState();
         while (GameObject.Find("LoadingScreen2(Clone)"))
             UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
+        DropOpponents();
+    }
+
+    // The opponents' table is loaded once and kept; the tests hand their own and drop it after.
+    static void DropOpponents()
+    {
         typeof(Opponents).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
