@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using CarX;
 using UnityEngine;
 using Xunit;
 
@@ -11,20 +10,36 @@ public class RaceTests : IDisposable
     readonly GameObject prefabs = new GameObject("RaceTestsPrefabs");
     readonly List<GameObject> made = new List<GameObject>();
     readonly List<string> handed = new List<string>();
+    readonly float frameTime = Frames.FrameTime;
 
     public RaceTests()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
         DropSettings();
         prefabs.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs);
         Frames.FrameTime = Time.fixedDeltaTime;
+        DropOpponents();
     }
 
     public void Dispose()
     {
+        // The race's cars and the controllers it made, which a scene load would take away.
+        if (Race.Instance)
+        {
+            foreach (CarDragRace car in Race.Instance.cars)
+                made.Add(car.gameObject);
+            for (StageBase stage = Race.Instance.stage; stage; stage = stage.next)
+                stage.controllers.ForEach(c => made.Add(c.gameObject));
+        }
         foreach (GameObject go in made)
             if (go)
                 UnityEngine.Object.DestroyImmediate(go);
+        // The screens' shared cache keeps the prototypes it was given; they go with the holder.
+        var cache = ScreenCache();
+        foreach (string name in new List<string>(cache.Keys))
+            if (cache[name] && cache[name].transform.parent == prefabs.transform)
+                cache.Remove(name);
         UnityEngine.Object.DestroyImmediate(prefabs);
         foreach (string path in handed)
             Resources.Hand(path, null);
@@ -32,6 +47,18 @@ public class RaceTests : IDisposable
             UnityEngine.Object.DestroyImmediate(GameObject.Find("__GameAssetLoader"));
         DropSettings();
         Time.timeScale = 1f;
+        Frames.FrameTime = frameTime;
+        LoadingScreen.loadingQueue.Clear();
+        GasData.ResetGasSpendedState();
+        while (GameObject.Find("LoadingScreen2(Clone)"))
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("LoadingScreen2(Clone)"));
+        DropOpponents();
+    }
+
+    // The opponents' table is loaded once and kept; the tests hand their own and drop it after.
+    static void DropOpponents()
+    {
+        typeof(Opponents).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     static void DropSettings()
@@ -55,19 +82,33 @@ public class RaceTests : IDisposable
         return Make(name, parent).AddComponent<T>();
     }
 
+    // What a prefab holds in a private serialized field.
+    static void Wire(object component, string field, object value)
+    {
+        component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
+    }
+
     // A race car prefab as the race loads it by model name: body, CarX car and tachometer.
-    void CarPrefab(string model)
+    void CarPrefab(string model, bool raceParts = false, float torque = 400f)
     {
         GameObject go = Make(model, prefabs.transform);
         go.AddComponent<Rigidbody>();
         go.AddComponent<BoxCollider>();
-        go.AddComponent<CARXCar>();
+        go.AddComponent<CARXCar>().GetCarDescRef().engine.maxTorque = torque;
         go.AddComponent<CarUpgradeData>();
         var car = go.AddComponent<CarDragRace>();
         car.setFrontPoint(Make("front", go.transform).transform);
         car.frontPoint.localPosition = new Vector3(0f, 0f, 2f);
         car.setWheelsLocators(Make("fl", go.transform).transform, Make("fr", go.transform).transform, Make("rl", go.transform).transform, Make("rr", go.transform).transform);
         go.AddComponent<CarRpmInterpolator>();
+        if (raceParts)
+        {
+            go.AddComponent<FakeCarPhysic>();
+            var paint = Add<CarVisual.CarPaint>("paint", go.transform);
+            paint.Settings = CarVisualSettings.LoadSettingsByCarName(model);
+            Wire(paint, "_staticPaintMap", paint.gameObject.AddComponent<CarStaticPaintMap>());
+            Wire(paint, "_carPaintFillMeshCompact", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CarCompactMesh)));
+        }
         string path = "CarDragRace/" + model;
         Resources.Hand(path, go);
         handed.Add(path);
@@ -100,113 +141,524 @@ public class RaceTests : IDisposable
         track.InitRaceDistance(length);
     }
 
-    // Steps the CarX simulator in FixedUpdate, as the race does.
-    class RaceStep : MonoBehaviour
+    // The opponents' table: the coupe's quarter- and half-mile times against its upgrade share.
+    void OpponentsTable()
     {
-        void FixedUpdate()
+        var table = ScriptableObject.CreateInstance<Opponents>();
+        var coupe = new Opponents.Car { Name = "coupe" };
+        foreach (int d in new[] { Opponents.Distance.Half, Opponents.Distance.Quart })
         {
-            Simulator.instance.UpdateWheels();
-            Simulator.instance.PreFixedTickUpdate();
-            Simulator.instance.FixedTickUpdate();
-            Simulator.instance.PostFixedTickUpdate();
+            float scale = d == Opponents.Distance.Half ? 1.6f : 1f;
+            coupe.RaceData[d].raceCache.Add(new Opponents.QuotaStat { time = 20f * scale, overallValue = 0f });
+            coupe.RaceData[d].raceCache.Add(new Opponents.QuotaStat { time = 12f * scale, overallValue = 1f });
+        }
+        table.Cars = new List<Opponents.Car> { coupe };
+        Resources.Hand("Opponents/Opponents", table);
+        handed.Add("Opponents/Opponents");
+    }
+
+    // Fills the UI references a scene part holds, as the scene does: a child for each widget, button or object left empty.
+    void FillUi(Component part, params string[] leave)
+    {
+        foreach (var field in part.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+        {
+            Type t = field.FieldType;
+            if (Array.IndexOf(leave, field.Name) >= 0 || field.GetValue(part) is UnityEngine.Object o && o)
+                continue;
+            if (t == typeof(GameObject))
+                field.SetValue(part, Make(field.Name, part.transform));
+            else if (typeof(UIWidget).IsAssignableFrom(t) || t == typeof(UIButton) || t == typeof(UISlider) || t == typeof(CarRaitingLabel) || t == typeof(CarClassLabel))
+                field.SetValue(part, Make(field.Name, part.transform).AddComponent(t));
         }
     }
 
-    // A car of the race, made from its prefab, off the start line with the throttle down.
-    CarDragRace RacingCar(string model, string driver)
+    // The result screen's prototype: its title, the drivers' rows, the money rows (race, launch, shift) and its buttons.
+    ResultScreen ResultPrototype()
     {
-        CarPrefab(model);
-        if (!TrackControl.Instance)
-            Track(400f);
-        Make("race").AddComponent<RaceStep>();
-        var car = UnityEngine.Object.Instantiate(prefabs.transform.Find(model).gameObject).GetComponent<CarDragRace>();
-        made.Add(car.gameObject);
-        car.driverName = driver;
-        CarDragRace.holder.Register(car, driver);
-        car.InitCarX();
-        return car;
+        var screen = Add<ResultScreen>("ResultScreen3", prefabs.transform);
+        Wire(screen, "_activateDelay", 0.5f);
+        Add<Camera>("camera", screen.transform);
+        screen.shield = Add<UIWidget>("shield", screen.transform);
+        screen.titleAnimator = Add<Animator>("title", screen.transform);
+        screen.playerRecordsAnimator = Add<Animator>("records", screen.transform);
+        screen.startAnim = Add<Programator>("anim", screen.transform);
+        screen.driverNames = Add<DriverNames>("names", screen.transform);
+        screen.driverNames.playerName = "You";
+        for (int i = 0; i < 3; i++)
+            screen.moneyRewards.Add(new ResultScreen.MoneyReward { root = Make("reward", screen.transform), rewardValue = Add<UILabel>("value", screen.transform) });
+        for (int i = 0; i < 2; i++)
+        {
+            screen.playerRecords.Add(Add<ResultScreenPlayerRecord>("record", screen.transform));
+            FillUi(screen.playerRecords[i]);
+        }
+        screen.buttonNext = Add<UIButton>("next", screen.transform);
+        screen.restartButton = Add<UIButton>("restart", screen.transform);
+        return screen;
     }
 
-    [Fact]
-    public void ShiftsMadeAtTheTachometersOptimumAreGradedPerfectAsTheRpmClimbs()
+    // The pause menu's prototype: restart, leave (to the garage) and options, each with its animator.
+    PauseScreen PausePrototype()
     {
-        CarDragRace car = RacingCar("hatch", "player");
-        CarRpmInterpolator tacho = car.rpmInterpolator;
+        var screen = Add<PauseScreen>("PauseInGame", prefabs.transform);
+        Wire(screen, "toggleSelector", Add<ToggleSelector>("toggles", screen.transform));
+        foreach (string button in new[] { "restartButton", "exitButton", "optionsBtn" })
+        {
+            var b = Add<UIButton>(button, screen.transform);
+            b.gameObject.AddComponent<Animator>();
+            Wire(screen, button, b);
+        }
+        Wire(screen, "exitButton", null);
+        var exit = Add<UIButton>("exit", screen.transform);
+        exit.gameObject.AddComponent<Animator>();
+        exit.gameObject.AddComponent<ActionButton>().action = ActionButton.Action.LoadGarage;
+        Wire(screen, "exitButton", exit);
+        return screen;
+    }
+
+    // A scene's UI: the screen controller with its screens' prototypes, made when first asked for.
+    ScreenController Screens(string name, params IScreen[] prototypes)
+    {
+        GameObject go = Make(name, null, false);
+        var controller = go.AddComponent<ScreenController>();
+        foreach (IScreen screen in prototypes)
+            controller.linked_prefabs_screens.Add(screen.gameObject);
+        controller.lazyInitialization = true;
+        typeof(ScreenController).GetField("_preloadList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, new List<string>());
+        go.SetActive(true);
+        return controller;
+    }
+
+    // The race's UI: the top info desk, the result screen and the pause menu.
+    ScreenController Screens()
+    {
+        ScreenController controller = Screens("RaceUI", ResultPrototype(), PausePrototype());
+        GameObject desk = Make("TopInfoDesk", null, false);
+        FillUi(desk.AddComponent<CarInfoDesk>(), "champRoot");
+        desk.SetActive(true);
+        return controller;
+    }
+
+    // A screen the garage starts on.
+    class GarageStart : IScreen
+    {
+    }
+
+    // The garage scene's start: its initializer with its UI, as the player comes back from a race or opens the game.
+    void Garage()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Garage");
         Frames.Step();
-        car.onStart = false;
-        car.carX.brake = 0f;
-        car.carX.accelerate = 1f;
-        ((Car)car.carX).autoClutch = true;
-        var grades = new List<Grade>();
-        for (int i = 0; i < 3000 && car.carX.gear < 3; i++)
-        {
-            Frames.Step();
-            Grade grade = tacho.UpdateAndGetShiftGrade();
-            if (!car.carX.isShifting && tacho.rpm > tacho.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
-            {
-                grades.Add(grade);
-                car.carX.GearUp();
-            }
-        }
-        Assert.Equal(new[] { Grade.PERFECT, Grade.PERFECT }, grades);
+        CarData();
+        ScreenController screens = Screens("GarageUI", Add<GarageStart>("GarageMenu", prefabs.transform));
+        var garage = Make("Garage", null, false).AddComponent<GarageInitializer>();
+        garage.screenController = screens;
+        garage.startScreen = prefabs.transform.Find("GarageMenu").gameObject;
+        garage.gameObject.SetActive(true);
+        Frames.Step();
     }
 
-    // A lane curving left on a circle of the given radius, from the origin heading along x, a node every 10 degrees.
-    CachedSpline Arc(Transform parent, float radius, float degrees)
+    // The crash pieces the race warms up: one fragment, one paint piece and one sparkle.
+    void CrashPrefab()
     {
-        var lane = Make("arc", parent);
-        for (float d = 0f; d <= degrees; d += 10f)
+        GameObject go = Make("CrashController", prefabs.transform);
+        var pieces = new CrashFragmentsParams();
+        GameObject piece = Make("piece", go.transform);
+        piece.AddComponent<MeshRenderer>().sharedMaterial = new UnityEngine.Material(Shader.Find("paint"));
+        var one = new[] { piece };
+        foreach (string group in new[] { "frag", "paints", "sparkles" })
         {
-            float a = d * Mathf.Deg2Rad;
-            Make("node", lane.transform).transform.position = new Vector3(radius * Mathf.Sin(a), 0f, radius * (1f - Mathf.Cos(a)));
+            Wire(pieces, group == "frag" ? "_fragments" : "_" + group, one);
+            Wire(pieces, "_" + group + "MaxCount", 1);
         }
-        var cached = lane.AddComponent<CachedSpline>();
-        cached.spline = lane.AddComponent<Spline>();
-        return cached;
+        Wire(go.AddComponent<CrashController>(), "_crashFragmentsParams", pieces);
+        Resources.Hand("CrashController", go);
+        handed.Add("CrashController");
     }
 
-    [Fact]
-    public void ADriftingCarSlidesAlongTheCurveWithItsBodyTurnedAndNoAccident()
+    // The fame table the race's end updates.
+    void FamePrefab()
     {
-        var root = Make("track");
-        root.AddComponent<TrackProgress>();
-        Make("start").AddComponent<StartMarker>();
-        Make("end", root.transform).AddComponent<EndMarker>();
-        var track = root.AddComponent<TrackControl>();
-        track.enabled = false;
-        track.tracks = new[] { Arc(root.transform, 150f, 180f) };
-        track.InitRaceDistance(300f);
-        CarDragRace car = RacingCar("hatch", "player");
-        car.SetPosition(Vector3.zero, Vector3.right);
-        car.SetTrackId(0);
-        car.onStart = false;
-        car.carX.brake = 0f;
-        car.carX.gear = 3;
-        car.carX.accelerate = 1f;
-        ((Car)car.carX).autoClutch = true;
-        car.rigidbody.velocity = 30f * Vector3.right;
+        GameObject go = Make("Fame", prefabs.transform);
+        go.AddComponent<Fame>();
+        Resources.Hand("Fame", go);
+        handed.Add("Fame");
+    }
 
-        var steering = Add<TrackSteering>("steering", null);
-        steering.carName = "player";
-        steering.checkSpeed = true;
-        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 10f));
+    // The level, the first of a career chapter of two: a quarter-mile drag race against one opponent in the coupe.
+    LevelData Level()
+    {
+        // The chapters are kept from the map's scene into the race's.
+        var chapter = Make("Chapter1").AddComponent<LevelsSequence>();
+        UnityEngine.Object.DontDestroyOnLoad(chapter.gameObject);
+        foreach (string name in new[] { "Race1", "Race2" })
+            chapter.levelsSequence.Add(Make(name, chapter.transform).AddComponent<LevelData>());
+        LevelData level = chapter.levelsSequence[0];
+        level.levelsSequence = chapter;
+        level.raceType = LevelData.RaceType.Drag;
+        level.dragDistance = LevelData.DragDistance.mile_1_4;
+        level.sceneName = "Race";
+        level.opponentData.Add(new LevelData.OpponentCar { name = "opponent1", storyName = "Rival", car = "coupe", Time = 20f });
+        level.winConditionals.Add(new SettingWinConditional { type = WinConditionalController.Type.Race });
+        return level;
+    }
+
+    T Controller<T>(StageBase stage, string carName, bool raceCtrl = false) where T : CarController
+    {
+        var ctrl = Add<T>(typeof(T).Name + "_" + carName, stage.transform);
+        ctrl.carName = carName;
+        ctrl.raceCtrl = raceCtrl;
+        stage.controllers.Add(ctrl);
+        return ctrl;
+    }
+
+    // The lane keeping's tuning: look 30 m ahead, take lateral speed off at 5 m/s a second, none of it turned into speed
+    // along the lane.
+    static TrackSteering Steering(TrackSteering steering)
+    {
+        steering.poiOffset = new AnimationCurve(new Keyframe(0f, 30f));
         steering.poiOffsetForced = steering.poiOffset;
         steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
         steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
-        steering.SetActive(true);
-        steering.SetDriftMode(true);
+        steering.energyTransformation = 0f;
+        return steering;
+    }
 
-        // Four seconds of the drift: the body swings off the travel, the car keeps on the lane round the curve.
-        float slip = 0f;
-        for (int i = 0; i < 200; i++)
+    T Stage<T>(GameObject race, string name) where T : StageBase
+    {
+        var stage = Add<T>(name, race.transform);
+        stage.controllers = new List<CarController>();
+        stage.generators = new List<ControllerGenerator>();
+        stage.gameObject.SetActive(false);
+        // Each stage holds the controls it enables.
+        stage.gameObject.AddComponent<EnabledControls>();
+        return stage;
+    }
+
+    // The car table with the gas tank, kept from scene to scene.
+    void CarData()
+    {
+        if (InfoCarData.instance)
+            return;
+        GameObject data = Make("InfoCarData", null, false);
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        UnityEngine.Object.DontDestroyOnLoad(data);
+        data.SetActive(true);
+    }
+
+    // The race scene: the player's hatch against the level's opponent, through Countdown, RaceStage and RaceOver.
+    Race RaceScene(LevelData level, Action<RaceStage> playerParts = null, Action track = null)
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Race");
+        Frames.Step();
+        Settings settings = Settings.Instance;
+        Soomla.Store.SoomlaStore.Initialize(new ShopDescription());
+        var upgrades = new UpgradeData2.UpgradeList(false);
+        upgrades.Fill(UpgradeData2.UpgradeGrade.Nothing);
+        var times = new List<NetworkModel.DragTime>();
+        foreach (float length in Opponents.Distance.Lengths)
+            times.Add(new NetworkModel.DragTime(new List<double> { length / 30f, 0, 0, 0 }));
+        settings.profile.Cars.Add(new NetworkModel.Car("hatch", 0, upgrades.ToNetworkModel(), times, 400));
+        settings.profile.CurrentCar = "hatch";
+        settings.levelData = level;
+        CarPrefab("hatch", true);
+        CarPrefab("coupe", true, 300f);
+        OpponentsTable();
+        CrashPrefab();
+        FamePrefab();
+        Make("LevelDataCommon").AddComponent<LevelDataCommon>();
+        CarData();
+        (track ?? (() => Track(402f)))();
+        GameObject input = Make("player_input", null, false);
+        input.AddComponent<EventsProxy>().proxyName = "player";
+        input.SetActive(true);
+        Screens();
+
+        GameObject go = Make("Race", null, false);
+        go.AddComponent<StagesManager>();
+        go.AddComponent<RaceStats>();
+        go.AddComponent<WinConditionalController>();
+        var race = go.AddComponent<Race>();
+        var rewards = ScriptableObject.CreateInstance<RaceRewardsData>();
+        rewards.ClassRewardsData.Find(c => c.Class == InfoCarData.CarClassByName("hatch")).SkillReward = 600f;
+        Wire(go.AddComponent<RaceRewardsController>(), "_raceRewardsData", rewards);
+        race.startTracks = new[] { 0, 1 };
+        race.raceMaterials = new PhysicMaterial[0];
+        var countdown = Stage<Countdown>(go, "Countdown");
+        countdown.counerInitialValue = 3;
+        var raceStage = Stage<RaceStage>(go, "RaceStage");
+        var over = Stage<RaceOver>(go, "RaceOver");
+        countdown.next = raceStage;
+        raceStage.next = over;
+        race.stage = countdown;
+        Controller<WarmUp>(countdown, "player");
+        Controller<CarInputController>(raceStage, "player", true);
+        Steering(Controller<TrackSteering>(raceStage, "player"));
+        playerParts?.Invoke(raceStage);
+        if (level.opponentData.Count > 0)
+        {
+            Controller<AiWarmUp>(countdown, "opponent1");
+            Controller<AiDrag>(raceStage, "opponent1", true);
+            Steering(Controller<TrackSteering>(raceStage, "opponent1"));
+        }
+        // The start lights.
+        GameObject lights3d = Make("Svetofor", null, false);
+        var svetofor = lights3d.AddComponent<Svetofor>();
+        svetofor.owner3d = lights3d.transform;
+        svetofor.sounds = new List<Svetofor.Sound>();
+        svetofor.redLightSound = new CarSound.AudioClipExt(null);
+        lights3d.SetActive(true);
+        go.SetActive(true);
+        // The HUD's tachometer lights follow the player's shift grade each frame.
+        GameObject tacho = Make("Tacho", null, false);
+        var lights = tacho.AddComponent<TachoWarning>();
+        for (int i = 0; i < 4; i++)
+            (i < 3 ? lights.lights : lights.redLights).Add(Make("light", tacho.transform));
+        lights.lights.ForEach(l => l.AddComponent<UISprite>());
+        lights.redLights[0].AddComponent<UISprite>();
+        tacho.SetActive(true);
+        return race;
+    }
+
+    // Drives the player's car as a player would: the gas held at the launch point through the countdown, then each upshift
+    // made at the tachometer's optimum; runs until done.
+    static void Drive(CarDragRace player, Func<bool> done)
+    {
+        EventsProxy input = EventsProxy.holder.Resolve("player");
+        Frames.Step();
+        input.OnPress(EventIds.GAS, true, 0.72f);
+        for (int i = 0; i < 2500 && !done(); i++)
         {
             Frames.Step();
-            slip = Mathf.Max(slip, Vector3.Angle(car.transform.forward, car.rigidbody.velocity));
+            CarRpmInterpolator tacho = player.rpmInterpolator;
+            if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && tacho.rpm > tacho.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
+            {
+                input.OnPress(EventIds.GEAR, true, 1f);
+                input.OnPress(EventIds.GEAR, false, 0f);
+            }
         }
-        Assert.False(steering.IsFinished());
-        Assert.True(slip > 30f);
-        Assert.InRange(steering.Position(), 0.15f, 0.3f);
-        Assert.InRange((car.transform.position - new Vector3(0f, 0f, 150f)).magnitude, 147f, 153f);
-        Assert.True(car.rigidbody.velocity.magnitude > 15f);
+    }
+
+    // The result screen once it has shown the race's results.
+    static ResultScreen ShownResults()
+    {
+        var screen = ScreenController.instance.current as ResultScreen;
+        return screen && screen.activated ? screen : null;
+    }
+
+    [Fact]
+    public void AWonDragRaceIsLaunchedAndShiftedAtTheOptimumShowsItsShiftMoneyAndOpensTheNextLevel()
+    {
+        RaceScene(Level());
+        Drive(CarDragRace.holder.Resolve("player"), () => ShownResults());
+        ResultScreen screen = ShownResults();
+
+        Assert.NotNull(screen);
+        List<RaceStats.DriverStats> drivers = RaceStats.Instance.GetDriversStats();
+        Assert.Equal(new[] { "player", "opponent1" }, drivers.ConvertAll(d => d.driverName));
+        Assert.True(screen.raceResult);
+        // A perfect launch and three perfect shifts of six gears, against the most a race can earn (launch and one shift
+        // a gear, weight 1 each, up to the fourth gear): 600 * 1 / 5 and 600 * 3/3 * 6 / 5.
+        Assert.Equal("$ 120", screen.moneyRewards[1].rewardValue.text);
+        Assert.Equal("$ 720", screen.moneyRewards[2].rewardValue.text);
+        Assert.Equal(840, Settings.Instance.fund.common);
+        // A level that names no next submenu stays on the result screen: nothing is handed to the garage.
+        Assert.False(Settings.Instance.SharedData.Contains("submenu"));
+        // The won career level opens the chapter's next one.
+        Assert.True(LevelsSequence.LevelIsComplete("Race1"));
+        Assert.Equal("Race2", Settings.Instance.levelData.levelsSequence.LastAvailableLevel().name);
+    }
+
+    [Fact]
+    public void LaunchingBeforeTheLightsIsAFalseStartThatEndsTheRace()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        RaceScene(level);
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        Frames.Step();
+        EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
+        ResultScreen screen = null;
+        for (int i = 0; i < 1000 && !(screen && screen.activated); i++)
+        {
+            Frames.Step();
+            screen = ScreenController.instance.current as ResultScreen;
+        }
+
+        Assert.True(player.isFalseStart);
+        Assert.True(RaceStats.Instance.GetCarStats("player").falseStart);
+        Assert.False(screen.raceResult);
+        Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
+    }
+
+    static Dictionary<string, GameObject> ScreenCache()
+    {
+        return (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+    }
+
+    // The loading screen a scene change shows; it is taken from the screens' cache, which is emptied of it first.
+    void LoadingScreenPrefab()
+    {
+        ScreenCache().Remove("LoadingScreen2");
+        Resources.Hand("LoadingScreen2", Make("LoadingScreen2", prefabs.transform));
+        handed.Add("LoadingScreen2");
+    }
+
+    static void Press(Component button)
+    {
+        button.gameObject.SendMessage("OnClick");
+    }
+
+    [Fact]
+    public void AWonLevelThatNamesTheNextSubmenuGoesStraightToItInTheGarage()
+    {
+        LoadingScreenPrefab();
+        LevelData level = Level();
+        level.nextSubmenu.submenu = "UpgradeScreen4";
+        RaceScene(level);
+        Drive(CarDragRace.holder.Resolve("player"), () => LoadingScreen.loadingQueue.Count > 0);
+
+        Assert.Equal("Garage", LoadingScreen.loadingQueue.Peek().Data);
+        Assert.Equal("UpgradeScreen4", Settings.Instance.SharedData.Pop<GarageInitializer.SubMenu>("submenu").submenu);
+    }
+
+    [Fact]
+    public void TwoRacesFromTheMapCostTwoGasUnitsAndARestartFromThePauseMenuNone()
+    {
+        LoadingScreenPrefab();
+        Settings.Instance.profile.Inventory.Gas = 5;
+        Settings.Instance.SetTimeStamp();
+        Garage();
+        LevelData level = Level();
+        RaceScene(level);
+        GasData gas = InfoCarData.instance.gasData;
+        // The map's race button spends the race's gas before loading it.
+        Assert.True(GasData.SpendGasForRace());
+        Assert.Equal(4, gas.GetAmountInt());
+        Frames.RunFor(4f);
+
+        var pause = ScreenController.instance.PushScreen<PauseScreen>();
+        Frames.Step();
+        Assert.Equal(0f, Time.timeScale);
+        Press(pause.transform.Find("restartButton"));
+        Assert.Equal(4, gas.GetAmountInt());
+        Assert.Equal("Race", LoadingScreen.loadingQueue.ToArray()[0].Data);
+        Press(pause.transform.Find("exit"));
+        Assert.Equal("Garage", LoadingScreen.loadingQueue.ToArray()[1].Data);
+
+        Garage();
+        Assert.True(GasData.SpendGasForRace());
+        Assert.Equal(3, gas.GetAmountInt());
+    }
+
+    // The relay's road, at a lane's offset to the left: 200 m straight, an S of two 30 degree bends of radius 150 m (left,
+    // then right), then straight on. Returns the point at the given distance.
+    static Vector3 RelayRoad(float distance, float offset)
+    {
+        Vector3 at = Vector3.zero;
+        float heading = 0f;
+        for (float s = 0f; s < distance; s += 1f)
+        {
+            float step = Mathf.Min(1f, distance - s);
+            if (s >= 200f && s < 278.54f)
+                heading += step / 150f;
+            else if (s >= 278.54f && s < 357.08f)
+                heading -= step / 150f;
+            at += step * new Vector3(Mathf.Cos(heading), 0f, Mathf.Sin(heading));
+        }
+        return at + offset * new Vector3(-Mathf.Sin(heading), 0f, Mathf.Cos(heading));
+    }
+
+    void RelayTrack()
+    {
+        var root = Make("track");
+        root.AddComponent<TrackProgress>();
+        Make("start").transform.position = new Vector3(20f, 0f, 2f);
+        GameObject.Find("start").AddComponent<StartMarker>();
+        Make("end", root.transform).transform.position = RelayRoad(550f, 2f);
+        root.transform.Find("end").gameObject.AddComponent<EndMarker>();
+        var track = root.AddComponent<TrackControl>();
+        track.enabled = false;
+        var lanes = new CachedSpline[2];
+        for (int lane = 0; lane < 2; lane++)
+        {
+            var go = Make("lane", root.transform);
+            for (float d = 0f; d <= 650f; d += 10f)
+                Make("node", go.transform).transform.position = RelayRoad(d, 4f * lane);
+            lanes[lane] = go.AddComponent<CachedSpline>();
+            lanes[lane].spline = go.AddComponent<Spline>();
+        }
+        track.tracks = lanes;
+        track.InitRaceDistance(-1f);
+    }
+
+    // The player's relay: a drag phase from the start, a drift phase from the S and a slalom phase after it, each
+    // from its start volume.
+    RelayRaceController RelayParts(RaceStage stage)
+    {
+        var relay = Add<RelayRaceController>("relay", stage.transform);
+        relay.carName = "player";
+        stage.controllers.Add(relay);
+        var drift = Add<RelayRacePhaseDrift>("drift", stage.transform);
+        drift.tapPeriod = 0.5f;
+        Wire(drift, "effects", Add<WheelsFx>("wheelsFx", stage.transform));
+        var slalom = Add<RelayRacePhaseSlalom>("slalom", stage.transform);
+        slalom.maxSpeedMph = 50f;
+        relay.phases.Add(new RelayRaceController.Phase { phase = Add<RelayRacePhaseDrag>("drag", stage.transform) });
+        relay.phases.Add(new RelayRaceController.Phase { phase = drift, startVolume = Volume(RelayRoad(195f, 2f)) });
+        relay.phases.Add(new RelayRaceController.Phase { phase = slalom, startVolume = Volume(RelayRoad(360f, 2f)) });
+        return relay;
+    }
+
+    BoxCollider Volume(Vector3 at)
+    {
+        var volume = Make("volume").AddComponent<BoxCollider>();
+        volume.transform.position = at;
+        return volume;
+    }
+
+    [Fact]
+    public void TheRelayRaceRunsItsDragDriftAndSlalomPhasesToTheFinish()
+    {
+        LevelData level = Level();
+        level.opponentData.Clear();
+        RelayRaceController relay = null;
+        Race race = RaceScene(level, stage => relay = RelayParts(stage), RelayTrack);
+        race.startTracks = new[] { 1 };
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        EventsProxy input = EventsProxy.holder.Resolve("player");
+        Frames.Step();
+        input.OnPress(EventIds.GAS, true, 0.72f);
+        var phases = new List<string>();
+        var entered = new HashSet<BoxCollider>();
+        float maxSlip = 0f;
+        for (int i = 0; i < 2500 && !(ScreenController.instance.current is ResultScreen); i++)
+        {
+            Frames.Step();
+            if (relay.currentPhase != null && (phases.Count == 0 || phases[phases.Count - 1] != relay.currentPhase.name))
+                phases.Add(relay.currentPhase.name);
+            // The physics engine tells a start volume when the car drives into it.
+            foreach (var p in relay.phases)
+                if (p.startVolume && !entered.Contains(p.startVolume) && (player.transform.position - p.startVolume.transform.position).magnitude < 6f)
+                {
+                    entered.Add(p.startVolume);
+                    p.startVolume.gameObject.SendMessage("OnTriggerEnter", player.collider);
+                }
+            if (relay.currentPhase is RelayRacePhaseDrift)
+            {
+                // The player keeps tapping the drift button; the body swings off the car's travel.
+                input.OnPress(EventIds.DRIFT, true, 1f);
+                maxSlip = Mathf.Max(maxSlip, Vector3.Angle(player.transform.forward, player.rigidbody.velocity));
+            }
+            else if (!player.onStart && !player.carX.isShifting && player.carX.gear < player.carX.numGears && player.rpmInterpolator.rpm > player.rpmInterpolator.optimal - CarRpmInterpolator.GREEN_ZONE * 0.25f)
+            {
+                input.OnPress(EventIds.GEAR, true, 1f);
+                input.OnPress(EventIds.GEAR, false, 0f);
+            }
+        }
+        Assert.Equal(new[] { "drag", "drift", "slalom" }, phases);
+        Assert.False(player.crashed);
+        Assert.True(RaceStats.Instance.GetCarStats("player").success);
+        Assert.True(maxSlip > 10f);
     }
 }
