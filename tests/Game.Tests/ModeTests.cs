@@ -21,6 +21,7 @@ public class ModeTests : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
         DropSettings();
         prefabs.SetActive(false);
+        LoadingScreen.loadingQueue.Clear();
         // The store registers its currencies on first use; a new data folder holds no money.
         ShopDescription.ClearObsoleteCurrencies();
     }
@@ -34,6 +35,17 @@ public class ModeTests : IDisposable
         UnityEngine.Object.DestroyImmediate(prefabs);
         foreach (string path in handed)
             Resources.Hand(path, null);
+        // What a race start leaves: the loading screens, the level copies, the series record.
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t && t.name.Contains("LoadingScreen"))
+                UnityEngine.Object.DestroyImmediate(t.gameObject);
+        foreach (GameObject go in GarageInitializer.destroyOnLoad)
+            UnityEngine.Object.DestroyImmediate(go);
+        GarageInitializer.destroyOnLoad.Clear();
+        if (ATVRaceInfoHolder.Instance)
+            ATVRaceInfoHolder.Instance.Destroy();
+        ATVPlayer.current = ATVPlayerType.None;
+        LoadingScreen.loadingQueue.Clear();
         DropSettings();
     }
 
@@ -83,6 +95,65 @@ public class ModeTests : IDisposable
     {
         Resources.Hand(path, asset);
         handed.Add(path);
+    }
+
+    // What a prefab holds in a private serialized field.
+    static void Wire(object component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+    }
+
+    static T Field<T>(object component, string field)
+    {
+        return (T)component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
+    }
+
+    // Loading screens are prefabs too: these show nothing and load nothing, so the asked scene waits in the queue.
+    IScreen[] LoadingScreens(params string[] names)
+    {
+        return names.Select(name => Prefab<IScreen>(name)).ToArray();
+    }
+
+    static string AskedScene()
+    {
+        return LoadingScreen.loadingQueue.Last().Data;
+    }
+
+    // A car as the race scene makes it, asleep between races.
+    CarDragRace RaceCar(string driver, bool player)
+    {
+        GameObject go = Make(driver, false);
+        go.AddComponent<CarUpgradeData>();
+        var car = go.AddComponent<CarDragRace>();
+        car.driverName = driver;
+        if (player)
+            car.notifyAsPlayerCar(0);
+        return car;
+    }
+
+    // One race as the stages report it: the winner finishes a frame before the other.
+    static void RunRace(CarDragRace winner, CarDragRace loser)
+    {
+        RaceStats.Instance.Reset();
+        RaceStats.Instance.OnStageStart(winner);
+        RaceStats.Instance.OnStageStart(loser);
+        Frames.Step();
+        RaceStats.Instance.OnStageComplete(winner, true);
+        Frames.Step();
+        RaceStats.Instance.OnStageComplete(loser, true);
+    }
+
+    CarTextureWinScreen ResultCar(Component screen, string field)
+    {
+        var car = Child<CarTextureWinScreen>(screen, field);
+        Wire(car, "win", Child<Transform>(car, "win").gameObject);
+        Wire(screen, field, car);
+        return car;
+    }
+
+    static bool Won(Component screen, string field)
+    {
+        return Field<GameObject>(Field<CarTextureWinScreen>(screen, field), "win").activeSelf;
     }
 
     static void Press(Component button)
@@ -174,12 +245,14 @@ public class ModeTests : IDisposable
         Assert.False(social.cloudSaveEnabled);
 
         SocialBase platform = social.GetComponent<SocialBase>();
+        Settings.Instance.profile.Cars.Add(new Car("hatch", 1, new UpgradeData2.UpgradeList(false).ToNetworkModel(), new List<DragTime>(), 100));
+        Settings.Instance.profile.CurrentCar = "hatch";
         GoogleSave local = Settings.Instance.CreateNetworkSave();
         Assert.False(platform.SaveDataMismatches(local));
         var other = TMemoryBuffer.DeSerialize<GoogleSave>(TMemoryBuffer.Serialize(local));
         other.DeviceId = "another device";
         other.CommonMoney = 5000;
-        other.Profile.CurrentCar = "muscle";
+        other.Profile.CareerData.TipsShowed.Add("restored");
         Assert.True(platform.SaveDataMismatches(other));
 
         // What the platform does with the answer: a restore takes the cloud profile.
@@ -198,7 +271,7 @@ public class ModeTests : IDisposable
         Press(screen.saveFromDevice.yes);
         Assert.Equal(new[] { false }, answers);
         Assert.Equal("GarageScreen", controller.currentScreen);
-        Assert.NotEqual("muscle", Settings.Instance.profile.CurrentCar);
+        Assert.Empty(Settings.Instance.profile.CareerData.TipsShowed);
 
         SaveDataConflictScreen.Show(DateTime.Parse(other.Profile.TimeStamp), restoreOrSave);
         Press(screen.saveConflictQuestion.yes);
@@ -209,8 +282,124 @@ public class ModeTests : IDisposable
         Press(screen.saveFromCloud.yes);
         Frames.Step();
         Assert.Equal(new[] { false, true }, answers);
-        Assert.Equal("muscle", Settings.Instance.profile.CurrentCar);
+        Assert.Equal(new[] { "restored" }, Settings.Instance.profile.CareerData.TipsShowed);
         Assert.Equal(5000, Settings.Instance.UpdateAndGetFund().common);
         Assert.Equal("GarageScreen", controller.currentScreen);
+    }
+
+    LevelData Level(string scene, params string[] opponents)
+    {
+        var level = new GameObject(scene).AddComponent<LevelData>();
+        level.transform.parent = prefabs.transform;
+        level.sceneName = scene;
+        foreach (string car in opponents)
+            level.opponentData.Add(new LevelData.OpponentCar(car, car, car));
+        return level;
+    }
+
+    [Fact]
+    public void AnATVRaceWithTheLastPickAndASplitSeriesRunToTheFinalScreen()
+    {
+        var levels = Make("ATV").AddComponent<LevelsSequence>();
+        var pick = Prefab<ATVSelectPlayerScreen>("ATV_select");
+        var settings = Make("ATVSettings").AddComponent<ATVRaceSettings>();
+        settings.fettyCar = new LocalMultiplayerCarSettings.CarInfo { carName = "hatch" };
+        settings.montyCar = new LocalMultiplayerCarSettings.CarInfo { carName = "coupe" };
+        settings.levelSingleMode = Level("atv_single", "atv_fetty", "atv_monty");
+        settings.levelSplitMode = Level("atv_split", "atv_monty");
+        Wire(pick, "levels", levels);
+        Wire(pick, "settings", settings);
+        Wire(pick, "fettyBtn", Child<UIButton>(pick, "fetty"));
+        Wire(pick, "montyBtn", Child<UIButton>(pick, "monty"));
+        var split = Prefab<ATVSplitMainScreen>("ATV_split");
+        Wire(split, "levels", levels);
+        Wire(split, "settings", settings);
+        var selector = Child<ToggleSelector>(split, "wins");
+        selector.restoreSelectionOnStart = false;
+        selector.savePosition = false;
+        Wire(split, "winSelector", selector);
+        Wire(split, "opponentSelector", selector);
+        Wire(split, "raceBtn", Child<UIButton>(split, "race"));
+        var single = Prefab<ATVSingleModeResultScreen>("ATV_single_result");
+        ResultCar(single, "carLeft");
+        ResultCar(single, "carRight");
+        single.exitBtn = Child<UIButton>(single, "exit");
+        single.againBtn = Child<UIButton>(single, "again");
+        var round = Prefab<ATVSplitModeResultScreen>("ATV_LocalMultiplayer_result_split");
+        ResultCar(round, "carLeft");
+        ResultCar(round, "carRight");
+        round.nextBtn = Child<UIButton>(round, "next");
+        foreach (string field in new[] { "timerLeft", "timerRight" })
+        {
+            var timer = Child<TimerContainer>(round, field);
+            timer.label = Child<UILabel>(timer, "time");
+            Wire(round, field, timer);
+        }
+        foreach (string field in new[] { "winsLeftTxt", "winsRightTxt" })
+            Wire(round, field, Child<UILabel>(round, field));
+        var final = Prefab<ATVFinalResultScreen>("ATV_localMultiplayer_final_result");
+        foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
+            Wire(final, field, Child<Transform>(final, field).gameObject);
+        foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
+            Wire(final, field, Child<UILabel>(final, field));
+        Controller(new IScreen[] { pick, split, single, round, final }.Concat(LoadingScreens("ATV_LoadingScreenLocalMultiplayer",
+            "ATV_LoadingScreenLocalMultiplayer_split", "LoadingScreen2")).ToArray());
+        GameObject race = Make("Race");
+        race.AddComponent<WinConditionalController>();
+        race.AddComponent<RaceStats>();
+
+        // The pick waits a second: changing it meanwhile starts one race, with the last star.
+        var picked = controller.PushScreen("ATV_select");
+        Frames.Step();
+        Press(Field<UIButton>(picked, "fettyBtn"));
+        Frames.RunFor(0.5f);
+        Press(Field<UIButton>(picked, "montyBtn"));
+        Frames.RunFor(1.1f);
+        Assert.Single(LoadingScreen.loadingQueue);
+        Assert.Equal("atv_single", AskedScene());
+        LevelData level = Settings.Instance.levelData;
+        Assert.Equal(ATVPlayerType.Monty, ATVPlayer.current);
+        Assert.Equal("coupe", level.playerData.Single().car);
+        Assert.Equal(new[] { "atv_fetty" }, level.opponentData.Select(o => o.car));
+        Assert.Equal(2, Settings.Instance.LocalMultiplayerCars.Count);
+
+        RunRace(RaceCar("player", true), RaceCar("atv_fetty", false));
+        var singleShown = controller.PushScreen<ATVSingleModeResultScreen>();
+        Assert.True(Won(singleShown, "carRight"));
+        Assert.False(Won(singleShown, "carLeft"));
+        Frames.Step();
+        Press(singleShown.againBtn);
+        Assert.Equal(ATVPlayerType.None, ATVPlayer.current);
+        Assert.Equal("Garage", AskedScene());
+
+        // A first-to-two series between the two players.
+        LoadingScreen.loadingQueue.Clear();
+        var series = controller.PushScreen("ATV_split");
+        Frames.Step();
+        Field<ToggleSelector>(series, "winSelector").selected = 1;
+        Press(Field<UIButton>(series, "raceBtn"));
+        Assert.Equal("atv_split", AskedScene());
+        Assert.True(Settings.Instance.levelData.SplitScreen);
+        Assert.Empty(Settings.Instance.levelData.opponentData);
+        Assert.Equal(new[] { "hatch", "coupe" }, Settings.Instance.levelData.playerData.Select(p => p.car));
+        CarDragRace left = RaceCar(Race.SplitPlayerNames[0], true), right = RaceCar(Race.SplitPlayerNames[1], true);
+        for (int i = 0; i < 2; i++)
+        {
+            RunRace(left, right);
+            var shown = controller.PushScreen<ATVSplitModeResultScreen>();
+            Assert.True(Won(shown, "carLeft"));
+            Assert.False(shown.nextBtn.gameObject.activeSelf);
+            Frames.RunFor(5.1f);
+            Press(shown.nextBtn);
+            controller.PopScreen();
+        }
+        Assert.Equal("Garage", AskedScene());
+        Assert.Equal(2, ATVRaceInfoHolder.Instance.winsLeft);
+
+        // The garage opens the screen the race left in the shared data.
+        var end = (ATVFinalResultScreen)controller.PushScreen(Settings.Instance.SharedData.Pop<string>("Screen"));
+        Assert.True(Field<GameObject>(end, "player1LabelGO").activeSelf);
+        Assert.Equal("0", Field<UILabel>(end, "rightScoreTxt").text);
+        Assert.Null(ATVRaceInfoHolder.Instance);
     }
 }
