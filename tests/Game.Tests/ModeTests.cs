@@ -44,6 +44,8 @@ public class ModeTests : IDisposable
         GarageInitializer.destroyOnLoad.Clear();
         if (ATVRaceInfoHolder.Instance)
             ATVRaceInfoHolder.Instance.Destroy();
+        if (SplitCarsTexturesHolder.Instance)
+            SplitCarsTexturesHolder.Instance.Destroy();
         ATVPlayer.current = ATVPlayerType.None;
         LoadingScreen.loadingQueue.Clear();
         DropSettings();
@@ -147,6 +149,7 @@ public class ModeTests : IDisposable
     {
         var car = Child<CarTextureWinScreen>(screen, field);
         Wire(car, "win", Child<Transform>(car, "win").gameObject);
+        typeof(CarTexture).GetField("carTexture", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(car, Child<UITexture>(car, "texture"));
         Wire(screen, field, car);
         return car;
     }
@@ -154,6 +157,35 @@ public class ModeTests : IDisposable
     static bool Won(Component screen, string field)
     {
         return Field<GameObject>(Field<CarTextureWinScreen>(screen, field), "win").activeSelf;
+    }
+
+    // A selector of the given toggles that starts on the first and keeps no place.
+    static ToggleSelector Selector(Component parent, string name, params UIToggle[] toggles)
+    {
+        var selector = Child<ToggleSelector>(parent, name);
+        selector.restoreSelectionOnStart = false;
+        selector.savePosition = false;
+        selector.toggles.AddRange(toggles);
+        return selector;
+    }
+
+    static UIToggle Toggle(Component parent, string name)
+    {
+        var toggle = Child<UIToggle>(parent, name);
+        toggle.gameObject.AddComponent<BoxCollider>();
+        return toggle;
+    }
+
+    static CarListElement[] CarElements(Component parent, object owner, string prefix)
+    {
+        var elements = new CarListElement[3];
+        for (int i = 0; i < 3; i++)
+        {
+            elements[i] = Child<CarListElement>(parent, prefix + (i + 1));
+            elements[i].toggle = Toggle(elements[i], "toggle");
+            Wire(owner, prefix + (i + 1), elements[i]);
+        }
+        return elements;
     }
 
     static void Press(Component button)
@@ -314,9 +346,7 @@ public class ModeTests : IDisposable
         var split = Prefab<ATVSplitMainScreen>("ATV_split");
         Wire(split, "levels", levels);
         Wire(split, "settings", settings);
-        var selector = Child<ToggleSelector>(split, "wins");
-        selector.restoreSelectionOnStart = false;
-        selector.savePosition = false;
+        var selector = Selector(split, "wins");
         Wire(split, "winSelector", selector);
         Wire(split, "opponentSelector", selector);
         Wire(split, "raceBtn", Child<UIButton>(split, "race"));
@@ -401,5 +431,119 @@ public class ModeTests : IDisposable
         Assert.True(Field<GameObject>(end, "player1LabelGO").activeSelf);
         Assert.Equal("0", Field<UILabel>(end, "rightScoreTxt").text);
         Assert.Null(ATVRaceInfoHolder.Instance);
+    }
+
+    [Fact]
+    public void TwoPlayersPickCarsAndTheirRacesAreScoredToTheFinalScreenWhileAClassAboveTheGarageOffersTheShop()
+    {
+        var data = Make("InfoCarData");
+        data.AddComponent<CarThumbnails>();
+        data.AddComponent<InfoCarData>();
+        Settings.Instance.profile.Cars.Add(new Car("hatch", 1, new UpgradeData2.UpgradeList(false).ToNetworkModel(), new List<DragTime>(), 100));
+        var splitCars = Make("SplitCars").AddComponent<SplitCars>();
+        foreach (FieldInfo field in typeof(SplitCars).GetFields().Where(f => f.FieldType == typeof(LocalMultiplayerCarSettings.CarInfo)))
+            field.SetValue(splitCars, new LocalMultiplayerCarSettings.CarInfo { carName = field.Name.EndsWith("_8") ? (field.Name == "car2_8" ? "coupe" : "hatch") : "muscle" });
+        splitCars.chapterLevels[0] = Level("split_a", "ai1", "ai2");
+
+        var main = Prefab<LocalMultiplayerMainScreen>("LocalMultiplayer_main");
+        Wire(main, "splitCars", splitCars);
+        UIToggle classA = Toggle(main, "A"), classB = Toggle(main, "B");
+        main.carClasses.Add(new ShopMenu.CarClassToggle { toggle = classA, carClass = InfoCarData.CarClass.Chapter1 });
+        main.carClasses.Add(new ShopMenu.CarClassToggle { toggle = classB, carClass = InfoCarData.CarClass.Chapter2 });
+        Wire(main, "classesFilter", Selector(main, "classes", classA, classB));
+        Wire(main, "winSelector", Selector(main, "wins"));
+        Wire(main, "opponentSelector", Selector(main, "opponents"));
+        Wire(main, "shopGO", Child<Transform>(main, "shop").gameObject);
+        Wire(main, "raceBtn", Child<UIButton>(main, "race"));
+        CarElements(main, main, "car");
+
+        var pick = Prefab<LocalMultiplayerSelectCarScreen>("LocalMultiplayer_selectCar_split");
+        Wire(pick, "splitCars", splitCars);
+        foreach (string side in new[] { "Left", "Right" })
+        {
+            var player = Child<LocalMultiplayerSelectCarPlayer>(pick, side);
+            var texture = Child<CarTexture>(player, "car");
+            Wire(texture, "carTexture", Child<UITexture>(texture, "texture"));
+            Wire(player, "car", texture);
+            CarElements(player, player, "opponent");
+            Wire(player, "selectBtn", Child<UIButton>(player, "select"));
+            Wire(player, "againBtn", Child<UIButton>(player, "again"));
+            typeof(LocalMultiplayerSelectCarScreen).GetField("player" + side).SetValue(pick, player);
+            var timer = Child<TimerContainer>(pick, "timer" + side);
+            timer.label = Child<UILabel>(timer, "time");
+            Wire(pick, side == "Left" ? "timerContainer" : "timerContainerRight", timer);
+            Wire(pick, "wins" + side + "Txt", Child<UILabel>(pick, "wins" + side));
+        }
+        Wire(pick, "backBtn", Child<UIButton>(pick, "back"));
+
+        var round = Prefab<LocalMultiplayerResultScreen>("LocalMultiplayer_result_split");
+        ResultCar(round, "carLeft");
+        ResultCar(round, "carRight");
+        round.nextBtn = Child<UIButton>(round, "next");
+        foreach (string field in new[] { "timerLeft", "timerRight" })
+        {
+            var timer = Child<TimerContainer>(round, field);
+            timer.label = Child<UILabel>(timer, "time");
+            Wire(round, field, timer);
+        }
+        foreach (string field in new[] { "winsLeftTxt", "winsRightTxt" })
+            Wire(round, field, Child<UILabel>(round, field));
+        var final = Prefab<LocalMultiplayerFinalResultScreen>("LocalMultiplayer_final_result");
+        ResultCar(final, "winnerCarTexture");
+        foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
+            Wire(final, field, Child<Transform>(final, field).gameObject);
+        foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
+            Wire(final, field, Child<UILabel>(final, field));
+        Controller(new IScreen[] { main, pick, round, final }.Concat(LoadingScreens("LoadingScreenLocalMultiplayer_split")).ToArray());
+        GameObject race = Make("Race");
+        race.AddComponent<WinConditionalController>();
+        race.AddComponent<RaceStats>();
+
+        var menu = controller.PushScreen<LocalMultiplayerMainScreen>();
+        Frames.Step();
+        Assert.True(Field<UIButton>(menu, "raceBtn").gameObject.activeSelf);
+        // Class B is above the garage's best car: its cars are offered in the shop, with no race.
+        Field<ToggleSelector>(menu, "classesFilter").selected = 1;
+        Assert.True(Field<GameObject>(menu, "shopGO").activeSelf);
+        Assert.False(Field<UIButton>(menu, "raceBtn").gameObject.activeSelf);
+        Assert.Equal("muscle", Field<CarListElement>(menu, "car1").carInfo.id);
+        Field<ToggleSelector>(menu, "classesFilter").selected = 0;
+        Field<ToggleSelector>(menu, "winSelector").selected = 1;
+        Field<ToggleSelector>(menu, "opponentSelector").selected = 1;
+        Press(Field<UIButton>(menu, "raceBtn"));
+
+        var picking = Assert.IsType<LocalMultiplayerSelectCarScreen>(controller.current);
+        Frames.Step();
+        Assert.Equal("hatch", picking.playerLeft.selected.name);
+        Assert.Equal("coupe", picking.playerRight.selected.name);
+        Press(Field<UIButton>(picking.playerLeft, "selectBtn"));
+        Assert.False(Field<TimerContainer>(picking, "timerContainer").gameObject.activeSelf);
+        Press(Field<UIButton>(picking.playerRight, "selectBtn"));
+        Frames.RunFor(5.1f);
+        Assert.Equal("split_a", AskedScene());
+        LevelData level = Settings.Instance.levelData;
+        Assert.True(level.SplitScreen);
+        Assert.Equal(new[] { "ai1" }, level.opponentData.Select(o => o.car));
+        Assert.Equal(new[] { "hatch", "coupe" }, level.playerData.Select(p => p.car));
+
+        CarDragRace left = RaceCar(Race.SplitPlayerNames[0], true), right = RaceCar(Race.SplitPlayerNames[1], true);
+        for (int i = 0; i < 2; i++)
+        {
+            RunRace(left, right);
+            var shown = controller.PushScreen<LocalMultiplayerResultScreen>();
+            Assert.True(Won(shown, "carLeft"));
+            Assert.False(Won(shown, "carRight"));
+            Frames.RunFor(5.1f);
+            Press(shown.nextBtn);
+            Assert.Equal("Garage", AskedScene());
+            controller.PopScreen();
+        }
+        Assert.Equal(2, SplitCarsTexturesHolder.Instance.winsLeft);
+
+        var end = (LocalMultiplayerFinalResultScreen)controller.PushScreen(Settings.Instance.SharedData.Pop<string>("Screen"));
+        Assert.True(Field<GameObject>(end, "player1LabelGO").activeSelf);
+        Assert.Equal("2", Field<UILabel>(end, "leftScoreTxt").text);
+        Assert.Equal("0", Field<UILabel>(end, "rightScoreTxt").text);
+        Assert.Null(SplitCarsTexturesHolder.Instance);
     }
 }
