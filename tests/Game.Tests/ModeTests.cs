@@ -163,6 +163,7 @@ public class ModeTests : IDisposable
     static ToggleSelector Selector(Component parent, string name, params UIToggle[] toggles)
     {
         var selector = Child<ToggleSelector>(parent, name);
+        selector.oneAlwaysSelected = true;
         selector.restoreSelectionOnStart = false;
         selector.savePosition = false;
         selector.toggles.AddRange(toggles);
@@ -186,6 +187,47 @@ public class ModeTests : IDisposable
             Wire(owner, prefix + (i + 1), elements[i]);
         }
         return elements;
+    }
+
+    static readonly Type[] parts = { typeof(GameObject), typeof(UILabel), typeof(UIButton), typeof(UIWidget), typeof(UISprite),
+        typeof(UITexture), typeof(UISlider), typeof(TimerContainer), typeof(LevelsCounter) };
+
+    // The plain parts a prefab links in the inspector: each unset field of these types gets a child of its own.
+    static void Fill(Component owner, params string[] skip)
+    {
+        for (Type type = owner.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!parts.Contains(field.FieldType) || skip.Contains(field.Name) || (field.IsPrivate && !field.IsDefined(typeof(SerializeField)))
+                    || field.GetValue(owner) as UnityEngine.Object != null)
+                    continue;
+                var go = new GameObject(field.Name);
+                go.transform.parent = owner.transform;
+                object part = field.FieldType == typeof(GameObject) ? go : go.AddComponent(field.FieldType);
+                if (part is TimerContainer || part is LevelsCounter)
+                    Fill((Component)part);
+                field.SetValue(owner, part);
+            }
+    }
+
+    static T Part<T>(Component owner) where T : Component
+    {
+        T part = Child<T>(owner, typeof(T).Name);
+        Fill(part);
+        return part;
+    }
+
+    // A map pin of a chapter, as the map's page holds it.
+    static T Pin<T>(Component page, MapPin.GameMode mode, LevelsSequence chapter) where T : MapPin
+    {
+        var go = new GameObject(mode.ToString());
+        go.transform.parent = page.transform;
+        go.AddComponent<UIWidget>();
+        go.AddComponent<UIToggle>();
+        var pin = go.AddComponent<T>();
+        pin.gameMode = mode;
+        pin.levels = chapter;
+        return pin;
     }
 
     static void Press(Component button)
@@ -545,5 +587,62 @@ public class ModeTests : IDisposable
         Assert.Equal("2", Field<UILabel>(end, "leftScoreTxt").text);
         Assert.Equal("0", Field<UILabel>(end, "rightScoreTxt").text);
         Assert.Null(SplitCarsTexturesHolder.Instance);
+    }
+
+    [Fact]
+    public void TheWorkshopTipShowsOnTheMapOnlyOnceTheWorkshopPinOpens()
+    {
+        var data = Make("InfoCarData");
+        data.AddComponent<CarThumbnails>();
+        data.AddComponent<GasData>();
+        data.AddComponent<InfoCarData>();
+        var story = Make("Slalom1").AddComponent<LevelsSequence>();
+        var race1 = Make("Race1").AddComponent<LevelData>();
+        race1.showDifficultyInMenu = false;
+        story.levelsSequence.Add(race1);
+        var workshop = Make("Workshop").AddComponent<LevelsSequence>();
+        workshop.openAfter.Add(race1);
+
+        var map = Prefab<MapScreen>("MapScreen_3dmap");
+        Fill(map, "arrowLeft", "arrowRight");
+        map.mapSelector = Child<MapSelector>(map, "maps");
+        map.mapSelector.gameObject.AddComponent<UIWidget>();
+        var page = Child<UIWidget>(map.mapSelector, "page1");
+        map.mapSelector.pages.Add(page);
+        var pins = page.gameObject.AddComponent<MapLevelSelector>();
+        pins.savePosition = false;
+        pins.pins.Add(Pin<MapPin>(page, MapPin.GameMode.Slalom, story));
+        pins.pins.Add(map.workshopPin = Pin<MapPinWorkShop>(page, MapPin.GameMode.Workshop, workshop));
+        map.difficultySelector = Selector(map, "difficulty");
+        map.tournamentBar = Part<TournamentBar>(map);
+        map.dailyProgressBar = Part<DailyProgressBar>(map);
+        var tips = Prefab<MenuTips>("MenuTips");
+        var tip = new MenuTips.MenuTip { type = MenuTips.TipType.WorkshopPin, root = Child<Transform>(tips, "workshop").gameObject, hitZone = Child<UIButton>(tips, "hit") };
+        tips.tips.Add(tip);
+        Controller(map, tips);
+        var desk = Make("CarInfoDesk", false).AddComponent<CarInfoDesk>();
+        Fill(desk, "champRoot", "doubleDropGroup");
+        // Only its bank button state is used here.
+        desk.enabled = false;
+        desk.gameObject.SetActive(true);
+        var career = Make("Career").AddComponent<Career>();
+        var tutorial = new GameObject("TutorialWorkshop");
+        tutorial.transform.parent = career.transform;
+        tutorial.AddComponent<TutorialWorkshop>();
+
+        var shown = controller.PushScreen<MapScreen>();
+        Frames.RunFor(1f);
+        Assert.Same(shown, controller.current);
+        Assert.False(MenuTips.TipIsShowed(MenuTips.TipType.WorkshopPin));
+
+        // The first race won opens the workshop's chapter.
+        Settings.Instance.profile.Stats["Race1"] = new LevelStats { IsWon = true };
+        Frames.RunFor(0.5f);
+        var shownTips = Assert.IsType<MenuTips>(controller.current);
+        Assert.Equal(MenuTips.TipType.WorkshopPin, shownTips.currentTipType);
+        Assert.True(shownTips.tips[0].root.activeSelf);
+        Assert.True(MenuTips.TipIsShowed(MenuTips.TipType.WorkshopPin));
+        Assert.False(shown.input.inputAccept);
+        Assert.True(shown.ignoreBlockInput);
     }
 }
