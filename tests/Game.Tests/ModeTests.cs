@@ -93,6 +93,13 @@ public class ModeTests : IDisposable
         return controller;
     }
 
+    static GameObject Node(Component parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
     void Hand(string path, UnityEngine.Object asset)
     {
         Resources.Hand(path, asset);
@@ -148,7 +155,7 @@ public class ModeTests : IDisposable
     CarTextureWinScreen ResultCar(Component screen, string field)
     {
         var car = Child<CarTextureWinScreen>(screen, field);
-        Wire(car, "win", Child<Transform>(car, "win").gameObject);
+        Wire(car, "win", Node(car, "win"));
         typeof(CarTexture).GetField("carTexture", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(car, Child<UITexture>(car, "texture"));
         Wire(screen, field, car);
         return car;
@@ -411,7 +418,7 @@ public class ModeTests : IDisposable
             Wire(round, field, Child<UILabel>(round, field));
         var final = Prefab<ATVFinalResultScreen>("ATV_localMultiplayer_final_result");
         foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
-            Wire(final, field, Child<Transform>(final, field).gameObject);
+            Wire(final, field, Node(final, field));
         foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
             Wire(final, field, Child<UILabel>(final, field));
         Controller(new IScreen[] { pick, split, single, round, final }.Concat(LoadingScreens("ATV_LoadingScreenLocalMultiplayer",
@@ -495,7 +502,7 @@ public class ModeTests : IDisposable
         Wire(main, "classesFilter", Selector(main, "classes", classA, classB));
         Wire(main, "winSelector", Selector(main, "wins"));
         Wire(main, "opponentSelector", Selector(main, "opponents"));
-        Wire(main, "shopGO", Child<Transform>(main, "shop").gameObject);
+        Wire(main, "shopGO", Node(main, "shop"));
         Wire(main, "raceBtn", Child<UIButton>(main, "race"));
         CarElements(main, main, "car");
 
@@ -533,7 +540,7 @@ public class ModeTests : IDisposable
         var final = Prefab<LocalMultiplayerFinalResultScreen>("LocalMultiplayer_final_result");
         ResultCar(final, "winnerCarTexture");
         foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
-            Wire(final, field, Child<Transform>(final, field).gameObject);
+            Wire(final, field, Node(final, field));
         foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
             Wire(final, field, Child<UILabel>(final, field));
         Controller(new IScreen[] { main, pick, round, final }.Concat(LoadingScreens("LoadingScreenLocalMultiplayer_split")).ToArray());
@@ -617,7 +624,7 @@ public class ModeTests : IDisposable
         map.tournamentBar = Part<TournamentBar>(map);
         map.dailyProgressBar = Part<DailyProgressBar>(map);
         var tips = Prefab<MenuTips>("MenuTips");
-        var tip = new MenuTips.MenuTip { type = MenuTips.TipType.WorkshopPin, root = Child<Transform>(tips, "workshop").gameObject, hitZone = Child<UIButton>(tips, "hit") };
+        var tip = new MenuTips.MenuTip { type = MenuTips.TipType.WorkshopPin, root = Node(tips, "workshop"), hitZone = Child<UIButton>(tips, "hit") };
         tips.tips.Add(tip);
         Controller(map, tips);
         var desk = Make("CarInfoDesk", false).AddComponent<CarInfoDesk>();
@@ -644,5 +651,107 @@ public class ModeTests : IDisposable
         Assert.True(MenuTips.TipIsShowed(MenuTips.TipType.WorkshopPin));
         Assert.False(shown.input.inputAccept);
         Assert.True(shown.ignoreBlockInput);
+    }
+
+    // A boss duel as its stage starts it: the shooter on the player's car, one charge a bullet, each in aim for five seconds from its start.
+    BulletBar Duel(FixedCamera camera, int health, params float[] starts)
+    {
+        var bar = Make("BulletBar", false).AddComponent<BulletBar>();
+        bar.carName = "player";
+        bar.controls = new List<Race.Controls>();
+        bar.damageEffect = new List<BulletBar.DamageEffect>();
+        bar.camera2setup = camera;
+        bar.bossHealth = health;
+        bar.greatZone = 0.05f;
+        bar.goodZone = 0.08f;
+        bar.charges = starts.Select(start => new BulletBar.Bullet
+        {
+            startTime = start,
+            distance = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.1f)),
+            size = new AnimationCurve(new Keyframe(0f, 1f))
+        }).ToList();
+        bar.SetActive(true);
+        bar.OnRaceStart();
+        return bar;
+    }
+
+    [Fact]
+    public void TheBossIsBeatenOrGoneAShotOutOfAimDoesNothingAndAnUnknownPoliceCarIsSkipped()
+    {
+        Controller();
+        var raceGo = Make("Race", false);
+        var race = raceGo.AddComponent<Race>();
+        race.skip = true;
+        // Only its list of enabled controls is used here.
+        race.enabled = false;
+        raceGo.SetActive(true);
+        CarDragRace player = RaceCar("player", true), boss = RaceCar("opponent1", false);
+        CarDragRace.holder.Register(player, "player");
+        CarDragRace.holder.Register(boss, "opponent1");
+        var input = Make("input", false).AddComponent<EventsProxy>();
+        input.proxyName = "player";
+        input.gameObject.SetActive(true);
+        var camera = Make("camera", false).AddComponent<FixedCamera>();
+        camera.enabled = false;
+        camera.gameObject.SetActive(true);
+        var heard = new List<StageBase.StageEvent>();
+        StagesManager.EventProcessor end = (car, e) => { heard.Add(e); return true; };
+        StagesManager.SetupProcessor(end, StageBase.StageEvent.BossDefeated);
+        StagesManager.SetupProcessor(end, StageBase.StageEvent.BossGone);
+        try
+        {
+            BulletBar duel = Duel(camera, 6, 1f, 7f);
+            Frames.RunFor(0.5f);
+            input.OnPress(EventIds.SHOOT, true, 0f);
+            Assert.Equal(2, duel.CurrentState.chargesLeft);
+            Assert.Equal(BulletBar.ShootType.None, duel.CurrentState.lastShoot);
+
+            // Early in the first window the sight is still wide: a miss. Late in the second it is tight: a perfect shot.
+            Frames.RunFor(1f);
+            Assert.True(duel.CurrentState.aiming);
+            input.OnPress(EventIds.SHOOT, true, 0f);
+            Assert.Equal(BulletBar.ShootType.Miss, duel.CurrentState.lastShoot);
+            Assert.Equal(1, duel.CurrentState.chargesLeft);
+            Frames.RunFor(9.5f);
+            input.OnPress(EventIds.SHOOT, true, 0f);
+            Assert.Equal(BulletBar.ShootType.Perfect, duel.CurrentState.lastShoot);
+            Assert.Equal(new[] { StageBase.StageEvent.BossDefeated }, heard);
+            Assert.False(duel.gameObject.activeSelf);
+
+            // A bullet left to pass is a miss; with no charges left the boss gets away.
+            Duel(camera, 6, 1f);
+            Frames.RunFor(6.5f);
+            Assert.Equal(new[] { StageBase.StageEvent.BossDefeated, StageBase.StageEvent.BossGone }, heard);
+
+            // The pursuit's police cars: one the loader doesn't know is left out and the officers stay numbered in a row.
+            var police = new GameObject("police");
+            police.transform.parent = prefabs.transform;
+            police.AddComponent<BoxCollider>();
+            police.AddComponent<Rigidbody>();
+            police.AddComponent<CARXCar>();
+            var policeCar = police.AddComponent<CarDragRace>();
+            policeCar.DisableShading = true;
+            policeCar.frontPoint = Node(policeCar, "front").transform;
+            Hand("CarDragRace/police", police);
+            Settings.Instance.levelData = Level("pursuit");
+            var preloader = Make("police", false).AddComponent<PreloaderPoliceCars>();
+            preloader.carsToLoad = new List<string> { "police", "unknown", "police" };
+            preloader.gameObject.SetActive(true);
+            Frames.Step();
+            made.AddRange(preloader.cars.Select(c => c.gameObject).Append(preloader.bust_officier.gameObject));
+            Assert.Equal(new[] { "officer_0", "officer_1" }, preloader.cars.Select(c => c.driverName));
+            Assert.Same(preloader.cars[1], CarDragRace.holder.Resolve("officer_1"));
+            Assert.Equal("bust_officier", preloader.bust_officier.driverName);
+            Assert.False(preloader.cars[0].gameObject.activeSelf);
+            foreach (CarDragRace car in preloader.cars)
+                CarDragRace.holder.Unregister(car);
+        }
+        finally
+        {
+            StagesManager.RemoveProcessor(end, StageBase.StageEvent.BossDefeated);
+            StagesManager.RemoveProcessor(end, StageBase.StageEvent.BossGone);
+            CarDragRace.holder.Unregister(player);
+            CarDragRace.holder.Unregister(boss);
+        }
     }
 }
