@@ -32,6 +32,10 @@ public class ModeTests : IDisposable
             UnityEngine.Object.DestroyImmediate(go);
         if (controller)
             UnityEngine.Object.DestroyImmediate(controller.gameObject);
+        // The controller keeps the prototypes it was given by name for later loads: they go with the holder.
+        var cache = (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        foreach (Transform prototype in prefabs.transform)
+            cache.Remove(prototype.name);
         UnityEngine.Object.DestroyImmediate(prefabs);
         foreach (string path in handed)
             Resources.Hand(path, null);
@@ -734,6 +738,8 @@ public class ModeTests : IDisposable
             policeCar.frontPoint = Node(policeCar, "front").transform;
             Hand("CarDragRace/police", police);
             Settings.Instance.levelData = Level("pursuit");
+            // The loader keeps what it loaded by path; it goes with the test's car.
+            made.Add(GameAssetLoader.Instance.gameObject);
             var preloader = Make("police", false).AddComponent<PreloaderPoliceCars>();
             preloader.carsToLoad = new List<string> { "police", "unknown", "police" };
             preloader.gameObject.SetActive(true);
