@@ -760,4 +760,89 @@ public class ModeTests : IDisposable
             CarDragRace.holder.Unregister(boss);
         }
     }
+
+    // Where the car is on its lane, as its track steering reports it.
+    class LanePlace : IObstacle
+    {
+        internal CarDragRace car;
+
+        public float Position() => TrackControl.Instance.Track(0).GetPositionOnSpline(car.transform.position).globalPosition;
+        public float Velocity() => car.rigidbody.velocity.magnitude;
+        public float VelocityAt(CachedSpline spline) => Velocity();
+        public int TrackId() => 0;
+        public float Acceleration() => 0f;
+        public float Size() => 4f;
+        public float Severity() => 1f;
+        public void ResetTrackPosition() { }
+        public void SignalOncoming() { }
+        public Vector3 Position3D() => car.transform.position;
+        public bool IsConcurrent(IObstacle obstacle) => false;
+        public GameObject Owner() => car.gameObject;
+    }
+
+    [Fact]
+    public void ThePoliceBustAPlayerSlowedToTheirBoundOnceAndNotOneWhoKeepsAhead()
+    {
+        // A one-lane road 400 long along x.
+        GameObject road = Make("track");
+        road.AddComponent<TrackProgress>();
+        Node(road.transform, "start").AddComponent<StartMarker>();
+        Node(road.transform, "end").AddComponent<EndMarker>();
+        var lane = Node(road.transform, "lane0");
+        for (int x = 0; x <= 400; x += 100)
+            Node(lane.transform, "node").transform.position = new Vector3(x, 0f, 0f);
+        var spline = lane.AddComponent<CachedSpline>();
+        spline.spline = lane.AddComponent<Spline>();
+        var track = road.AddComponent<TrackControl>();
+        track.enabled = false;
+        track.tracks = new[] { spline };
+        track.InitRaceDistance(200f);
+
+        GameObject go = Make("player", false);
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<CARXCar>();
+        var player = go.AddComponent<CarDragRace>();
+        player.frontPoint = Node(player, "front").transform;
+        player.DisableShading = true;
+        player.driverName = "player";
+        go.SetActive(true);
+        go.transform.position = new Vector3(50f, 0f, 0f);
+        CarDragRace.holder.Register(player, "player");
+        player.SetTrackId(0);
+        player.obstacle = new LanePlace { car = player };
+        player.rigidbody.velocity = Vector3.right * 30f;
+
+        Make("stages").AddComponent<StagesManager>();
+        var heard = new List<StageBase.StageEvent>();
+        StagesManager.EventProcessor busted = (car, e) => { heard.Add(e); return true; };
+        StagesManager.SetupProcessor(busted, StageBase.StageEvent.Busted);
+        try
+        {
+            var police = Make("police", false).AddComponent<PoliceGenerator>();
+            police.carName = "player";
+            police.behaviours = new PoliceGenerator.Behaviours { behaviours = new List<PoliceGenerator.Behaviour> { new PoliceGenerator.Behaviour() } };
+            police.preloaded = Make("preloaded").AddComponent<PreloaderPoliceCars>();
+            police.preloaded.carsToLoad = new List<string>();
+            police.SetActive(true);
+            police.OnRaceStart();
+
+            Frames.RunFor(3f);
+            player.rigidbody.velocity = Vector3.right * 30f;
+            Frames.Step();
+            Assert.Empty(heard);
+
+            // Down to the bound: busted, and only once.
+            player.rigidbody.velocity = Vector3.right * police.bustedSpeedBound;
+            Frames.Step();
+            Assert.Equal(new[] { StageBase.StageEvent.Busted }, heard);
+            Frames.Run(3);
+            Assert.Single(heard);
+        }
+        finally
+        {
+            StagesManager.RemoveProcessor(busted, StageBase.StageEvent.Busted);
+            CarDragRace.holder.Unregister(player);
+        }
+    }
 }
