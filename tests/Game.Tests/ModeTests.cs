@@ -52,6 +52,7 @@ public class ModeTests : IDisposable
             SplitCarsTexturesHolder.Instance.Destroy();
         ATVPlayer.current = ATVPlayerType.None;
         LoadingScreen.loadingQueue.Clear();
+        TutorialBase.ClearScreensCache();
         DropSettings();
     }
 
@@ -165,6 +166,16 @@ public class ModeTests : IDisposable
         return car;
     }
 
+    // A result screen: its car pictures with their win marks, and the plain parts.
+    T Results<T>(string name, params string[] cars) where T : IScreen
+    {
+        var screen = Prefab<T>(name);
+        foreach (string car in cars)
+            ResultCar(screen, car);
+        Fill(screen);
+        return screen;
+    }
+
     static bool Won(Component screen, string field)
     {
         return Field<GameObject>(Field<CarTextureWinScreen>(screen, field), "win").activeSelf;
@@ -188,16 +199,15 @@ public class ModeTests : IDisposable
         return toggle;
     }
 
-    static CarListElement[] CarElements(Component parent, object owner, string prefix)
+    // The three car slots a split-screen screen or player shows, in its fields prefix1 to prefix3.
+    static void CarElements(Component owner, string prefix)
     {
-        var elements = new CarListElement[3];
-        for (int i = 0; i < 3; i++)
+        for (int i = 1; i <= 3; i++)
         {
-            elements[i] = Child<CarListElement>(parent, prefix + (i + 1));
-            elements[i].toggle = Toggle(elements[i], "toggle");
-            Wire(owner, prefix + (i + 1), elements[i]);
+            var element = Child<CarListElement>(owner, prefix + i);
+            element.toggle = Toggle(element, "toggle");
+            Wire(owner, prefix + i, element);
         }
-        return elements;
     }
 
     static readonly Type[] parts = { typeof(GameObject), typeof(UILabel), typeof(UIButton), typeof(UIWidget), typeof(UISprite),
@@ -306,8 +316,7 @@ public class ModeTests : IDisposable
 
     SaveDataConflictScreen.StateGroup Group(SaveDataConflictScreen screen, SaveDataConflictScreen.State state)
     {
-        var group = new SaveDataConflictScreen.StateGroup { state = state, group = new GameObject(state.ToString()) };
-        group.group.transform.parent = screen.transform;
+        var group = new SaveDataConflictScreen.StateGroup { state = state, group = Node(screen, state.ToString()) };
         group.yes = Child<UIButton>(screen, "yes");
         group.no = Child<UIButton>(screen, "no");
         return group;
@@ -394,38 +403,18 @@ public class ModeTests : IDisposable
         settings.levelSplitMode = Level("atv_split", "atv_monty");
         Wire(pick, "levels", levels);
         Wire(pick, "settings", settings);
-        Wire(pick, "fettyBtn", Child<UIButton>(pick, "fetty"));
-        Wire(pick, "montyBtn", Child<UIButton>(pick, "monty"));
+        Fill(pick);
         var split = Prefab<ATVSplitMainScreen>("ATV_split");
         Wire(split, "levels", levels);
         Wire(split, "settings", settings);
         var selector = Selector(split, "wins");
         Wire(split, "winSelector", selector);
         Wire(split, "opponentSelector", selector);
-        Wire(split, "raceBtn", Child<UIButton>(split, "race"));
-        var single = Prefab<ATVSingleModeResultScreen>("ATV_single_result");
-        ResultCar(single, "carLeft");
-        ResultCar(single, "carRight");
-        single.exitBtn = Child<UIButton>(single, "exit");
-        single.againBtn = Child<UIButton>(single, "again");
-        var round = Prefab<ATVSplitModeResultScreen>("ATV_LocalMultiplayer_result_split");
-        ResultCar(round, "carLeft");
-        ResultCar(round, "carRight");
-        round.nextBtn = Child<UIButton>(round, "next");
-        foreach (string field in new[] { "timerLeft", "timerRight" })
-        {
-            var timer = Child<TimerContainer>(round, field);
-            timer.label = Child<UILabel>(timer, "time");
-            Wire(round, field, timer);
-        }
-        foreach (string field in new[] { "winsLeftTxt", "winsRightTxt" })
-            Wire(round, field, Child<UILabel>(round, field));
-        var final = Prefab<ATVFinalResultScreen>("ATV_localMultiplayer_final_result");
-        foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
-            Wire(final, field, Node(final, field));
-        foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
-            Wire(final, field, Child<UILabel>(final, field));
-        Controller(new IScreen[] { pick, split, single, round, final }.Concat(LoadingScreens("ATV_LoadingScreenLocalMultiplayer",
+        Fill(split);
+        IScreen[] results = { Results<ATVSingleModeResultScreen>("ATV_single_result", "carLeft", "carRight"),
+            Results<ATVSplitModeResultScreen>("ATV_LocalMultiplayer_result_split", "carLeft", "carRight"),
+            Results<ATVFinalResultScreen>("ATV_localMultiplayer_final_result") };
+        Controller(new IScreen[] { pick, split }.Concat(results).Concat(LoadingScreens("ATV_LoadingScreenLocalMultiplayer",
             "ATV_LoadingScreenLocalMultiplayer_split", "LoadingScreen2")).ToArray());
         GameObject race = Make("Race");
         race.AddComponent<WinConditionalController>();
@@ -506,9 +495,8 @@ public class ModeTests : IDisposable
         Wire(main, "classesFilter", Selector(main, "classes", classA, classB));
         Wire(main, "winSelector", Selector(main, "wins"));
         Wire(main, "opponentSelector", Selector(main, "opponents"));
-        Wire(main, "shopGO", Node(main, "shop"));
-        Wire(main, "raceBtn", Child<UIButton>(main, "race"));
-        CarElements(main, main, "car");
+        CarElements(main, "car");
+        Fill(main);
 
         var pick = Prefab<LocalMultiplayerSelectCarScreen>("LocalMultiplayer_selectCar_split");
         Wire(pick, "splitCars", splitCars);
@@ -518,36 +506,14 @@ public class ModeTests : IDisposable
             var texture = Child<CarTexture>(player, "car");
             Wire(texture, "carTexture", Child<UITexture>(texture, "texture"));
             Wire(player, "car", texture);
-            CarElements(player, player, "opponent");
-            Wire(player, "selectBtn", Child<UIButton>(player, "select"));
-            Wire(player, "againBtn", Child<UIButton>(player, "again"));
+            CarElements(player, "opponent");
+            Fill(player);
             typeof(LocalMultiplayerSelectCarScreen).GetField("player" + side).SetValue(pick, player);
-            var timer = Child<TimerContainer>(pick, "timer" + side);
-            timer.label = Child<UILabel>(timer, "time");
-            Wire(pick, side == "Left" ? "timerContainer" : "timerContainerRight", timer);
-            Wire(pick, "wins" + side + "Txt", Child<UILabel>(pick, "wins" + side));
         }
-        Wire(pick, "backBtn", Child<UIButton>(pick, "back"));
-
-        var round = Prefab<LocalMultiplayerResultScreen>("LocalMultiplayer_result_split");
-        ResultCar(round, "carLeft");
-        ResultCar(round, "carRight");
-        round.nextBtn = Child<UIButton>(round, "next");
-        foreach (string field in new[] { "timerLeft", "timerRight" })
-        {
-            var timer = Child<TimerContainer>(round, field);
-            timer.label = Child<UILabel>(timer, "time");
-            Wire(round, field, timer);
-        }
-        foreach (string field in new[] { "winsLeftTxt", "winsRightTxt" })
-            Wire(round, field, Child<UILabel>(round, field));
-        var final = Prefab<LocalMultiplayerFinalResultScreen>("LocalMultiplayer_final_result");
-        ResultCar(final, "winnerCarTexture");
-        foreach (string field in new[] { "player1LabelGO", "player2LabelGO" })
-            Wire(final, field, Node(final, field));
-        foreach (string field in new[] { "leftScoreTxt", "rightScoreTxt" })
-            Wire(final, field, Child<UILabel>(final, field));
-        Controller(new IScreen[] { main, pick, round, final }.Concat(LoadingScreens("LoadingScreenLocalMultiplayer_split")).ToArray());
+        Fill(pick);
+        IScreen[] results = { Results<LocalMultiplayerResultScreen>("LocalMultiplayer_result_split", "carLeft", "carRight"),
+            Results<LocalMultiplayerFinalResultScreen>("LocalMultiplayer_final_result", "winnerCarTexture") };
+        Controller(new IScreen[] { main, pick }.Concat(results).Concat(LoadingScreens("LoadingScreenLocalMultiplayer_split")).ToArray());
         GameObject race = Make("Race");
         race.AddComponent<WinConditionalController>();
         race.AddComponent<RaceStats>();
