@@ -573,10 +573,10 @@ public class ModeTests : IDisposable
         data.AddComponent<CarThumbnails>();
         data.AddComponent<GasData>();
         data.AddComponent<InfoCarData>();
-        var story = Make("Slalom1").AddComponent<LevelsSequence>();
+        var slalom = Make("Slalom1").AddComponent<LevelsSequence>();
         var race1 = Make("Race1").AddComponent<LevelData>();
         race1.showDifficultyInMenu = false;
-        story.levelsSequence.Add(race1);
+        slalom.levelsSequence.Add(race1);
         var workshop = Make("Workshop").AddComponent<LevelsSequence>();
         workshop.openAfter.Add(race1);
 
@@ -588,14 +588,13 @@ public class ModeTests : IDisposable
         map.mapSelector.pages.Add(page);
         var pins = page.gameObject.AddComponent<MapLevelSelector>();
         pins.savePosition = false;
-        pins.pins.Add(Pin<MapPin>(page, MapPin.GameMode.Slalom, story));
+        pins.pins.Add(Pin<MapPin>(page, MapPin.GameMode.Slalom, slalom));
         pins.pins.Add(map.workshopPin = Pin<MapPinWorkShop>(page, MapPin.GameMode.Workshop, workshop));
         map.difficultySelector = Selector(map, "difficulty");
         map.tournamentBar = Part<TournamentBar>(map);
         map.dailyProgressBar = Part<DailyProgressBar>(map);
         var tips = Prefab<MenuTips>("MenuTips");
-        var tip = new MenuTips.MenuTip { type = MenuTips.TipType.WorkshopPin, root = Node(tips, "workshop"), hitZone = Child<UIButton>(tips, "hit") };
-        tips.tips.Add(tip);
+        tips.tips.Add(new MenuTips.MenuTip { type = MenuTips.TipType.WorkshopPin, root = Node(tips, "workshop"), hitZone = Child<UIButton>(tips, "hit") });
         Controller(map, tips);
         var desk = Make("CarInfoDesk", false).AddComponent<CarInfoDesk>();
         Fill(desk, "champRoot", "doubleDropGroup");
@@ -603,16 +602,14 @@ public class ModeTests : IDisposable
         desk.enabled = false;
         desk.gameObject.SetActive(true);
         var career = Make("Career").AddComponent<Career>();
-        var tutorial = new GameObject("TutorialWorkshop");
-        tutorial.transform.parent = career.transform;
-        tutorial.AddComponent<TutorialWorkshop>();
+        Node(career, "TutorialWorkshop").AddComponent<TutorialWorkshop>();
 
         var shown = controller.PushScreen<MapScreen>();
         Frames.RunFor(1f);
         Assert.Same(shown, controller.current);
         Assert.False(MenuTips.TipIsShowed(MenuTips.TipType.WorkshopPin));
 
-        // The first race won opens the workshop's chapter.
+        // The slalom race won opens the workshop's chapter.
         Settings.Instance.profile.Stats["Race1"] = new LevelStats { IsWon = true };
         Frames.RunFor(0.5f);
         var shownTips = Assert.IsType<MenuTips>(controller.current);
