@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using NetworkModel;
 using Thrift.Transport;
+using dependency;
 using UnityEngine;
 using Xunit;
 
@@ -643,7 +644,7 @@ public class ModeTests : IDisposable
     }
 
     [Fact]
-    public void TheBossIsBeatenOrGoneAShotOutOfAimDoesNothingAndAnUnknownPoliceCarIsSkipped()
+    public void TheBossIsBeatenOrGoneAndAShotOutOfAimDoesNothing()
     {
         Controller();
         var raceGo = Make("Race", false);
@@ -689,31 +690,6 @@ public class ModeTests : IDisposable
             Duel(camera, 6, 1f);
             Frames.RunFor(6.5f);
             Assert.Equal(new[] { StageBase.StageEvent.BossDefeated, StageBase.StageEvent.BossGone }, heard);
-
-            // The pursuit's police cars: one the loader doesn't know is left out and the officers stay numbered in a row.
-            var police = new GameObject("police");
-            police.transform.parent = prefabs.transform;
-            police.AddComponent<BoxCollider>();
-            police.AddComponent<Rigidbody>();
-            police.AddComponent<CARXCar>();
-            var policeCar = police.AddComponent<CarDragRace>();
-            policeCar.DisableShading = true;
-            policeCar.frontPoint = Node(policeCar, "front").transform;
-            Hand("CarDragRace/police", police);
-            Settings.Instance.levelData = Level("pursuit");
-            // The loader keeps what it loaded by path; it goes with the test's car.
-            made.Add(GameAssetLoader.Instance.gameObject);
-            var preloader = Make("police", false).AddComponent<PreloaderPoliceCars>();
-            preloader.carsToLoad = new List<string> { "police", "unknown", "police" };
-            preloader.gameObject.SetActive(true);
-            Frames.Step();
-            made.AddRange(preloader.cars.Select(c => c.gameObject).Append(preloader.bust_officier.gameObject));
-            Assert.Equal(new[] { "officer_0", "officer_1" }, preloader.cars.Select(c => c.driverName));
-            Assert.Same(preloader.cars[1], CarDragRace.holder.Resolve("officer_1"));
-            Assert.Equal("bust_officier", preloader.bust_officier.driverName);
-            Assert.False(preloader.cars[0].gameObject.activeSelf);
-            foreach (CarDragRace car in preloader.cars)
-                CarDragRace.holder.Unregister(car);
         }
         finally
         {
@@ -724,15 +700,27 @@ public class ModeTests : IDisposable
         }
     }
 
+    // A car the race drives, as its prefab holds it.
+    static CarDragRace Driveable(GameObject go)
+    {
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<CARXCar>();
+        var car = go.AddComponent<CarDragRace>();
+        car.frontPoint = Node(car, "front").transform;
+        car.DisableShading = true;
+        return car;
+    }
+
     // Where the car is on its lane, as its track steering reports it.
     class LanePlace : IObstacle
     {
         internal CarDragRace car;
 
-        public float Position() => TrackControl.Instance.Track(0).GetPositionOnSpline(car.transform.position).globalPosition;
+        public float Position() => TrackControl.Instance.Track(TrackId()).GetPositionOnSpline(car.transform.position).globalPosition;
         public float Velocity() => car.rigidbody.velocity.magnitude;
         public float VelocityAt(CachedSpline spline) => Velocity();
-        public int TrackId() => 0;
+        public int TrackId() => car.desiredTrack.trackId;
         public float Acceleration() => 0f;
         public float Size() => 4f;
         public float Severity() => 1f;
@@ -744,30 +732,28 @@ public class ModeTests : IDisposable
     }
 
     [Fact]
-    public void ThePoliceBustAPlayerSlowedToTheirBoundOnceAndNotOneWhoKeepsAhead()
+    public void APlayerWhoPullsAwayEscapesAnOfficerAndOneSlowedToTheBoundIsBustedOnce()
     {
-        // A one-lane road 400 long along x.
+        // Two lanes 4 apart and 400 long along x.
         GameObject road = Make("track");
         road.AddComponent<TrackProgress>();
         Node(road.transform, "start").AddComponent<StartMarker>();
         Node(road.transform, "end").AddComponent<EndMarker>();
-        var lane = Node(road.transform, "lane0");
-        for (int x = 0; x <= 400; x += 100)
-            Node(lane.transform, "node").transform.position = new Vector3(x, 0f, 0f);
-        var spline = lane.AddComponent<CachedSpline>();
-        spline.spline = lane.AddComponent<Spline>();
         var track = road.AddComponent<TrackControl>();
         track.enabled = false;
-        track.tracks = new[] { spline };
+        track.tracks = new[] { 0f, 4f }.Select(z =>
+        {
+            var lane = Node(road.transform, "lane");
+            for (int x = 0; x <= 400; x += 100)
+                Node(lane.transform, "node").transform.position = new Vector3(x, 0f, z);
+            var spline = lane.AddComponent<CachedSpline>();
+            spline.spline = lane.AddComponent<Spline>();
+            return spline;
+        }).ToArray();
         track.InitRaceDistance(200f);
 
         GameObject go = Make("player", false);
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<CARXCar>();
-        var player = go.AddComponent<CarDragRace>();
-        player.frontPoint = Node(player, "front").transform;
-        player.DisableShading = true;
+        CarDragRace player = Driveable(go);
         player.driverName = "player";
         go.SetActive(true);
         go.transform.position = new Vector3(50f, 0f, 0f);
@@ -780,19 +766,47 @@ public class ModeTests : IDisposable
         var heard = new List<StageBase.StageEvent>();
         StagesManager.EventProcessor busted = (car, e) => { heard.Add(e); return true; };
         StagesManager.SetupProcessor(busted, StageBase.StageEvent.Busted);
+        // The race's police icon and the officers' car and controller prefabs.
+        var icon = new HudParts.HudUIPart { name = "PoliceIcon", part = Make("icon") };
+        icon.RegisterDependency(icon.name);
+        Hand("CarDragRace/police", Driveable(Node(prefabs.transform, "police")).gameObject);
+        // The loader keeps what it loaded by path; it goes with the test's cars.
+        made.Add(GameAssetLoader.Instance.gameObject);
+        Settings.Instance.levelData = Level("pursuit");
+        var agent = Node(prefabs.transform, "agent");
+        agent.SetActive(false);
+        agent.AddComponent<PoliceAgent>().initialSpeedMPH = new AnimationCurve(new Keyframe(0f, 0f));
+        var controls = Make("controls").AddComponent<ControllerGenerator>();
+        controls.toGenerate = new List<CarController> { agent.GetComponent<PoliceAgent>() };
         try
         {
             var police = Make("police", false).AddComponent<PoliceGenerator>();
             police.carName = "player";
-            police.behaviours = new PoliceGenerator.Behaviours { behaviours = new List<PoliceGenerator.Behaviour> { new PoliceGenerator.Behaviour() } };
+            police.timeBeforeStart = 0f;
+            police.controls = controls;
+            var wave = new PoliceGenerator.Pattern { patterns = new List<PoliceAgent.Pattern> { PoliceAgent.Pattern.ShutSide } };
+            police.behaviours = new PoliceGenerator.Behaviours { behaviours = new List<PoliceGenerator.Behaviour> {
+                new PoliceGenerator.Behaviour { patterns = new List<PoliceGenerator.Pattern> { wave }, runTimeDelta = new Vector2(0.5f, 0.5f) } } };
             police.preloaded = Make("preloaded").AddComponent<PreloaderPoliceCars>();
-            police.preloaded.carsToLoad = new List<string>();
+            police.preloaded.carsToLoad = new List<string> { "police", "unknown", "police" };
+            Frames.Step();
+            // A car the loader doesn't know is left out and the officers stay numbered in a row.
+            List<CarDragRace> officers = police.preloaded.cars;
+            Assert.Equal(new[] { "officer_0", "officer_1" }, officers.Select(c => c.driverName));
+            Assert.Equal("bust_officier", police.preloaded.bust_officier.driverName);
+            made.AddRange(officers.Select(c => c.gameObject).Append(police.preloaded.bust_officier.gameObject));
+            foreach (CarDragRace car in officers)
+                car.obstacle = new LanePlace { car = car };
             police.SetActive(true);
             police.OnRaceStart();
 
-            Frames.RunFor(3f);
-            player.rigidbody.velocity = Vector3.right * 30f;
+            Frames.RunFor(0.7f);
+            CarDragRace officer = officers.Single(c => c.gameObject.activeSelf);
+            Assert.Equal(1, officer.desiredTrack.trackId);
+            // The player pulls 70 m ahead: the officer drops out of the chase.
+            go.transform.position += Vector3.right * 70f;
             Frames.Step();
+            Assert.False(officer.gameObject.activeSelf);
             Assert.Empty(heard);
 
             // Down to the bound: busted, and only once.
@@ -805,7 +819,10 @@ public class ModeTests : IDisposable
         finally
         {
             StagesManager.RemoveProcessor(busted, StageBase.StageEvent.Busted);
-            CarDragRace.holder.Unregister(player);
+            icon.UnregisterDependency(icon.name);
+            foreach (string name in new[] { "player", "officer_0", "officer_1", "bust_officier" })
+                CarDragRace.holder.Unregister(CarDragRace.holder.Resolve(name));
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("ObstaclesManager"));
         }
     }
 }
