@@ -250,25 +250,4 @@ public class OptionsTests : IDisposable
         Field<UISlider>(screen, "slider").onDragFinished();
         Assert.True(source.time < 0.1f);
     }
-
-    [Fact]
-    public void WithNoAdPlaytemReportsNoLoadAndPaysNoBonus()
-    {
-        bool? loaded = null;
-        int started = 0, finished = 0;
-        PlaytemIntegration.RequestAds(() => started++, () => finished++, ok => loaded = ok, () => true);
-        made.Add(GameObject.Find("PlaytemIntegration"));
-        made.Add(GameObject.Find("webview"));
-        var clock = Stopwatch.StartNew();
-        while (loaded == null && clock.Elapsed.TotalSeconds < 5)
-        {
-            Frames.Step();
-            Thread.Sleep(10);
-        }
-        PlaytemIntegration.StopRequest();
-
-        Assert.False(loaded);
-        Assert.Equal(0, started);
-        Assert.Equal(0, finished);
-    }
 }

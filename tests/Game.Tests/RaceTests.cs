@@ -470,6 +470,34 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void AWonRaceAsksPlaytemForAnAdAndWithNoneComingPaysNoBonus()
+    {
+        // The ad is asked for once the upgrade tip has been shown; nothing answers at the advert service's address.
+        Settings.Instance.profile.CareerData.TipsShowed.Add(MenuTips.TipType.ResultScreenUpgradeButton.ToString());
+        RaceScene(Level());
+        Drive(CarDragRace.holder.Resolve("player"), () => ShownResults());
+        ResultScreen screen = ShownResults();
+        // Asking for the ad made the integration.
+        made.Add(GameObject.Find("PlaytemIntegration"));
+        Assert.NotNull(made[made.Count - 1]);
+        made.Add(GameObject.Find("webview"));
+        var waiting = typeof(ResultScreen).GetField("_waitPlayItemLoded", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while ((bool)waiting.GetValue(screen) && clock.Elapsed.TotalSeconds < 5)
+        {
+            Frames.Step();
+            System.Threading.Thread.Sleep(10);
+        }
+        Frames.RunFor(1f);
+
+        Assert.False((bool)waiting.GetValue(screen));
+        Assert.False((bool)typeof(ResultScreen).GetField("_isPlayItemAdsLoadedSuccess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen));
+        Assert.Same(screen, ScreenController.instance.current);
+        Assert.False(screen.shield.gameObject.activeSelf);
+        Assert.Equal(840, Settings.Instance.fund.common);
+    }
+
+    [Fact]
     public void LaunchingBeforeTheLightsIsAFalseStartThatEndsTheRace()
     {
         LevelData level = Level();
