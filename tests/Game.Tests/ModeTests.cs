@@ -630,6 +630,7 @@ public class ModeTests : IDisposable
         bar.damageEffect = new List<BulletBar.DamageEffect>();
         bar.camera2setup = camera;
         bar.bossHealth = health;
+        bar.onShootHeight = bar.onShootDistance = new AnimationCurve();
         bar.greatZone = 0.05f;
         bar.goodZone = 0.08f;
         bar.charges = starts.Select(start => new BulletBar.Bullet
@@ -643,6 +644,38 @@ public class ModeTests : IDisposable
         return bar;
     }
 
+    // A controller the stage holds for the named car.
+    T Join<T>(StageBase stage, string car) where T : CarController
+    {
+        var ctrl = Make(typeof(T).Name, false).AddComponent<T>();
+        ctrl.carName = car;
+        stage.controllers.Add(ctrl);
+        return ctrl;
+    }
+
+    // A car of the chase as the race places it on its lane, heading down the road at 60 mph, its lane kept by its steering.
+    CarDragRace Chaser(StageBase stage, string driver, int lane, float x)
+    {
+        GameObject go = Make(driver, false);
+        go.AddComponent<CarUpgradeData>();
+        CarDragRace car = Driveable(go);
+        go.AddComponent<CarRpmInterpolator>();
+        car.driverName = driver;
+        go.SetActive(true);
+        go.transform.position = new Vector3(x, 0f, lane * 4f);
+        go.transform.rotation = Quaternion.LookRotation(Vector3.right);
+        car.rigidbody.velocity = Vector3.right * 60f * 0.44704f;
+        car.desiredSpeed = 60f;
+        CarDragRace.holder.Register(car, driver);
+        car.InitCarX();
+        car.SetTrackId(lane);
+        var steering = Join<TrackSteering>(stage, driver);
+        steering.poiOffset = steering.poiOffsetForced = new AnimationCurve(new Keyframe(0f, 30f));
+        steering.additionalSteeringSpeed = new AnimationCurve(new Keyframe(0f, 0f));
+        steering.retreatRemoval = new AnimationCurve(new Keyframe(0f, 5f));
+        return car;
+    }
+
     [Fact]
     public void TheBossIsBeatenOrGoneAndAShotOutOfAimDoesNothing()
     {
@@ -652,51 +685,90 @@ public class ModeTests : IDisposable
         race.skip = true;
         // Only its list of enabled controls is used here.
         race.enabled = false;
+        raceGo.AddComponent<RaceStats>();
         raceGo.SetActive(true);
-        CarDragRace player = RaceCar("player", true), boss = RaceCar("opponent1", false);
-        CarDragRace.holder.Register(player, "player");
-        CarDragRace.holder.Register(boss, "opponent1");
+        var stages = Make("stages").AddComponent<StagesManager>();
+        Road();
         var input = Make("input", false).AddComponent<EventsProxy>();
         input.proxyName = "player";
         input.gameObject.SetActive(true);
+        // The race's stage: it ends the race on the boss's events that the ending hands on.
+        var stage = Make("RaceStage", false).AddComponent<RaceStage>();
+        stage.controllers = new List<CarController>();
+        stages.StageStarted(stage);
+        // The player 21 m behind the boss, in the next lane, with the pursuit and the ending on its car.
+        CarDragRace player = Chaser(stage, "player", 0, 50f), boss = Chaser(stage, "opponent1", 1, 71f);
+        var pursuit = Join<Pursuit>(stage, "player");
+        pursuit.speed = 60f;
+        pursuit.initialPause = 0f;
+        pursuit.gameObject.AddComponent<SmoothSwitch>();
+        var ending = Join<FinalScene>(stage, "player");
+        ending.winSettings = new FinalScene.SceneSettings();
+        ending.loseSettings = new FinalScene.SceneSettings();
+        // The main camera and the camera following the player's car.
+        Make("main").AddComponent<Camera>().tag = "MainCamera";
+        // The post-processing as the scene loads it: its serialized state is read before it wakes.
+        var post = Make("post", false).AddComponent<PostProcessor>();
+        ((ISerializationCallbackReceiver)post).OnAfterDeserialize();
+        post.gameObject.SetActive(true);
         var camera = Make("camera", false).AddComponent<FixedCamera>();
-        camera.enabled = false;
+        camera.carName = "player";
         camera.gameObject.SetActive(true);
-        var heard = new List<StageBase.StageEvent>();
-        StagesManager.EventProcessor end = (car, e) => { heard.Add(e); return true; };
-        StagesManager.SetupProcessor(end, StageBase.StageEvent.BossDefeated);
-        StagesManager.SetupProcessor(end, StageBase.StageEvent.BossGone);
         try
         {
             BulletBar duel = Duel(camera, 6, 1f, 7f);
+            // The stage's start: all its controllers switched on, then started.
+            stage.controllers.ForEach(c => c.SetActive(true));
+            stage.controllers.ForEach(c => c.OnRaceStart());
+            stage.controllers.Add(duel);
             Frames.RunFor(0.5f);
             input.OnPress(EventIds.SHOOT, true, 0f);
             Assert.Equal(2, duel.CurrentState.chargesLeft);
             Assert.Equal(BulletBar.ShootType.None, duel.CurrentState.lastShoot);
+            // Falling behind, the pursuit pushes the player's car on; the car closes in to a metre behind the boss.
+            Assert.True(player.rigidbody.velocity.magnitude > 30f);
+            player.transform.position = new Vector3(70f, 0f, 0f);
 
-            // Early in the first window the sight is still wide: a miss. Late in the second it is tight: a perfect shot.
+            // Early in the first window the sight is still wide: a miss.
             Frames.RunFor(1f);
             Assert.True(duel.CurrentState.aiming);
             input.OnPress(EventIds.SHOOT, true, 0f);
             Assert.Equal(BulletBar.ShootType.Miss, duel.CurrentState.lastShoot);
             Assert.Equal(1, duel.CurrentState.chargesLeft);
-            Frames.RunFor(9.5f);
+            // The second bullet left to pass is a miss too; with no charges left the boss gets away. The ending pulls
+            // the boss into the player's lane and stops the pursuit; only then is the race over.
+            Frames.RunFor(11f);
+            Assert.False(duel.gameObject.activeSelf);
+            Assert.Equal(0, boss.desiredTrack.trackId);
+            Assert.False(pursuit.gameObject.activeSelf);
+            Assert.False(duel.IsFinished());
+            Frames.RunFor(10f);
+            Assert.True(duel.IsFinished());
+
+            // The next boss run at speed: late in its window the sight is tight, a perfect shot beats the boss. The ending
+            // drives both cars on ahead before the race is over.
+            player.rigidbody.velocity = boss.rigidbody.velocity = Vector3.right * 60f * 0.44704f;
+            duel = Duel(camera, 6, 1f);
+            stage.controllers.Add(duel);
+            Frames.RunFor(5.5f);
             input.OnPress(EventIds.SHOOT, true, 0f);
             Assert.Equal(BulletBar.ShootType.Perfect, duel.CurrentState.lastShoot);
-            Assert.Equal(new[] { StageBase.StageEvent.BossDefeated }, heard);
-            Assert.False(duel.gameObject.activeSelf);
-
-            // A bullet left to pass is a miss; with no charges left the boss gets away.
-            Duel(camera, 6, 1f);
-            Frames.RunFor(6.5f);
-            Assert.Equal(new[] { StageBase.StageEvent.BossDefeated, StageBase.StageEvent.BossGone }, heard);
+            Assert.NotNull(boss.rearrange);
+            Assert.NotNull(player.rearrange);
+            Assert.False(duel.IsFinished());
+            // Once there, both cars are held braked; two seconds on the race is over.
+            Frames.RunFor(7f);
+            Assert.Null(player.rearrange);
+            Assert.Equal(new[] { 1f, 1f }, new[] { player.carX.brake, boss.carX.brake });
+            Assert.False(duel.IsFinished());
+            Frames.RunFor(2f);
+            Assert.True(duel.IsFinished());
         }
         finally
         {
-            StagesManager.RemoveProcessor(end, StageBase.StageEvent.BossDefeated);
-            StagesManager.RemoveProcessor(end, StageBase.StageEvent.BossGone);
             CarDragRace.holder.Unregister(player);
             CarDragRace.holder.Unregister(boss);
+            SloMoManager.ResetAll();
         }
     }
 
@@ -731,10 +803,9 @@ public class ModeTests : IDisposable
         public GameObject Owner() => car.gameObject;
     }
 
-    [Fact]
-    public void APlayerWhoPullsAwayEscapesAnOfficerAndOneSlowedToTheBoundIsBustedOnce()
+    // Two lanes 4 apart and 400 long along x.
+    void Road()
     {
-        // Two lanes 4 apart and 400 long along x.
         GameObject road = Make("track");
         road.AddComponent<TrackProgress>();
         Node(road.transform, "start").AddComponent<StartMarker>();
@@ -751,7 +822,12 @@ public class ModeTests : IDisposable
             return spline;
         }).ToArray();
         track.InitRaceDistance(200f);
+    }
 
+    [Fact]
+    public void APlayerWhoPullsAwayEscapesAnOfficerAndOneSlowedToTheBoundIsBustedOnce()
+    {
+        Road();
         GameObject go = Make("player", false);
         CarDragRace player = Driveable(go);
         player.driverName = "player";
