@@ -4,34 +4,25 @@
 // check with the solution put in for its id (support/<id>.solution, a compact Thrift Solution), encrypted
 // with the session key the check carries, or with none. Other operations get an empty answer.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using System.Threading;
 using com.selsario.services;
 using Thrift.Transport;
 
 namespace GameServers
 {
-    public class SupportServer : IDisposable
+    public class SupportServer : LoopbackServer
     {
-        readonly TcpListener listener;
         readonly RSA rsa = RSA.Create();
         readonly string folder;
-        readonly List<TcpClient> open = new List<TcpClient>();
 
-        public SupportServer(int port, string privateKeyPem, string dataFolder)
+        public SupportServer(int port, string privateKeyPem, string dataFolder) : base(port)
         {
             rsa.ImportFromPem(privateKeyPem);
             folder = Directory.CreateDirectory(Path.Combine(dataFolder, "support")).FullName;
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            Listen();
         }
-
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
         /// <summary>Where a solution for the request with this id is put in.</summary>
         public string SolutionFile(string requestId)
@@ -39,53 +30,17 @@ namespace GameServers
             return Path.Combine(folder, requestId + ".solution");
         }
 
-        void Accept()
+        protected override void Serve(TcpClient client)
         {
-            while (true)
+            NetworkStream stream = client.GetStream();
+            var length = new byte[4];
+            while (stream.ReadAtLeast(length, 4, false) == 4)
             {
-                TcpClient client;
-                try
-                {
-                    client = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                lock (open)
-                {
-                    open.Add(client);
-                }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
-            }
-        }
-
-        void Serve(TcpClient client)
-        {
-            try
-            {
-                NetworkStream stream = client.GetStream();
-                var length = new byte[4];
-                while (stream.ReadAtLeast(length, 4, false) == 4)
-                {
-                    var request = new byte[BigEndian(length)];
-                    stream.ReadExactly(request);
-                    byte[] answer = TMemoryBuffer.SerializeCompact(Answer(request));
-                    stream.Write(BigEndian(answer.Length));
-                    stream.Write(answer);
-                }
-            }
-            catch (Exception)
-            {
-                // the client went away, or sent what is not the service's protocol
-            }
-            finally
-            {
-                lock (open)
-                {
-                    open.Remove(client);
-                }
-                client.Close();
+                var request = new byte[BigEndian(length)];
+                stream.ReadExactly(request);
+                byte[] answer = TMemoryBuffer.SerializeCompact(Answer(request));
+                stream.Write(BigEndian(answer.Length));
+                stream.Write(answer);
             }
         }
 
@@ -141,18 +96,6 @@ namespace GameServers
                     break;
             }
             return answer;
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
-            lock (open)
-            {
-                foreach (TcpClient client in open)
-                {
-                    client.Close();
-                }
-            }
         }
     }
 }
