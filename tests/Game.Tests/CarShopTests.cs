@@ -5,6 +5,7 @@ using System.Reflection;
 using CarX;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class CarShopTests : IDisposable
 {
@@ -44,17 +45,6 @@ public class CarShopTests : IDisposable
     T Child<T>(GameObject parent) where T : Component
     {
         return Make(typeof(T).Name, true, parent).AddComponent<T>();
-    }
-
-    // What a prefab holds in a private serialized field.
-    static void Wire(object component, string field, object value)
-    {
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     // The garage's screen controller with the bank and its lack-of-money popup, whose pack sells

@@ -7,6 +7,7 @@ using Soomla;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class CustomizationTests : IDisposable
 {
@@ -52,18 +53,6 @@ public class CustomizationTests : IDisposable
         return go;
     }
 
-    static T Child<T>(GameObject parent) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     // The clear coats as the library asset holds them: one of each type, with their defaults.
     class ClearCoats : ClearCoatLibrary.InstanceFactory
     {
@@ -71,11 +60,6 @@ public class CustomizationTests : IDisposable
         {
             return ScriptableObject.CreateInstance<ClearCoatLibrary>();
         }
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     // The screen controller with the given prototypes, held inactive as prefabs are.
@@ -186,10 +170,10 @@ public class CustomizationTests : IDisposable
         GameObject paint = Make("paint", true, prefab);
         paint.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Car"));
         var body = paint.AddComponent<CarVisual.CarPaint>();
-        Set(body, "_staticPaintMap", paint.AddComponent<CarStaticPaintMap>());
+        Wire(body, "_staticPaintMap", paint.AddComponent<CarStaticPaintMap>());
         var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
-        Set(body, "_carPaintFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
-        Set(body, "_decalFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
+        Wire(body, "_carPaintFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
+        Wire(body, "_decalFillMeshCompact", new CarCompactMesh(mesh, new Bounds(Vector3.zero, Vector3.one * 2)));
         Resources.Hand("CarGarage/hatch", prefab);
         garage = true;
         ClearCoatLibrary.SetCustomInstanceFactory(new ClearCoats());
@@ -280,13 +264,13 @@ public class CustomizationTests : IDisposable
         GameObject wheelsRoot = Make("wheelsRoot", true, go);
         var rims = Child<RimList>(wheelsRoot);
         GameObject grid = Make("grid", true, rims.gameObject);
-        Set(rims, "grid", grid.AddComponent<UIGrid>());
-        Set(rims, "centerOnChild", grid.AddComponent<UICenterOnChild>());
-        Set(rims, "childProto", RimIcon(grid, "rimIcon"));
+        Wire(rims, "grid", grid.AddComponent<UIGrid>());
+        Wire(rims, "centerOnChild", grid.AddComponent<UICenterOnChild>());
+        Wire(rims, "childProto", RimIcon(grid, "rimIcon"));
         RimIcon(grid, "rimIcon_Stock");
-        Set(rims, "toggleSelector", Child<ToggleSelector>(rims.gameObject));
-        Set(wheels, "rimList", rims);
-        Set(wheels, "wheelsRoot", wheelsRoot);
+        Wire(rims, "toggleSelector", Child<ToggleSelector>(rims.gameObject));
+        Wire(wheels, "rimList", rims);
+        Wire(wheels, "wheelsRoot", wheelsRoot);
         WorkshopTests.Link(go, wheels);
         ScreenController screens = Screens(BankPrefab(), Make("LackOfMoneyPopup", false).AddComponent<GoToBank>().gameObject);
         Garage();
@@ -379,7 +363,7 @@ public class CustomizationTests : IDisposable
         {
             var view = Child<UIScrollView>(list);
             view.gameObject.AddComponent<UICenterOnChild>();
-            Set(screen.decalsList, side, view);
+            Wire(screen.decalsList, side, view);
         }
         screen.decalsList.childProto = DecalElement(list, "decal");
         DecalElement(list, DecalsList.ADD_NEW_DECAL);
@@ -387,7 +371,7 @@ public class CustomizationTests : IDisposable
         {
             GameObject view = Make(flag, true, go);
             view.AddComponent<CameraPlacer>().CameraPoints.Add(new CameraPlacer.CameraPoint());
-            Set(screen, flag, view);
+            Wire(screen, flag, view);
         }
         WorkshopTests.Link(go, screen);
         WorkshopTests.Link(list, screen.decalsList);

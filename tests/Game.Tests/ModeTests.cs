@@ -8,6 +8,7 @@ using Thrift.Transport;
 using dependency;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class ModeTests : IDisposable
 {
@@ -71,13 +72,6 @@ public class ModeTests : IDisposable
         return go;
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
     T Prefab<T>(string name) where T : IScreen
     {
         var go = new GameObject(name);
@@ -110,12 +104,6 @@ public class ModeTests : IDisposable
     {
         Resources.Hand(path, asset);
         handed.Add(path);
-    }
-
-    // What a prefab holds in a private serialized field.
-    static void Wire(object component, string field, object value)
-    {
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
     }
 
     static T Field<T>(object component, string field)
@@ -250,11 +238,6 @@ public class ModeTests : IDisposable
         pin.gameMode = mode;
         pin.levels = chapter;
         return pin;
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     // A clip of the given length in seconds, as its asset holds it.

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class OptionsTests : IDisposable
 {
@@ -46,24 +47,6 @@ public class OptionsTests : IDisposable
         go.SetActive(active);
         made.Add(go);
         return go;
-    }
-
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
-    // What a prefab holds in a private serialized field.
-    static void Wire(object component, string field, object value)
-    {
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
-    }
-
-    static void Press(UIButton button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     T Prefab<T>(string name) where T : IScreen

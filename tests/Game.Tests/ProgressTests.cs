@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class ProgressTests : IDisposable
 {
@@ -77,24 +78,11 @@ public class ProgressTests : IDisposable
         return go;
     }
 
-    static T Child<T>(Component parent, string name = null) where T : Component
-    {
-        var go = new GameObject(name ?? typeof(T).Name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
     T Prefab<T>(string name) where T : IScreen
     {
         var go = new GameObject(name);
         go.transform.parent = prefabs.transform;
         return go.AddComponent<T>();
-    }
-
-    // What a prefab holds in a non-public serialized field.
-    static void Wire(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy).SetValue(target, value);
     }
 
     // The screen controller with its prototypes linked as in the inspector; screens are made when first asked for.
@@ -109,11 +97,6 @@ public class ProgressTests : IDisposable
             controller.linked_prefabs_screens.Add(screen.gameObject);
         go.SetActive(true);
         return controller;
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     // A chapter as a scene holds it: the sequence object with its levels as children, listed in order.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class RaceTests : IDisposable
 {
@@ -80,12 +81,6 @@ public class RaceTests : IDisposable
     T Add<T>(string name, Transform parent) where T : Component
     {
         return Make(name, parent).AddComponent<T>();
-    }
-
-    // What a prefab holds in a private serialized field.
-    static void Wire(object component, string field, object value)
-    {
-        component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
     }
 
     // A race car prefab as the race loads it by model name: body, CarX car and tachometer.
@@ -530,11 +525,6 @@ public class RaceTests : IDisposable
         ScreenCache().Remove("LoadingScreen2");
         Resources.Hand("LoadingScreen2", Make("LoadingScreen2", prefabs.transform));
         handed.Add("LoadingScreen2");
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class ScreenTests : IDisposable
 {
@@ -31,13 +32,6 @@ public class ScreenTests : IDisposable
         Money.BeforePurchase = false;
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
     T Prefab<T>(string name) where T : IScreen
     {
         var go = new GameObject(name);
@@ -57,11 +51,6 @@ public class ScreenTests : IDisposable
             controller.linked_prefabs_screens.Add(screen.gameObject);
         go.SetActive(true);
         return controller;
-    }
-
-    static void Press(UIButton button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     BankScreen Bank()

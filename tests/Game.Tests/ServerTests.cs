@@ -9,6 +9,7 @@ using NetworkModel.Support;
 using Thrift.Transport;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 // The account screen, cloud save and support request against the stand-in game servers, started in-process.
 public class ServerTests : IDisposable
@@ -70,11 +71,6 @@ public class ServerTests : IDisposable
         T child = go.GetComponent<T>() ?? go.AddComponent<T>();
         parent.GetType().GetField(name, Private)?.SetValue(parent, typeof(T) == typeof(Transform) ? go : child);
         return child;
-    }
-
-    static void Press(UIButton button)
-    {
-        button.gameObject.SendMessage("OnClick");
     }
 
     // The screen controller with the account screen, the solution popup and the connection error popup linked as in the inspector.

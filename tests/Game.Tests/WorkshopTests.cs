@@ -6,6 +6,7 @@ using System.Reflection;
 using CarX;
 using UnityEngine;
 using Xunit;
+using static ScenePart;
 
 public class WorkshopTests : IDisposable
 {
@@ -37,18 +38,6 @@ public class WorkshopTests : IDisposable
         else
             made.Add(go);
         return go;
-    }
-
-    static void Press(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
-    }
-
-    static T Child<T>(GameObject parent) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
     }
 
     // The screen controller with the given prototypes, held inactive as prefabs are.
@@ -212,11 +201,6 @@ public class WorkshopTests : IDisposable
         }
     }
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     // Sprites and colours of every category and grade.
     static UpgradePartPaintData PaintData(GameObject owner)
     {
@@ -254,14 +238,14 @@ public class WorkshopTests : IDisposable
         screen.carUpgradeSlots = Child<CarUpgradeSlots>(go);
         screen.carUpgradeSlots.savePosition = false;
         foreach (string field in new[] { "upgradeScreen", "upgradeCategorySelector", "carUpgradeSlots" })
-            Set(screen.upgradePartSelector, field, field == "upgradeScreen" ? screen : field == "carUpgradeSlots" ? screen.carUpgradeSlots : screen.upgradeCategorySelector);
+            Wire(screen.upgradePartSelector, field, field == "upgradeScreen" ? screen : field == "carUpgradeSlots" ? screen.carUpgradeSlots : screen.upgradeCategorySelector);
         screen.carUpgradeSlots.upgradeCategorySelector = screen.upgradeCategorySelector;
         screen.carUpgradeSlots.upgradePartSelector = screen.upgradePartSelector;
         screen.carUpgradeSlots.paintData = paint;
         for (int i = 0; i < 4; i++)
         {
             UIToggle card = Toggle(go, "card" + i, Vector3.zero);
-            Set(card.gameObject.AddComponent<UpgradePart>(), "paintData", paint);
+            Wire(card.gameObject.AddComponent<UpgradePart>(), "paintData", paint);
             screen.upgradePartSelector.toggles.Add(card);
             screen.upgradePartSelector.priceLabels.Add(Child<UILabel>(card.gameObject));
             screen.upgradePartSelector.priceLabels[i].gameObject.AddComponent<AnimatedColor>();
@@ -275,7 +259,7 @@ public class WorkshopTests : IDisposable
             slots.Add(new UpgradeSlot());
             Link(slot.gameObject, slots[i]);
         }
-        Set(screen.carUpgradeSlots, "slots", slots);
+        Wire(screen.carUpgradeSlots, "slots", slots);
         Link(go, screen.carUpgradeSlots);
         screen.carParamsView = Child<CarParamsView>(go);
         screen.carParamsView.powerBar = new CarParamsView.BarData { format = "{0}", max = 1000 };
@@ -384,16 +368,16 @@ public class WorkshopTests : IDisposable
         screen.workShopSlots = Child<WorkShopSlots>(go);
         GameObject card = Make("part", true, screen.partSelector.gameObject);
         card.AddComponent<BoxCollider>();
-        Set(card.AddComponent<UpgradePart>(), "paintData", paint);
-        Set(screen.partSelector, "firstPart", card.GetComponent<UpgradePart>());
-        Set(screen.partSelector, "workShopSlots", screen.workShopSlots);
+        Wire(card.AddComponent<UpgradePart>(), "paintData", paint);
+        Wire(screen.partSelector, "firstPart", card.GetComponent<UpgradePart>());
+        Wire(screen.partSelector, "workShopSlots", screen.workShopSlots);
         Link(screen.partSelector.gameObject, screen.partSelector);
         var drop = Make("slotCollider", true, go).AddComponent<BoxCollider>();
         drop.transform.position = slotAt;
         drop.size = new Vector3(10, 10, 10);
         foreach (var field in new[] { ("slotCollider", (object)drop), ("partSelector", screen.partSelector), ("paintData", paint),
             ("leftSlot", Slot(go, "left")), ("middleSlot", Slot(go, "middle")), ("rightSlot", Slot(go, "right")) })
-            Set(screen.workShopSlots, field.Item1, field.Item2);
+            Wire(screen.workShopSlots, field.Item1, field.Item2);
         Link(screen.workShopSlots.gameObject, screen.workShopSlots);
         Link(go, screen);
         return screen;
