@@ -65,13 +65,7 @@ public class CustomizationTests : IDisposable
     // The screen controller with the given prototypes, held inactive as prefabs are.
     ScreenController Screens(params GameObject[] prefabs)
     {
-        GameObject go = Make("UI", false);
-        var screens = go.AddComponent<ScreenController>();
-        screens.lazyInitialization = true;
-        typeof(ScreenController).GetField("_preloadList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screens, new List<string>());
-        screens.linked_prefabs_screens.AddRange(prefabs);
-        go.SetActive(true);
-        return screens;
+        return ScenePart.Controller(Make("UI", false), prefabs);
     }
 
     // The bank with one pack of cash for real money.

@@ -84,13 +84,7 @@ public class ModeTests : IDisposable
     {
         var go = new GameObject("ModeTestsUI");
         go.SetActive(false);
-        controller = go.AddComponent<ScreenController>();
-        controller.lazyInitialization = true;
-        typeof(ScreenController).GetField("_preloadList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, new List<string>());
-        foreach (var screen in screens)
-            controller.linked_prefabs_screens.Add(screen.gameObject);
-        go.SetActive(true);
-        return controller;
+        return controller = ScenePart.Controller(go, screens.Select(s => s.gameObject));
     }
 
     static GameObject Node(Component parent, string name)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -59,14 +60,7 @@ public class OptionsTests : IDisposable
     // The screen controller with its prototypes linked as in the inspector; screens are made when first asked for.
     ScreenController Controller(params IScreen[] screens)
     {
-        GameObject go = Make("OptionsTestsUI", false);
-        var controller = go.AddComponent<ScreenController>();
-        controller.lazyInitialization = true;
-        typeof(ScreenController).GetField("_preloadList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, new List<string>());
-        foreach (var screen in screens)
-            controller.linked_prefabs_screens.Add(screen.gameObject);
-        go.SetActive(true);
-        return controller;
+        return ScenePart.Controller(Make("OptionsTestsUI", false), screens.Select(s => s.gameObject));
     }
 
     // The car table with the fuel tank, as the garage scene holds them.

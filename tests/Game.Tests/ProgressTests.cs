@@ -90,13 +90,7 @@ public class ProgressTests : IDisposable
     {
         var go = new GameObject("ProgressTestsUI");
         go.SetActive(false);
-        controller = go.AddComponent<ScreenController>();
-        controller.lazyInitialization = true;
-        Wire(controller, "_preloadList", new List<string>());
-        foreach (var screen in screens)
-            controller.linked_prefabs_screens.Add(screen.gameObject);
-        go.SetActive(true);
-        return controller;
+        return controller = ScenePart.Controller(go, screens.Select(s => s.gameObject));
     }
 
     // A chapter as a scene holds it: the sequence object with its levels as children, listed in order.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -213,14 +214,7 @@ public class RaceTests : IDisposable
     // A scene's UI: the screen controller with its screens' prototypes, made when first asked for.
     ScreenController Screens(string name, params IScreen[] prototypes)
     {
-        GameObject go = Make(name, null, false);
-        var controller = go.AddComponent<ScreenController>();
-        foreach (IScreen screen in prototypes)
-            controller.linked_prefabs_screens.Add(screen.gameObject);
-        controller.lazyInitialization = true;
-        typeof(ScreenController).GetField("_preloadList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, new List<string>());
-        go.SetActive(true);
-        return controller;
+        return ScenePart.Controller(Make(name, null, false), prototypes.Select(s => s.gameObject));
     }
 
     // The race's UI: the top info desk, the result screen and the pause menu.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -15,6 +16,18 @@ static class ScenePart
         var go = new GameObject(name ?? typeof(T).Name);
         go.transform.parent = parent.transform;
         return go.AddComponent<T>();
+    }
+
+    // The screen controller on an inactive holder, with its prototypes linked as in the inspector;
+    // screens are made when first asked for.
+    public static ScreenController Controller(GameObject holder, IEnumerable<GameObject> prototypes)
+    {
+        var controller = holder.AddComponent<ScreenController>();
+        controller.lazyInitialization = true;
+        Wire(controller, "_preloadList", new List<string>());
+        controller.linked_prefabs_screens.AddRange(prototypes);
+        holder.SetActive(true);
+        return controller;
     }
 
     public static void Press(Component button)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -44,13 +45,7 @@ public class ScreenTests : IDisposable
     {
         var go = new GameObject("ScreenTestsUI");
         go.SetActive(false);
-        controller = go.AddComponent<ScreenController>();
-        controller.lazyInitialization = true;
-        typeof(ScreenController).GetField("_preloadList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, new List<string>());
-        foreach (var screen in screens)
-            controller.linked_prefabs_screens.Add(screen.gameObject);
-        go.SetActive(true);
-        return controller;
+        return controller = ScenePart.Controller(go, screens.Select(s => s.gameObject));
     }
 
     BankScreen Bank()
