@@ -343,7 +343,7 @@ public class TrackSteering : CarController, IObstacle {
 
 				float rotDelta = 0;
 				bool absOnly = false;
-				if (rotation.RotationSpeed(tmpForwardRot.normalized, deltaNormalizedRot, dt, out rotDelta, out absOnly)) {
+				if (rotation.RotationSpeed(tmpForwardRot.normalized, deltaNormalizedRot, dt, out rotDelta, out absOnly, true)) {
 					Vector3 angularVelocity = car.rigidbody.angularVelocity;
 					// Yaw spin from physics is cleared so that the turn set directly from the
 					// spline is the only yaw.
