@@ -11,6 +11,8 @@ public class SoundSettingChecker : MonoBehaviour
 
   private float[] volumes;
 
+  private bool muted;
+
   private static List<SoundSettingChecker> activeObjects = new List<SoundSettingChecker>();
 
   public static void SetSound(bool state)
@@ -38,6 +40,10 @@ public class SoundSettingChecker : MonoBehaviour
 
   private void UpdateState(bool state)
   {
+    // Only a change is put in force: a second mute would record 0 as the volume to restore.
+    if (state != this.muted)
+      return;
+    this.muted = !state;
     for (int index = this.sources.Length - 1; index >= 0; --index)
     {
       if (state)
@@ -46,8 +52,6 @@ public class SoundSettingChecker : MonoBehaviour
       }
       else
       {
-        // Capturing before zeroing means a second mute call would record 0 and a later restore
-        // stays silent.
         this.volumes[index] = this.sources[index].volume;
         this.sources[index].volume = 0.0f;
       }

@@ -101,6 +101,8 @@ public class OptionsTests : IDisposable
             Wire(options, name, toggle);
         }
         Field<UIToggle>(options, "vibration").gameObject.AddComponent<AnimatorState>();
+        // The sound toggle clicks when it turns the sound on.
+        Field<UIToggle>(options, "sound").gameObject.AddComponent<PlaySound2>();
         Wire(options, "titleLabel", Child<UILabel>(options, "title"));
         Wire(options, "version", Child<UILabel>(options, "version"));
         Wire(options, "moreGameButton", Child<UIButton>(options, "moreGames"));
@@ -148,6 +150,10 @@ public class OptionsTests : IDisposable
         Assert.False(Settings.Instance.soundEnabled);
         Assert.False(Settings.Instance.musicEnabled);
         Assert.False(Settings.Instance.vibraEnabled);
+
+        // The music was toggled while the sound was off; sound on brings the checked volume back.
+        Field<UIToggle>(options, "sound").value = true;
+        Assert.Equal(0.8f, ambience.GetComponent<AudioSource>().volume);
     }
 
     [Fact]
