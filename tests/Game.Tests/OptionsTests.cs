@@ -216,7 +216,9 @@ public class OptionsTests : IDisposable
         Wire(prefab, "allTimeTxt", Child<UILabel>(prefab, "all"));
         Wire(prefab, "slider", Child<UISlider>(prefab, "slider"));
 
-        var screen = (FettyAudioPlayerScreen)Controller(prefab).PushScreen("FettyAudioPlayer");
+        ScreenController controller = Controller(prefab, Prefab<IScreen>("garage"));
+        controller.PushScreen("garage");
+        var screen = (FettyAudioPlayerScreen)controller.PushScreen("FettyAudioPlayer");
         Frames.RunFor(2f);
         source = Field<AudioSource>(screen, "audioSource");
         Assert.Equal("REMY BOYZ", source.clip.name);
@@ -232,5 +234,13 @@ public class OptionsTests : IDisposable
         Assert.True(source.isPlaying);
         Field<UISlider>(screen, "slider").onDragFinished();
         Assert.True(source.time < 0.1f);
+
+        // Closed and opened again, the track goes on from where it was left.
+        Frames.RunFor(2f);
+        controller.PopScreen();
+        Assert.False(source.isPlaying);
+        controller.PushScreen("FettyAudioPlayer");
+        Assert.True(source.isPlaying);
+        Assert.True(source.time > 1.5f);
     }
 }

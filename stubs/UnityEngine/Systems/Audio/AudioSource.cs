@@ -85,14 +85,15 @@ namespace UnityEngine
             PlayDelayed(0f);
         }
 
-        // Starts after the delay; until then the position counts up from minus the delay.
+        // Starts after the delay, from a time set while stopped (a playing source starts over); until then the
+        // position counts up from minus the delay.
         public void PlayDelayed(float delay)
         {
             if (clip == null)
                 return;
+            position = (playing ? 0f : position) - delay;
             playing = true;
             paused = false;
-            position = -delay;
             startedAt = Time.unscaledTime;
         }
 
