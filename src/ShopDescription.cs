@@ -41,9 +41,17 @@ public class ShopDescription : IStoreAssets
 
 	public PurchasableVirtualItem[] GetGoods()
 	{
+		return Array.ConvertAll(Packs(), pack => new PurchasableVirtualItem(pack[0], string.Empty, pack[0]));
+	}
+
+	/// <summary>
+	/// The lines of Resources/ShopDescription: each a pack's id, then the cash and the gold it gives.
+	/// </summary>
+	private static string[][] Packs()
+	{
 		TextAsset list = Resources.Load<TextAsset>("ShopDescription");
-		string[] ids = list != null ? list.text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-		return Array.ConvertAll(ids, id => new PurchasableVirtualItem(id.Trim(), string.Empty, id.Trim()));
+		string[] lines = list != null ? list.text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		return Array.ConvertAll(lines, line => line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 	/// <summary>
@@ -162,17 +170,19 @@ public class ShopDescription : IStoreAssets
 	}
 
 	/// <summary>
-	/// Puts the pack's money on the bought balances, as the ShopProduct of that pack gives it.
+	/// Puts the pack's money on the bought balances, as the pack list gives it.
 	/// </summary>
 	private static void Grant(PurchasableVirtualItem item)
 	{
-		ShopProduct pack = Array.Find(UnityEngine.Object.FindObjectsOfType<ShopProduct>(), p => p.productMarketId == item.ItemId);
+		string[] pack = Array.Find(Packs(), p => p[0] == item.ItemId);
 		if (pack != null)
 		{
-			((VirtualCurrency)StoreInfo.GetItemByItemId("currency_common_bought")).Give(pack.common, false);
-			((VirtualCurrency)StoreInfo.GetItemByItemId("currency_premium10_bought")).Give(pack.premium, false);
-			Money.OnCommonPurchase(pack.common);
-			Money.OnPremiumPurchase(pack.premium);
+			int common = int.Parse(pack[1]);
+			int premium = int.Parse(pack[2]);
+			((VirtualCurrency)StoreInfo.GetItemByItemId("currency_common_bought")).Give(common, false);
+			((VirtualCurrency)StoreInfo.GetItemByItemId("currency_premium10_bought")).Give(premium, false);
+			Money.OnCommonPurchase(common);
+			Money.OnPremiumPurchase(premium);
 			Settings.Instance.UpdateAndGetFund();
 			Settings.Instance.SaveProfile();
 		}

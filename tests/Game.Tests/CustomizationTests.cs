@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using Soomla;
 using Soomla.Store;
+using com.cyrevex.dragracing.protocol.purchase;
+using Thrift.Protocol;
+using Thrift.Transport;
 using UnityEngine;
 using Xunit;
 using static ScenePart;
@@ -86,8 +90,42 @@ public class CustomizationTests : IDisposable
         return prefab;
     }
 
+    // The purchase check's yes, given by the test itself at the game's check address: every receipt sent is confirmed.
+    static HttpListener ConfirmingCheck()
+    {
+        var listener = new HttpListener();
+        listener.Prefixes.Add(ShopDescription.ServiceAddr + "/");
+        listener.Start();
+        new Thread(() =>
+        {
+            HttpListenerContext context;
+            while ((context = Try(listener.GetContext)) != null)
+            {
+                var body = new MemoryStream();
+                context.Request.InputStream.CopyTo(body);
+                var input = new TCompactProtocol(new TMemoryBuffer(body.ToArray()));
+                TMessage call = input.ReadMessageBegin();
+                new TPurchaseService.purchaseFromGooglePlay_args().Read(input);
+                var reply = new TMemoryBuffer();
+                var output = new TCompactProtocol(reply);
+                output.WriteMessageBegin(new TMessage(call.Name, TMessageType.Reply, call.SeqID));
+                new TPurchaseService.purchaseFromGooglePlay_result { Success = true }.Write(output);
+                output.WriteMessageEnd();
+                context.Response.OutputStream.Write(reply.GetBuffer());
+                context.Response.Close();
+            }
+        }).Start();
+        return listener;
+    }
+
+    // Null once the listener is closed.
+    static HttpListenerContext Try(Func<HttpListenerContext> next)
+    {
+        try { return next(); } catch (Exception) { return null; }
+    }
+
     [Fact]
-    public void APurchaseTheMarketPaysIsStoredAndCheckedAndNothingIsGrantedWithoutTheServersYes()
+    public void APurchaseTheMarketPaysIsKeptUntilTheCheckSaysYesAndIsThenGrantedOnceWithTheBankClosed()
     {
         ScreenController screens = Screens(BankPrefab());
         PurchasableVirtualItem failed = null;
@@ -112,6 +150,25 @@ public class CustomizationTests : IDisposable
         Assert.Same(pack, failed);
         Assert.Equal(new Money(0, 0), Settings.Instance.UpdateAndGetFund());
         Assert.Equal(0, pack.GetBalance());
+
+        // At the next starts the garage checks the kept receipt with the bank closed, and the check says yes.
+        using (HttpListener check = ConfirmingCheck())
+            for (int start = 0; start < 2; start++)
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Garage");
+                Frames.Step();
+                Make("InfoCarData").AddComponent<InfoCarData>();
+                var garage = Make("Garage", false).AddComponent<GarageInitializer>();
+                garage.screenController = Screens(Make("GarageMenu", false).AddComponent<IScreen>().gameObject);
+                garage.startScreen = garage.screenController.linked_prefabs_screens[0];
+                garage.gameObject.SetActive(true);
+                for (int i = 0; i < 500 && KeyValueStorage.GetValue("INTERNAL_PURCHASES") != string.Empty; i++)
+                {
+                    Frames.Step();
+                    Thread.Sleep(10);
+                }
+                Assert.Equal(new Money(50000, 0), Settings.Instance.UpdateAndGetFund());
+            }
     }
 
     static Touch Finger(TouchPhase phase, float x)
