@@ -379,7 +379,9 @@ public class JAnalytics : MonoBehaviour
         Instance = this;
         state = State.Offline;
 
-        oThread = new Thread(() => { SendWorker("analytics.example"); });
+        // The server's address comes from the game's settings (Resources/AnalyticsAddress).
+        string addr = (Resources.Load("AnalyticsAddress") as TextAsset).text.Trim();
+        oThread = new Thread(() => { SendWorker(addr); });
         oThread.Start();
         _SendProfile(true);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the game's own servers (login, cloud save, support): starts them on this machine
+// Stand-in for the game's own servers (login, cloud save, support, analytics): starts them on this machine
 // until Ctrl+C. The first argument names the data folder.
 using System;
 using System.IO;
@@ -19,7 +19,7 @@ namespace GameServers
             };
             using (var servers = new Servers(data))
             {
-                Console.WriteLine("login on 127.0.0.1:{0}, save on 127.0.0.1:{1}, support on 127.0.0.1:{2}; data in {3}; Ctrl+C stops",
+                Console.WriteLine("login on 127.0.0.1:{0}, save on 127.0.0.1:{1}, support and analytics on 127.0.0.1:{2}; data in {3}; Ctrl+C stops",
                     servers.Login.Port, servers.Save.Port, servers.Support.Port, Path.GetFullPath(data));
                 stop.WaitOne();
             }

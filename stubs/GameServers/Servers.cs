@@ -1,5 +1,5 @@
-// Stand-in for the game's own servers: the login, save and support services together, on the ports
-// the game's shipped settings name, sharing one data folder and one account store.
+// Stand-in for the game's own servers: the login, save, support and analytics services together, on the
+// ports the game's shipped settings name, sharing one data folder and one account store.
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -11,6 +11,7 @@ namespace GameServers
         public readonly LoginServer Login;
         public readonly SaveServer Save;
         public readonly SupportServer Support;
+        public readonly AnalyticsServer Analytics;
 
         public Servers(string dataFolder)
         {
@@ -19,7 +20,8 @@ namespace GameServers
             var accounts = new Accounts(dataFolder);
             Login = new LoginServer(JcLoginServiceSettings.ProductionServerPort, certificate, accounts);
             Save = new SaveServer(JcSaveServiceSettings.ProductionServerPort, certificate, accounts);
-            Support = new SupportServer(SessionInfo.Instance.ServicePort, File.ReadAllText(Beside("support_rsa.pem")), dataFolder);
+            Analytics = new AnalyticsServer(dataFolder);
+            Support = new SupportServer(SessionInfo.Instance.ServicePort, File.ReadAllText(Beside("support_rsa.pem")), dataFolder, Analytics);
         }
 
         static string Beside(string file)

@@ -2,7 +2,8 @@
 // (a 4-byte big-endian length, then a compact Thrift MessageWrap), files a support request or a status
 // check under a new id in the data folder's support/ folder and answers that id, and answers a solution
 // check with the solution put in for its id (support/<id>.solution, a compact Thrift Solution), encrypted
-// with the session key the check carries, or with none. Other operations get an empty answer.
+// with the session key the check carries, or with none. Other operations get an empty answer. The
+// analytics sender's frames come to the same port; they are handed to the analytics server unanswered.
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -16,9 +17,11 @@ namespace GameServers
     {
         readonly RSA rsa = RSA.Create();
         readonly string folder;
+        readonly AnalyticsServer analytics;
 
-        public SupportServer(int port, string privateKeyPem, string dataFolder) : base(port)
+        public SupportServer(int port, string privateKeyPem, string dataFolder, AnalyticsServer analytics) : base(port)
         {
+            this.analytics = analytics;
             rsa.ImportFromPem(privateKeyPem);
             folder = Directory.CreateDirectory(Path.Combine(dataFolder, "support")).FullName;
             Listen();
@@ -38,6 +41,8 @@ namespace GameServers
             {
                 var request = new byte[BigEndian(length)];
                 stream.ReadExactly(request);
+                if (analytics.Keep(request))
+                    continue;
                 byte[] answer = TMemoryBuffer.SerializeCompact(Answer(request));
                 stream.Write(BigEndian(answer.Length));
                 stream.Write(answer);

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using com.selsario.analytics;
+using GameServers;
+using Thrift.Transport;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +58,43 @@ public class AnalyticsTests : IDisposable
         DropSettings();
         Assert.Equal(uid, Settings.Instance.profile.Analytics.LastAction.Uid);
         Assert.Equal(uid, Settings.Instance.profile.Version.StrId);
+    }
+
+    // The actions the analytics server keeps in a folder; a file still being written is left for later.
+    static int[] Received(string folder)
+    {
+        return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.action").Where(file => new FileInfo(file).Length > 0)
+            .Select(file => TMemoryBuffer.DeSerializeCompact<UserAction>(File.ReadAllBytes(file)).Action).ToArray() : new int[0];
+    }
+
+    [Fact]
+    public void EventsReachTheAnalyticsServerOnceOnlineAndMoneyEventsStayInTheProfileInFullWithoutIt()
+    {
+        string data = Directory.CreateTempSubdirectory().FullName;
+        AnalyticsStorage kept = Settings.Instance.profile.Analytics;
+        using (new Servers(data))
+        {
+            analytics.AddComponent<JAnalytics>();
+            Frames.Step();
+            GameEvents.Push(GameEvents.Event.BuyGas, "Amount", "10");
+            Assert.Single(kept.MonetizationAction);
+            ServerTests.Until(() => kept.MonetizationAction.Count == 0);
+            Money.AddIt(new Money(2500, 0));
+            Assert.True(new Money(500, 0).SpendIt(Money.SpendType.Upgrade));
+
+            string uid = Settings.Instance.profile.Version.StrId;
+            string folder = Path.Combine(data, "analytics", uid);
+            ServerTests.Until(() => Received(folder).Contains((int)GameEvents.Event.SpendCash));
+            Assert.Contains((int)GameEvents.Event.BuyGas, Received(folder));
+        }
+        UnityEngine.Object.DestroyImmediate(analytics.GetComponent<JAnalytics>());
+        analytics.AddComponent<JAnalytics>();
+        ServerTests.Until(() => JAnalytics.Instance && !JAnalytics.Instance.NetworkAvailable);
+        Frames.Step();
+        GameEvents.Push(GameEvents.Event.BuyGas, "Amount", "20");
+        GameEvents.Push(GameEvents.Event.BuyGas, "Amount", "30");
+        Frames.Step();
+        Assert.Equal(new[] { "20", "30" }, kept.MonetizationAction.Select(action => action.Params[1]));
     }
 
     [Fact]

@@ -47,7 +47,7 @@ public class ServerTests : IDisposable
     }
 
     // Runs frames until the game's worker threads have had their answers.
-    static void Until(Func<bool> done)
+    internal static void Until(Func<bool> done)
     {
         bool met = done();
         for (int i = 0; i < 500 && !met; i++)
