@@ -34,6 +34,8 @@ public class CustomizationTests : IDisposable
         if (Settings.WeakInstance)
             UnityEngine.Object.DestroyImmediate(Settings.WeakInstance.gameObject);
         ShopDescription.ClearListeners();
+        // A granted pack makes the process's next cash spend one made after a purchase.
+        typeof(Money).GetProperty("CommonJustPurchased").SetValue(null, false);
         Input.touches = new Touch[0];
         if (garage)
         {
