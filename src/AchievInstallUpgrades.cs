@@ -42,8 +42,7 @@ public class AchievInstallUpgrades : Achiev
             count = Mathf.Max(count, curr);
         }
 
-        // count / 7 is integer division, so for example 6 cards gives 0 and 13 gives 1, before
-        // multiplying.
-        return count / 7 * UpgradeData2.UpgradeList.maxRaceUpgrades;
+        // Fraction of the total: seven categories times the per-category maximum.
+        return count / (7f * UpgradeData2.UpgradeList.maxRaceUpgrades);
     }
 }
