@@ -185,7 +185,7 @@ public class AnimatorState : MonoBehaviourCached
 		// None, which accepts any type.
 		if (paramStates == null || paramStates.Length < (int) ParamName.LastParam)
 		{
-			Debug.Log("Animator state " + LongName() + " has no cached values for " + animator.name);
+			Debug.Log("Animator state " + LongName() + " has no cached values for " + (animator ? animator.name : "null"));
 			paramStates = new ParamInfo[(int) ParamName.LastParam];
 			for (int i = 0; i < (int) ParamName.LastParam; i++)
 			{
