@@ -27,8 +27,13 @@ public class AppLovinProvider : RewardedVideoProvider<AppLovinProvider>
         {
             _onVideoFinished = null;
             Debug.LogError(ex.Message);
+            if (onVideoFinished != null)
+            {
+                onVideoFinished(RewardedVideoShowResult.Failed);
+            }
+            return false;
         }
-        // Returns true even when showing threw; the callback is then cleared and never fires.
+        // Returns true once showing has started; the callback fires on a later event.
         return true;
     }
 
