@@ -77,7 +77,7 @@ public class AtlasNode
 	
 	/// <summary>
 	/// Returns a larger root whose area first reserves this node's rect at its origin and then
-	/// links this subtree as that reserved child.
+	/// places this subtree in that reserved node.
 	/// </summary>
 	public AtlasNode Extend(Rect rect)
 	{
@@ -87,8 +87,10 @@ public class AtlasNode
 		var newNode = new AtlasNode(rect);
 		if(_child0 != null || _child0 != null || _locked)
 		{
-			newNode.Insert(_rect);
-			newNode._child0 = this;
+			var reserved = newNode.Insert(_rect);
+			reserved._child0 = _child0;
+			reserved._child1 = _child1;
+			reserved._locked = _locked;
 		}
 		
 		return newNode;
