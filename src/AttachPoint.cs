@@ -87,7 +87,7 @@ public class AttachPoint : MonoBehaviour
 	            angle = maxAngle;
 	        }
 	        else
-	        if( ts.position.x < minPos )
+	        if( ts.position.x <= minPos )
 	        {
 	            angle = minAngle;
 	        }
