@@ -55,8 +55,8 @@ public class BarrelCameraVolume : MonoBehaviour
             secondCameras = new List<Camera>();
             foreach (Camera camera in cameras)
             {
-                // Duplicates of the jump cameras are built for the second player but are never
-                // selected by SetState.
+                // Duplicates of the jump cameras are built for the second player and are
+                // selected by SetState for that player.
                 secondCameras.Add(Instantiate(camera.gameObject).GetComponent<Camera>());
             }
         }
@@ -170,7 +170,7 @@ public class BarrelCameraVolume : MonoBehaviour
             }
 
             // Pause, where timeScale is 0, freezes the slow-motion curve.
-            if(isSlowMo(ctx) && Time.timeScale > 0)
+            if(isSlowMo(ctx) && Time.timeScale > 0 && !ctx.target.crashed)
             {
                 ctx.barrelElapsed += Time.deltaTime;
                 SloMoManager.Set(ctx, timeScale.Evaluate(ctx.barrelElapsed), false);
@@ -221,13 +221,14 @@ public class BarrelCameraVolume : MonoBehaviour
                 }
                 ctx.maxHeight = ctx.startHeight = ctx.target.transform.position.y;
                 // Picks a jump camera at random. The cameras list must not be empty.
-                ctx.barrelCamera = cameras[UnityEngine.Random.Range(0, cameras.Count)];
+                List<Camera> pool = (playerId == 1 && secondCameras != null) ? secondCameras : cameras;
+                ctx.barrelCamera = pool[UnityEngine.Random.Range(0, pool.Count)];
                 // The deactivation callback clears slow motion if the stack drops this camera.
                 ctx.camState = CamerasStack.Push(ctx.barrelCamera, playerId, null, () => CamDeactivated(playerId));
 
                 // Slow motion starts at the curve's value at 0, and Update then moves along the
                 // curve using the elapsed time.
-                SloMoManager.Set(this, timeScale.Evaluate(0.0f), false);
+                SloMoManager.Set(ctx, timeScale.Evaluate(0.0f), false);
                 ctx.barrelElapsed = 0.0f;
             }
             break;
