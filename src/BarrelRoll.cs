@@ -125,7 +125,7 @@ public class BarrelRoll : CarController
         {
             enabled = true;
             started = true;
-            isFirstBarrel = false;
+            isFirstBarrel = true;
             rotationDir = rotation.z < 180 ? 1 : -1;
         }
     }
