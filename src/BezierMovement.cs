@@ -45,7 +45,7 @@ public class BezierMovement : MonoBehaviour
             Vector3 pos, tan;
             PositionTangent(out pos, out tan, t, t0.position, t1.position, t2.position, t3.position);
             
-            Vector3 stan = tan;
+            Vector3 stan = tan.normalized;
             
             // x and z snap to the jump spline, and the height is kept at least 0.1 above it.
             if (jumpWay)
