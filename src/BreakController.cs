@@ -54,7 +54,7 @@ public class BreakController : CarController
       else
       {
         unchanged += Time.deltaTime;
-        if (unchanged >= resetOnUnchegedAfter && swipe.touchCount < 1)
+        if (unchanged >= resetOnUnchegedAfter && (swipe == null || swipe.touchCount < 1))
         {
           restoreCarAcc();
         }
