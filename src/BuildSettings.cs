@@ -356,8 +356,8 @@ public class BuildSettings : ScriptableObject
       this._scenes = new List<BuildSettings.Scene>();
     if (this._logEntries == null)
       this._logEntries = new List<BuildSettings.LogEntry>();
-    // TopDirectoryOnly means scenes in subfolders are never found.
-    string[] files = Directory.GetFiles(Application.dataPath + "/Scenes/Build/", "*", SearchOption.TopDirectoryOnly);
+    // AllDirectories also finds scenes in subfolders, which then form groups by folder.
+    string[] files = Directory.GetFiles(Application.dataPath + "/Scenes/Build/", "*", SearchOption.AllDirectories);
     for (int index = 0; index < files.Length; ++index)
     {
       string path = files[index];
