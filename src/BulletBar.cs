@@ -336,6 +336,7 @@ public class BulletBar : CarController {
                 if (oldState != newState) {
                     nearest = bullet;
                     DoShot(ShootType.Miss);
+                    nearest = null;
                 }
             } else {
                 timeBeforeShootStarted = Mathf.Min(bullet.CarsInPositionAt - time, timeBeforeShootStarted);
