@@ -9,9 +9,12 @@ public class BundleManager
 
 	public void LoadBundle (string name, System.Action<AssetBundle> callback)
 	{
-		// WWW is read with no yield, so the load is expected to be done by the time error is
+		// WWW is read with no yield, so the load is waited on here until it is done before error is
 		// checked.
 		WWW www = new WWW ("file:///" + Path + "/" + name);
+		while (!www.isDone) {
+			System.Threading.Thread.Sleep (1);
+		}
 		if (www.error != null) {
 			throw new System.Exception (name + " bundle load failed, try rebuilding the bundle from Editor menu > Tools > Bundles. " + www.error);
 		} else {
