@@ -600,8 +600,10 @@ public class CachedSpline : MonoBehaviour
         Vector3 t;
         float chosenDist = float.PositiveInfinity;
         float chosenDistUp = float.PositiveInfinity;
-        if (parts[first.segment].GetPositionOnSpline(point, out dist, out position, out tangent, out d))
+        if (parts[first.segment].GetPositionOnSpline(point, out dist, out p, out t, out d))
         {
+            position = p;
+            tangent = t;
             chosenDist = dist;
             chosenDistUp = AbsDist_up(point, position, dist, parts[first.segment], d, prevPosition);
         }
