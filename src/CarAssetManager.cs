@@ -29,13 +29,28 @@ public class CarAssetManager : DependencyTarget{
 	
 	public virtual void PreloadAssets(System.Action callback){
 		// The flag is static and set before the load finishes, so a second call while loading
-		// skips the load and calls back immediately.
+		// skips the load and is called back once that load finishes.
 		if(!preloaded){
 			preloaded = true;
-			bundleManager.LoadBundle("CarsSharedAssetBundle", (bundle)=>{LoadSharedAssets(bundle, callback);});
+			pendingPreloadCallbacks = new List<System.Action>();
+			pendingPreloadCallbacks.Add(callback);
+			bundleManager.LoadBundle("CarsSharedAssetBundle", (bundle)=>{LoadSharedAssets(bundle, RunPendingPreloadCallbacks);});
+		} else if(pendingPreloadCallbacks != null){
+			pendingPreloadCallbacks.Add(callback);
 		} else {
 			callback();
 		}
+	}
+	
+	private static List<System.Action> pendingPreloadCallbacks;
+	
+	private void RunPendingPreloadCallbacks(){
+		var callbacks = pendingPreloadCallbacks;
+		pendingPreloadCallbacks = null;
+		if(callbacks == null)
+			return;
+		for(var i = 0; i < callbacks.Count; i++)
+			callbacks[i]();
 	}
 	
 	private static AssetBundle sharedBundle;
