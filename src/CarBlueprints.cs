@@ -152,9 +152,11 @@ public static class CarBlueprints
             string car = carsToGive[i];
             CarVisualSettings visualSettings = CarVisualSettings.LoadSettingsByCarName(car, true);
             List<CarVisualPreset> presets = visualSettings.Presets;
-            // Takes the first preset that is not race-only. If there is none, Find returns null
-            // and reading Id throws.
-            int presetId = presets.Find(p => !p.RaceOnly).Id;
+            // Takes the first preset that is not race-only. If there is none, the car is skipped.
+            CarVisualPreset preset = presets.Find(p => !p.RaceOnly);
+            if (preset == null)
+                continue;
+            int presetId = preset.Id;
             Settings.Instance.AddCar(car, presetId, UpgradeData2.UpgradeGrade.Nothing, false); // Non-race preset wanted
         }
 
