@@ -82,8 +82,9 @@ public class CarBuyNotInStore : MonoBehaviour
 			if (isRaceMod && HasCar)
 			{
 				Settings.Instance.UpgradeCarToRace(CarID, presetId);
-				// The upgrade branch saves explicitly and does not repaint the buttons here.
+				// The upgrade branch saves explicitly and then repaints the buttons.
 				Settings.Instance.SaveProfile();
+				RepaintButtons ();
 			}
 			else
 			{
