@@ -321,7 +321,7 @@ public class CarController : PhysicsHandler
   internal bool CheckRearrange<T>(ref List<T> rearranges, System.Func<T, RouteChange> getter, System.Func<T, bool> stateGet, ref float prevPos, float currPos, TrackControl track,
       System.Func<T, float> timeScale = null, System.Func<T, RearrangeController.CameraHolder> camera = null, System.Action onFinish = null)
   {
-    foreach (var i in rearranges)
+    foreach (var i in rearranges.ToArray())
     {
       var r = getter(i);
 
@@ -332,8 +332,7 @@ public class CarController : PhysicsHandler
       else if (r == null)
       {
         Debug.LogError("Null rearrange, please check rearranges setup.");
-        // Entries are removed inside the foreach; a null rearrange therefore throws on the next
-        // iteration.
+        // Entries are removed inside the foreach, which runs over a copy of the list.
         rearranges.Remove(i);
         continue;
       }
