@@ -36,7 +36,7 @@ public class CarDataLabel : MonoBehaviour {
 					SetText (Mathf.FloorToInt (playerCar.carX.speedMPH).ToString(format));
 				}
                 if (comment) {
-					comment.text = (!Settings.Instance.metric) ? "MPH" : "KMH";
+					comment.text = (Settings.Instance != null && Settings.Instance.metric) ? "KMH" : "MPH";
                 }
                 break;
             case CarDataType.RPM:
