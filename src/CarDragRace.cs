@@ -23,6 +23,7 @@ public class CarDragRace : MonoBehaviour
 
 		public void Init()
 		{
+			trackId = -1;
 			position = new CachedSpline.SplinePosition();
 		}
 
