@@ -142,9 +142,13 @@ public class CarInputController : CarController
         else
             dist = track.DistanceToFinish(car.obstacle);
 
-        // Remaining time is distance over current speed; a speed of zero makes this division
-        // unbounded.
-        Finished(true, dist / ((Car)car.carX).speedMPS);
+        // Remaining time is distance over current speed; a car with no speed cannot finish and
+        // is reported as unsuccessful.
+        float speed = ((Car)car.carX).speedMPS;
+        if (speed > 0)
+            Finished(true, dist / speed);
+        else
+            Finished(false, 0);
     }
 
 
