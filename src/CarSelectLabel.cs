@@ -71,6 +71,7 @@ public class CarSelectLabel : MonoBehaviour
         Settings.Instance.levelData.playerCars = carArray;
         
         // The first label found under the root sets the profile's current car.
-        Settings.Instance.profile.CurrentCar = carArray[0];
+        if (labels[0] == this)
+            Settings.Instance.profile.CurrentCar = carArray[0];
     }
 }
