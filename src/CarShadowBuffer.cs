@@ -68,7 +68,7 @@ public class CarShadowBuffer<T>
     }
 
     /// <summary>
-    /// Grows by _expandIncrement (default 99) only when the write goes past the end of the array.
+    /// Grows by _expandIncrement (default 99, at least 1) only when the write goes past the end of the array.
     /// </summary>
     public void Add(T item)
     {
@@ -118,7 +118,7 @@ public class CarShadowBuffer<T>
     public void Expand()
     {
         T[] tmp = _data;
-        _data = new T[tmp.Length + _expandIncrement];
+        _data = new T[tmp.Length + Math.Max(_expandIncrement, 1)];
         // Copies only the first _size items into the larger array.
         Array.Copy(tmp, _data, _size);
     }
