@@ -163,6 +163,13 @@ public class CarShadowTriangleMap
 						int triangleKey = (i0 * 31 + i1) * 31 + i2;
 
 						UniqueTriangle uniqueTriangle = null;
+						// Different triples can give the same key; step to the next key until the
+						// stored triangle has these vertices or the key is free.
+						while (_uniqueTrianglesMap.TryGetValue(triangleKey, out uniqueTriangle) &&
+							!(uniqueTriangle.v0.Equals(t0) && uniqueTriangle.v1.Equals(t1) && uniqueTriangle.v2.Equals(t2)))
+						{
+							triangleKey++;
+						}
 						if (!_uniqueTrianglesMap.TryGetValue(triangleKey, out uniqueTriangle))
 						{
 							uniqueTriangle = new UniqueTriangle(vertices.Data[i0], vertices.Data[i1], vertices.Data[i2]);
