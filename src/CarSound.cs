@@ -572,7 +572,7 @@ public class CarSound : MonoBehaviour
 
 	private void InitMasterParams()
 	{
-		masterPitch = 1f;
+		masterPitch = 0f;
 		// Rivals play at _opponentVolumeKoef (0.45 by default), times the level's car volume when
 		// level data exists. For example 0.45 * 0.8 = 0.36.
 		masterVolume = (_carDR.isPlayerCar ? 1f : _opponentVolumeKoef) * (!Settings.Instance.levelData ? 1f : Settings.Instance.levelData.carsMasterVolume);
@@ -859,12 +859,14 @@ public class CarSound : MonoBehaviour
 	private void UpdateTyreSound()
 	{
 		var source = _sources.TyreSound;
-		// Skid level from the louder rear wheel is passed as the master volume, so it scales the
-		// tyre source.
-		var volume = masterVolume * Mathf.Clamp01(Mathf.Max(_wheel1.GetSkidVolume(),_wheel2.GetSkidVolume()));
+		// Skid level from the louder rear wheel is set as the source's master factor, so it scales
+		// the tyre source.
+		var skid = Mathf.Clamp01(Mathf.Max(_wheel1.GetSkidVolume(),_wheel2.GetSkidVolume()));
+		source.masterFactor = skid;
+		var volume = masterVolume * skid;
 		if (volume > Mathf.Epsilon && !source.isPlaying)
 		{
-			source.PlayRandom(volume, masterPitch, 0f, isForceTyre);
+			source.PlayRandom(masterVolumeExt, masterPitch, 0f, isForceTyre);
 		}
 		else if (volume <= Mathf.Epsilon && source.isPlaying)
 		{
@@ -907,10 +909,11 @@ public class CarSound : MonoBehaviour
 			// and a pitch of 0.2 + 0.7 = 0.9.
 			var boost = boostRatio*5f;
 			if (boost > 1f) boost = 1f;
+			source.masterFactor = boost*0.7f;
 			if (!source.isPlaying)
 				source.PlayRandom(masterVolumeExt, masterPitch);
 
-			source.source.volume = boost*source.source.volume*0.7f;
+			source.UpdateMasterVolume(masterVolumeExt, masterPitch);
 			source.source.pitch = 0.2f + boostRatio*7f;
 
 			// The blow-off plays only on a rising blow-off ratio and never overlaps itself.
