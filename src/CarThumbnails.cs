@@ -19,6 +19,9 @@ public class CarThumbnails : MonoBehaviour
 	private List<LoadData> iconRequests = new List<LoadData>();
 	private RenderTexture _canvas;
 	private bool loadCoroutineRunning;
+	private bool ownsRender;
+	private GameObject renderingCar;
+	private bool renderFlaresEnabled;
 
 	class LoadData
 	{
@@ -78,6 +81,22 @@ public class CarThumbnails : MonoBehaviour
 	{
 		iconRequests.Clear();
 		StopAllCoroutines();
+		if (ownsRender)
+		{
+			if (renderingCar)
+			{
+				Destroy(renderingCar);
+			}
+			renderingCar = null;
+			wheelRotation.car = null;
+			if (renderFlaresEnabled && ProFlareBatch.Instance)
+			{
+				ProFlareBatch.Instance.enabled = true;
+			}
+			renderFlaresEnabled = false;
+			ownsRender = false;
+			inRendering = false;
+		}
 		Resources.UnloadUnusedAssets();
 	}
 
@@ -153,10 +172,13 @@ public class CarThumbnails : MonoBehaviour
 		// Shared across all instances so that LoadTexture can wait for an in-progress render
 		// instead of starting an overlapping one on the same camera and canvas.
 		inRendering = true;
+		ownsRender = true;
+		renderFlaresEnabled = false;
 		ResourcesLoaderRequest request = ResourcesLoader.LoadAsync("CarGarage/" + carName);
 		yield return request.request;
 
 		GameObject car = Instantiate(request.asset, rendPosition.position, Quaternion.identity) as GameObject;
+		renderingCar = car;
 
 		wheelRotation.car = car;
 
@@ -177,6 +199,7 @@ public class CarThumbnails : MonoBehaviour
 			flaresEnabled = ProFlareBatch.Instance.enabled;
 			ProFlareBatch.Instance.enabled = false;
 		}
+		renderFlaresEnabled = flaresEnabled;
 
 		// Waiting for end of frame lets the applied paint, wheels and decals take effect on the
 		// instance before the camera renders it.
@@ -236,6 +259,9 @@ public class CarThumbnails : MonoBehaviour
 
 		wheelRotation.car = null;
 		Destroy(car);
+		renderingCar = null;
+		renderFlaresEnabled = false;
+		ownsRender = false;
 		inRendering = false;
 	}
 
@@ -266,9 +292,14 @@ public class CarThumbnails : MonoBehaviour
 			if (onlyNew)
 			{
 				Texture tex = null;
-				GetThumbnailForCar(carName, preset.Id, (Texture res) => { tex = res; });
+				string texName = ToTexName(carName, preset.Id);
+				tex = ResourcesLoader.Load<Texture>(string.Format("{0}/{1}", RESOURCE_THUMBNAILS_PATH, texName));
+				if (tex == null)
+				{
+					tex = LoadTexByPath(string.Format("{0}/{1}.png", APP_THUMBNAILS_PATH, texName));
+				}
 				// Nothing in this class sets loadCoroutineRunning, so this wait ends at once and
-				// tex is set only if the lookup reached the callback without yielding.
+				// tex is set by the direct lookup above.
 				while (loadCoroutineRunning)
 				{
 					yield return new WaitForFixedUpdate();
