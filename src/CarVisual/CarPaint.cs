@@ -256,6 +256,13 @@ namespace CarVisual
                 _decalFillMeshCompact.CleanUp();
             }
 
+            if (_paintMap != null)
+            {
+                _paintMap.Release();
+                GameObject.DestroyImmediate(_paintMap);
+                _paintMap = null;
+            }
+
 			// A leftover precomputed layer means a colour edit was started without being ended.
 			if (_precomputedAerographyLayer != null)
 			{
@@ -301,6 +308,7 @@ namespace CarVisual
         public RenderTexture PrecomputeAerographyLayer()
         {
             RenderTexture aerographyLayer = null;
+            if (_decalFillMeshCompact == null) return aerographyLayer;
 
             DecalMapBuilder mapBuilder = new DecalMapBuilder(transform, _decalFillMeshCompact.mesh);
             aerographyLayer = mapBuilder.precomputeForAllViews(_settings.DecalSet);

@@ -54,6 +54,11 @@ namespace UnityEngine
             return created;
         }
 
+        public void Release()
+        {
+            created = false;
+        }
+
         public void DiscardContents()
         {
         }
