@@ -229,9 +229,9 @@ public class CarWheels : MonoBehaviour, ICopyConstructible<CarWheels> {
 	/// </summary>
 	private void InitDeltaAngles() {
 		for (int i = 0; i < WheelCount; i++) {
-			// Reads physics wheels; requires wheels to be set, which Init does only when
-			// spin-opaque materials and _batchTransforms exist.
-			float angularVelocity = wheels[i].w;
+			// Reads physics wheels; Init sets wheels only when spin-opaque materials and
+			// _batchTransforms exist, so a missing wheel counts as not spinning.
+			float angularVelocity = (wheels == null || wheels[i] == null) ? 0f : wheels[i].w;
 			
 			// Transform angular speed to units/tu.
 			float units_tu = angularVelocity * 1.8907608f;
