@@ -143,8 +143,8 @@ public class CarWindows : MonoBehaviour, ICopyConstructible<CarWindows> {
 	}
 
 	public void CopyFrom(CarWindows source) {
-		// Shares the source's array instead of copying it.
-		_compactMeshes = source._compactMeshes;
+		// Copies the source's array so each component keeps its own.
+		_compactMeshes = source._compactMeshes == null ? null : (CarCompactMesh[])source._compactMeshes.Clone();
 
 		// Keeps settings already assigned; only takes the source's when none exist.
 		if (_settings == null) {
