@@ -537,6 +537,7 @@ public class Championship : MonoBehaviour
             {
                 DoClear();
             }
+            Connecting = false;
             yield break;
         }
         // wasAnswer is set by OnStatusUpdate and tells a failed request apart from a successful
@@ -547,7 +548,7 @@ public class Championship : MonoBehaviour
         {
             DoClear();
         }
-        // Connecting stays true when the coroutine exits early because sign-in failed.
+        // Connecting is also reset when the coroutine exits early because sign-in failed.
         Connecting = false;
     }
 
