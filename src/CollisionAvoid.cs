@@ -31,7 +31,7 @@ public class CollisionAvoid : CarController
     /// Track the car is registered on in Obstacles; -1 means no track, and CheckTrack then just
     /// waits.
     /// </summary>
-    int asObstacleTrack;
+    int asObstacleTrack = -1;
 
     List<int> ignoreLayers = new List<int>();
     int trafficLayer;
