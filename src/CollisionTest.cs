@@ -32,5 +32,6 @@ public class CollisionTest : MonoBehaviour
             Physics.Raycast(new Ray(p + Vector3.up * 5, -Vector3.up), out hit, 10);
         }
         logProfiler.OnLeave();
+        ++frameId;
     }
 }
