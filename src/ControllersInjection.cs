@@ -88,8 +88,14 @@ MonoBehaviour
 	private void
 	Process(List<CarController> ctrls, StageBase stage)
 	{
+		Process(ctrls, stage, controllers);
+	}
+
+	private void
+	Process(List<CarController> ctrls, StageBase stage, List<Controller> source)
+	{
 		Type stageType = stage.GetType();
-		foreach (Controller ctrl in controllers)
+		foreach (Controller ctrl in source)
 			if ((ctrl.settuped == false) && (mapper[ctrl.stage].Equals(stageType)))
 			{
 				ctrl.settuped = true;
@@ -150,12 +156,11 @@ MonoBehaviour
 		for (;stage != null; stage = stage.next)
 		{
 			// First pass adds matching entries straight to the stage's own controllers; the second
-			// pass below then finds them all marked as set up, so it only yields entries that the
-			// first pass did not take.
+			// pass below collects the matching entries of the generator list.
 			Process(stage.controllers, stage);
 
 			List<CarController>	ctrls = new List<CarController>();
-			Process(ctrls, stage);
+			Process(ctrls, stage, generator);
 			if (ctrls.Count > 0)
 			{
 				// A generator is created only when at least one controller is left for the stage;
