@@ -339,11 +339,11 @@ MonoBehaviour
 		_followerCameraFov = oldCamera.fieldOfView;
 
 		// crashCamera keeps the original camera, which the effects below drive; this object's
-		// camera is given to the fixed camera as its substitute. The call needs _fixedCamera to be
-		// set, even though the branch above allows it to be null.
+		// camera is given to the fixed camera as its substitute, when there is a fixed camera.
 		crashCamera = oldCamera;
 		oldCamera = newCamera;
-		_fixedCamera.SubstituteCamera(oldCamera);
+		if (_fixedCamera != null)
+			_fixedCamera.SubstituteCamera(oldCamera);
 
 		crashCamera.nearClipPlane = nearClipPlaneValue;
 
