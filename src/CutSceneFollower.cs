@@ -21,7 +21,7 @@ public class CutSceneFollower : FollowerBase
 
     void Start()
     {
-        // While loading is in progress, the flyover waits until loading finishes, and is not
+        // While loading is in progress, the flyover waits until loading finishes, and is
         // removed from that event afterwards.
         if (LoadingScreen.loadingInProgress)
         {
@@ -35,6 +35,7 @@ public class CutSceneFollower : FollowerBase
 
     void Init()
     {
+        LoadingScreen.onLoadFinish -= Init;
         cutScene.StartCutScene(controlled, () =>
         {
             // The flyover end event and readiness are signalled only when the cut scene completes.
@@ -42,6 +43,11 @@ public class CutSceneFollower : FollowerBase
             StagesManager.ProcessEvent(StageBase.StageEvent.StartFlyOverEnd);
             ready = true;
         });
+    }
+
+    void OnDestroy()
+    {
+        LoadingScreen.onLoadFinish -= Init;
     }
 
     void OnDisable()
