@@ -59,9 +59,9 @@ public class DecalsList : MonoBehaviour
 	float notMovingElapsed = 0;
 	Vector3 scrollViewPrevPosition;
 	bool isMoving {
-		// True when the scroll view's x position has not changed since the last Update, despite
-		// the name; Update resets the idle timer on that value.
-		get { return scrollViewPrevPosition.x == activeScrollView.transform.localPosition.x; }
+		// True when the scroll view's x position has changed since the last Update; Update
+		// resets the idle timer on that value.
+		get { return scrollViewPrevPosition.x != activeScrollView.transform.localPosition.x; }
 	}
 
 	int activeLayer;
@@ -440,13 +440,14 @@ public class DecalsList : MonoBehaviour
 		// Selection moves to the next decal, or to the previous one when the removed decal is the
 		// last real decal (Count - 2).
 		i += (i != decalsList.Count - 2) ? 1 : -1;
-		i = i >= 0 ? i : 0;
-		selectedDecal = decalsList[i];
+		i = i >= 0 ? i : decalsList.Count - 1;
+		DecalsListElement nextSelection = decalsList[i];
+		decalsList.Remove(findSelectedElement);
+		selectedDecal = nextSelection;
 
 
 		// The selection has already moved away, so destroying the element does not leave a dead
 		// selection.
-		decalsList.Remove(findSelectedElement);
 		killSelectedElement.DeepDestroy();
 
 		UpdatePrice();
