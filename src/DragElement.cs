@@ -11,9 +11,12 @@ public class DragElement : MonoBehaviour
 	[System.NonSerialized]
 	public System.Collections.Generic.List<EventDelegate> onRelease = new System.Collections.Generic.List<EventDelegate>();
 	
+	bool released;
+	
     void OnEnable()
 	{
 		// Snaps to the pointer as soon as it is enabled, so there is no frame at the old position.
+		released = false;
 		Update();
 	}
 	
@@ -35,11 +38,15 @@ public class DragElement : MonoBehaviour
 		}
 		else
 		{
-			// Runs on every frame with no press, not only the first one, so handlers may fire
-			// repeatedly while the element stays enabled.
-			EventDelegate.Execute(onRelease);
+			// Handlers fire only on the first frame with no press.
+			if (!released)
+			{
+				released = true;
+				EventDelegate.Execute(onRelease);
+			}
 			return;
 		}
+		released = false;
 
 		// Clamping keeps the element on screen; a touch at x=1200 on a 1080-wide screen maps to
 		// viewport 1.
