@@ -17,7 +17,7 @@ public class ElementHider : MonoBehaviour {
 		}
 
 		// Only the Android flag has any effect.
-		if(hideOnAndroid)
+		if(hideOnAndroid && Application.platform == RuntimePlatform.Android)
 			gameObject.SetActive(false);
 	}
 
