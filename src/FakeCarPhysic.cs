@@ -198,7 +198,7 @@ public class FakeCarPhysic : PhysicsHandler
             }
             // Warm-up rises only while a driven wheel is smoking; the rate comes from the curve at
             // the time spent in smoke, and the total stays in 0..1.
-            this.wheelTerm = Mathf.Clamp01(this.wheelTerm + this.wheelTermSpeedByTime.Evaluate(this.wheelTermElapsed) * Time.fixedDeltaTime);
+            this.wheelTerm = Mathf.Clamp01(this.wheelTerm + (inSmoke ? this.wheelTermSpeedByTime.Evaluate(this.wheelTermElapsed) * Time.fixedDeltaTime : 0.0f));
         }
     }
     private void RacePreparation()
