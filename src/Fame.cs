@@ -120,9 +120,8 @@ public class Fame : MonoBehaviour
 			GameEvents.Push(GameEvents.Event.LevelUp, new string[]{ "Lvl", level.ToString() });
 			
 			newLevelRewards.AddRange(defaultLevelReward);
-			// Applies all pending rewards, including any not yet taken, so older pending ones are
-			// applied again.
-			LevelData.ApplyRewards(newLevelRewards);
+			// Applies only this level-up's rewards; older pending ones were applied when added.
+			LevelData.ApplyRewards(defaultLevelReward);
 		}
 		Settings.Instance.SaveProfile();
 	}
