@@ -31,8 +31,8 @@ public class FeaturesSaver : CarController {
 		carInfo.GearType = (short)car.carX.gearType;
 		carInfo.Mass = desc.weight.mass / 1000f;
 		carInfo.MassPercantage = (float)desc.weight.frontPercent;
-		carInfo.RpmMaxTorque = desc.engine.maxTorque / 1000f;
-		carInfo.Torque = desc.engine.maxTorqueRPM / 1000f;
+		carInfo.RpmMaxTorque = desc.engine.maxTorqueRPM / 1000f;
+		carInfo.Torque = desc.engine.maxTorque / 1000f;
 		carInfo.TyreSize = desc.frontTyre.width / 200f;
 
 	}
