@@ -128,10 +128,12 @@ public class FettyAudioPlayerScreen : IScreen
 			yield return www;
 		}
 
-		// A failed download is only logged, and decryption still runs on whatever bytes arrived.
+		// A failed download is logged and loading stops; the next activation tries again.
 		if(string.IsNullOrEmpty(www.error) == false)
 		{
 			Debug.LogError("ERROR => " + www.error);
+			www.Dispose();
+			yield break;
 		}
 
 		byte[] encrypted = www.bytes;

@@ -215,6 +215,11 @@ public class OptionsTests : IDisposable
         Wire(prefab, "currentTimeTxt", Child<UILabel>(prefab, "current"));
         Wire(prefab, "allTimeTxt", Child<UILabel>(prefab, "all"));
         Wire(prefab, "slider", Child<UISlider>(prefab, "slider"));
+        // The track ships encrypted among the streaming assets.
+        string track = Path.GetTempFileName();
+        File.WriteAllBytes(track, new byte[] { 1, 2, 3 });
+        Directory.CreateDirectory(Application.streamingAssetsPath);
+        Encryptor.EncryptFile(track, Path.Combine(Application.streamingAssetsPath, "encrypted_android.remy_boyz"));
 
         ScreenController controller = Controller(prefab, Prefab<IScreen>("garage"));
         controller.PushScreen("garage");
