@@ -51,7 +51,7 @@ public class FinishCamera : MonoBehaviour
 			splitScheme = true;
 		} else {
 			contexts = new Context[] {
-				new Context { car = CarDragRace.holder.Resolve(Race.SplitPlayerNames[0]) }
+				new Context { car = CarDragRace.holder.Resolve(carName) }
 			};
 		}
 
@@ -213,7 +213,7 @@ public class FinishCamera : MonoBehaviour
 				{
 					if (!splitScheme)
 					{
-						CamerasStack.Pop(context.cam, 0);
+						CamerasStack.Pop(controlled, 0);
 					}
 				}
 			} else {
