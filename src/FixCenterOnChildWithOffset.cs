@@ -57,9 +57,9 @@ public class FixCenterOnChildWithOffset : MonoBehaviour
 			int idx = children.FindIndex(a => a == centerObj.transform);
 
 			int min = offsetNumChild;
-			// Upper bound is Count minus offsetNumChild (at least 1), never below min; e.g. 10
-			// children, offset 2 gives range 2 to 8.
-			int max = Mathf.Max(min, children.Count - Mathf.Max(1,offsetNumChild));
+			// Upper bound is the last index minus offsetNumChild, never below min; e.g. 10
+			// children, offset 2 gives range 2 to 7.
+			int max = Mathf.Max(min, children.Count - 1 - offsetNumChild);
 
 			if (idx < min)
 			{
