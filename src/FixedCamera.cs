@@ -199,6 +199,8 @@ public class FixedCamera : FollowerBase
     private float distanceOffset = 0f;
     private ValuesStack distanceOffset_c;
     private float distanceOffsetPrev = 0f;
+    private ChangableValue heightOffsetApplied = null;
+    private ChangableValue distanceOffsetApplied = null;
     private float poiYOffsetOffset = 0f;
     private Quaternion rotationPrev = Quaternion.identity;
     protected Transform poi = null;
@@ -336,8 +338,8 @@ public class FixedCamera : FollowerBase
         info.primaryPoi = PrimaryPoi(info.primaryPoi);
         // If the request matches the current state, only a pending delay is cancelled. This keeps
         // a repeated call from restarting the transition.
-        if (secondPoi == info.secPoi && poi == info.primaryPoi && heightOffset == info.heightOffset && distanceOffset == info.distanceOffset && heightOffset_c == info.heightOffset_c &&
-            distanceOffset_c == info.distanceOffset_c)
+        if (secondPoi == info.secPoi && poi == info.primaryPoi && heightOffset == info.heightOffset && distanceOffset == info.distanceOffset && heightOffsetApplied == info.heightOffset_c &&
+            distanceOffsetApplied == info.distanceOffset_c)
         {
             delayedInfo.delay = 0;
             return;
@@ -367,6 +369,8 @@ public class FixedCamera : FollowerBase
             distanceOffset = info.distanceOffset;
             heightOffset_c.Set(info.heightOffset_c);
             distanceOffset_c.Set(info.distanceOffset_c);
+            heightOffsetApplied = info.heightOffset_c;
+            distanceOffsetApplied = info.distanceOffset_c;
             switchDuration = info.duration;
             // switchTime counts down from switchDuration. A duration of 0 skips the lerp blocks in
             // Update, so the switch is instant.
