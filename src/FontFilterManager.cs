@@ -46,6 +46,7 @@ public class FontFilterManager : ScriptableObject
             {
                 _instance = CreateInstance<FontFilterManager>();
                 _instance.hideFlags = HideFlags.HideAndDontSave;
+                _playMode = Application.isPlaying;
             }
             return _instance;
         }
