@@ -12,6 +12,9 @@ namespace UnityEngine
         int cursorY;
         int rowHeight;
 
+        // Raised when a full texture is started over, so the glyphs placed before must be asked again.
+        public static event System.Action<Font> textureRebuilt;
+
         // For blank placeholders made by reflection.
         internal Font()
         {
@@ -45,7 +48,10 @@ namespace UnityEngine
                     rowHeight = 0;
                 }
                 if (cursorY + cell > TextureSize)
+                {
                     cursorY = 0;
+                    textureRebuilt?.Invoke(this);
+                }
                 glyphs[(c, size, style)] = new CharacterInfo
                 {
                     uv = new Rect((float)cursorX / TextureSize, (float)cursorY / TextureSize, (float)cell / TextureSize, (float)cell / TextureSize)
