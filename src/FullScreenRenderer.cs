@@ -24,16 +24,16 @@ public class FullScreenRenderer {
         GL.Begin(GL.QUADS);
 
         GL.TexCoord2(0, vmax);
-        GL.Vertex3(-1 - dx, -1 + dy, 0);
+        GL.Vertex3(0 - dx, 0 + dy, 0);
 
         GL.TexCoord2(0, umax);
-        GL.Vertex3(-1 - dx, 1 + dy, 0);
+        GL.Vertex3(0 - dx, 1 + dy, 0);
 
         GL.TexCoord2(1, umax);
         GL.Vertex3(1 - dx, 1 + dy, 0);
 
         GL.TexCoord2(1, vmax);
-        GL.Vertex3(1 - dx, -1 + dy, 0);
+        GL.Vertex3(1 - dx, 0 + dy, 0);
 
         GL.End();
         GL.PopMatrix();
