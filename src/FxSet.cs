@@ -17,6 +17,9 @@ public class FxSet : MonoBehaviour
 	
 	bool _isPlaying;
 	
+	// Bumped by Stop so that pending start coroutines know they have been superseded.
+	int _startId;
+	
 	/// <summary>
 	/// Pairs each particle system with its emission rate at Awake. That rate is the full-intensity
 	/// baseline for fades.
@@ -48,6 +51,7 @@ public class FxSet : MonoBehaviour
 
 	public void Stop()
 	{
+		++_startId;
 		switch(endType)
 		{
 		case FadeType.Instant:
@@ -139,8 +143,10 @@ public class FxSet : MonoBehaviour
 	
 	System.Collections.IEnumerator StartOffset()
 	{
+		var id = _startId;
 		yield return new WaitForSeconds(startParam);
-		PlayNow();
+		if(id == _startId)
+			PlayNow();
 	}
 	
 	/// <summary>
@@ -150,9 +156,17 @@ public class FxSet : MonoBehaviour
 	System.Collections.IEnumerator PlayFade()
 	{
 		var time = 0.0f;
+		var id = _startId;
+		SetIntensity(0.0f);
+		PlayNow();
 		while(time < startParam)
 		{
 			yield return null;
+			if(id != _startId)
+			{
+				SetIntensity(1.0f);
+				yield break;
+			}
 			time += Time.fixedDeltaTime;
 			SetIntensity(time / startParam);
 		}
