@@ -239,6 +239,11 @@ public class GarageFreeViewCameraController : MonoBehaviour
 			_inputWrapper.ClearInput();
 		}
 		_timeToRandomAnim = timeToRandomAnim;
+		if (_randomAnimMode)
+		{
+			cameraMover.SetRandomAnimationMode(false);
+			ScreenFade.DeactivateAllEffects();
+		}
 		_randomAnimMode = false;
 	}
 
