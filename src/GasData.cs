@@ -103,8 +103,9 @@ public class GasData : MonoBehaviour
     public void AddOne()
     {
 
-        // Writes the derived amount without resetting the timestamp.
+        // Writes the derived amount, then resets the timestamp.
         Settings.Instance.profile.Inventory.Gas = GetAmount() + needGasForOneRace;
+        Settings.Instance.SetTimeStamp();
         OnChange();
     }
 
@@ -129,6 +130,7 @@ public class GasData : MonoBehaviour
     public void EmptyGas()
     {
         Settings.Instance.profile.Inventory.Gas = 0;
+        Settings.Instance.SetTimeStamp();
         OnChange();
     }
 
