@@ -28,7 +28,8 @@ public class GearButton : MonoBehaviour {
     }
 
     void OnDisable() {
-        playerCar.carX.onGearChange -= OnGearChange;
+        if (playerCar)
+            playerCar.carX.onGearChange -= OnGearChange;
     }
 
     /// <summary>
@@ -62,6 +63,8 @@ public class GearButton : MonoBehaviour {
     /// Keeps the gear within 1..numGears.
     /// </summary>
     void Update() {
+        if (!playerCar)
+            return;
         if( playerCar.carX.gear <=0) {
             playerCar.carX.GearUp();
             StartCoroutine(CheckState());
