@@ -81,13 +81,13 @@ public class GiftGamingManager : MonoBehaviour
 
     private static void OnGiftGamingPopupOpen(GiftGamingPopup screen, Action getGiftAction, Rect webViewRect)
     {
-        // Margins are distances from each screen edge; right and bottom come from the popup size.
-        // For example, a 1920-wide screen with an 800-wide rect gives a right margin of 1120.
+        // Margins are distances from each screen edge; right and bottom come from the popup offset and size.
+        // For example, a 1920-wide screen with an 800-wide rect at x 560 gives a right margin of 560.
         ggWebView.setMargin(
             (int)webViewRect.x, 
             (int)webViewRect.y, 
-            Screen.width - (int)webViewRect.width,
-            Screen.height - (int)webViewRect.height);
+            Screen.width - (int)webViewRect.x - (int)webViewRect.width,
+            Screen.height - (int)webViewRect.y - (int)webViewRect.height);
 
         var url = string.Format("http://api.giftgaming.com/gift?playerkey={0}&width={1}&height={2}{3}",
                 instance._playerKey,
