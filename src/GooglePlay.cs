@@ -257,6 +257,11 @@ public class GooglePlay : SocialBase
         }
 
         yield return StartCoroutine(_LoadMeta());
+        if (game == null)
+        {
+            Log("Can't save because saved game could not be opened");
+            yield break;
+        }
 
         // A non-forced save first compares with the cloud copy and defers to the player on
         // mismatch instead of overwriting.
