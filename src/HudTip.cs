@@ -156,9 +156,8 @@ public class HudTip : MonoBehaviour
 	
 	void OnDestroy()
 	{
-        // Removes the key without the player id, which differs from the key registered in Awake
-        // whenever playerId is non-zero.
-        this.UnregisterDependency(tipType.ToString());
+        // Removes the same key that was registered in Awake.
+        this.UnregisterDependency(playerId != 0 ? tipType.ToString() + playerId.ToString() : tipType.ToString());
 	}
 	
 	static public HudTip GetTip(TipType type, int playerId)
