@@ -70,6 +70,7 @@ public class ImpostorGroupContext
     {
         if (!fadeIn)
         {
+            _fadeEnabled = false;
             _color.a = 255;
         }
         else
@@ -87,6 +88,7 @@ public class ImpostorGroupContext
     {
         if (!fadeOut)
         {
+            _fadeEnabled = false;
             _color.a = 0;
         }
         else
