@@ -250,10 +250,12 @@ public class ImpostorManager : MonoBehaviour {
 				_sceneGameObjects[gameObjectId].gameObject.layer = 23; //AllCamera
 			}
 			
-			if (!mainCamVisible && !secondCamVisible) {
-				_sceneGameObjects[gameObjectId].renderer.enabled = false;
-			} else {
-				_sceneGameObjects[gameObjectId].renderer.enabled = true;
+			if (_sceneGameObjects[gameObjectId].renderer != null) {
+				if (!mainCamVisible && !secondCamVisible) {
+					_sceneGameObjects[gameObjectId].renderer.enabled = false;
+				} else {
+					_sceneGameObjects[gameObjectId].renderer.enabled = true;
+				}
 			}
 
         }
@@ -407,10 +409,24 @@ public class ImpostorManager : MonoBehaviour {
     /// </summary>
     public void NotifyCameraModeChanged() {
         if (_contextArray != null) {
+            if (_enabled) {
+                foreach (var context in _contextArray) {
+                    for (int i = 0; i < context.impostorGroupContexts.Length; i++) {
+                        context.impostorGroupContexts[i].Deactivate(false);
+                    }
+                }
+            }
             // Release old resources and all dependencies (impostor groups, cameras etc)
             ReleaseGfxResources();
             // Create new resources for new camera context
             CreateGfxResources();
+            if (_enabled) {
+                foreach (var context in _contextArray) {
+                    // Set first ImpostorGroup active
+                    context.currentImpostorGroupContext = context.impostorGroupContexts[0];
+                    context.currentImpostorGroupContext.Activate(false);
+                }
+            }
         }
     }
     
@@ -474,7 +490,9 @@ public class ImpostorManager : MonoBehaviour {
         for (int i = 0; i < _sceneGameObjects.Count; i++) {
             var sceneObject = _sceneGameObjects[i];
             sceneObject.gameObject.layer = sceneGameObjectLayer;
-            _sceneGameObjects[i].renderer.enabled = true;
+            if (_sceneGameObjects[i].renderer != null) {
+                _sceneGameObjects[i].renderer.enabled = true;
+            }
         }
 
         // Create ImpostorGroupContext object for each camera
