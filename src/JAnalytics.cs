@@ -49,6 +49,7 @@ public class JAnalytics : MonoBehaviour
     private volatile bool tcpConnected = true;
 
     private MessageWrap[] queue = new MessageWrap[queueSize];
+    private readonly object queueLock = new object();
     private byte[] answerBuffer = new byte[queueSize];
 
     private float profileLastSend = 0f;
@@ -155,28 +156,31 @@ public class JAnalytics : MonoBehaviour
                     continue;
                 }
 
-                sendInProgress = true;
-
-                int sendSize = 0;
-                ansLen = 0;
-
-                int newIdx = readerIdx;
-                int numReadItems = 0;
-                // A batch stops once its byte count goes past the socket send buffer size, so the
-                // last message can take it over that size.
-                while (newIdx != writerIdx && sendSize <= myClient.SendBufferSize)
+                lock (queueLock)
                 {
-                    sendSize += DoWrite(queue[newIdx], writer);
-                    numReadItems++;
-                    // Counts from readerIdx plus the items read, because readerIdx is only
-                    // published after Flush succeeds.
-                    newIdx = (readerIdx + numReadItems) % queueSize;
-                }
-                writer.Flush();
+                    sendInProgress = true;
 
-                // If a write throws, readerIdx has not moved, so the whole batch is sent again on
-                // the next pass.
-                readerIdx = (readerIdx + numReadItems) % queueSize;
+                    int sendSize = 0;
+                    ansLen = 0;
+
+                    int newIdx = readerIdx;
+                    int numReadItems = 0;
+                    // A batch stops once its byte count goes past the socket send buffer size, so the
+                    // last message can take it over that size.
+                    while (newIdx != writerIdx && sendSize <= myClient.SendBufferSize)
+                    {
+                        sendSize += DoWrite(queue[newIdx], writer);
+                        numReadItems++;
+                        // Counts from readerIdx plus the items read, because readerIdx is only
+                        // published after Flush succeeds.
+                        newIdx = (readerIdx + numReadItems) % queueSize;
+                    }
+                    writer.Flush();
+
+                    // If a write throws, readerIdx has not moved, so the whole batch is sent again on
+                    // the next pass.
+                    readerIdx = (readerIdx + numReadItems) % queueSize;
+                }
 
                 if (writer.DataAvailable)
                 {
@@ -431,34 +435,41 @@ public class JAnalytics : MonoBehaviour
 
         // Waits until no batch is being sent, so the queue is not drained while the sender is
         // reading it.
-        if (sendInProgress)
+        if (sendInProgress || !Monitor.TryEnter(queueLock))
         {
             return;
         }
 
-        queueWasProcessed = true;
-
-        AnalyticsStorage profile = Settings.Instance.profile.Analytics;
-        int idx = readerIdx;
-        while (idx != writerIdx)
+        try
         {
-            MessageWrap msg = queue[idx];
-            idx = (idx + 1) % queueSize;
+            queueWasProcessed = true;
 
-            if (msg.Action != null)
+            AnalyticsStorage profile = Settings.Instance.profile.Analytics;
+            int idx = readerIdx;
+            while (idx != writerIdx)
             {
-                if (isMoneyEvt((GameEvents.Event)msg.Action.Action))
+                MessageWrap msg = queue[idx];
+                idx = (idx + 1) % queueSize;
+
+                if (msg.Action != null)
                 {
-                    profile.MonetizationAction.Add(msg.Action);
-                }
-                else
-                {
-                    profile.LastAction = msg.Action;
+                    if (isMoneyEvt((GameEvents.Event)msg.Action.Action))
+                    {
+                        profile.MonetizationAction.Add(msg.Action);
+                    }
+                    else
+                    {
+                        profile.LastAction = msg.Action;
+                    }
                 }
             }
+            // Empties the buffer from the main thread; the drained items now live in the profile.
+            writerIdx = readerIdx;
         }
-        // Empties the buffer from the main thread; the drained items now live in the profile.
-        writerIdx = readerIdx;
+        finally
+        {
+            Monitor.Exit(queueLock);
+        }
     }
 
     private void ProcessOnline()
