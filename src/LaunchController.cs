@@ -174,7 +174,7 @@ public class LaunchController : CarController {
 			}
 		}
 
-		if (oppDelayTime > Mathf.Epsilon) {
+		if (oppDelayTime > Mathf.Epsilon && opponent) {
 			opponent.StartCoroutine(StartOpp(oppDelayTime));
 		}
 	}
@@ -369,12 +369,12 @@ public class LaunchController : CarController {
 		}
 		foreach (var tpl in opponentDelay.toPause) {
 			var ctrl = tpl;
-			// A copy of each paused controller is made with the driver name set, but the original
-			// is the one added back.
+			// A copy of each paused controller is made with the opponent's driver name set, and
+			// the copy is the one added back.
 			CarController ccc = Instantiate(ctrl.gameObject).GetComponent<CarController>();
-			ccc.carName = car.driverName;
+			ccc.carName = opponent.driverName;
 			
-			opponent.AddController(ctrl, raceStage);
+			opponent.AddController(ccc, raceStage);
 		}
 	}
 
