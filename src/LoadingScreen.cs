@@ -481,8 +481,8 @@ public class LoadingScreen : MonoBehaviour {
                 }
                 prevProgress = operation.progress;
             }
-            ++checkC;
         }
+        ++checkC;
     }
     void LoadSpeach() {
         string textureName = "Char_Da_Fly";
@@ -745,6 +745,7 @@ public class LoadingScreen : MonoBehaviour {
         if( framesBeforeDestroy == 0 || (GSServerConnectionSceneManager.ShowErrorDisconnectBeforeLoading && SceneManager.GetActiveScene().name == "ConnectToServer") )
         {
             _DestroyImpl();
+            return;
         }
 
         _framesBeforeDestroy = framesBeforeDestroy;
