@@ -62,10 +62,11 @@ public class ManualController : CarController
                 car.carX.SetSteer(0);
             }
             
-            // These stick axis calls come after the keyboard steer, so the last SetSteer call in
-            // the frame is the one that stays.
-            car.carX.SetSteer(Joystick.GetAxis(UIAxesList.AxesName.LeftStickHorizontal, Joystick.JoysicId.Joysic1, Joystick.JoysticType.All));
-            car.carX.SetSteer(Joystick.GetAxis(UIAxesList.AxesName.LeftStickVertical, Joystick.JoysicId.Joysic1, Joystick.JoysticType.All));
+            // The stick steer comes after the keyboard steer and replaces it only while the stick
+            // is deflected.
+            float stickSteer = Joystick.GetAxis(UIAxesList.AxesName.LeftStickHorizontal, Joystick.JoysicId.Joysic1, Joystick.JoysticType.All);
+            if (stickSteer != 0f)
+                car.carX.SetSteer(stickSteer);
         }
     }
 }
