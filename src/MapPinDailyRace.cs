@@ -63,10 +63,11 @@ public class MapPinDailyRace : MapPin
     }
 
     /// <summary>
-    /// base.Awake is not called, so this pin never subscribes to its toggle's onChange.
+    /// base.Awake is called, so this pin subscribes to its toggle's onChange.
     /// </summary>
     protected override void Awake()
     {
+        base.Awake();
         timer = TimerEventsContainer.Get(TimerEvents.DailyRace);
     }
 
