@@ -224,8 +224,8 @@ public static class MeshUtils
     }
 
     /// <summary>
-    /// Bakes the matrix into the mesh. Normals and tangents use the inverse transpose so they stay
-    /// perpendicular under non-uniform scale.
+    /// Bakes the matrix into the mesh. Normals use the inverse transpose so they stay
+    /// perpendicular under non-uniform scale; tangents use the matrix itself.
     /// </summary>
     public static void PretransformVertices(Mesh mesh, Matrix4x4 matrix)
     {
@@ -237,7 +237,7 @@ public static class MeshUtils
         mesh.normals = TransformInplace(mesh.normals, normalMatrix,
             (normal, mat) => mat.MultiplyVector(normal).normalized);
 
-        mesh.tangents = TransformInplace(mesh.tangents, normalMatrix,
+        mesh.tangents = TransformInplace(mesh.tangents, matrix,
             (tangent, mat) =>
             {
                 Vector3 transformed = mat.MultiplyVector(tangent).normalized;
