@@ -317,9 +317,9 @@ public class Money
         VirtualCurrency bought_currency = (VirtualCurrency)StoreInfo.GetItemByItemId(bought_key);
         int bought = bought_currency.GetBalance();
         int soomlaSpent = Mathf.Min(bought, toSpend);
-        // Takes the full price rather than soomlaSpent from the bought balance when any is
+        // Takes only soomlaSpent from the bought balance when any is
         // present.
-        if (soomlaSpent > 0) bought_currency.Take(toSpend, false);
+        if (soomlaSpent > 0) bought_currency.Take(soomlaSpent, false);
         if (soomlaSpent < toSpend)
         {
             VirtualCurrency ingame_currency = (VirtualCurrency)StoreInfo.GetItemByItemId(ingame_key);
