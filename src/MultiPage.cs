@@ -256,6 +256,7 @@ public class MultiPage : MonoBehaviour
 			DisableUnvisiblePages(idx);
 			return;
 		}
+		_prevIndex = currentIdx;
 		goTo = idx;
 		animTime = time;
 		StartAnim(pages[idx].cachedTransform.localPosition.x, 0f, animTime);
