@@ -142,7 +142,7 @@ public class Notifications : MonoBehaviour
             j_AlarmService = AndroidJNI.FindClass("com/selsario/notifications/AlarmService");
             // The class reference is kept as a global ref so the cached handle stays valid after
             // this call.
-            AndroidJNI.NewGlobalRef(j_AlarmService);
+            j_AlarmService = AndroidJNI.NewGlobalRef(j_AlarmService);
             j_AddTimeoutNotification = AndroidJNI.GetStaticMethodID(j_AlarmService, "AddTimeoutNotification", "(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;JZZ)V");
             j_RemoveNotification = AndroidJNI.GetStaticMethodID(j_AlarmService, "RemoveNotification", "(Ljava/lang/String;)V");
             j_SetSound = AndroidJNI.GetStaticMethodID(j_AlarmService, "SetSound", "(Z)V");
@@ -428,6 +428,11 @@ public class Notifications : MonoBehaviour
         {
             inf.timeStart = Time.unscaledTime;
             inf.timeLeft = seconds;
+            if (inf.notification != null) {
+                NotificationServices.CancelLocalNotification(inf.notification);
+                inf.notification = null;
+            }
+            inf.CheckStart();
         }
     }
 
