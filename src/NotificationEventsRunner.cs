@@ -101,6 +101,7 @@ public class NotificationEventsRunner
 
     public static void GotPack()
     {
+        SetChapter();
         List<Reward> rewards = new List<Reward>(Notifications.Instance.day3pack);
         foreach (Reward reward in rewards) {
             // Every reward in the pack is retargeted to the current chapter's car class. The list
