@@ -315,7 +315,7 @@ public static class ObjectExtensions
 				Action a = (Action)d;
 				// Delegates whose target prints as "null" are skipped, which includes destroyed
 				// Unity objects; the comparison is on the string form.
-				if (a.Target.ToString() != "null")
+				if (a.Target == null || a.Target.ToString() != "null")
 				{
 					a();
 				}
