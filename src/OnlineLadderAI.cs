@@ -59,10 +59,9 @@ public class OnlineLadderAI : CarController
         inOverRev = false;
         state = State.Race;
 
-        // Reads raceInfo.Gears without a null check, so raceInfo must be resolved by SetActive
-        // before the race starts.
+        // Reads raceInfo.Gears only when SetActive resolved raceInfo before the race started.
         int switchIndex = 1;
-        for (int i = 1; i < raceInfo.Gears.Count; ++i)
+        for (int i = 1; raceInfo != null && i < raceInfo.Gears.Count; ++i)
         {
             if (optimalSwitches[switchIndex] == null)
             {
