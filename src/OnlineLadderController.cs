@@ -263,7 +263,7 @@ public class OnlineLadderController : CarController
         }
         if (raceStarted)
         {
-            if (state)
+            if (!state)
             {
                 var c = (Car) car.carX;
                 c.onGearChange -= onGearChange;
