@@ -16,7 +16,8 @@ public class PartList : MonoBehaviour {
 	void Repaint() {
 		firstPart.gameObject.SetActive(true);
 		InfoCarData.CarClass myCarClass = InfoCarData.CurrentCarClass();			
-		partList = new List<UpgradePart>() { firstPart };
+		if (partList == null || partList.Count == 0)
+			partList = new List<UpgradePart>() { firstPart };
 
 		Dictionary<UpgradeData2.UpgradeCategory, Dictionary<UpgradeData2.UpgradeGrade, int>>
 			freeUpgradeCardsByCategoriesAndGrades =
@@ -51,7 +52,7 @@ public class PartList : MonoBehaviour {
 			}
 		}
 
-		for (int i = cardsNumber; i < partList.Count; ++i) {
+		for (int i = cardsNumber; cardsNumber < partList.Count; ++i) {
 			// firstPart is only hidden, never destroyed, because it is the template for later
 			// clones.
 			if (i == 0) partList[cardsNumber].gameObject.SetActive(false);
