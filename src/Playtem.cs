@@ -175,9 +175,6 @@ public class Playtem
 
         webview.url = campaign.url;
 		webview.Load();
-        if( callbackOnLoad != null){
-				callbackOnLoad(true, campaign.statusMessage);
-			}
         monoBehaviour.StartCoroutine(Playtem.TimeOut());
     }
 
@@ -194,7 +191,7 @@ public class Playtem
         catch (System.Exception exception)
         {
             if( callbackOnLoad != null){
-				callbackOnLoad(true, "GetAd exception: " + exception.ToString());
+				callbackOnLoad(false, "GetAd exception: " + exception.ToString());
 			}
         }
     }
