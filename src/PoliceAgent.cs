@@ -242,7 +242,7 @@ public class PoliceAgent : CarController
             var policeTrack = Find(car.desiredTrack.trackId);
             var outlowTrack = Find(outlow.desiredTrack.trackId);
 
-            if (Mathf.Abs(policeTrack - outlowTrack) == 1)
+            if (policeTrack > -1 && outlowTrack > -1 && Mathf.Abs(policeTrack - outlowTrack) == 1)
             {
                 collideInfo.fromTrack = policeTrack;
                 collideInfo.outlowTrack = outlowTrack;
@@ -260,7 +260,7 @@ public class PoliceAgent : CarController
                 collideInfo.collideAction = CollideAction.MoveToTarget;
                 collideInfo.timer = 1.0f;
 
-                car.SetTrackId(outlowTrack);
+                car.SetTrackId(neigbours[outlowTrack]);
 
 
             }
@@ -280,7 +280,7 @@ public class PoliceAgent : CarController
     /// </summary>
     void OnCollision(Collision c)
     {
-        if(c.contacts[0].otherCollider != outlow)
+        if(c.contacts[0].otherCollider.attachedRigidbody != outlow.rigidbody)
         {
             return;
         }
@@ -289,13 +289,13 @@ public class PoliceAgent : CarController
         {
             if(collideInfo.outlowNextTrack != -1)
             {
-                if(outlow.desiredTrack.trackId == collideInfo.outlowTrack || outlow.desiredTrack.trackId == collideInfo.fromTrack)
+                if(outlow.desiredTrack.trackId == neigbours[collideInfo.outlowTrack] || outlow.desiredTrack.trackId == neigbours[collideInfo.fromTrack])
                 {
-                    outlow.SetTrackId(collideInfo.outlowNextTrack);
+                    outlow.SetTrackId(neigbours[collideInfo.outlowNextTrack]);
                 }
             }
 
-            car.SetTrackId(collideInfo.fromTrack);
+            car.SetTrackId(neigbours[collideInfo.fromTrack]);
 
             collideInfo.collideAction = CollideAction.Collided;
             collideInfo.timer = 1.0f;
@@ -325,8 +325,13 @@ public class PoliceAgent : CarController
     void SetTrack(int track, string message)
     {
         car.SetTrackId(track);
+        bool stuffingEnabled = stuffing.Any(s => s.enabled);
         RemoveObstacle();
         Obstacles.OnEnter(car.obstacle, track);
+        foreach (var s in stuffing)
+        {
+            s.enabled = stuffingEnabled;
+        }
     
         prevTrack = track;
     }
