@@ -383,7 +383,7 @@ public class PoliceGenerator : CarController
     outer.Remove(car.desiredTrack.trackId);
     int i = 0;
     main = null;
-    for (i = 0; i < Mathf.Min(count, outer.Count); i++) {
+    for (i = 0; i < Mathf.Min(count, outer.Count, candidates.Count); i++) {
       int next = UnityEngine.Random.Range(0, candidates.Count);
       // Taken candidates are set to null, so the scan finds the next free one.
       while (candidates[next] == null) {

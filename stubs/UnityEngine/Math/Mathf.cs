@@ -1,5 +1,6 @@
 // Stand-in for Unity's Mathf: float maths helpers with Unity's semantics.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -34,6 +35,7 @@ namespace UnityEngine
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
+        public static int Min(params int[] values) => values.Length == 0 ? 0 : values.Min();
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
