@@ -785,8 +785,8 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
             _contextArray[i].sceneCamera = sceneCamera.GetComponent<Camera>();
             _contextArray[i].sceneCameraInstanceId = _contextArray[i].sceneCamera.GetInstanceID();
             _contextArray[i].sceneCamera.enabled = false;
-            // Camera.main must exist when resources are created.
-            if (Camera.main.GetComponent<StaticSceneHelper>() != null)
+            // Camera.main may be absent when resources are created, e.g. in edit mode.
+            if (Camera.main != null && Camera.main.GetComponent<StaticSceneHelper>() != null)
             {
                 var staticSceneHelper = sceneCamera.AddComponent<StaticSceneHelper>();
                 staticSceneHelper.ManualRendarable = true;
