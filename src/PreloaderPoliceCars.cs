@@ -56,8 +56,9 @@ public class PreloaderPoliceCars : MonoBehaviour
 	void Start ()
 	{
         if (carsToLoad.Count > 0)
-        {
             _bust_officier = Race.LoadCar(carsToLoad[0], true);
+        if (_bust_officier)
+        {
             _bust_officier.SleepCar(true);
             _bust_officier.driverName = "bust_officier";
             DisableUseless(_bust_officier);
