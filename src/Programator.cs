@@ -115,6 +115,7 @@ public class Programator : MonoBehaviour
 	public void Play(string animation, int mask = (int)Programator.Layer.Last, string marker = "", System.Action onComplete = null)
 	{
 		int count = 0;
+		List<TimeLine> toStart = new List<TimeLine>();
 		// сначало нам нужно найти необходимую анимацию
 		foreach (Animation anim in animations)
 		{
@@ -122,7 +123,7 @@ public class Programator : MonoBehaviour
 			{
 				foreach (TimeLine tline in anim.timeLines)
 				{
-					StartCoroutine(ProgramatorAction(tline, mask, marker, animUid));
+					toStart.Add(tline);
 					count += 1;
 				}
 			}
@@ -135,6 +136,9 @@ public class Programator : MonoBehaviour
 			else
 				onComplete();
 		}
+
+		foreach (TimeLine tline in toStart)
+			StartCoroutine(ProgramatorAction(tline, mask, marker, animUid));
 
 		// The id advances even when nothing was started, so each call gets its own completion
 		// entry.
