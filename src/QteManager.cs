@@ -273,7 +273,8 @@ public class QteManager : CarController
         action = ((action == null) ? this.current : action);
         if (action == this.current && action != null)
         {
-            Race.Instance.ControlsActivate(action.controls, true);
+            Race.Instance.ControlsActivate(action.controls, false);
+            SloMoManager.Reset(this, false);
             this.current = null;
         }
     }
