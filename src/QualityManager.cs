@@ -86,7 +86,7 @@ public class QualityManager {
         if (!Application.isEditor) {
             // Any one condition is enough: a small side or little system memory (in MB) marks the
             // device SD and halves texture resolution.
-            if (Screen.width <= 1280 || Screen.height <= 800 || SystemInfo.systemMemorySize <= minPaintMapSize) {
+            if (width <= 1280 || height <= 800 || SystemInfo.systemMemorySize <= minPaintMapSize) {
                 IsSD = true;
                 QualitySettings.masterTextureLimit = 1;
             }
