@@ -81,7 +81,9 @@ public class RaceRewardsController : MonoBehaviour, IRaceRewardsController {
 	private void OnEnable() {
 		DependencyInjectionExt.RegisterDependency<IRaceRewardsController>(this, string.Empty);
 		ResolveDependencies();
-		_winController = _race.GetComponent<WinConditionalController>();
+		if (_race != null) {
+			_winController = _race.GetComponent<WinConditionalController>();
+		}
 	}
 
 	private void OnDestroy() {
@@ -93,6 +95,9 @@ public class RaceRewardsController : MonoBehaviour, IRaceRewardsController {
 		shiftsPerfect = 0;
 		shiftsGood = 0;
 		ResolveDependencies();
+		if (_winController == null && _race != null) {
+			_winController = _race.GetComponent<WinConditionalController>();
+		}
 		StagesManager.SetupProcessor(OnGoodLaunch, StageBase.StageEvent.GoodLaunch);
 		StagesManager.SetupProcessor(OnPerfectLaunch, StageBase.StageEvent.PerfectLaunch);
 		StagesManager.SetupProcessor(OnJump, StageBase.StageEvent.Jump);
@@ -227,11 +232,11 @@ public class RaceRewardsController : MonoBehaviour, IRaceRewardsController {
 
 	/// <summary>
 	/// The most skill money one race can earn in weight units: one perfect launch plus a perfect
-	/// shift for each gear. Example: launch weight 1, shift weight 1, gear 5 gives 1 + 5*1 = 6.
+	/// shift for each gear. Example: launch weight 1, shift weight 1, 5 gears gives 1 + 5*1 = 6.
 	/// </summary>
 	private float GetPerfectReward() {
 		return _raceRewardsData.GetRewardWeight (RaceReward.PerfectLaunch) +
-		_playerCar.carX.gear * _raceRewardsData.GetRewardWeight (RaceReward.PerfectShift);
+		_playerCar.carX.numGears * _raceRewardsData.GetRewardWeight (RaceReward.PerfectShift);
 	}
 
 	public float GetRaceRewardMoney() {

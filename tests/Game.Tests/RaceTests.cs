@@ -446,10 +446,10 @@ public class RaceTests : IDisposable
         Assert.Equal(new[] { "player", "opponent1" }, drivers.ConvertAll(d => d.driverName));
         Assert.True(screen.raceResult);
         // A perfect launch and three perfect shifts of six gears, against the most a race can earn (launch and one shift
-        // a gear, weight 1 each, up to the fourth gear): 600 * 1 / 5 and 600 * 3/3 * 6 / 5.
-        Assert.Equal("$ 120", screen.moneyRewards[1].rewardValue.text);
-        Assert.Equal("$ 720", screen.moneyRewards[2].rewardValue.text);
-        Assert.Equal(840, Settings.Instance.fund.common);
+        // a gear, weight 1 each, for all six gears): 600 * 1 / 7 and 600 * 3/3 * 6 / 7, together the class's 600.
+        Assert.Equal("$ 86", screen.moneyRewards[1].rewardValue.text);
+        Assert.Equal("$ 514", screen.moneyRewards[2].rewardValue.text);
+        Assert.Equal(600, Settings.Instance.fund.common);
         // A level that names no next submenu stays on the result screen: nothing is handed to the garage.
         Assert.False(Settings.Instance.SharedData.Contains("submenu"));
         // The won career level opens the chapter's next one.
@@ -482,7 +482,7 @@ public class RaceTests : IDisposable
         Assert.False((bool)typeof(ResultScreen).GetField("_isPlayItemAdsLoadedSuccess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen));
         Assert.Same(screen, ScreenController.instance.current);
         Assert.False(screen.shield.gameObject.activeSelf);
-        Assert.Equal(840, Settings.Instance.fund.common);
+        Assert.Equal(600, Settings.Instance.fund.common);
     }
 
     [Fact]
