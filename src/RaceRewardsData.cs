@@ -64,7 +64,7 @@ public class RaceRewardsData : ScriptableObject {
 			if (_classRewardsData[i] == null) {
 				_classRewardsData.RemoveAt(i);
 			}
-			if (!carClasses.Exists(x => x == _classRewardsData[i].Class)) {
+			else if (!carClasses.Exists(x => x == _classRewardsData[i].Class)) {
 				_classRewardsData.RemoveAt(i);
 			}
 		}
