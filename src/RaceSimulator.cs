@@ -106,6 +106,7 @@ public class RaceSimulator : IOpponentsView {
             }
         }
         else {
+            _race.performaceCalculate = performanceCalc;
             _race.Reset();
             _race.StartRace();
         }
