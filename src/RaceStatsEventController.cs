@@ -53,10 +53,10 @@ using UnityEngine;
 
             if (raceStarted)
             {
-                if (state)
+                if (!state)
                 {
-                    // The unsubscribe sits under `if (state)`, so it runs only on an activation
-                    // that comes after race start, not on a deactivation.
+                    // The unsubscribe sits under `if (!state)`, so it runs on a deactivation
+                    // that comes after race start.
                     car.carX.onGearChange -= onGearChange;
 
                     if (nitroAvailable)
@@ -87,7 +87,7 @@ using UnityEngine;
                         else if(!loosePushed)
                         {
                             // loosePushed keeps the detailed lose event to a single send even if
-                            // activation repeats.
+                            // deactivation repeats.
                             loosePushed = true;
                             PushLoose();
                         }
