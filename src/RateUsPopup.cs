@@ -85,9 +85,12 @@ public class RateUsPopup : IScreen
 		
 		if (!string.IsNullOrEmpty(careerData.RateUsTimestamp))
 		{
-			DateTime lastPopupTime = DateTime.Parse(careerData.RateUsTimestamp);
-			DateTime now = UnbiasedTime.Instance.Now();
-			hoursAfterLastSeen = (int)(now.Subtract(lastPopupTime).TotalHours);
+			DateTime lastPopupTime;
+			if (DateTime.TryParse(careerData.RateUsTimestamp, out lastPopupTime))
+			{
+				DateTime now = UnbiasedTime.Instance.Now();
+				hoursAfterLastSeen = (int)(now.Subtract(lastPopupTime).TotalHours);
+			}
 		}
 
 		bool needToShow =
