@@ -20,6 +20,8 @@ public class RelayRaceEndPhase : RelayRacePhaseDrag {
 	Svetofor svetofor;
 
 	bool stopped = false;
+
+	bool finished = false;
 	
 	public override void Activate (CarDragRace cr, RelayRaceController.Phase descr)
 	{
@@ -27,6 +29,7 @@ public class RelayRaceEndPhase : RelayRacePhaseDrag {
 
 		elapsed = 0;
 		stopped = false;
+		finished = false;
 
 		if(car.isPlayerCar) 
 		{
@@ -39,6 +42,7 @@ public class RelayRaceEndPhase : RelayRacePhaseDrag {
 				race.enabledControls.Clear();
 				
 				stage.Finished();
+				finished = true;
 				CarDragRace.holder.Register(cr, "player");
 				
 				finishCamera.SetActive(true);
@@ -74,6 +78,7 @@ public class RelayRaceEndPhase : RelayRacePhaseDrag {
 
 	public override void OnUpdate ()
 	{
+		if(finished) return;
 		elapsed += Time.deltaTime;
 		if(elapsed >= delay)
 		{
