@@ -31,8 +31,8 @@ public class RelayRacePhaseSlalom : RelayRacePhaseDrag
 				car.AddController(speedLimiter);
         }
 		// The speed cap is set even when the car already had its own limiter, so the fixedSpeedMPH
-		// set here goes to the field of whatever limiter was created earlier.
-		speedLimiter.fixedSpeedMPH = maxSpeedMph;
+		// set here goes to the limiter the car actually uses.
+		car.GetController<SpeedLimiter>().fixedSpeedMPH = maxSpeedMph;
     }
 
     public override void Deactivate()
