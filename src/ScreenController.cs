@@ -491,6 +491,9 @@ public class ScreenController : MonoBehaviour
     {
         if (scr != null && scr.Optimize)
         {
+            if (active)
+                scr.gameObject.SetActive(true);
+
             Camera cam = scr.GetComponentInChildren<Camera>();
             if (cam)
                 cam.enabled = active;
@@ -578,6 +581,10 @@ public class ScreenController : MonoBehaviour
 
     public IScreen GetScreenByName(string screenName, bool checkLazy = true)
     {
+        string altname;
+        if (alters_dict.TryGetValue(screenName, out altname))
+            screenName = altname;
+
         IScreen scr = null;
         if (!this.loadedScreensByName.TryGetValue(screenName, out scr))
         {
@@ -594,6 +601,10 @@ public class ScreenController : MonoBehaviour
 
     public T GetScreenByName<T>(string screenName, bool checkLazy = true) where T : IScreen
     {
+        string altname;
+        if (alters_dict.TryGetValue(screenName, out altname))
+            screenName = altname;
+
         IScreen scr = null;
         if (!this.loadedScreensByName.TryGetValue(screenName, out scr))
         {
