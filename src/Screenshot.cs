@@ -47,9 +47,11 @@ public static class Screenshot {
         yield return new WaitForEndOfFrame();
 
         var screenshotTexture = GetScreenshot(screenshotRect);
+        var screenshotBytes = screenshotTexture.EncodeToJPG();
+        UnityEngine.Object.Destroy(screenshotTexture);
         // A write exception here stops the coroutine before the callback fires, so the caller is
         // not notified.
-        File.WriteAllBytes(filePath, screenshotTexture.EncodeToJPG());
+        File.WriteAllBytes(filePath, screenshotBytes);
 
         NotifyResultAndClearCallback(true);
     }
