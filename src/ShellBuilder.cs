@@ -140,7 +140,7 @@ public class ShellBuilder
 					Vertex v20 = new Vertex(rib0.tc2, v1, n1);
 					Vertex v21 = new Vertex(rib0.tc2 + (rib0.tc_primaryAxis + tc) * texelOffset, v1, n1);
 					Vertex v22 = new Vertex(rib1.tc1 + (rib1.tc_primaryAxis + tc) * texelOffset, v1, n1);
-					Vertex v23 = new Vertex(rib1.tc2 + rib1.tc_primaryAxis * texelOffset, rib1.pos1, rib1.normal1);
+					Vertex v23 = new Vertex(rib1.tc1 + rib1.tc_primaryAxis * texelOffset, rib1.pos1, rib1.normal1);
 					geomVerts.Add(v20);
 					geomVerts.Add(v11);
 					geomVerts.Add(v21);
