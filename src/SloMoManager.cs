@@ -64,6 +64,7 @@ public class SloMoManager : MonoBehaviour
 		
 		Time.fixedDeltaTime = instance.defaultFixed*ts;
 		Time.timeScale = ts;
+		instance.current = ts;
 		
 		Race.UpdatePitch();
 	}
@@ -84,6 +85,7 @@ public class SloMoManager : MonoBehaviour
 		if( state )
 		{	
 			Time.timeScale = 1;
+			instance.current = 1;
 			Time.fixedDeltaTime = instance.defaultFixed;
 			Race.UpdatePitch();
 		}
@@ -97,6 +99,7 @@ public class SloMoManager : MonoBehaviour
 		instance.slomos.Clear();
 
 		Time.timeScale = 1.0f;
+		instance.current = 1.0f;
 		Time.fixedDeltaTime = instance.defaultFixed;
 		Race.UpdatePitch();
 	}
@@ -124,12 +127,13 @@ public class SloMoManager : MonoBehaviour
 
         Time.fixedDeltaTime = defaultFixed*mintimescale;
         Time.timeScale      = mintimescale;
+        current             = mintimescale;
 
 		Race.UpdatePitch();
 	}
 
     /// <summary>
-    /// current is never changed from 1 in this class, so this restore block does not run.
+    /// Restores normal time if a reduced scale is still applied when this object is destroyed.
     /// </summary>
     void OnDestroy()
     {
