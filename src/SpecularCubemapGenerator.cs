@@ -58,8 +58,8 @@ internal class SpecularCubemapGenerator
 	{
 		if (_renderSettings == null || _renderSettings != renderSettings || forceUpdate)
 		{
-			// With no size set yet, the settings are not stored, and a later SetCubemapSize cannot
-			// rebuild from them.
+			// With no size set yet, only the settings are stored, and a later SetCubemapSize
+			// rebuilds the tables from them.
 			if (_cubemapSize != 0)
 			{
 				//Build cubemap with direction vectors
@@ -90,6 +90,10 @@ internal class SpecularCubemapGenerator
 				{
 					PurgeCache();
 				}
+			}
+			else
+			{
+				_renderSettings = renderSettings;
 			}
 		}
 	}
