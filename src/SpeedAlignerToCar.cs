@@ -80,15 +80,15 @@ public class SpeedAlignerToCar : GearSwitch
   }
 
   /// <summary>
-  /// Signed gap along the two cars' summed heading minus desiredDistance; 15 m ahead with
-  /// desiredDistance 10 gives 5.
+  /// Signed offset along the two cars' summed heading plus desiredDistance; 15 m behind with
+  /// desiredDistance 10 gives -5.
   /// </summary>
   float GetDistance(Vector3 car1pos, Vector3 car1dir, Vector3 car2pos, Vector3 car2dir)
   {
     Vector3 dir = car1dir + car2dir;
     Vector3 delta = Vector3.Project(car1pos - car2pos, dir);
 
-    return Sign(dir, delta) * delta.magnitude - desiredDistance;
+    return Sign(dir, delta) * delta.magnitude + desiredDistance;
   }
 
   public override void FixedUpdateImpl()
