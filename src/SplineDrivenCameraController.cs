@@ -206,10 +206,10 @@ public class SplineDrivenCameraController : DragRaceCameraController
 
         public void applySample(Sample sample)
         {
-            _cameraPosition.position = sample.cameraPosition;
-            _cameraPoi.position = sample.cameraPoi;
-            _carFrontPoint.position = sample.carFrontPoint;
-            _carFrontPoint2.position = sample.carFrontPoint2;
+            _cameraPosition.localPosition = sample.cameraPosition;
+            _cameraPoi.localPosition = sample.cameraPoi;
+            _carFrontPoint.localPosition = sample.carFrontPoint;
+            _carFrontPoint2.localPosition = sample.carFrontPoint2;
         }
 
         private Transform _carFrontPoint;
