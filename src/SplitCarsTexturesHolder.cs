@@ -63,6 +63,7 @@ public class SplitCarsTexturesHolder : MonoBehaviour
         if (Instance == null)
         {
             Instance = new GameObject("_SplitCarsTexturesHolder").AddComponent<SplitCarsTexturesHolder>();
+            DontDestroyOnLoad(Instance.gameObject);
         }
 
         return Instance;
