@@ -144,6 +144,8 @@ public class StageBase : PhysicsHandler, IControllersHolder
             if (!stats.GetCarStats("player").success)
             {
                 stageFollower = failFollower;
+                for (int i = 0; i < _stageFollowers.Length; ++i)
+                    _stageFollowers[i] = failFollower;
             }
         }
         if (stageFollower != null)
@@ -231,9 +233,8 @@ public class StageBase : PhysicsHandler, IControllersHolder
     protected void moveNext()
     {
         stageActive = false;
-        // next is read here before the null check below, so a stage with a follower and no next
-        // throws.
-        if (stageFollower != null && stageFollower != next.stageFollower)
+        // Followers are switched off unless the next stage reuses the same follower.
+        if (stageFollower != null && (next == null || stageFollower != next.stageFollower))
         {
             for (int i = 0; i < _stageFollowers.Length; ++i)
             {
