@@ -48,8 +48,8 @@ public class StartCheck : CarController {
 		if (state) {
 			InitCtrl();
 		}
-		// The grade is read only when the controller is turned off after a warm-up, because carRpm
-		// is set only in OnWarmUp.
+		// The grade is read when the controller is turned off after a warm-up, or at race start,
+		// because carRpm is set only in OnWarmUp.
 		if (!state && warmUp) {
 			launchGrade = carRpm.GetActionGrade();
 		}
@@ -68,6 +68,10 @@ public class StartCheck : CarController {
 	public override void OnRaceStart () {
 		base.OnRaceStart();
 		gasTip.Hide();
+		if (warmUp) {
+			launchGrade = carRpm.GetActionGrade();
+			warmUp = false;
+		}
 		carRpm = null;
 		// A GoodLaunch or PerfectLaunch stage event may already have set goodStart. In that case
 		// the result is sent at once.
