@@ -30,7 +30,7 @@ public class SwipeProxy : EventProxy, SwipeListener
 		swipe.Add(this);
 	}
 
-	void OnDestory()
+	void OnDestroy()
 	{
 		swipe.Remove(this);
 	}
