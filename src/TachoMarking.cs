@@ -72,7 +72,7 @@ public class TachoMarking : MonoBehaviour {
 				for (var n=0;n<m.numbers.Count;n++) {
 
 					// Numbers are spread evenly from 0 to 1; a single number divides by zero.
-					m.numbers[n].color = n/(float)(m.numbers.Count-1) < fill 
+					m.numbers[n].color = n/(float)(m.numbers.Count-1) < 1 - fill 
 						? numbersColor
 						: overRevNumbersColor;
 				}

@@ -247,7 +247,7 @@ public class NguiTests
         Assert.True(tacho.marks[2].obj.activeSelf);
         Assert.Equal(0.6f, tacho.redZone.fillAmount, 4);
         Assert.Equal(0.6f, tacho.marks[2].redZone.fillAmount, 4);
-        Assert.Equal(new[] { Color.white, Color.white, Color.red }, tacho.marks[2].numbers.ConvertAll(l => l.color));
+        Assert.Equal(new[] { Color.white, Color.red, Color.red }, tacho.marks[2].numbers.ConvertAll(l => l.color));
 
         tacho.maxRpm = 1400;
         Assert.True(tacho.marks[1].obj.activeSelf);
