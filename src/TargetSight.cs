@@ -27,6 +27,7 @@ public class TargetSight : MonoBehaviour {
 	public bool showBacksight = true;
 	
 	void OnEnable () {
+		elapsed = 0f;
 		AudioTools.PlayRandomSound(appearnceSounds);
 	}
 	
