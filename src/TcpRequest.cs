@@ -53,10 +53,12 @@ public class TcpRequest
 		int i = 0;
 		while (i < len)
 		{
-			if (stream.DataAvailable)
+			int read = stream.Read(array, i, len - i);
+			if (read <= 0)
 			{
-				i += stream.Read(array, i, len - i);
+				throw new IOException("Connection closed");
 			}
+			i += read;
 			if (i < len)
 			{
 				Thread.Sleep(10);
