@@ -99,7 +99,13 @@ namespace Thrift.Transport
         
         // The handshake finishes before the transport is returned. Any failure in accepting, the
         // handshake or wrapping is rethrown with the full exception text.
-        socket.setupTLS();
+        try {
+          socket.setupTLS();
+        } catch (Exception) {
+          socket.Close();
+          tcpClient.Close();
+          throw;
+        }
         if (this.useBufferedSockets) {
           TBufferedTransport 
             trans = new TBufferedTransport(socket);
