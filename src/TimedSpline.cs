@@ -18,7 +18,7 @@ public class TimedSpline
 
 	public Vector3 lastPoint
 	{
-		get { return current > 0 ? keys[current - 1] : Vector3.zero; }
+		get { return keys[current]; }
 	}
 
 	public TimedSpline(float period, float delta = 0.002f)
