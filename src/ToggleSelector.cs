@@ -102,7 +102,7 @@ public class ToggleSelector : UIInputEnable
 		if (!restoreSelectionOnStart)
 			return;
 		if (toggles.Count == 0)
-			RebuildSelector();
+			RebuildSelector(RestoreSelection);
 		else
 			toggles.RemoveAll(t => t == null);
 
@@ -186,8 +186,8 @@ public class ToggleSelector : UIInputEnable
 		}
 		if (oneAlwaysSelected)
 		{
-			// The upper bound is Count, not Count-1, so an index equal to Count is kept.
-			int correct = Mathf.Clamp(selected, 0, toggles.Count);
+			// The upper bound is the last index, or 0 when the list is empty.
+			int correct = Mathf.Clamp(selected, 0, Mathf.Max(0, toggles.Count - 1));
 			if (selected != correct)
 				selected = correct;
 
