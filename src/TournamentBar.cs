@@ -143,9 +143,8 @@ public class TournamentBar : MonoBehaviour
 		case TimerState.SignIn:
 			champRoot.SetActive(false);
 			fettyRoot.SetActive(false);
-			// The sign-in action button stays hidden here, because the three-flag SetState leaves
-			// it inactive; OnAction still has a sign-in case.
-			SetState(false, true);
+			// The sign-in action button is shown here, so OnAction's sign-in case can be reached.
+			SetState(false, true, true);
 			descriptionLabel.text = noSignInGP;
 			actionButtonLabel.text = singIn;
 			break;
