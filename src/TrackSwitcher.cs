@@ -41,7 +41,10 @@ public class TrackSwitcher : CarController
       StartCoroutine(CheckTrack());
 
       var radio = this.ResolveType<RadioCarTip>(string.Empty, false);
-      radio.Init(car.transform);
+      if (radio != null)
+      {
+        radio.Init(car.transform);
+      }
     }
   }
 
