@@ -146,6 +146,7 @@ public class TrafficGenerator : MonoBehaviour {
 	public static string trafficStuffingTag = "TrafficEditorStuffing";
 
 	bool started;
+	bool awaitingPlayerTrigger;
 	CarDragRace playerCar;
 	Transform trafficOnRoad;
 
@@ -259,12 +260,12 @@ public class TrafficGenerator : MonoBehaviour {
 			bool foundNonSet = false;
 			foreach (var item in traffic)
 			{
-				// Entries with no id are looked up by reference; IndexOf gives -1 when the track
-				// is not in the list.
+				// Entries with no id are looked up by reference; a track not yet in the list
+				// is appended to it.
 				if (item.trackId == -1)
 				{
 					foundNonSet = true;
-					item.trackId = generatorTracks.IndexOf (item.track);		
+					item.trackId = item.track != null ? TrackId (item.track) : -1;		
 				}
 				else 
 					item.track = generatorTracks[item.trackId];
@@ -395,7 +396,10 @@ public class TrafficGenerator : MonoBehaviour {
 		} else if (!MainTraffic && activateType != ActivateType.Manual)
 		{
 			playerCar = CarDragRace.holder.Resolve("player");
-			playerCar.SetupTriggerReaction (OnTrigger);
+			if (playerCar != null)
+				playerCar.SetupTriggerReaction (OnTrigger);
+			else
+				awaitingPlayerTrigger = true;
 		}
 	}
 
@@ -645,6 +649,15 @@ public class TrafficGenerator : MonoBehaviour {
 
 	void Update()
 	{
+		if (awaitingPlayerTrigger)
+		{
+			playerCar = CarDragRace.holder.Resolve("player");
+			if (playerCar != null)
+			{
+				awaitingPlayerTrigger = false;
+				playerCar.SetupTriggerReaction (OnTrigger);
+			}
+		}
 		UpdateInGame(Time.deltaTime);
 	}
 
