@@ -13,7 +13,7 @@ public class TrafficManipulator : MonoBehaviour
 		if (!agent)
 			this.ResolveObject(out agent, agentName, false);
 		
-		if (agent)
+		if (agent && enableHorn)
 		{
 			agent.EnableHorn();
 		}
