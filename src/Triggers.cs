@@ -116,15 +116,15 @@ public class TriggerReaction : MonoBehaviour
 
 	void OnCollisionEnter( Collision info )
 	{
-		// These loop over the live list, so a callback that changes it during collision enter or
-		// stay throws.
-		foreach( Action<Collision> a in collision )
+		// These loop over a copy, so a callback may change the list during collision enter or
+		// stay.
+		foreach( Action<Collision> a in collision.ToArray() )
 			a( info );
 	}
 
 	void OnCollisionStay( Collision info )
 	{
-		foreach( Action<Collision> a in collisionStay )
+		foreach( Action<Collision> a in collisionStay.ToArray() )
 			a( info );
 	}
 }
