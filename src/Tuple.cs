@@ -39,6 +39,14 @@ public class Tuple<T1, T2>
 			^ ((rhc & 0xFFFF) << 16 | (int)((rhc & ~(uint)0xFFFF) >> 16));
 	}
 
+	public override bool Equals(object obj)
+	{
+		Tuple<T1, T2> other = obj as Tuple<T1, T2>;
+		return other != null
+			&& System.Collections.Generic.EqualityComparer<T1>.Default.Equals(_1, other._1)
+			&& System.Collections.Generic.EqualityComparer<T2>.Default.Equals(_2, other._2);
+	}
+
 	public override string ToString()
 	{
 		return "<" + _1.ToString() + "," + _2.ToString() + ">";
