@@ -40,6 +40,8 @@ public class TurboButton : MonoBehaviour
                 {
                     proxy.listener.OnPress(proxy.id, false, 0);
                 }
+                elapsed = 0;
+                pressed = false;
                 gameObject.SetActive(false);
                 circle.gameObject.SetActive(false);
             }
