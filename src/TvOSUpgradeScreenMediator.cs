@@ -45,6 +45,7 @@ public class TvOSUpgradeScreenMediator : TvOSScreenMediator
 
 		if (inputController.selected.isFixed)
 		{
+			FixUpgradePart(false);
 			upgradeScreen.carUpgradeSlots.upgradeList.SetUpgrade(upgradeScreen.carUpgradeSlots.category, (UpgradeData2.UpgradeGrade)savedGrade, current);
 			upgradeScreen.carUpgradeSlots.Repaint();
 			upgradeScreen.upgradePartSelector.Repaint();
