@@ -240,10 +240,11 @@ public class UndergroundPrizeScreen : IScreen
 		StartCoroutine(FxRunner());
 	}
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		foreach(var b in boxes)
-			DestroyImmediate(b);
+			if(b != null)
+				Destroy(b.gameObject);
 
 		boxes.Clear();
 	}
@@ -266,7 +267,8 @@ public class UndergroundPrizeScreen : IScreen
 	{
 		// The grid is only built once; on later calls the existing boxes keep their shuffled
 		// positions and just get new rewards.
-		if(boxes.Count == 0)
+		bool firstSetup = boxes.Count == 0;
+		if(firstSetup)
 		{
 			shuffleAnimInfo = new ShuffleAnimInfo[boxesVert*boxesHorz];
 
@@ -291,19 +293,21 @@ public class UndergroundPrizeScreen : IScreen
 
 		boxProto.gameObject.SetActive(false);
 
-		// Handlers are added on every call, so calling this again registers the click callbacks a
-		// second time.
-		buyAdditional.onClick.Add(new EventDelegate(BuyOne));
-		if(buyAdditional_x5)
-			buyAdditional_x5.onClick.Add(new EventDelegate(BuyMultipy));
-
-		getButton.onClick.Add(new EventDelegate(ClearFakeDelta));
-
-        foreach (var b in boxes)
+		// Handlers are added only when the grid is built, so later calls do not register them again.
+		if(firstSetup)
 		{
-            // Copy the loop variable so each lambda keeps its own box.
-            var b2 = b;
-            b.onClick.Add(new EventDelegate(() => OnBoxOpen(b2)));
+			buyAdditional.onClick.Add(new EventDelegate(BuyOne));
+			if(buyAdditional_x5)
+				buyAdditional_x5.onClick.Add(new EventDelegate(BuyMultipy));
+
+			getButton.onClick.Add(new EventDelegate(ClearFakeDelta));
+
+			foreach (var b in boxes)
+			{
+				// Copy the loop variable so each lambda keeps its own box.
+				var b2 = b;
+				b.onClick.Add(new EventDelegate(() => OnBoxOpen(b2)));
+			}
 		}
 
 		this.resultRewards = resultRewards;
