@@ -94,10 +94,9 @@ public class UndergroundVsScreen : IScreen
         opponentCarIcon.Setup(opponentData);
         playerCarIcon.Setup(playerData);
 
-        if (raceTypeLabel)
+        if (raceTypeLabel && currentLevel)
         {
-            // Uses currentLevel even when the null check above failed, so this depends on level
-            // data being present.
+            // Skipped when there is no level data, since the distance comes from it.
             raceTypeLabel.text = string.Format(LocaleContainer.Process(raceTypeFormat), distanceStr[(int)currentLevel.dragDistance]);
         }
         if (stageLabel)
