@@ -93,14 +93,21 @@ public static class UserAgentHelper
     }
 
     /// <summary>
-    /// The type always comes from the Android probe, but the tag stays empty unless the platform is
-    /// iOS or Android.
+    /// On iOS the type comes from the device model; otherwise it comes from the Android probe, but
+    /// the tag stays empty unless the platform is iOS or Android.
     /// </summary>
     private static DeviceType GetDeviceType()
     {
         DeviceType type = DeviceType.Unknown;
 
-        type = GetDeviceTypeAndroid();
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            type = SystemInfo.deviceModel.StartsWith("iPad", StringComparison.Ordinal) ? DeviceType.Tablet : DeviceType.Mobile;
+        }
+        else
+        {
+            type = GetDeviceTypeAndroid();
+        }
 
         return type;
     }
