@@ -41,7 +41,7 @@ public class VfxNitro : MonoBehaviour
         // the current stage plays.
         if (levelData != null && levelData.raceType == LevelData.RaceType.Custom)
         {
-            _skipRaceType = _effectType == NitroEffectType.Slalom ? LevelData.RaceType.Slalom : LevelData.RaceType.Drag;
+            _skipRaceType = _effectType == NitroEffectType.Slalom ? LevelData.RaceType.Drag : LevelData.RaceType.Slalom;
         }
         else
         {
@@ -56,7 +56,7 @@ public class VfxNitro : MonoBehaviour
             _effectEnabled = _car.IsTurboChargeActive;
             // The state is still recorded so the next change is compared correctly, but a
             // stage-skipped effect never starts; once playing it can always stop.
-            if (!_started && Settings.Instance.levelData.CurrentRaceStage == _skipRaceType)
+            if (!_started && Settings.Instance.levelData != null && Settings.Instance.levelData.CurrentRaceStage == _skipRaceType)
             {
                 return;
             }
