@@ -114,7 +114,7 @@ public class VisibilityPass
 		
 		// Outside play mode the filter constant is 1, so visibility jumps to its target instead of
 		// fading; in play mode deltaTime is divided by the time-scaled filter time.
-		var filterConst = Application.isPlaying ? (Time.deltaTime / (PostProcessor.instance.CommonData.visibilityCheckerFilterTime * Time.timeScale)) : 1.0f;
+		var filterConst = Application.isPlaying ? (Time.timeScale > 0.0f ? (Time.deltaTime / (PostProcessor.instance.CommonData.visibilityCheckerFilterTime * Time.timeScale)) : 0.0f) : 1.0f;
 		// Begin and end thresholds must differ or both first terms divide by zero; the second term
 		// maps the end threshold to 0 and the begin threshold to 1.
 		_material.SetVector(Teltefen.inst.VisibilityPassConst, new Vector4 (1.0f / (4.0f * visibilityMarkerAmp * (visibilityMarkerBeginThreshold - visibilityMarkerEndThreshold)),
