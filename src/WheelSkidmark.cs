@@ -122,9 +122,9 @@ public class WheelSkidmark : MonoBehaviour
     private void insertPatch(Vector3 l, Vector3 r)
     {
         int prevInsertIndex = (_insertIndexForVertex == 0) ? (VertexCount - 1) : (_insertIndexForVertex - 1);
-        // Skips a patch when the car has moved less than DistanceThreshold along x since the last
-        // one.
-        if (Mathf.Abs(_positions[prevInsertIndex].x - r.x) < DistanceThreshold)
+        // Skips a patch when the car has moved less than DistanceThreshold in the ground plane
+        // since the last one.
+        if (new Vector2(_positions[prevInsertIndex].x - r.x, _positions[prevInsertIndex].z - r.z).magnitude < DistanceThreshold)
         {
             return;
         }
