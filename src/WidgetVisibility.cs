@@ -52,8 +52,8 @@ public class WidgetVisibility : MonoBehaviour
 
     public void SetVisibility(bool val)
     {
-        // Sets only the private flag, so a different public visible field will override it on the
-        // next Update.
+        // Sets both the public field and the private flag, so the next Update keeps this state.
+        visible = val;
         _visible = val;
         UpdateVisibility();
     }
