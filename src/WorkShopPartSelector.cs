@@ -369,7 +369,13 @@ public class WorkShopPartSelector : MonoBehaviour
 	{
 		if ((bool)dragPart)
 		{
+			EnableScroll(true);
+			if (this.onDragEnd != null)
+			{
+				this.onDragEnd();
+			}
 			UnityEngine.Object.Destroy(dragPart.gameObject);
+			dragPart = null;
 			Repaint();
 		}
 	}
