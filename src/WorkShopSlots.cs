@@ -92,7 +92,7 @@ public class WorkShopSlots : MonoBehaviour
 		}));
 		middleSlot.delete.onClick.Add(new EventDelegate(delegate
 		{
-			ReleaseUpgrade(leftSlot);
+			ReleaseUpgrade(middleSlot);
 		}));
 		rightSlot.delete.onClick.Add(new EventDelegate(delegate
 		{
