@@ -117,12 +117,12 @@ public class JcConnectionHelper : MonoBehaviour
 
     public static IEnumerator Registration(string userName, string password, Action<LoginServiceResult> onLoginResult)
     {
-        JcLogin.Login = userName;
-        JcLogin.Password = password;
-        yield return JcLoginServiceWorker.Registration(JcLogin.Login, JcLogin.Password, (result) =>
+        yield return JcLoginServiceWorker.Registration(userName, password, (result) =>
         {
             if (result == LoginServiceResult.Success)
             {
+                JcLogin.Login = userName;
+                JcLogin.Password = password;
                 JcLogin.Save();
             }
             onLoginResult.SafetyInvoke(result);
