@@ -508,7 +508,7 @@ public class TriggerInfo : MonoBehaviour {
 				Vector3 pos;
 				Vector3 tan;
 				PositionTangent(out pos, out tan, t, this.t0.position, this.t1.position, this.t2.position, this.t3.position);
-				var stan = tan;
+				var stan = tan.normalized;
 				if (jumpWay) {
 					float dist;
 					Vector3 spos;
