@@ -142,6 +142,31 @@ public class CarShopTests : IDisposable
     }
 
     [Fact]
+    public void AnOwnedStreetCarBoughtAsRaceCarWithGoldHidesTheGoldButton()
+    {
+        Settings.Instance.AddCar("muscle", 6, UpgradeData2.UpgradeGrade.Nothing);
+        Money.AddIt(new Money(0, 1000));
+        GameObject go = Make("CarBuy", false);
+        var buy = go.AddComponent<CarBuyNotInStore>();
+        var gold = Child<UIButton>(go);
+        Wire(buy, "needBuyBothCarType", true);
+        Wire(buy, "cashBtn", Child<UIButton>(go));
+        Wire(buy, "goldBtn", gold);
+        Wire(buy, "cashTxt", Child<UILabel>(go));
+        Wire(buy, "goldTxt", Child<UILabel>(go));
+        Wire(buy, "carTexture", Child<CarTexture>(go));
+        go.SetActive(true);
+        buy.Repaint("muscle");
+        Assert.True(gold.gameObject.activeSelf);
+
+        Press(gold);
+
+        Assert.True(Settings.Instance.GetMyCar("muscle").Upgrades.RaceMod);
+        Assert.Single(Settings.Instance.profile.Cars);
+        Assert.False(gold.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void AnUpgradePartCostsWhatTheTablesSayAndRaisesTheCarXFigures()
     {
         Settings.Instance.AddCar("muscle", 6, UpgradeData2.UpgradeGrade.Nothing);
