@@ -482,6 +482,34 @@ public class ProgressTests : IDisposable
     }
 
     [Fact]
+    public void AnUpgradesAchievementIsReportedOnlyOnceACarHasEverySlotFitted()
+    {
+        GameObject holder = Make("Achievements");
+        holder.SetActive(false);
+        holder.AddComponent<AllAchievements>();
+        var upgrades = Child<AchievInstallUpgrades>(holder.transform, "upgrades");
+        upgrades.id = "upgrades";
+        upgrades.grade = UpgradeData2.UpgradeGrade.Street;
+        holder.SetActive(true);
+        var social = Make("Social").AddComponent<SocialHelper>();
+        Frames.Step();
+        FieldInfo reported = typeof(SocialHelper).GetField("achievementsData", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // One Street part in each of the seven categories.
+        Settings.Instance.AddCar("hatch", 1, UpgradeData2.UpgradeGrade.Nothing);
+        NetworkModel.Car car = Settings.Instance.GetMyCar("hatch");
+        var fitted = new UpgradeData2.UpgradeList(car.Upgrades);
+        for (var category = UpgradeData2.UpgradeCategory.Engine; category < UpgradeData2.UpgradeCategory.Max; category++)
+            fitted.SetUpgrade(category, UpgradeData2.UpgradeGrade.Street, 0);
+        car.Upgrades = fitted.ToNetworkModel();
+        Settings.Instance.SaveProfile();
+        Assert.Empty((Dictionary<string, float>)reported.GetValue(social));
+
+        Settings.Instance.AddCar("muscle", 1, UpgradeData2.UpgradeGrade.Street, true);
+        Assert.Equal(new Dictionary<string, float> { { "upgrades", 100 } }, reported.GetValue(social));
+    }
+
+    [Fact]
     public void TheMapOffersTheChaptersNextLevelAndItsRaceSpendsGasAndAChapterForAnotherClassNamesIt()
     {
         GameObject data = Make("InfoCarData");
