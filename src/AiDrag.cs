@@ -403,9 +403,14 @@ public class AiDrag : CarController
                 // sets the finish offset.
                 Finished(true, carUpgradeData.Time - stats.GetRaceTime(car));
             }
-            else
+            else if (car.carX.speedMPS > 0)
             {
                 Finished(true, duration / car.carX.speedMPS);
+            }
+            else
+            {
+                // A car with no speed cannot finish and is reported as unsuccessful.
+                Finished(false, 0.0f);
             }
         }
     }
