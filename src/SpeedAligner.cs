@@ -109,8 +109,11 @@ public class SpeedAligner : GearSwitch
 		if(!isFinished)
 		{
 			// The predicted finish time is the remaining distance divided by the current speed; a
-			// stopped car divides by zero.
-			Finished(true, track.DistanceToFinish(car.obstacle) / car.carX.speedMPS);
+			// stopped car cannot finish and is reported as unsuccessful.
+			if (car.carX.speedMPS > 0)
+				Finished(true, track.DistanceToFinish(car.obstacle) / car.carX.speedMPS);
+			else
+				Finished(false, 0);
 		}
 	}
 }
