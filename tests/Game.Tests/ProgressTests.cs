@@ -764,6 +764,21 @@ public class ProgressTests : IDisposable
     }
 
     [Fact]
+    public void ARefusedChampionshipSignInEndsTheConnectionSoTheStatusPollGoesOn()
+    {
+        Make("Timers").AddComponent<TimerEventsContainer>();
+        Make("Social").AddComponent<SocialHelper>();
+        Championship championship = Championship.Instance;
+        Frames.Step();
+        championship.Connect(true);
+        Frames.Run(5);
+
+        Assert.False(championship.Connected);
+        // No request is left in flight, so the background poll is not held back.
+        Assert.False(championship.Connecting);
+    }
+
+    [Fact]
     public void AnUndergroundRoundWonFillsTheBankWhoseCardsOpenPrizeBoxesAndABoxWithoutACardStaysShut()
     {
         GameObject data = Make("InfoCarData");
