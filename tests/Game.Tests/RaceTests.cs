@@ -507,6 +507,38 @@ public class RaceTests : IDisposable
         Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void AnOpponentWhoseRaceControllersTheLevelInjectsThroughItsGeneratorDrivesTheRace()
+    {
+        Race race = RaceScene(Level());
+        StageBase raceStage = race.stage.next;
+        // The opponent's race controllers come from the level's injection, made for each car it names.
+        foreach (CarController own in raceStage.controllers.FindAll(c => c.carName == "opponent1"))
+        {
+            raceStage.controllers.Remove(own);
+            UnityEngine.Object.DestroyImmediate(own.gameObject);
+        }
+        var aiDrag = Add<AiDrag>("AiDrag", prefabs.transform);
+        aiDrag.raceCtrl = true;
+        var steering = Steering(Add<TrackSteering>("TrackSteering", prefabs.transform));
+        GameObject level = Make("Injection", null, false);
+        var injection = level.AddComponent<ControllersInjection>();
+        injection.controllers = new List<ControllersInjection.Controller>();
+        injection.generator = new List<ControllersInjection.Controller>
+        {
+            new ControllersInjection.Controller { stage = ControllersInjection.Stage.Race, ctrl = aiDrag },
+            new ControllersInjection.Controller { stage = ControllersInjection.Stage.Race, ctrl = steering },
+        };
+        injection.generationNames = new List<string> { "opponent1" };
+        level.SetActive(true);
+        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+        float start = opponent.transform.position.x;
+
+        Drive(CarDragRace.holder.Resolve("player"), () => ShownResults());
+
+        Assert.True(opponent.transform.position.x - start > 100f);
+    }
+
     static Dictionary<string, GameObject> ScreenCache()
     {
         return (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
