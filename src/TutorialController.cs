@@ -283,6 +283,7 @@ public class TutorialController : CarController {
 
 	public override void OnDestroy() {
 		base.OnDestroy();
+		LoadingScreen.onLoadFinish -= StartImpl;
 		// Removes this controller's slow-motion request so time does not stay scaled after it is
 		// destroyed.
 		SloMoManager.Reset(this);
