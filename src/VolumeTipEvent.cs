@@ -63,6 +63,7 @@ public class VolumeTipEvent : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		LoadingScreen.onLoadFinish -= StartImpl;
 		volume.UnsetupTriggerReaction(OnEnter);
 	}
 }
