@@ -134,6 +134,21 @@ public class CareerTests : IDisposable
     }
 
     [Fact]
+    public void TwoFameLevelsReachedBeforeTheirRewardsAreShownPayEachLevelOnce()
+    {
+        SoomlaStore.Initialize(new ShopDescription());
+        var fame = Make("Fame").AddComponent<Fame>();
+        fame.defaultLevelReward.Add(new Reward(Reward.Type.Money) { money = 100 });
+
+        // Level 2 starts at 50 fame and level 3 at 150.
+        fame.AddFame(50);
+        fame.AddFame(100);
+        Assert.Equal(3, fame.level);
+        Assert.Equal(200, Settings.Instance.fund.common);
+        Assert.Equal(200, Reward.GetSumReward(fame.TakeAllRewards()).money);
+    }
+
+    [Fact]
     public void ATimerEndsByTheGameClockAndIsShownCountingDown()
     {
         Notifications.InitTimes(1000000);
