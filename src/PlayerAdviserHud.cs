@@ -86,7 +86,7 @@ public class PlayerAdviserHud : MonoBehaviour {
 	
 	void OnDestroy()
 	{
-		this.UnregisterDependency();
+		this.UnregisterDependency(playerId.ToString());
 	}
 	
 	// Use this for initialization
