@@ -539,6 +539,36 @@ public class RaceTests : IDisposable
         Assert.True(opponent.transform.position.x - start > 100f);
     }
 
+    [Fact]
+    public void AtALaunchStartTheOpponentHeldBackByItsStartDelayDrivesOnceTheDelayIsOver()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        level.opponentsStartDelay = new LevelData.StartDelay { from = 0.5f, to = 0.5f };
+        Race race = RaceScene(level);
+        // The opponent's drag AI comes from the race stage's generator, as a prefab the generator copies for it.
+        StageBase raceStage = race.stage.next;
+        AiDrag ai = raceStage.controllers.OfType<AiDrag>().Single();
+        raceStage.controllers.Remove(ai);
+        ai.carName = string.Empty;
+        ai.transform.parent = prefabs.transform;
+        var generator = Add<ControllerGenerator>("opponent_ai", raceStage.transform);
+        generator.toGenerate = new List<CarController> { ai };
+        generator.names = new List<string> { "opponent1" };
+        raceStage.generators.Add(generator);
+        // The countdown's 3 seconds and the opponent's half-second delay, with time to spare.
+        for (int i = 0; i < (int)(4f / Frames.FrameTime); i++)
+            Frames.Step();
+
+        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        Assert.NotNull(opponent.GetController<AiDrag>());
+        Assert.False(opponent.onStart);
+        // The player has not launched, and no AI drives the player's car.
+        Assert.Null(player.GetController<AiDrag>());
+        Assert.True(player.onStart);
+    }
+
     static Dictionary<string, GameObject> ScreenCache()
     {
         return (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
