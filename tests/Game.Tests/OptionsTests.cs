@@ -171,6 +171,19 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void ADoubledOneGasRewardAddsTwoUnitsToTheFuelBuiltUpSinceTheLastStamp()
+    {
+        GasData gas = Garage();
+        // 2 units stored half an hour ago, since when 4.25 more have built up at 8.5 an hour.
+        Settings.Instance.profile.Inventory.Gas = 2;
+        Settings.Instance.profile.TimeStamp = DateTime.UtcNow.AddMinutes(-30).ToString("o", System.Globalization.CultureInfo.InvariantCulture);
+
+        new Reward(Reward.Type.OneGas).Apply(true);
+
+        Assert.Equal(8, gas.GetAmountInt());
+    }
+
+    [Fact]
     public void AfterTheWinningRacesTheRatePopupShowsAndItsRateButtonOpensTheStorePage()
     {
         var prefab = Prefab<RateUsPopup>("RateUsPopUp");
