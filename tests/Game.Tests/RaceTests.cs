@@ -569,6 +569,31 @@ public class RaceTests : IDisposable
         Assert.True(player.onStart);
     }
 
+    [Fact]
+    public void AResultScreenWhoseShowAnimationHasNoLastingStepStillActivates()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        RaceScene(level);
+        // The screen's show animation is a single marker step, which takes no time.
+        var show = new Programator.Animation { name = "show" };
+        show.timeLines.Add(new Programator.TimeLine());
+        show.timeLines[0].timeline.Add(new Programator.AnimElem { type = Programator.AnimType.Marker });
+        prefabs.transform.Find("ResultScreen3").GetComponent<ResultScreen>().startAnim.animations.Add(show);
+        Frames.Step();
+        EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
+        ResultScreen screen = null;
+        for (int i = 0; i < 1000 && !(screen && screen.activated); i++)
+        {
+            Frames.Step();
+            screen = ScreenController.instance.current as ResultScreen;
+        }
+
+        Assert.Single(screen.startAnim.animations);
+        Assert.True(screen.activated);
+        Assert.False(screen.shield.gameObject.activeSelf);
+    }
+
     static Dictionary<string, GameObject> ScreenCache()
     {
         return (Dictionary<string, GameObject>)typeof(ScreenController).GetField("loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
