@@ -649,6 +649,27 @@ public class RaceTests : IDisposable
         Assert.Equal(3, gas.GetAmountInt());
     }
 
+    [Fact]
+    public void ARaceLeftDuringASlowMotionLeavesTheGarageAtTheNormalPace()
+    {
+        float step = Time.fixedDeltaTime;
+        RaceScene(Level());
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        player.gameObject.layer = LayerMask.NameToLayer("Cars");
+        // A slow-motion volume on the track: a quarter of the pace for ten seconds once the player's car drives in.
+        var volume = Make("slomo").AddComponent<SloMoVolume>();
+        volume.carName = "player";
+        volume.sloMo = new AnimationCurve(new Keyframe(0f, 0.25f), new Keyframe(10f, 0.25f));
+        Frames.Step();
+        volume.gameObject.SendMessage("OnTriggerEnter", player.collider);
+        Frames.RunFor(1f);
+        Assert.Equal(0.25f, Time.timeScale);
+
+        Garage();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(step, Time.fixedDeltaTime);
+    }
+
     // The relay's road, at a lane's offset to the left: 200 m straight, an S of two 30 degree bends of radius 150 m (left,
     // then right), then straight on. Returns the point at the given distance.
     static Vector3 RelayRoad(float distance, float offset)
