@@ -236,6 +236,26 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void AWinAfterTheRatePopupWasSeenUnderAnotherRegionFormatGoesOn()
+    {
+        // The popup was last seen with a German region format; the device now uses the US one.
+        Settings.Instance.profile.CareerData.RateUsPopupCounter = 1;
+        Settings.Instance.profile.CareerData.RateUsTimestamp = new DateTime(2026, 12, 25, 18, 30, 0).ToString(new System.Globalization.CultureInfo("de-DE"));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        try
+        {
+            int next = 0;
+            RateUsPopup.CheckAndShow(true, () => next++);
+            Assert.Equal(1, next);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void TheAudioPlayerScreenPlaysPausesAndSeeks()
     {
         var prefab = Prefab<FettyAudioPlayerScreen>("FettyAudioPlayer");
