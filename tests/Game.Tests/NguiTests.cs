@@ -62,6 +62,32 @@ public class NguiTests
     }
 
     [Fact]
+    public void ToggleSelectorThatCollectsItsChildTogglesRestoresTheSavedSelection()
+    {
+        var menu = new GameObject("NguiTestsCollect");
+        var root = new GameObject("Selector");
+        root.transform.parent = menu.transform;
+        root.SetActive(false);
+        UIToggle[] toggles = AddToggles(root, 3);
+        var selector = root.AddComponent<ToggleSelector>();
+        selector.toggles = new List<UIToggle>(toggles);
+        root.SetActive(true);
+        selector.selected = 2;
+        UnityEngine.Object.DestroyImmediate(root);
+
+        var again = new GameObject("Selector");
+        again.transform.parent = menu.transform;
+        UIToggle[] fresh = AddToggles(again, 3);
+        var restored = again.AddComponent<ToggleSelector>();
+        Frames.Run(2);
+        Assert.Equal(2, restored.selected);
+        Assert.True(fresh[2].value);
+        Assert.False(fresh[0].value);
+
+        UnityEngine.Object.DestroyImmediate(menu);
+    }
+
+    [Fact]
     public void ToggleSelectorStepsOverInactiveTogglesAndWrapsOnlyWhenLooping()
     {
         var menu = new GameObject("NguiTestsSteps");
