@@ -196,6 +196,27 @@ public class ThriftTests
     }
 
     [Fact]
+    public async Task TcpRequestEndsWithNoAnswerWhenThePeerClosesInsideTheAnswer()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            // The frame announces 10 bytes, but the peer sends 3 and closes.
+            Task<byte[]> peer = Peer(listener, body => Framed(10, new byte[] { 1, 2, 3 }));
+            byte[] response = new byte[1];
+            Run(new TcpRequest("127.0.0.1", port).DoRequest(new byte[] { 7 }, true, false, data => response = data));
+            Assert.Equal(new byte[] { 7 }, await peer);
+            Assert.Null(response);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
     public async Task TcpRequestGivesNoAnswerForABadLengthOrNoPeer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
