@@ -779,6 +779,31 @@ public class ProgressTests : IDisposable
     }
 
     [Fact]
+    public void ThePrizeScreenOfALaterRoundBuysOneCardForOnePress()
+    {
+        Component[] underground = Underground();
+        Controller(underground[0], underground[1], underground[2], underground[3], Prefab<IScreen>("map"), Make("LoadingScreen2", prefabs.transform).transform);
+        TopBar();
+        controller.PushScreen("map");
+        var prizes = controller.GetScreen<UndergroundPrizeScreen>(true);
+        for (int round = 0; round < 2; round++)
+        {
+            if (round > 0)
+                controller.PopScreen();
+            var rewards = Enumerable.Range(0, prizes.boxesCount).Select(i => new Reward(Reward.Type.Money) { money = 500 }).ToList();
+            prizes.SetupRewards(rewards, new List<Reward>(), 1);
+            controller.PushScreen(prizes.name);
+            Frames.RunFor(6f);
+        }
+
+        // An extra card costs 5 gold.
+        Money.AddIt(new Money(0, 20));
+        Press(prizes.buyAdditional);
+        Assert.Equal(new Money(0, 15), Settings.Instance.UpdateAndGetFund());
+        Assert.Equal("PRIZE BOXES LEFT: 1", prizes.infoLabel.text);
+    }
+
+    [Fact]
     public void AnUndergroundRoundWonFillsTheBankWhoseCardsOpenPrizeBoxesAndABoxWithoutACardStaysShut()
     {
         GameObject data = Make("InfoCarData");
