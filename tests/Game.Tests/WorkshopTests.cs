@@ -446,6 +446,38 @@ public class WorkshopTests : IDisposable
     }
 
     [Fact]
+    public void TheMiddleSlotsDeleteTakesOnlyTheLastCardOffTheWorkshopStack()
+    {
+        Make("InfoCarData").AddComponent<InfoCarData>();
+        PlayerCar("hatch", 150);
+        for (int i = 0; i < 3; i++)
+            Settings.Instance.AddUpgradeCard(InfoCarData.CarClass.Chapter1, UpgradeData2.UpgradeCategory.Engine, UpgradeData2.UpgradeGrade.Common);
+        BankScreens();
+        Camera camera = Make("UICamera").AddComponent<Camera>();
+        camera.gameObject.AddComponent<UICamera>();
+        Frames.Step();
+        WorkshopScreen workshop = Workshop(camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0)));
+        UICamera.currentTouch = new UICamera.MouseOrTouch();
+        try
+        {
+            workshop.gameObject.SetActive(true);
+            Frames.Run(3);
+            for (int i = 0; i < 3; i++)
+                DragOntoStack(workshop.partSelector.partList[0]);
+            Assert.Equal(3, workshop.workShopSlots.stackCards.Count);
+
+            Press(workshop.transform.Find("middle/delete"));
+            Assert.Equal(2, workshop.workShopSlots.stackCards.Count);
+            Assert.True(workshop.workShopSlots.isSetLeftSlot);
+        }
+        finally
+        {
+            UICamera.currentTouch = null;
+            Input.touches = new Touch[0];
+        }
+    }
+
+    [Fact]
     public void ASplitScreenCarHasEachUpgradeCountAsThatManyCards()
     {
         var info = new LocalMultiplayerCarSettings.CarInfo { carName = "hatch", ratingRuntime = 250 };
