@@ -171,6 +171,40 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void ADoubledOneGasRewardAddsTwoUnitsToTheFuelBuiltUpSinceTheLastStamp()
+    {
+        GasData gas = Garage();
+        // 2 units stored half an hour ago, since when 4.25 more have built up at 8.5 an hour.
+        Settings.Instance.profile.Inventory.Gas = 2;
+        Settings.Instance.profile.TimeStamp = DateTime.UtcNow.AddMinutes(-30).ToString("o", System.Globalization.CultureInfo.InvariantCulture);
+
+        new Reward(Reward.Type.OneGas).Apply(true);
+
+        Assert.Equal(8, gas.GetAmountInt());
+    }
+
+    [Fact]
+    public void ASecondGasSpendMovesTheScheduledRefillNotification()
+    {
+        Make("Notifications").AddComponent<Notifications>();
+        GasData gas = Garage();
+        NotificationEventsRunner.Process();
+        Frames.Step();
+        Assert.True(gas.SpendGas(3));
+        Frames.RunFor(11f);
+
+        // The tank is now empty: the refill takes 10 / 8.5 hours.
+        Assert.True(gas.SpendGas(7));
+        Frames.RunFor(11f);
+
+        Assert.Contains("AndroidJNI com/selsario/notifications/AlarmService.RemoveNotification(gas)", log.ToString());
+        var delays = System.Text.RegularExpressions.Regex.Matches(log.ToString(), @"AddTimeoutNotification\(gas, .*, (\d+), True, True\)")
+            .Select(m => int.Parse(m.Groups[1].Value)).ToList();
+        Assert.Equal(2, delays.Count);
+        Assert.InRange(delays[1], 4200, 4236);
+    }
+
+    [Fact]
     public void AfterTheWinningRacesTheRatePopupShowsAndItsRateButtonOpensTheStorePage()
     {
         var prefab = Prefab<RateUsPopup>("RateUsPopUp");
@@ -202,6 +236,26 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void AWinAfterTheRatePopupWasSeenUnderAnotherRegionFormatGoesOn()
+    {
+        // The popup was last seen with a German region format; the device now uses the US one.
+        Settings.Instance.profile.CareerData.RateUsPopupCounter = 1;
+        Settings.Instance.profile.CareerData.RateUsTimestamp = new DateTime(2026, 12, 25, 18, 30, 0).ToString(new System.Globalization.CultureInfo("de-DE"));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        try
+        {
+            int next = 0;
+            RateUsPopup.CheckAndShow(true, () => next++);
+            Assert.Equal(1, next);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void TheAudioPlayerScreenPlaysPausesAndSeeks()
     {
         var prefab = Prefab<FettyAudioPlayerScreen>("FettyAudioPlayer");
@@ -215,6 +269,11 @@ public class OptionsTests : IDisposable
         Wire(prefab, "currentTimeTxt", Child<UILabel>(prefab, "current"));
         Wire(prefab, "allTimeTxt", Child<UILabel>(prefab, "all"));
         Wire(prefab, "slider", Child<UISlider>(prefab, "slider"));
+        // The track ships encrypted among the streaming assets.
+        string track = Path.GetTempFileName();
+        File.WriteAllBytes(track, new byte[] { 1, 2, 3 });
+        Directory.CreateDirectory(Application.streamingAssetsPath);
+        Encryptor.EncryptFile(track, Path.Combine(Application.streamingAssetsPath, "encrypted_android.remy_boyz"));
 
         ScreenController controller = Controller(prefab, Prefab<IScreen>("garage"));
         controller.PushScreen("garage");

@@ -482,6 +482,34 @@ public class ProgressTests : IDisposable
     }
 
     [Fact]
+    public void AnUpgradesAchievementIsReportedOnlyOnceACarHasEverySlotFitted()
+    {
+        GameObject holder = Make("Achievements");
+        holder.SetActive(false);
+        holder.AddComponent<AllAchievements>();
+        var upgrades = Child<AchievInstallUpgrades>(holder.transform, "upgrades");
+        upgrades.id = "upgrades";
+        upgrades.grade = UpgradeData2.UpgradeGrade.Street;
+        holder.SetActive(true);
+        var social = Make("Social").AddComponent<SocialHelper>();
+        Frames.Step();
+        FieldInfo reported = typeof(SocialHelper).GetField("achievementsData", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // One Street part in each of the seven categories.
+        Settings.Instance.AddCar("hatch", 1, UpgradeData2.UpgradeGrade.Nothing);
+        NetworkModel.Car car = Settings.Instance.GetMyCar("hatch");
+        var fitted = new UpgradeData2.UpgradeList(car.Upgrades);
+        for (var category = UpgradeData2.UpgradeCategory.Engine; category < UpgradeData2.UpgradeCategory.Max; category++)
+            fitted.SetUpgrade(category, UpgradeData2.UpgradeGrade.Street, 0);
+        car.Upgrades = fitted.ToNetworkModel();
+        Settings.Instance.SaveProfile();
+        Assert.Empty((Dictionary<string, float>)reported.GetValue(social));
+
+        Settings.Instance.AddCar("muscle", 1, UpgradeData2.UpgradeGrade.Street, true);
+        Assert.Equal(new Dictionary<string, float> { { "upgrades", 100 } }, reported.GetValue(social));
+    }
+
+    [Fact]
     public void TheMapOffersTheChaptersNextLevelAndItsRaceSpendsGasAndAChapterForAnotherClassNamesIt()
     {
         GameObject data = Make("InfoCarData");
@@ -733,6 +761,46 @@ public class ProgressTests : IDisposable
         Assert.Equal("muscle", Settings.Instance.profile.CurrentCar);
         Assert.Equal(new Money(0, 0), Settings.Instance.fund);
         Assert.Same(rules, controller.current);
+    }
+
+    [Fact]
+    public void ARefusedChampionshipSignInEndsTheConnectionSoTheStatusPollGoesOn()
+    {
+        Make("Timers").AddComponent<TimerEventsContainer>();
+        Make("Social").AddComponent<SocialHelper>();
+        Championship championship = Championship.Instance;
+        Frames.Step();
+        championship.Connect(true);
+        Frames.Run(5);
+
+        Assert.False(championship.Connected);
+        // No request is left in flight, so the background poll is not held back.
+        Assert.False(championship.Connecting);
+    }
+
+    [Fact]
+    public void ThePrizeScreenOfALaterRoundBuysOneCardForOnePress()
+    {
+        Component[] underground = Underground();
+        Controller(underground[0], underground[1], underground[2], underground[3], Prefab<IScreen>("map"), Make("LoadingScreen2", prefabs.transform).transform);
+        TopBar();
+        controller.PushScreen("map");
+        var prizes = controller.GetScreen<UndergroundPrizeScreen>(true);
+        for (int round = 0; round < 2; round++)
+        {
+            if (round > 0)
+                controller.PopScreen();
+            var rewards = Enumerable.Range(0, prizes.boxesCount).Select(i => new Reward(Reward.Type.Money) { money = 500 }).ToList();
+            prizes.SetupRewards(rewards, new List<Reward>(), 1);
+            controller.PushScreen(prizes.name);
+            Frames.RunFor(6f);
+        }
+
+        // An extra card costs 5 gold.
+        Money.AddIt(new Money(0, 20));
+        Press(prizes.buyAdditional);
+        Assert.Equal(new Money(0, 15), Settings.Instance.UpdateAndGetFund());
+        Assert.Equal("PRIZE BOXES LEFT: 1", prizes.infoLabel.text);
     }
 
     [Fact]

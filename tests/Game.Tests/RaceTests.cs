@@ -446,10 +446,10 @@ public class RaceTests : IDisposable
         Assert.Equal(new[] { "player", "opponent1" }, drivers.ConvertAll(d => d.driverName));
         Assert.True(screen.raceResult);
         // A perfect launch and three perfect shifts of six gears, against the most a race can earn (launch and one shift
-        // a gear, weight 1 each, up to the fourth gear): 600 * 1 / 5 and 600 * 3/3 * 6 / 5.
-        Assert.Equal("$ 120", screen.moneyRewards[1].rewardValue.text);
-        Assert.Equal("$ 720", screen.moneyRewards[2].rewardValue.text);
-        Assert.Equal(840, Settings.Instance.fund.common);
+        // a gear, weight 1 each, for all six gears): 600 * 1 / 7 and 600 * 3/3 * 6 / 7, together the class's 600.
+        Assert.Equal("$ 86", screen.moneyRewards[1].rewardValue.text);
+        Assert.Equal("$ 514", screen.moneyRewards[2].rewardValue.text);
+        Assert.Equal(600, Settings.Instance.fund.common);
         // A level that names no next submenu stays on the result screen: nothing is handed to the garage.
         Assert.False(Settings.Instance.SharedData.Contains("submenu"));
         // The won career level opens the chapter's next one.
@@ -482,7 +482,7 @@ public class RaceTests : IDisposable
         Assert.False((bool)typeof(ResultScreen).GetField("_isPlayItemAdsLoadedSuccess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen));
         Assert.Same(screen, ScreenController.instance.current);
         Assert.False(screen.shield.gameObject.activeSelf);
-        Assert.Equal(840, Settings.Instance.fund.common);
+        Assert.Equal(600, Settings.Instance.fund.common);
     }
 
     [Fact]
@@ -505,6 +505,93 @@ public class RaceTests : IDisposable
         Assert.True(RaceStats.Instance.GetCarStats("player").falseStart);
         Assert.False(screen.raceResult);
         Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnOpponentWhoseRaceControllersTheLevelInjectsThroughItsGeneratorDrivesTheRace()
+    {
+        Race race = RaceScene(Level());
+        StageBase raceStage = race.stage.next;
+        // The opponent's race controllers come from the level's injection, made for each car it names.
+        foreach (CarController own in raceStage.controllers.FindAll(c => c.carName == "opponent1"))
+        {
+            raceStage.controllers.Remove(own);
+            UnityEngine.Object.DestroyImmediate(own.gameObject);
+        }
+        var aiDrag = Add<AiDrag>("AiDrag", prefabs.transform);
+        aiDrag.raceCtrl = true;
+        var steering = Steering(Add<TrackSteering>("TrackSteering", prefabs.transform));
+        GameObject level = Make("Injection", null, false);
+        var injection = level.AddComponent<ControllersInjection>();
+        injection.controllers = new List<ControllersInjection.Controller>();
+        injection.generator = new List<ControllersInjection.Controller>
+        {
+            new ControllersInjection.Controller { stage = ControllersInjection.Stage.Race, ctrl = aiDrag },
+            new ControllersInjection.Controller { stage = ControllersInjection.Stage.Race, ctrl = steering },
+        };
+        injection.generationNames = new List<string> { "opponent1" };
+        level.SetActive(true);
+        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+        float start = opponent.transform.position.x;
+
+        Drive(CarDragRace.holder.Resolve("player"), () => ShownResults());
+
+        Assert.True(opponent.transform.position.x - start > 100f);
+    }
+
+    [Fact]
+    public void AtALaunchStartTheOpponentHeldBackByItsStartDelayDrivesOnceTheDelayIsOver()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        level.opponentsStartDelay = new LevelData.StartDelay { from = 0.5f, to = 0.5f };
+        Race race = RaceScene(level);
+        // The opponent's drag AI comes from the race stage's generator, as a prefab the generator copies for it.
+        StageBase raceStage = race.stage.next;
+        AiDrag ai = raceStage.controllers.OfType<AiDrag>().Single();
+        raceStage.controllers.Remove(ai);
+        ai.carName = string.Empty;
+        ai.transform.parent = prefabs.transform;
+        var generator = Add<ControllerGenerator>("opponent_ai", raceStage.transform);
+        generator.toGenerate = new List<CarController> { ai };
+        generator.names = new List<string> { "opponent1" };
+        raceStage.generators.Add(generator);
+        // The countdown's 3 seconds and the opponent's half-second delay, with time to spare.
+        for (int i = 0; i < (int)(4f / Frames.FrameTime); i++)
+            Frames.Step();
+
+        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        Assert.NotNull(opponent.GetController<AiDrag>());
+        Assert.False(opponent.onStart);
+        // The player has not launched, and no AI drives the player's car.
+        Assert.Null(player.GetController<AiDrag>());
+        Assert.True(player.onStart);
+    }
+
+    [Fact]
+    public void AResultScreenWhoseShowAnimationHasNoLastingStepStillActivates()
+    {
+        LevelData level = Level();
+        level.startType = LevelData.StartType.Launch;
+        RaceScene(level);
+        // The screen's show animation is a single marker step, which takes no time.
+        var show = new Programator.Animation { name = "show" };
+        show.timeLines.Add(new Programator.TimeLine());
+        show.timeLines[0].timeline.Add(new Programator.AnimElem { type = Programator.AnimType.Marker });
+        prefabs.transform.Find("ResultScreen3").GetComponent<ResultScreen>().startAnim.animations.Add(show);
+        Frames.Step();
+        EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
+        ResultScreen screen = null;
+        for (int i = 0; i < 1000 && !(screen && screen.activated); i++)
+        {
+            Frames.Step();
+            screen = ScreenController.instance.current as ResultScreen;
+        }
+
+        Assert.Single(screen.startAnim.animations);
+        Assert.True(screen.activated);
+        Assert.False(screen.shield.gameObject.activeSelf);
     }
 
     static Dictionary<string, GameObject> ScreenCache()
@@ -560,6 +647,27 @@ public class RaceTests : IDisposable
         Garage();
         Assert.True(GasData.SpendGasForRace());
         Assert.Equal(3, gas.GetAmountInt());
+    }
+
+    [Fact]
+    public void ARaceLeftDuringASlowMotionLeavesTheGarageAtTheNormalPace()
+    {
+        float step = Time.fixedDeltaTime;
+        RaceScene(Level());
+        CarDragRace player = CarDragRace.holder.Resolve("player");
+        player.gameObject.layer = LayerMask.NameToLayer("Cars");
+        // A slow-motion volume on the track: a quarter of the pace for ten seconds once the player's car drives in.
+        var volume = Make("slomo").AddComponent<SloMoVolume>();
+        volume.carName = "player";
+        volume.sloMo = new AnimationCurve(new Keyframe(0f, 0.25f), new Keyframe(10f, 0.25f));
+        Frames.Step();
+        volume.gameObject.SendMessage("OnTriggerEnter", player.collider);
+        Frames.RunFor(1f);
+        Assert.Equal(0.25f, Time.timeScale);
+
+        Garage();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(step, Time.fixedDeltaTime);
     }
 
     // The relay's road, at a lane's offset to the left: 200 m straight, an S of two 30 degree bends of radius 150 m (left,
