@@ -157,7 +157,7 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
-    public void AGasRefillSchedulesItsNotificationThroughTheBridge()
+    public void AGasRefillSchedulesItsNotificationThroughTheBridgeAndALaterSpendMovesIt()
     {
         Make("Notifications").AddComponent<Notifications>();
         GasData gas = Garage();
@@ -168,6 +168,16 @@ public class OptionsTests : IDisposable
         Frames.RunFor(11f);
 
         Assert.Contains("AndroidJNI com/selsario/notifications/AlarmService.AddTimeoutNotification(gas, ", log.ToString());
+
+        // The tank is now empty: the refill takes 10 / 8.5 hours.
+        Assert.True(gas.SpendGas(7));
+        Frames.RunFor(11f);
+
+        Assert.Contains("AndroidJNI com/selsario/notifications/AlarmService.RemoveNotification(gas)", log.ToString());
+        var delays = System.Text.RegularExpressions.Regex.Matches(log.ToString(), @"AddTimeoutNotification\(gas, .*, (\d+), True, True\)")
+            .Select(m => int.Parse(m.Groups[1].Value)).ToList();
+        Assert.Equal(2, delays.Count);
+        Assert.InRange(delays[1], 4200, 4236);
     }
 
     [Fact]
@@ -181,27 +191,6 @@ public class OptionsTests : IDisposable
         new Reward(Reward.Type.OneGas).Apply(true);
 
         Assert.Equal(8, gas.GetAmountInt());
-    }
-
-    [Fact]
-    public void ASecondGasSpendMovesTheScheduledRefillNotification()
-    {
-        Make("Notifications").AddComponent<Notifications>();
-        GasData gas = Garage();
-        NotificationEventsRunner.Process();
-        Frames.Step();
-        Assert.True(gas.SpendGas(3));
-        Frames.RunFor(11f);
-
-        // The tank is now empty: the refill takes 10 / 8.5 hours.
-        Assert.True(gas.SpendGas(7));
-        Frames.RunFor(11f);
-
-        Assert.Contains("AndroidJNI com/selsario/notifications/AlarmService.RemoveNotification(gas)", log.ToString());
-        var delays = System.Text.RegularExpressions.Regex.Matches(log.ToString(), @"AddTimeoutNotification\(gas, .*, (\d+), True, True\)")
-            .Select(m => int.Parse(m.Groups[1].Value)).ToList();
-        Assert.Equal(2, delays.Count);
-        Assert.InRange(delays[1], 4200, 4236);
     }
 
     [Fact]

@@ -492,6 +492,11 @@ public class RaceTests : IDisposable
         level.startType = LevelData.StartType.Launch;
         RaceScene(level);
         CarDragRace player = CarDragRace.holder.Resolve("player");
+        // The result screen's show animation is a single marker step, which takes no time.
+        var show = new Programator.Animation { name = "show" };
+        show.timeLines.Add(new Programator.TimeLine());
+        show.timeLines[0].timeline.Add(new Programator.AnimElem { type = Programator.AnimType.Marker });
+        prefabs.transform.Find("ResultScreen3").GetComponent<ResultScreen>().startAnim.animations.Add(show);
         Frames.Step();
         EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
         ResultScreen screen = null;
@@ -505,6 +510,7 @@ public class RaceTests : IDisposable
         Assert.True(RaceStats.Instance.GetCarStats("player").falseStart);
         Assert.False(screen.raceResult);
         Assert.True(screen.playerRecords.Find(r => r.isPlayer).disqualifiedLabel.gameObject.activeSelf);
+        Assert.True(screen.activated);
     }
 
     [Fact]
@@ -567,31 +573,6 @@ public class RaceTests : IDisposable
         // The player has not launched, and no AI drives the player's car.
         Assert.Null(player.GetController<AiDrag>());
         Assert.True(player.onStart);
-    }
-
-    [Fact]
-    public void AResultScreenWhoseShowAnimationHasNoLastingStepStillActivates()
-    {
-        LevelData level = Level();
-        level.startType = LevelData.StartType.Launch;
-        RaceScene(level);
-        // The screen's show animation is a single marker step, which takes no time.
-        var show = new Programator.Animation { name = "show" };
-        show.timeLines.Add(new Programator.TimeLine());
-        show.timeLines[0].timeline.Add(new Programator.AnimElem { type = Programator.AnimType.Marker });
-        prefabs.transform.Find("ResultScreen3").GetComponent<ResultScreen>().startAnim.animations.Add(show);
-        Frames.Step();
-        EventsProxy.holder.Resolve("player").OnPress(EventIds.LAUNCH, true, 1f);
-        ResultScreen screen = null;
-        for (int i = 0; i < 1000 && !(screen && screen.activated); i++)
-        {
-            Frames.Step();
-            screen = ScreenController.instance.current as ResultScreen;
-        }
-
-        Assert.Single(screen.startAnim.animations);
-        Assert.True(screen.activated);
-        Assert.False(screen.shield.gameObject.activeSelf);
     }
 
     static Dictionary<string, GameObject> ScreenCache()

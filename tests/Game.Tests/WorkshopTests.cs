@@ -412,6 +412,12 @@ public class WorkshopTests : IDisposable
             DragOntoStack(workshop.partSelector.partList[0]);
             Assert.Equal(2, workshop.workShopSlots.stackCards.Count);
             Assert.True(workshop.menuUpButton.gameObject.activeSelf);
+            // The middle slot's delete takes only the last card off the stack, which goes back to the strip.
+            Press(workshop.transform.Find("middle/delete"));
+            Assert.Single(workshop.workShopSlots.stackCards);
+            Assert.True(workshop.workShopSlots.isSetLeftSlot);
+            DragOntoStack(workshop.partSelector.partList[0]);
+            Assert.Equal(2, workshop.workShopSlots.stackCards.Count);
 
             // Both cards are used and the upgrade takes the common grade's 600 s.
             Press(workshop.menuUpButton);
@@ -437,38 +443,6 @@ public class WorkshopTests : IDisposable
             Press(workshop.completeBtn);
             Assert.Equal(1, Settings.Instance.GetFreeUpgradeCardsByClass("Chapter1")[engine][UpgradeData2.UpgradeGrade.Uncommon]);
             Assert.Null(Settings.Instance.profile.ProgressEvents.Workshop);
-        }
-        finally
-        {
-            UICamera.currentTouch = null;
-            Input.touches = new Touch[0];
-        }
-    }
-
-    [Fact]
-    public void TheMiddleSlotsDeleteTakesOnlyTheLastCardOffTheWorkshopStack()
-    {
-        Make("InfoCarData").AddComponent<InfoCarData>();
-        PlayerCar("hatch", 150);
-        for (int i = 0; i < 3; i++)
-            Settings.Instance.AddUpgradeCard(InfoCarData.CarClass.Chapter1, UpgradeData2.UpgradeCategory.Engine, UpgradeData2.UpgradeGrade.Common);
-        BankScreens();
-        Camera camera = Make("UICamera").AddComponent<Camera>();
-        camera.gameObject.AddComponent<UICamera>();
-        Frames.Step();
-        WorkshopScreen workshop = Workshop(camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0)));
-        UICamera.currentTouch = new UICamera.MouseOrTouch();
-        try
-        {
-            workshop.gameObject.SetActive(true);
-            Frames.Run(3);
-            for (int i = 0; i < 3; i++)
-                DragOntoStack(workshop.partSelector.partList[0]);
-            Assert.Equal(3, workshop.workShopSlots.stackCards.Count);
-
-            Press(workshop.transform.Find("middle/delete"));
-            Assert.Equal(2, workshop.workShopSlots.stackCards.Count);
-            Assert.True(workshop.workShopSlots.isSetLeftSlot);
         }
         finally
         {
