@@ -232,11 +232,10 @@ public class CarInfoDesk : MonoBehaviour
 
 		if (carModel != null && raitingLabel != null)
 		{
-			// Despite the names, this is the whole part; a rating of 7.46 shows 7 and 4.
-			int decimalPart = Mathf.FloorToInt ((float)carModel.Rating);
-            int integerPart = Mathf.FloorToInt(((float)carModel.Rating - decimalPart)*10);
+			int wholePart = Mathf.FloorToInt ((float)carModel.Rating);
+            int tenthsDigit = Mathf.FloorToInt(((float)carModel.Rating - wholePart)*10);
 
-			SetRatingText (decimalPart, integerPart);
+			SetRatingText (wholePart, tenthsDigit);
 		}
 
 		//gas handling
