@@ -91,9 +91,9 @@ public class ChampionshipPrizeRaw : MonoBehaviour
 
         // A row shows one crate kind. Platinum wins whenever it is above zero, and otherwise the
         // iron count is shown.
-        bool ironState = prize.PlatinumCrates > 0;
-        showPlatinumCrate(ironState);
-        crateTxt.text = string.Format("x{0}", !ironState ? prize.IronCrates : prize.PlatinumCrates);
+        bool showPlatinum = prize.PlatinumCrates > 0;
+        showPlatinumCrate(showPlatinum);
+        crateTxt.text = string.Format("x{0}", !showPlatinum ? prize.IronCrates : prize.PlatinumCrates);
         cashTxt.text = Money.ToStringCommon(prize.Cash);
         yourPlaceGO.SetActive(myPlace);
         silverModsTxt.gameObject.SetActive(prize.SilverMods > 0);
