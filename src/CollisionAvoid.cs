@@ -721,7 +721,7 @@ public class CollisionAvoid : CarController
 
     int workerId = 0;
 
-    IEnumerator GearAfterCollisionassss()
+    IEnumerator GearAfterCollision()
     {
         // Only the latest call removes auto gear; older coroutines see that workerId has changed.
         var currId = ++workerId;
