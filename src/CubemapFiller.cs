@@ -38,11 +38,11 @@ public class CubemapFiller {
             Vector3 up = faceUp[faceIndex];
 
             for (int y = 0; y < size; y++) {
-                float ction = sampleStep * y + initialOffset;
-                Vector3 s1 = forward + up * ction;
+                float upOffset = sampleStep * y + initialOffset;
+                Vector3 s1 = forward + up * upOffset;
                 for (int x = 0; x < size; x++) {
-                    float ctiony = sampleStep * x + initialOffset;
-                    Vector3 s2 = s1 + right * ctiony;
+                    float rightOffset = sampleStep * x + initialOffset;
+                    Vector3 s2 = s1 + right * rightOffset;
                     // Rows go along the face's up vector and columns along its right vector,
                     // stored row by row.
                     face[y * size + x] = filler.getColor(s2.normalized);
