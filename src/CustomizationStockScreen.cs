@@ -186,16 +186,14 @@ public class CustomizationStockScreen : IScreen
 
             Repaint();
 
-            List<Tuple<string, string>> b;
-            var a = new List<Tuple<string, string>>
+            var events = new List<Tuple<string, string>>
                     {
                         new Tuple<string, string>("Car", Settings.Instance.profile.CurrentCar),
                         new Tuple<string, string>("Type", "CarPaint"),
                         new Tuple<string, string>("Lvl", Fame.instance.level.ToString())
                     };
-            b = a;
             // The analytics event is pushed only after the profile is saved.
-            GameEvents.Push(GameEvents.Event.BuyStyling, b, false);
+            GameEvents.Push(GameEvents.Event.BuyStyling, events, false);
             ScreenController.instance.PopScreen(1);
         }
         else
