@@ -515,15 +515,15 @@ public class CarShadowManager : MonoBehaviour
 
 		// sqrt(64) = 8 slots per side. Each side is 64*8 = 512, doubled to a 1024x1024 Alpha8
 		// atlas.
-		int centerMapCountBits = (int)Mathf.Sqrt(ShadowFramesCount);
-		if (!Mathf.IsPowerOfTwo(centerMapCountBits))
+		int framesSize = (int)Mathf.Sqrt(ShadowFramesCount);
+		if (!Mathf.IsPowerOfTwo(framesSize))
 		{
 			UnityEngine.Debug.LogError("framesSize must be pow of two");
 			return;
 		}
 
-		int atlasResolutionX = ShadowFrameResolution * centerMapCountBits;
-		int atlasResolutionY = ShadowFrameResolution * centerMapCountBits;
+		int atlasResolutionX = ShadowFrameResolution * framesSize;
+		int atlasResolutionY = ShadowFrameResolution * framesSize;
 
 		_shadowMapAtlas = new Texture2D(atlasResolutionX * 2, atlasResolutionY * 2, TextureFormat.Alpha8, false);
 		_shadowMapAtlas.name = "ShadowMapAtlas";
@@ -543,13 +543,13 @@ public class CarShadowManager : MonoBehaviour
 		// without a slot.
 		for (int i = 0; i < validSlotsCount; i++)
 		{
-			CarShadows[i].InitCarShadowMap(ShadowFrameResolution, centerMapCountBits, ShadowFramesCount, i, _shadowMapAtlas);
+			CarShadows[i].InitCarShadowMap(ShadowFramesCount, framesSize, ShadowFrameResolution, i, _shadowMapAtlas);
 		}
 
 		// Unused slots among the four are cleared so no stale shadow data remains in them.
 		for (int i = validSlotsCount; i < 4; i ++)
 		{
-			CarShadow.ClearShadowMapSlot(centerMapCountBits, ShadowFramesCount, i, _shadowMapAtlas);
+			CarShadow.ClearShadowMapSlot(framesSize, ShadowFrameResolution, i, _shadowMapAtlas);
 		}
 
 		// The second argument makes the texture no longer readable and drops its CPU copy, so no
