@@ -113,7 +113,7 @@ public class AiDrag : CarController
             {
                 // Track length in metres turned into miles. A race shorter than a quarter mile
                 // leaves _distance unchanged.
-                float miles = (Mathf.Round(track.GetRaceLength()) / 1609.344f);
+                float miles = (Mathf.Round(track.GetRaceLength()) / Race.Mile);
                 if (miles >= 1)
                 {
                     _distance = 0;
