@@ -7,7 +7,7 @@ public class AchievTotalDistance : Achiev, IAchievRace {
     private float needDistance {
         get{
             // Converts miles to meters, for example 2 miles to 3218.688.
-            return Race.Mile * (float)(distanceMiles);
+            return Race.Mile * distanceMiles;
         }
     }
 
