@@ -77,7 +77,7 @@ public class BoosterData
     {
         if (Tournament.current.VersusMode)
             return 1;
-        return boosterType != BoosterData.Type.StartInsurance ? 1 : 5;
+        return boosterType != BoosterData.Type.StartInsurance ? 1 : FlaseStartInsurancePack;
     }
 
     /// <summary>
