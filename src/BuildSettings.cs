@@ -357,7 +357,7 @@ public class BuildSettings : ScriptableObject
     if (this._logEntries == null)
       this._logEntries = new List<BuildSettings.LogEntry>();
     // AllDirectories also finds scenes in subfolders, which then form groups by folder.
-    string[] files = Directory.GetFiles(Application.dataPath + "/Scenes/Build/", "*", SearchOption.AllDirectories);
+    string[] files = Directory.GetFiles(Application.dataPath + ScenesPath, "*", SearchOption.AllDirectories);
     for (int index = 0; index < files.Length; ++index)
     {
       string path = files[index];
@@ -402,7 +402,7 @@ public class BuildSettings : ScriptableObject
         BuildSettings.Scene current = enumerator1.Current;
         // Takes the last folder of the path relative to the build folder; with top-level files
         // alone this is usually the empty name, so everything falls into one group.
-        string folder = System.IO.Path.GetDirectoryName(current.Path.Replace("Assets/Scenes/Build/", string.Empty));
+        string folder = System.IO.Path.GetDirectoryName(current.Path.Replace(BuildScenesPath, string.Empty));
         if (folder == null)
           folder = string.Empty;
         else
