@@ -366,7 +366,7 @@ public class BuildSettings : ScriptableObject
         // Rewritten to a forward-slash project path such as "Assets/Scenes/Build/A.unity" so it
         // matches stored Scene.Path values.
         string file = path.Replace(Application.dataPath, "Assets").Replace("\\", "/");
-        BuildSettings.Scene scene = this._scenes.Find((Predicate<BuildSettings.Scene>) (x => x.Path == file));
+        BuildSettings.Scene scene = this._scenes.Find(x => x.Path == file);
         if (scene == null)
           this._scenes.Add(new BuildSettings.Scene()
           {
@@ -382,7 +382,7 @@ public class BuildSettings : ScriptableObject
     {
       // Scenes whose file no longer exists are dropped, and the loop runs backwards so RemoveAt
       // keeps later indices valid.
-      string sceneInBuild = Array.Find<string>(files, (Predicate<string>) (x => x == this._scenes[index].Path));
+      string sceneInBuild = Array.Find<string>(files, x => x == this._scenes[index].Path);
       if (sceneInBuild == null)
         this._scenes.RemoveAt(index);
     }
@@ -406,8 +406,8 @@ public class BuildSettings : ScriptableObject
         if (folder == null)
           folder = string.Empty;
         else
-          folder = ((IEnumerable<string>) folder.Split('/')).Last<string>();
-        BuildSettings.Group group = this._groups.Find((Predicate<BuildSettings.Group>) (x => x.Name == folder));
+          folder = folder.Split('/').Last();
+        BuildSettings.Group group = this._groups.Find(x => x.Name == folder);
         if (group == null)
         {
           group = new BuildSettings.Group();
@@ -443,7 +443,7 @@ public class BuildSettings : ScriptableObject
   public string GetBundleVersionCodeString()
   {
     // Zero-pads the minor parts, for example 1, 2, 3 gives "1.02.03".
-    return string.Concat(new object[5]{ (object) this._majorCode, (object) ".", (object) this._branchCode.ToString("D2"), (object) ".", (object) this._bundleVersionCode.ToString("D2") });
+    return string.Concat(new object[5]{ this._majorCode, ".", this._branchCode.ToString("D2"), ".", this._bundleVersionCode.ToString("D2") });
   }
 
   /// <summary>
