@@ -35,11 +35,11 @@ public class BuildLog : IDisposable
   {
     if (BuildLog.isBuilding)
     {
-      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Message, true, verbosity, (Exception) null);
+      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Message, true, verbosity, null);
     }
     else
     {
-      UnityEngine.Debug.Log((object) message);
+      UnityEngine.Debug.Log(message);
     }
   }
 
@@ -47,11 +47,11 @@ public class BuildLog : IDisposable
   {
     if (BuildLog.isBuilding)
     {
-      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Warning, true, verbosity, (Exception) null);
+      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Warning, true, verbosity, null);
     }
     else
     {
-      UnityEngine.Debug.LogWarning((object) message);
+      UnityEngine.Debug.LogWarning(message);
     }
   }
 
@@ -59,11 +59,11 @@ public class BuildLog : IDisposable
   {
     if (BuildLog.isBuilding)
     {
-      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, verbosity, (Exception) null);
+      BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, verbosity, null);
     }
     else
     {
-      UnityEngine.Debug.LogError((object) message);
+      UnityEngine.Debug.LogError(message);
     }
   }
 
@@ -92,7 +92,7 @@ public class BuildLog : IDisposable
   {
     if (!BuildLog.isBuilding)
       return;
-    BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, BuildLog.Verbosity.High, (Exception) null);
+    BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, BuildLog.Verbosity.High, null);
   }
 
   public static bool DisplayDialog(string title, string message, string ok, string cancel, bool inEditorResult)
@@ -100,7 +100,7 @@ public class BuildLog : IDisposable
     // inEditorResult is returned in both cases, so the caller picks the answer rather than a user.
     if (!BuildLog.isBuilding)
       return inEditorResult;
-    BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, BuildLog.Verbosity.High, (Exception) null);
+    BuildLog.LogBuild(message, BuildSettings.LogEntry.Type.Error, true, BuildLog.Verbosity.High, null);
     return inEditorResult;
   }
 
@@ -116,7 +116,7 @@ public class BuildLog : IDisposable
     {
       Message = message,
       MessageType = type,
-      StackTrace = e == null ? (string) null : e.StackTrace
+      StackTrace = e == null ? null : e.StackTrace
     });
     // BuildLogWindow must be assigned before any build logging, because it is repainted without a
     // null check.
@@ -169,9 +169,9 @@ public class BuildLog : IDisposable
     // recorded.
     BuildLog.isBuilding = false;
     if (BuildLog.HasErrors)
-      BuildLog.LogBuild(" ====== Build finished with errors ======", BuildSettings.LogEntry.Type.Error, false, BuildLog.Verbosity.High, (Exception) null);
+      BuildLog.LogBuild(" ====== Build finished with errors ======", BuildSettings.LogEntry.Type.Error, false, BuildLog.Verbosity.High, null);
     else
-      BuildLog.LogBuild(" ====== Build finished ======", BuildSettings.LogEntry.Type.Message, false, BuildLog.Verbosity.High, (Exception) null);
+      BuildLog.LogBuild(" ====== Build finished ======", BuildSettings.LogEntry.Type.Message, false, BuildLog.Verbosity.High, null);
     // Reset so the next build starts without errors.
     BuildLog.HasErrors = false;
   }
