@@ -31,7 +31,7 @@ public class ByteStream {
   }
 
   public Int32 ReadUInt16AsInt32() {
-    Int32 val = (Int32)(_data[_readIndex + 0] | (_data[_readIndex + 1] << 8));
+    Int32 val = _data[_readIndex + 0] | (_data[_readIndex + 1] << 8);
     _readIndex += 2;
 
     return val;
@@ -39,21 +39,21 @@ public class ByteStream {
 
   public UInt32 ReadUInt32() {
     // BitConverter follows the machine's byte order, unlike the 16-bit readers.
-    UInt32 val = (UInt32)BitConverter.ToUInt32(_data, _readIndex);
+    UInt32 val = BitConverter.ToUInt32(_data, _readIndex);
     _readIndex += 4;
 
     return val;
   }
 
   public Int32 ReadInt32() {
-    Int32 val = (Int32)BitConverter.ToInt32(_data, _readIndex);
+    Int32 val = BitConverter.ToInt32(_data, _readIndex);
     _readIndex += 4;
 
     return val;
   }
 
   public float ReadSingle() {
-    float val = (float)BitConverter.ToSingle(_data, _readIndex);
+    float val = BitConverter.ToSingle(_data, _readIndex);
     _readIndex += 4;
 
     return val;
