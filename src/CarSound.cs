@@ -143,7 +143,7 @@ public class CarSound : MonoBehaviour
 			currentVolume = source.volume;
 			currentPitch = source.pitch;
 			// A disabled sound setting makes the volume 0 while the clip still plays.
-			source.volume *= masterVolume * masterFactor * ((bool)Settings.Instance.soundEnabled ? 1f : 0f);
+			source.volume *= masterVolume * masterFactor * (Settings.Instance.soundEnabled ? 1f : 0f);
 			source.pitch *= masterPitch;
 			// A delay at or below Mathf.Epsilon counts as no delay.
 			if (delay > Mathf.Epsilon)
@@ -160,7 +160,7 @@ public class CarSound : MonoBehaviour
 		{
 			currentVolume = volume;
 			currentPitch = pitch;
-			source.volume = volume * masterVolume * masterFactor * ((bool)Settings.Instance.soundEnabled ? 1f : 0f);
+			source.volume = volume * masterVolume * masterFactor * (Settings.Instance.soundEnabled ? 1f : 0f);
 
 			source.pitch = pitch * masterPitch;
 			// A source scaled to nearly 0 is muted as well as silenced.
@@ -169,7 +169,7 @@ public class CarSound : MonoBehaviour
 
 		public void UpdateMasterVolume(float masterVolume, float masterPitch)
 		{
-			source.volume = currentVolume * masterVolume * masterFactor * ((bool)Settings.Instance.soundEnabled ? 1f : 0f);
+			source.volume = currentVolume * masterVolume * masterFactor * (Settings.Instance.soundEnabled ? 1f : 0f);
 			source.pitch = currentPitch * masterPitch;
 		}
 
