@@ -26,7 +26,7 @@ public class BreakController : CarController
   {
     car.carX.brake = 0f;
     car.carX.accelerate = 1f;
-    if (((CarX.Car)car.carX).gear == 0)
+    if (car.carX.gear == 0)
     {
       car.carX.GearUp();
     }

@@ -203,9 +203,9 @@ public class CarController : PhysicsHandler
   /// </summary>
   IEnumerator StarterOn ()
   {
-    ((CarX.Car)car.carX).starter = 1f;
+    car.carX.starter = 1f;
     yield return new WaitForSeconds(0.5f);
-    ((CarX.Car)car.carX).starter = 0f;
+    car.carX.starter = 0f;
   }
 
   /// <summary>
@@ -217,9 +217,9 @@ public class CarController : PhysicsHandler
     {
       if (!car.carX.isEngineWorks)
       {
-        ((CarX.Car)car.carX).starter = 1f;
+        car.carX.starter = 1f;
         yield return new WaitForSeconds(0.2f);
-        ((CarX.Car)car.carX).starter = 0f;
+        car.carX.starter = 0f;
       }
       yield return new WaitForSeconds(0.1f);
     }

@@ -229,7 +229,7 @@ public class CarDragRace : MonoBehaviour
 
 	public float						frontPointOffset = 0f;
 
-	public CarX.Car.MovingPlatformContainer movingGround { get { return ((CarX.Car)carX).movingPlatform; } }
+	public CarX.Car.MovingPlatformContainer movingGround { get { return carX.movingPlatform; } }
 
 	public float			desiredSpeed = -1f;
 	public int				wheelsWithCollision = 4;

@@ -27,7 +27,7 @@ public class CarInputController : CarController
         _progressBefore = 0;
         _progressAfter = 0;
 
-        ((Car)car.carX).autoClutch = true;
+        car.carX.autoClutch = true;
 
         HapticIntegration.UpateStage(HapticIntegration.RacingStage.STAGE_RACE);
     }
@@ -80,14 +80,14 @@ public class CarInputController : CarController
     {
         if (isDown == false) return;
 
-        ((Car)car.carX).GearUp();
+        car.carX.GearUp();
     }
 
     private void OnGearDown(EventIds id, bool isDown, float pressure)
     {
         if (isDown == false) return;
 
-        ((Car)car.carX).GearDown();
+        car.carX.GearDown();
     }
 
     public override bool CheckFinished(TrackControl track, out bool succedded)
@@ -144,7 +144,7 @@ public class CarInputController : CarController
 
         // Remaining time is distance over current speed; a car with no speed cannot finish and
         // is reported as unsuccessful.
-        float speed = ((Car)car.carX).speedMPS;
+        float speed = car.carX.speedMPS;
         if (speed > 0)
             Finished(true, dist / speed);
         else

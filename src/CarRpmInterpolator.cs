@@ -63,7 +63,7 @@ public class CarRpmInterpolator : PhysicsHandler
             {
                 // Index 0 is the launch point and index n is the shift point out of gear n, so the
                 // array needs one entry per gear below the top.
-                val = car.onStart ? launchAndShiftPoints[0] : launchAndShiftPoints[((CarX.Car)car.carX).gear];
+                val = car.onStart ? launchAndShiftPoints[0] : launchAndShiftPoints[car.carX.gear];
             }
             return val;
         }
