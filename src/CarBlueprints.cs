@@ -97,7 +97,7 @@ public static class CarBlueprints
         car = ResolveCarModel(car);
         InfoCarData.CarInfo carInfo = InfoCarData.instance.CarInfoByName(car);
         if (carInfo != null)
-            return (int)carInfo.blueprintCount;
+            return carInfo.blueprintCount;
         else
             return 0;
     }
