@@ -439,7 +439,7 @@ public class CarShadowManager : MonoBehaviour
 						// The slot index is encoded into height by pushing y away from zero by
 						// ShadowMapIndex*1000. Example: slot 2 turns y=5 into 2005 and y=-3 into
 						// -2003. Mathf.Sign(0) is 1, so y=0 becomes 2000.
-						int offset = (int)(shadow.ShadowMapIndex * 1000);
+						int offset = shadow.ShadowMapIndex * 1000;
 
 						for (int i = 0; i < bufferOut.Size; ++i)
 						{
