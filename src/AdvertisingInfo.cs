@@ -45,7 +45,7 @@ public class AdvertisingInfo
 				adInfo.Purchases[i] = ((i < purchases.Length) ? purchases[i] : (byte)0);
 			}
 		}
-		adInfo.Purchases[purchaseId] = (byte)Mathf.Clamp((int)(adInfo.Purchases[purchaseId] + 1), 0, 255);
+		adInfo.Purchases[purchaseId] = (byte)Mathf.Clamp(adInfo.Purchases[purchaseId] + 1, 0, 255);
 		Settings.Instance.profile.ServiceData.AdIdRegistred = false;
 		Settings.Instance.SaveProfile();
 		CheckForSubmit();
