@@ -427,8 +427,8 @@ public class CarDragRace : MonoBehaviour
             var camera = PostProcessor.instance.SceneCamera;
             var screenPoint = camera.WorldToScreenPoint(transform.position);
             Vector2 rgPoint = new Vector2();
-            rgPoint.x = ((float)screenPoint.x / (float)camera.pixelWidth) * 2f - 1f;
-            rgPoint.y = ((float)screenPoint.y / (float)camera.pixelHeight) * 2f - 1f;
+            rgPoint.x = (screenPoint.x / (float)camera.pixelWidth) * 2f - 1f;
+            rgPoint.y = (screenPoint.y / (float)camera.pixelHeight) * 2f - 1f;
             PostProcessor.instance.SelectActiveContext(playerCarId);
             PostProcessor.instance.PlayCrashEffect(rgPoint);
         }
