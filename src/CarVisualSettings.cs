@@ -381,7 +381,7 @@ public class CarVisualSettings : ScriptableObject {
         res.flipped = networkDecal.Flipped;
         // Network values are fixed point. Scale 1500 gives 1.5, angle 180 gives 2 (units of 90
         // degrees), and X 250 gives 0.25. Alpha is always set to 0.
-        res.scale = (float)(networkDecal.Scale / 1000f);
+        res.scale = networkDecal.Scale / 1000f;
         res.angle = ((float)networkDecal.Angle) / 90;
         res.x = ((float)networkDecal.X) / 1000;
         res.y = ((float)networkDecal.Y) / 1000;
