@@ -162,17 +162,17 @@ public class CachedSpline : MonoBehaviour
         int len = parts.Length - 1;
         for (int i = 0; i < len; ++i)
         {
-            spline.LinearPart dcpv = parts[i];
-            spline.LinearPart dnpv = parts[i + 1];
+            spline.LinearPart currentPart = parts[i];
+            spline.LinearPart nextPart = parts[i + 1];
             float t;
             // Neighbours are marked concurrent when one overlaps the other's endpoint or the route
             // turns sharply between them. With the default 0.5 and unit directions, that means a
             // turn of more than 60 degrees.
-            if (dnpv.GetParamWithCheck(dcpv.SegmentStartP.p, out t) || dcpv.GetParamWithCheck(dnpv.SegmentEndP.p,out t)
-                || Vector3.Dot(dcpv.Dir, dnpv.Dir) < concurrentScalarThreshold)
+            if (nextPart.GetParamWithCheck(currentPart.SegmentStartP.p, out t) || currentPart.GetParamWithCheck(nextPart.SegmentEndP.p,out t)
+                || Vector3.Dot(currentPart.Dir, nextPart.Dir) < concurrentScalarThreshold)
             {
-                dcpv.concurents.Add(i + 1);
-                dnpv.concurents.Add(i);
+                currentPart.concurents.Add(i + 1);
+                nextPart.concurents.Add(i);
 
             }
            
@@ -180,16 +180,16 @@ public class CachedSpline : MonoBehaviour
             // where the route doubles back. Links are always added to both sides.
             for (int j = i + 2; j < parts.Length; ++j)
             {
-                spline.LinearPart dncv = parts[j];
+                spline.LinearPart otherPart = parts[j];
                 if (
-                    dncv.GetParamWithCheck(dcpv.SegmentStartP.p, out t)
-                    || dncv.GetParamWithCheck(dcpv.SegmentEndP.p, out t)
-                    || dcpv.GetParamWithCheck(dncv.SegmentStartP.p, out t)
-                    || dcpv.GetParamWithCheck(dncv.SegmentEndP.p, out t)
+                    otherPart.GetParamWithCheck(currentPart.SegmentStartP.p, out t)
+                    || otherPart.GetParamWithCheck(currentPart.SegmentEndP.p, out t)
+                    || currentPart.GetParamWithCheck(otherPart.SegmentStartP.p, out t)
+                    || currentPart.GetParamWithCheck(otherPart.SegmentEndP.p, out t)
                     )
                 {
-                    dcpv.concurents.Add(j);
-                    dncv.concurents.Add(i);
+                    currentPart.concurents.Add(j);
+                    otherPart.concurents.Add(i);
 
                 }
             }
