@@ -81,10 +81,10 @@ public class CustomizationStockScreen : IScreen
     /// </summary>
     void SaveCarState()
     {
-        CarVisualPreset rearPreset = carShower.carVisual.settings.GetPresetById(Settings.customPresetId);
-        saveCustomPaintId = rearPreset.PaintId;
-        saveCustomDecalSetId = rearPreset.DecalSetId;
-        saveCustomWheelPaintId = rearPreset.WheelPaintId;
+        CarVisualPreset customPreset = carShower.carVisual.settings.GetPresetById(Settings.customPresetId);
+        saveCustomPaintId = customPreset.PaintId;
+        saveCustomDecalSetId = customPreset.DecalSetId;
+        saveCustomWheelPaintId = customPreset.WheelPaintId;
     }
 
     public override void OnPush()
@@ -205,12 +205,12 @@ public class CustomizationStockScreen : IScreen
     private void ApplyPreset(int presetId)
     {
         CarVisualPreset preset = paintData.GetPresetById(presetId);
-        CarVisualPreset rearPreset = carShower.carVisual.settings.GetPresetById(Settings.Instance.currentCar.CustomPresetInfo.OriginalPresetId);
+        CarVisualPreset originalPreset = carShower.carVisual.settings.GetPresetById(Settings.Instance.currentCar.CustomPresetInfo.OriginalPresetId);
         paintData.ChangeCustomDecalSet(preset.DecalSetId);
         paintData.ChangeCustomPaint(preset.PaintId);
         // Wheel paint follows the previewed preset only while the saved wheel paint still matches
         // the original preset's; custom wheels bought elsewhere are kept.
-        if (saveCustomWheelPaintId == rearPreset.WheelPaintId)
+        if (saveCustomWheelPaintId == originalPreset.WheelPaintId)
         {
             paintData.ChangeCustomWheelPaint(preset.WheelPaintId);
         }
