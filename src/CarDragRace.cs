@@ -121,7 +121,7 @@ public class CarDragRace : MonoBehaviour
 		public int track;
 	}
 	
-	public static float mileToMeter = 0.44704f;
+	public static float mphToMetersPerSecond = 0.44704f;
 	public static SingletonesHolder<CarDragRace> holder = new SingletonesHolder<CarDragRace>();
 
 	private GameObject _geometry;

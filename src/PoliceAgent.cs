@@ -390,7 +390,7 @@ public class PoliceAgent : CarController
 
         car.SetPosition(position, tangent);
 
-        float speedInMetersPerSecond = initialSpeedMPH.Evaluate(outlow.carX.speedMPH) * CarDragRace.mileToMeter;
+        float speedInMetersPerSecond = initialSpeedMPH.Evaluate(outlow.carX.speedMPH) * CarDragRace.mphToMetersPerSecond;
 
         car.rigidbody.velocity = tangent * speedInMetersPerSecond;
 

@@ -27,7 +27,7 @@ public class Pursuit : QteInputController
 	// 1mile == 1600m;
 	// 1kmh == 0.27(7)m/s
 	// 1mph == 0.44704m/s
-	static float mileToMeter = 0.44704f;
+	static float mphToMetersPerSecond = 0.44704f;
 
 	public GUIText debugText;
 	public float debugTextDuration;
@@ -71,7 +71,7 @@ public class Pursuit : QteInputController
 
 		// The speed field is in mph, so multiplying by 0.44704 gives the start velocity in m/s; 60
 		// mph starts the car at about 26.8 m/s.
-		car.rigidbody.velocity = car.transform.forward * speed * mileToMeter;
+		car.rigidbody.velocity = car.transform.forward * speed * mphToMetersPerSecond;
 
 		car.carX.gear = 4;
 

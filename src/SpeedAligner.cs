@@ -25,14 +25,14 @@ public class SpeedAligner : GearSwitch
 	// 1mile == 1600m;
 	// 1kmh == 0.27(7)m/s
 	// 1mph == 0.44704m/s
-	static float mileToMeter = 0.44704f;
+	static float mphToMetersPerSecond = 0.44704f;
 
 	public override void OnRaceStart ()
 	{
 		base.OnRaceStart ();
 
 		// speed is in mph, so 0.44704 converts it to m/s.
-		car.rigidbody.velocity = car.transform.forward * speed * mileToMeter;
+		car.rigidbody.velocity = car.transform.forward * speed * mphToMetersPerSecond;
 
 		car.carX.gear = 4;
 		car.desiredSpeed = desiredSpeed;

@@ -24,8 +24,8 @@ public class TrainSwitcher : MonoBehaviour
       {
         case Type.ENTER:
         {
-          // trainSpeed is converted with CarDragRace.mileToMeter before being passed as MPH.
-          controller.SetTrainSpeedMPH(trainSpeed / CarDragRace.mileToMeter);
+          // trainSpeed is converted with CarDragRace.mphToMetersPerSecond before being passed as MPH.
+          controller.SetTrainSpeedMPH(trainSpeed / CarDragRace.mphToMetersPerSecond);
           break;
         }
         case Type.END:
