@@ -338,11 +338,11 @@ public class CarInfoDesk : MonoBehaviour
 
 		// Options, double drop and back button states depend on which screen is on top.
 		var isInsideGarage = screenController.IsTop<GarageMenu> ();
-		var isOvBar2 = screenController.IsTop<MapScreen> ();
+		var isMapScreenTop = screenController.IsTop<MapScreen> ();
 		var isResultScreen = screenController.IsTop<ResultScreen> ();
 
 		var isInsideUnderground = screenController.ScreenIsActive<MapScreen> () && !screenController.IsTop<BankScreen> () && !screenController.IsTop<GasPopup>();
-		showDoubleDrop = isInsideGarage ? true : isOvBar2;
+		showDoubleDrop = isInsideGarage ? true : isMapScreenTop;
 
 		var backButtonState = backButtonEnable;
 		foreach (var sleepBtnState in screensWithoutBackButton)
