@@ -499,7 +499,7 @@ public class CarWheels : MonoBehaviour, ICopyConstructible<CarWheels> {
 		Material[] materials = renderer.sharedMaterials;
 		// Support materials on cars with CARXCar at the root go to a separate queue that draws
 		// without wheel roll.
-		bool isCarCar = (ObjectExtensions.GetRoot(gameObject).GetComponent<CARXCar>() != null);
+		bool isRaceCar = (ObjectExtensions.GetRoot(gameObject).GetComponent<CARXCar>() != null);
 		
 		List<Material> garageMaterialsTmp = new List<Material>();
 		List<Material> spinMaterialsOpaqueTmp = new List<Material>();
@@ -510,7 +510,7 @@ public class CarWheels : MonoBehaviour, ICopyConstructible<CarWheels> {
 
 			// Shaders are matched by name substring, and the first match in this order wins.
 			if (materialShader.Contains("Wheel_garage")) {
-				if (isCarCar && material.name.Contains(detailToNodeName[(int)Detail.Support])) {
+				if (isRaceCar && material.name.Contains(detailToNodeName[(int)Detail.Support])) {
 					garageMaterialsWithBackfaceCullOffTmp.Add(material);
 				} else {
 					garageMaterialsTmp.Add(material);
@@ -603,8 +603,8 @@ public class CarWheels : MonoBehaviour, ICopyConstructible<CarWheels> {
 				}
 			}
 			
-			bool isCarCar = (ObjectExtensions.GetRoot(gameObject).GetComponent<CARXCar>() != null);
-			_customRimsData = CarRimsLibrary.instance.Load(rimId, isCarCar);
+			bool isRaceCar = (ObjectExtensions.GetRoot(gameObject).GetComponent<CARXCar>() != null);
+			_customRimsData = CarRimsLibrary.instance.Load(rimId, isRaceCar);
 			// If loading fails, the stock setuper stays active, yet _rimId still becomes the new
 			// id below.
 			if (_customRimsData != null) {
