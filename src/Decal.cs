@@ -168,20 +168,20 @@ public class Decal
 
 	public void SetMaterial(Material material, CarDecalDesc decalInfo, Matrix4x4 mtx)
 	{
-		material.SetMatrix(Teltefen.inst.ObjectToProjector, mtx);
-		material.SetTexture(Teltefen.inst.CurLayerTexture, _tex1);
+		material.SetMatrix(ShaderPropertyIds.inst.ObjectToProjector, mtx);
+		material.SetTexture(ShaderPropertyIds.inst.CurLayerTexture, _tex1);
 
 		if (decalType == DecalDesc.DecalType.Shape)
 		{
 			material.color = decalInfo.color;
 			float fieldDelta = getFieldDelta(decalInfo.scale);
-			material.SetFloat(Teltefen.inst.AlphaMin, 0.5f - fieldDelta);
-			material.SetFloat(Teltefen.inst.AlphaMax, 0.5f + fieldDelta);
+			material.SetFloat(ShaderPropertyIds.inst.AlphaMin, 0.5f - fieldDelta);
+			material.SetFloat(ShaderPropertyIds.inst.AlphaMax, 0.5f + fieldDelta);
 			material.SetPass(1);
 		}
 		else
 		{
-			material.SetTexture(Teltefen.inst.CurLayerTextureAlpha, _tex2);
+			material.SetTexture(ShaderPropertyIds.inst.CurLayerTextureAlpha, _tex2);
 			material.SetPass(0);
 		}
 	}

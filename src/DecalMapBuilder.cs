@@ -38,7 +38,7 @@ public class DecalMapBuilder
 			_currLayerMaterial = new Material(Shader.Find("Decal/ProjectDecalToTexture"));
 
 			var texScaleOffset = GpuInfo.instance.GetTexScaleOffset(QualityManager.paintMapSize, QualityManager.paintMapSize);
-			MaterialUtils.setVector(Teltefen.inst.TexcoordScaleOffset, texScaleOffset, new Material[] { _prevLayersCacheMaterial, _nextLayersCacheMaterial, _currLayerMaterial });
+			MaterialUtils.setVector(ShaderPropertyIds.inst.TexcoordScaleOffset, texScaleOffset, new Material[] { _prevLayersCacheMaterial, _nextLayersCacheMaterial, _currLayerMaterial });
 			_isInited = true;
 		}
 	}
@@ -55,8 +55,8 @@ public class DecalMapBuilder
 		this._nextLayersCacheMap = new RenderTexture(QualityManager.paintMapSize, QualityManager.paintMapSize, 0, RenderTextureFormat.ARGB32);
 		this._nextLayersCacheMap.filterMode = FilterMode.Point;
 
-		MaterialUtils.setTexture(Teltefen.inst.PrevLayerTexture, _prevLayersCacheMap, new Material[] { _currLayerMaterial });
-		MaterialUtils.setTexture(Teltefen.inst.NextLayerTexture, _nextLayersCacheMap, new Material[] { _currLayerMaterial });
+		MaterialUtils.setTexture(ShaderPropertyIds.inst.PrevLayerTexture, _prevLayersCacheMap, new Material[] { _currLayerMaterial });
+		MaterialUtils.setTexture(ShaderPropertyIds.inst.NextLayerTexture, _nextLayersCacheMap, new Material[] { _currLayerMaterial });
 
 		this._staticPaintMap = staticPaintMap;
 	}
@@ -65,8 +65,8 @@ public class DecalMapBuilder
 	{
 		_staticPaintMap = null;
 
-		MaterialUtils.setTexture(Teltefen.inst.PrevLayerTexture, null, new Material[] { _currLayerMaterial });
-		MaterialUtils.setTexture(Teltefen.inst.NextLayerTexture, null, new Material[] { _currLayerMaterial });
+		MaterialUtils.setTexture(ShaderPropertyIds.inst.PrevLayerTexture, null, new Material[] { _currLayerMaterial });
+		MaterialUtils.setTexture(ShaderPropertyIds.inst.NextLayerTexture, null, new Material[] { _currLayerMaterial });
 
 		// Textures are unbound from the material before being destroyed.
 		UnityEngine.Object.DestroyImmediate(_prevLayersCacheMap);
@@ -213,7 +213,7 @@ public class DecalMapBuilder
 		}
 		offset0 = projector.MultiplyVector(offset0);
 		offset1 = projector.MultiplyVector(offset1);
-		material.SetVector(Teltefen.inst.AAOffset, new Vector4(offset0.x, offset0.y, offset1.x, offset1.y));
+		material.SetVector(ShaderPropertyIds.inst.AAOffset, new Vector4(offset0.x, offset0.y, offset1.x, offset1.y));
 	}
 
 	/// <summary>

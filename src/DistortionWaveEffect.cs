@@ -37,7 +37,7 @@ public class DistortionWaveEffect
 		else
 		{
 			// Zero parameters switch the wave off in the shader while inactive.
-			_material.SetVector(Teltefen.inst.DistortionWaveParams, Vector4.zero);
+			_material.SetVector(ShaderPropertyIds.inst.DistortionWaveParams, Vector4.zero);
 		}
 	}
 
@@ -49,7 +49,7 @@ public class DistortionWaveEffect
 
 		// Packs 2/width and -2*dist/width so the shader gets (r - dist) * 2 / width with one
 		// multiply-add.
-		_material.SetVector(Teltefen.inst.DistortionWaveParams, new Vector4(amp, 2f / width, -2f * dist / width, 0f));
+		_material.SetVector(ShaderPropertyIds.inst.DistortionWaveParams, new Vector4(amp, 2f / width, -2f * dist / width, 0f));
 	}
 
 	public bool IsActive

@@ -67,7 +67,7 @@ public class FontFilter
         {
             _filterParams = value;
             
-            Teltefen dict = Teltefen.inst;
+            ShaderPropertyIds dict = ShaderPropertyIds.inst;
             Material material = Material;
             material.SetTexture(dict.MainTex, _filterParams.Font.material.GetTexture(dict.MainTex));
 
@@ -266,7 +266,7 @@ public class FontFilter
         if(_atlasCache != FontFilterAtlas.Atlas)
         {
             _atlasCache = FontFilterAtlas.Atlas;
-            Material.SetTexture(Teltefen.inst.FilterTex, _atlasCache);
+            Material.SetTexture(ShaderPropertyIds.inst.FilterTex, _atlasCache);
         }
     }
 

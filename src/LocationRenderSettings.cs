@@ -433,7 +433,7 @@ public class LocationRenderSettings : MonoBehaviour
 			fogParams.y = 1;
 		}
 
-		Shader.SetGlobalColor(Teltefen.inst.global_FogColor, fogColor);
-		Shader.SetGlobalVector(Teltefen.inst.global_FogParams, fogParams);
+		Shader.SetGlobalColor(ShaderPropertyIds.inst.global_FogColor, fogColor);
+		Shader.SetGlobalVector(ShaderPropertyIds.inst.global_FogParams, fogParams);
 	}
 }

@@ -138,7 +138,7 @@ public class MarkerPass
 			UpdatePersistentMaterialData();
 
 		float amp = PostProcessor.instance.CommonData.visibilityMarkerAmp;
-		_material.SetColor(Teltefen.inst.MarkerAmp, new Color(amp, amp, amp, 1f));
+		_material.SetColor(ShaderPropertyIds.inst.MarkerAmp, new Color(amp, amp, amp, 1f));
 
 		_mesh.SetDynamicVertices(_vertices);
 		Graphics.DrawMesh(_mesh.current, Matrix4x4.identity, _material, 0, sceneCamera);

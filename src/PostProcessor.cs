@@ -278,13 +278,13 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         {
             // Metal flips the y mapping from clip space to texture coordinates.
             if (GpuInfo.isMetalApi)
-                _flareMaterial.SetVector(Teltefen.inst.ClipSpaceToTexcoord, new Vector4(0.5f, -0.5f, 0.5f, 0.5f));
+                _flareMaterial.SetVector(ShaderPropertyIds.inst.ClipSpaceToTexcoord, new Vector4(0.5f, -0.5f, 0.5f, 0.5f));
             else
-                _flareMaterial.SetVector(Teltefen.inst.ClipSpaceToTexcoord, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
+                _flareMaterial.SetVector(ShaderPropertyIds.inst.ClipSpaceToTexcoord, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
 
             _flareCamera.aspect = (1.0f * _context.sceneTexture.width) / _context.sceneTexture.height;
             _flareMaterial.SetMatrix("ViewProj", getViewProjection(_flareCamera, true));
-            _flareMaterial.SetTexture(Teltefen.inst.LensTex, lensTexture);
+            _flareMaterial.SetTexture(ShaderPropertyIds.inst.LensTex, lensTexture);
         }
     }
 
@@ -320,13 +320,13 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
 
     public static void UpdateCameraConstants(Camera camera)
     {
-        Shader.SetGlobalMatrix(Teltefen.inst.ViewProjPrev, getViewProjection(camera, false));
-        Shader.SetGlobalMatrix(Teltefen.inst.ViewProjCurr, getViewProjection(camera, false));
+        Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjPrev, getViewProjection(camera, false));
+        Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjCurr, getViewProjection(camera, false));
 
         if (instance != null)
-            Shader.SetGlobalFloat(Teltefen.inst.VelocityGeometryScale, instance.showVelocityGeometry ? 1 : 0);
+            Shader.SetGlobalFloat(ShaderPropertyIds.inst.VelocityGeometryScale, instance.showVelocityGeometry ? 1 : 0);
         else
-            Shader.SetGlobalFloat(Teltefen.inst.VelocityGeometryScale, 1.0f);
+            Shader.SetGlobalFloat(ShaderPropertyIds.inst.VelocityGeometryScale, 1.0f);
     }
 
     public void TryDiscardContents(int cameraInstanceId)
@@ -468,8 +468,8 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
                 Matrix4x4 viewProjection = getViewProjection(_velocityCamera, true);
                 // The previous matrix is the one stored from the last Motion frame, so velocity
                 // covers the camera's movement since then.
-                Shader.SetGlobalMatrix(Teltefen.inst.ViewProjPrev, _context.cameraPrevViewProj);
-                Shader.SetGlobalMatrix(Teltefen.inst.ViewProjCurr, viewProjection);
+                Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjPrev, _context.cameraPrevViewProj);
+                Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjCurr, viewProjection);
 
                 _context.cameraPrevViewProj = viewProjection;
             }
@@ -479,16 +479,16 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
                 // matrix with one taken speedForEditor·0.033 units behind on z. The camera is then
                 // moved back.
                 Vector3 offset = new Vector3(0.0f, 0.0f, speedForEditor * 0.033f);
-                Shader.SetGlobalMatrix(Teltefen.inst.ViewProjCurr, getViewProjection(_velocityCamera, true));
+                Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjCurr, getViewProjection(_velocityCamera, true));
                 _velocityCamera.transform.position -= offset;
-                Shader.SetGlobalMatrix(Teltefen.inst.ViewProjPrev, getViewProjection(_velocityCamera, true));
+                Shader.SetGlobalMatrix(ShaderPropertyIds.inst.ViewProjPrev, getViewProjection(_velocityCamera, true));
                 _velocityCamera.transform.position += offset;
             }
-            Shader.SetGlobalFloat(Teltefen.inst.VelocityGeometryScale, 1.0f);
+            Shader.SetGlobalFloat(ShaderPropertyIds.inst.VelocityGeometryScale, 1.0f);
             // Packs velocity into 0..1 as v·0.5/limit + 0.5. This must stay the inverse of
             // velocityUnpackConst. For example, with limit 10, v = 5 packs to 0.75, and 0.75·20 −
             // 10 unpacks back to 5.
-            Shader.SetGlobalVector(Teltefen.inst.VelocityScalePackConst, new Vector4(-1.0f / commonData.motionBlurUcsLimit, 1.0f / commonData.motionBlurUcsLimit, 0.5f / commonData.motionBlurUcsLimit, 0.5f));
+            Shader.SetGlobalVector(ShaderPropertyIds.inst.VelocityScalePackConst, new Vector4(-1.0f / commonData.motionBlurUcsLimit, 1.0f / commonData.motionBlurUcsLimit, 0.5f / commonData.motionBlurUcsLimit, 0.5f));
             _velocityCamera.Render();
         }
 
@@ -501,7 +501,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         {
             _context.sceneTexture.filterMode = FilterMode.Bilinear;
 
-            _downsampeMaterial.SetVector(Teltefen.inst.LuminanceConst, luminanceConst);
+            _downsampeMaterial.SetVector(ShaderPropertyIds.inst.LuminanceConst, luminanceConst);
             Blit(_context.sceneTexture, _downsampledSceneTextureWithPreciseLuminance, _downsampeMaterial, 0);
         }
 
@@ -513,15 +513,15 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         {
             if (blurTechniqueAdjusted == BlurTechnique.Radial)
             {
-                _radialBlurMaterial.SetVector(Teltefen.inst.RadialBlurCenter, motionBlurScreenPoint);
-                _radialBlurMaterial.SetVector(Teltefen.inst.RadialBlurMaskIntensityConst, radialBlurMaskIntensityExpand);
-                _radialBlurMaterial.SetFloat(Teltefen.inst.RadialBlurDistance, blurDistance);
+                _radialBlurMaterial.SetVector(ShaderPropertyIds.inst.RadialBlurCenter, motionBlurScreenPoint);
+                _radialBlurMaterial.SetVector(ShaderPropertyIds.inst.RadialBlurMaskIntensityConst, radialBlurMaskIntensityExpand);
+                _radialBlurMaterial.SetFloat(ShaderPropertyIds.inst.RadialBlurDistance, blurDistance);
 
                 Blit(_downsampledSceneTextureWithPreciseLuminance, _blurredTexture, _radialBlurMaterial, 0);
             }
             else if (blurTechniqueAdjusted == BlurTechnique.Motion)
             {
-               _motionBlurMaterial.SetVector(Teltefen.inst.VelocityUnpackConst, velocityUnpackConst);
+               _motionBlurMaterial.SetVector(ShaderPropertyIds.inst.VelocityUnpackConst, velocityUnpackConst);
 
                 Blit(_downsampledSceneTextureWithPreciseLuminance, _blurredTexture, _motionBlurMaterial, 0);
             }
@@ -530,7 +530,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         // Downsample4x4 Bright pass
         if (!SimplifiedRendering)
         {
-            _downsampeMaterial2.SetVector(Teltefen.inst.LuminanceConst, luminanceConst);
+            _downsampeMaterial2.SetVector(ShaderPropertyIds.inst.LuminanceConst, luminanceConst);
             // The pass index is the enum value (Radial 0, Motion 1, None 2). Reordering
             // BlurTechnique changes which shader pass runs.
             Blit(_downsampledSceneTextureWithPreciseLuminance, _downsampledSceneTextureWithBrightPass, _downsampeMaterial2, (int)blurTechniqueAdjusted);
@@ -545,8 +545,8 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         // Brightpass materials functions both as bright pass downsample and as occlusion visibility frame update!!!
         if (!SimplifiedRendering)
         {
-            _brightPassMaterial.SetFloat(Teltefen.inst.Threshold, BloomThreshold);
-            _brightPassMaterial.SetTexture(Teltefen.inst.PrevBrightPass, prevBrightPass);
+            _brightPassMaterial.SetFloat(ShaderPropertyIds.inst.Threshold, BloomThreshold);
+            _brightPassMaterial.SetTexture(ShaderPropertyIds.inst.PrevBrightPass, prevBrightPass);
 
             Blit(_downsampledSceneTextureWithBrightPass, bloomTextureInput, _brightPassMaterial, 0);
         }
@@ -586,31 +586,31 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
 
         if (blurTechniqueAdjusted == BlurTechnique.Radial)
         {
-            _preComposeMaterial.SetVector(Teltefen.inst.RadialBlurCenter, motionBlurScreenPoint);
-            _preComposeMaterial.SetVector(Teltefen.inst.RadialBlurMaskIntensityConst, radialBlurMaskIntensityExpand);
+            _preComposeMaterial.SetVector(ShaderPropertyIds.inst.RadialBlurCenter, motionBlurScreenPoint);
+            _preComposeMaterial.SetVector(ShaderPropertyIds.inst.RadialBlurMaskIntensityConst, radialBlurMaskIntensityExpand);
             // There's an empiric input to the output distance resulting difference in blurring at full-screen scale = 4.0f/7.0f
-            _preComposeMaterial.SetFloat(Teltefen.inst.RadialBlurDistance, blurDistance * 4.0f / 7.0f);
+            _preComposeMaterial.SetFloat(ShaderPropertyIds.inst.RadialBlurDistance, blurDistance * 4.0f / 7.0f);
         }
         else if (blurTechniqueAdjusted == BlurTechnique.Motion)
         {
-            _preComposeMaterial.SetVector(Teltefen.inst.VelocityUnpackConst, velocityUnpackConst);
-            _preComposeMaterial.SetFloat(Teltefen.inst.MotionBlurAlpha, blurAlpha);
+            _preComposeMaterial.SetVector(ShaderPropertyIds.inst.VelocityUnpackConst, velocityUnpackConst);
+            _preComposeMaterial.SetFloat(ShaderPropertyIds.inst.MotionBlurAlpha, blurAlpha);
         }
 
         // Multiplied by (1 − threshold) to undo the bright-pass scaling by 1/(1 − threshold).
-        _preComposeMaterial.SetFloat(Teltefen.inst.BloomIntensity, BloomIntensity * (1 - BloomThreshold));
-        _preComposeMaterial.SetFloat(Teltefen.inst.GammaCompressionPower, HdrGamma);
+        _preComposeMaterial.SetFloat(ShaderPropertyIds.inst.BloomIntensity, BloomIntensity * (1 - BloomThreshold));
+        _preComposeMaterial.SetFloat(ShaderPropertyIds.inst.GammaCompressionPower, HdrGamma);
         // With max intensity 4 and gamma 0.5, the factor is 4^−0.5 = 0.5.
-        _preComposeMaterial.SetFloat(Teltefen.inst.GammaCompressionFactor, Mathf.Pow(HdrMaxIntensity, -HdrGamma));
+        _preComposeMaterial.SetFloat(ShaderPropertyIds.inst.GammaCompressionFactor, Mathf.Pow(HdrMaxIntensity, -HdrGamma));
 
         // The factor is 1/((begin + expand)² − begin²). For begin 1 and expand 1 that is 1/3,
         // giving a constant of (4/3, −1/3).
         float vignetteRadiusSquareAdjust = VignetteBeginRadius + VignetteExpandRadius;
         vignetteRadiusSquareAdjust = 1.0f / (vignetteRadiusSquareAdjust * vignetteRadiusSquareAdjust - VignetteBeginRadius * VignetteBeginRadius);
-        _preComposeMaterial.SetVector(Teltefen.inst.VignetteIntensityConst, new Vector4(4.0f * vignetteRadiusSquareAdjust, -vignetteRadiusSquareAdjust * VignetteBeginRadius * VignetteBeginRadius));
+        _preComposeMaterial.SetVector(ShaderPropertyIds.inst.VignetteIntensityConst, new Vector4(4.0f * vignetteRadiusSquareAdjust, -vignetteRadiusSquareAdjust * VignetteBeginRadius * VignetteBeginRadius));
         // The vignette colour is passed premultiplied by its alpha.
-        _preComposeMaterial.SetColor(Teltefen.inst.VignetteColor, new Color(VignetteColor.r * VignetteColor.a, VignetteColor.g * VignetteColor.a, VignetteColor.b * VignetteColor.a, VignetteColor.a));
-        _preComposeMaterial.SetColor(Teltefen.inst.AdditiveLayerColor, AdditiveLayerColor);
+        _preComposeMaterial.SetColor(ShaderPropertyIds.inst.VignetteColor, new Color(VignetteColor.r * VignetteColor.a, VignetteColor.g * VignetteColor.a, VignetteColor.b * VignetteColor.a, VignetteColor.a));
+        _preComposeMaterial.SetColor(ShaderPropertyIds.inst.AdditiveLayerColor, AdditiveLayerColor);
 
         if (!SimplifiedRendering)
         {
@@ -631,7 +631,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
 
             if (_flareMaterial != null)
             {
-                _flareMaterial.SetTexture(Teltefen.inst.ColorTex, _context.bloomTexture2);
+                _flareMaterial.SetTexture(ShaderPropertyIds.inst.ColorTex, _context.bloomTexture2);
                 _flareMaterial.SetPass(0);
                 Graphics.DrawMeshNow(_context.flareMesh, Matrix4x4.identity);
             }
@@ -670,7 +670,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
                 // Colour is premultiplied by alpha and everything is scaled by (1 −
                 // FadeBlackFactor), so a fade factor of 1 makes every term zero.
                 Vector4 colorizeConst = new Vector4(Colorize.r * Colorize.a * colorizeMultiplier, Colorize.g * Colorize.a * colorizeMultiplier, Colorize.b * Colorize.a * colorizeMultiplier, (1 - Colorize.a) * colorizeMultiplier);
-                _context.finalComposeMaterial.SetVector(Teltefen.inst.ColorizeConst, colorizeConst);
+                _context.finalComposeMaterial.SetVector(ShaderPropertyIds.inst.ColorizeConst, colorizeConst);
 
                 // The dense mesh is needed only while the wave distorts vertices.
                 bool wantsHighlyTesselated = _context.distortionWaveEffect.IsActive;
@@ -941,7 +941,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
 
     private void DrawFullscreenQuad(Texture source, RenderTexture destination, Material material, int materialPass = 0, bool useHighlyTesselatedMesh = false)
     {
-        material.SetTexture(Teltefen.inst.MainTex, source);
+        material.SetTexture(ShaderPropertyIds.inst.MainTex, source);
         material.SetPass(materialPass);
 
         if (useHighlyTesselatedMesh)

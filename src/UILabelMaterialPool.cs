@@ -95,24 +95,24 @@ public class UILabelMaterialPool
                 // Worked example: width 0.1 gives w = 10; with outlineBegin 0.5 the second
                 // component is -(0.25 - 0.05) * 10 = -2.
                 var w = 1.0f / sdfFilterWidth;
-                material.SetVector(Teltefen.inst.SdfFilter, new Vector4(0.5f * w,  ( -(0.5f * (1.0f - preset.outlineBegin) - 0.5f*sdfFilterWidth)) * w,
+                material.SetVector(ShaderPropertyIds.inst.SdfFilter, new Vector4(0.5f * w,  ( -(0.5f * (1.0f - preset.outlineBegin) - 0.5f*sdfFilterWidth)) * w,
                     0.5f * w,   ( -(0.5f * (1.0f - preset.outlineEnd) - 0.5f*sdfFilterWidth)) * w));
-                material.SetVector(Teltefen.inst.BlurParams, new Vector4(preset.blurBegin, preset.blurEnd, preset.blurStrength));
+                material.SetVector(ShaderPropertyIds.inst.BlurParams, new Vector4(preset.blurBegin, preset.blurEnd, preset.blurStrength));
 
                 var slopeNum = preset.blurEnd - preset.blurBegin;
                 // Equal blur begin and end would divide by zero, so the slope falls back to 0.
                 var slope = Mathf.Abs(slopeNum) < 0.0001f ? 0.0f : 1.0f / slopeNum;
 
-                material.SetVector(Teltefen.inst.BlurFilter, new Vector4(slope,
+                material.SetVector(ShaderPropertyIds.inst.BlurFilter, new Vector4(slope,
                                                                       (preset.blurEnd - 1.0f)*slope, 0.0f, 1.0f));
-                material.SetColor(Teltefen.inst.OutlineColor, preset.outlineColor);
+                material.SetColor(ShaderPropertyIds.inst.OutlineColor, preset.outlineColor);
                 // Blur colour is premultiplied by alpha; additive blur writes alpha 0.
-                material.SetColor(Teltefen.inst.BlurColor, new Color(preset.blurColor.r * preset.blurColor.a,
+                material.SetColor(ShaderPropertyIds.inst.BlurColor, new Color(preset.blurColor.r * preset.blurColor.a,
                     preset.blurColor.g * preset.blurColor.a,
                     preset.blurColor.b * preset.blurColor.a,
                     preset.blurAdditive ? 0.0f : preset.blurColor.a));
 
-                material.SetTexture(Teltefen.inst.MainTex, preset.sdfFont.atlas);
+                material.SetTexture(ShaderPropertyIds.inst.MainTex, preset.sdfFont.atlas);
             }
 
 

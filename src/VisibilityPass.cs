@@ -117,7 +117,7 @@ public class VisibilityPass
 		var filterConst = Application.isPlaying ? (Time.timeScale > 0.0f ? (Time.deltaTime / (PostProcessor.instance.CommonData.visibilityCheckerFilterTime * Time.timeScale)) : 0.0f) : 1.0f;
 		// Begin and end thresholds must differ or both first terms divide by zero; the second term
 		// maps the end threshold to 0 and the begin threshold to 1.
-		_material.SetVector(Teltefen.inst.VisibilityPassConst, new Vector4 (1.0f / (4.0f * visibilityMarkerAmp * (visibilityMarkerBeginThreshold - visibilityMarkerEndThreshold)),
+		_material.SetVector(ShaderPropertyIds.inst.VisibilityPassConst, new Vector4 (1.0f / (4.0f * visibilityMarkerAmp * (visibilityMarkerBeginThreshold - visibilityMarkerEndThreshold)),
 		                                        -visibilityMarkerEndThreshold / (visibilityMarkerBeginThreshold - visibilityMarkerEndThreshold), filterConst, visibilityMarkerAmp));
 
 		_material.SetTexture(_propertyID_prevVisibilityTex, previousVisTexture);

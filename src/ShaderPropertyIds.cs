@@ -6,12 +6,12 @@ using UnityEngine;
 /// shader's property name string exactly, including a leading underscore or the global_ prefix, or
 /// the id refers to a different, unset property.
 /// </summary>
-public class Teltefen {
-    private static Teltefen _instance;
-    public static Teltefen inst {
+public class ShaderPropertyIds {
+    private static ShaderPropertyIds _instance;
+    public static ShaderPropertyIds inst {
         get {
             if (_instance == null) {
-                _instance = new Teltefen();
+                _instance = new ShaderPropertyIds();
             }
             return _instance;
         }
