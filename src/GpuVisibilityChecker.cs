@@ -103,23 +103,23 @@ public class GpuVisibilityChecker
 	public void FastTransform(out Vector3 screen, out Vector3 viewport, ref Vector3 v)
 	{
 		// This is the clip-space w, the view depth for a perspective camera.
-		var diumDiditum = _cachedCameraMatrix.m30 * v.x + _cachedCameraMatrix.m31 * v.y + _cachedCameraMatrix.m32 * v.z + _cachedCameraMatrix.m33;
+		var clipW = _cachedCameraMatrix.m30 * v.x + _cachedCameraMatrix.m31 * v.y + _cachedCameraMatrix.m32 * v.z + _cachedCameraMatrix.m33;
 
 		// Points at or behind the near side give w <= 0.001 and are sent far off screen instead of
 		// dividing by a tiny number.
-		if (diumDiditum > 0.001f)
+		if (clipW > 0.001f)
 		{
-			var inverseDiumDiditum = 1f / diumDiditum;
+			var inverseClipW = 1f / clipW;
 
-			viewport.x = inverseDiumDiditum * (_cachedCameraMatrix.m00 * v.x + _cachedCameraMatrix.m01 * v.y + _cachedCameraMatrix.m02 * v.z + _cachedCameraMatrix.m03);
-			viewport.y = inverseDiumDiditum * (_cachedCameraMatrix.m10 * v.x + _cachedCameraMatrix.m11 * v.y + _cachedCameraMatrix.m12 * v.z + _cachedCameraMatrix.m13);
-			viewport.z = diumDiditum;
+			viewport.x = inverseClipW * (_cachedCameraMatrix.m00 * v.x + _cachedCameraMatrix.m01 * v.y + _cachedCameraMatrix.m02 * v.z + _cachedCameraMatrix.m03);
+			viewport.y = inverseClipW * (_cachedCameraMatrix.m10 * v.x + _cachedCameraMatrix.m11 * v.y + _cachedCameraMatrix.m12 * v.z + _cachedCameraMatrix.m13);
+			viewport.z = clipW;
 
 			screen.x = viewport.x * _cachedCameraPixelWidth;
 			screen.y = viewport.y * _cachedCameraPixelHeight;
 			// Depth is capped at 1 and pulled slightly toward the camera so markers are not
 			// rejected at equal depth.
-			screen.z = Mathf.Min(inverseDiumDiditum * (_cachedCameraMatrix.m20 * v.x + _cachedCameraMatrix.m21 * v.y + _cachedCameraMatrix.m22 * v.z + _cachedCameraMatrix.m23), 1f) - 0.0001f;
+			screen.z = Mathf.Min(inverseClipW * (_cachedCameraMatrix.m20 * v.x + _cachedCameraMatrix.m21 * v.y + _cachedCameraMatrix.m22 * v.z + _cachedCameraMatrix.m23), 1f) - 0.0001f;
 		}
 		else
 		{
