@@ -163,13 +163,13 @@ public class GasPopup : IScreen
 
         // True when the tank is at or over max; the timer is hidden and only the extra-tank
         // purchase is offered.
-        bool isMinGas = gasData.GetAmountInt() >= gasData.maxGasAmount;
+        bool isTankFull = gasData.GetAmountInt() >= gasData.maxGasAmount;
 
-        timeTextLable.gameObject.SetActive(!isMinGas);
-        timeLable.gameObject.SetActive(!isMinGas);
-        fullTankText.gameObject.SetActive(isMinGas);
+        timeTextLable.gameObject.SetActive(!isTankFull);
+        timeLable.gameObject.SetActive(!isTankFull);
+        fullTankText.gameObject.SetActive(isTankFull);
 
-        if (!isMinGas)
+        if (!isTankFull)
         {
             float sec = gasData.NextUnitDelay();
             // 125 s of delay displays as "2:05".
@@ -178,8 +178,8 @@ public class GasPopup : IScreen
             timeLable.text = string.Format("{0}:{1:00}", min, secR);
         }
 
-        fullTankButton.gameObject.SetActive(!isMinGas);
-        addFuelButton.gameObject.SetActive(isMinGas);
+        fullTankButton.gameObject.SetActive(!isTankFull);
+        addFuelButton.gameObject.SetActive(isTankFull);
 
         greyBkg.gameObject.SetActive(!isNoGas);
         redBkg.gameObject.SetActive(isNoGas);
