@@ -14,25 +14,25 @@ public class FullScreenRenderer {
         float dx = 0.0f;
         float dy = 0.0f;
 
-        float umax = 1.0f;
+        float vTop = 1.0f;
         // The quad's v goes from 0 at the bottom to 1 at the top.
-        float vmax = 0;
+        float vBottom = 0;
 
         GL.PushMatrix();
         GL.LoadOrtho();
         material.SetPass(0);
         GL.Begin(GL.QUADS);
 
-        GL.TexCoord2(0, vmax);
+        GL.TexCoord2(0, vBottom);
         GL.Vertex3(0 - dx, 0 + dy, 0);
 
-        GL.TexCoord2(0, umax);
+        GL.TexCoord2(0, vTop);
         GL.Vertex3(0 - dx, 1 + dy, 0);
 
-        GL.TexCoord2(1, umax);
+        GL.TexCoord2(1, vTop);
         GL.Vertex3(1 - dx, 1 + dy, 0);
 
-        GL.TexCoord2(1, vmax);
+        GL.TexCoord2(1, vBottom);
         GL.Vertex3(1 - dx, 0 + dy, 0);
 
         GL.End();
