@@ -422,25 +422,25 @@ public class GarageInitializer : MonoBehaviour
             Championship.Instance.Connect( false, true );
         }
 
-        var waitForSecond01 = Championship.WAIT_FOR_SECOND;
+        var waitForSecond = Championship.WAIT_FOR_SECOND;
 
         while (true)
         {
             if ( Championship.Instance.Connecting )
             {
-                yield return waitForSecond01;
+                yield return waitForSecond;
                 continue;
             }
 
             if ( !Championship.Instance.Connected )
             {
-                yield return waitForSecond01;
+                yield return waitForSecond;
                 continue;
             }
 
             if ( !Championship.TutorPassed )
             {
-                yield return waitForSecond01;
+                yield return waitForSecond;
                 continue;
             }
 
@@ -448,7 +448,7 @@ public class GarageInitializer : MonoBehaviour
             yield return StartCoroutine( ChampionshipPrizeManager.ShowChampPrizeScreenEnumerator() );
             yield return StartCoroutine( ChampionshipPrizeManager.ShowTopWinnerScreenEnumerator() );
             yield return StartCoroutine( ChampionshipPrizeManager.ShowFettyChampWinner() );
-            yield return waitForSecond01;
+            yield return waitForSecond;
         }
     }
 
