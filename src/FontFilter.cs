@@ -133,7 +133,7 @@ public class FontFilter
         // effect draws over the glyph rather than behind it.
         float topOffset = !FilterParams.Inner ? currentGlyphOffset : backShadowGlyphOffset;
         float bottomOffset = !FilterParams.Inner ? backShadowGlyphOffset : currentGlyphOffset;
-        float doubleFilterRadius = FilterParams.FilterRadius;
+        float filterRadius = FilterParams.FilterRadius;
 
         //mechanism of counting uv, horizontal and vertical lens of border. it's need for shadow offset
         float shadowXOffset = FilterParams.ShadowOffset.x;
@@ -141,10 +141,10 @@ public class FontFilter
         // The filtered quad is widened by FilterRadius on each side and shifted by the shadow
         // offset. For example, radius 4 and offset (2,-1) give x from -2 to +6 and y from -5 to +3
         // relative to the glyph.
-        float leftDispl = -doubleFilterRadius + shadowXOffset;
-        float rightDispl = doubleFilterRadius + shadowXOffset;
-        float bottomDispl = -doubleFilterRadius + shadowYOffset;
-        float topDispl = doubleFilterRadius + shadowYOffset;
+        float leftDispl = -filterRadius + shadowXOffset;
+        float rightDispl = filterRadius + shadowXOffset;
+        float bottomDispl = -filterRadius + shadowYOffset;
+        float topDispl = filterRadius + shadowYOffset;
 
         //upper and lower colors
         Color32 upper = !FilterParams.Inner ? effectColor : color;
@@ -180,8 +180,8 @@ public class FontFilter
 
             // Flipped glyphs are forced to z = 4 rather than using the source vertex depth.
             float z = glyphData.Flipped ? 4 : vertsBuffer[vertStackSize].z;
-            float ag = z + topOffset;
-            float ah = z + bottomOffset;
+            float topZ = z + topOffset;
+            float bottomZ = z + bottomOffset;
             
             if(!FilterParams.Inner)
             {
@@ -194,32 +194,32 @@ public class FontFilter
             }
 
             vertsBuffer[forwardVertexIndex] = vertsBuffer[vertStackSize];
-            vertsBuffer[vertStackSize].z = ag;
-            vertsBuffer[forwardVertexIndex].z = ah;
+            vertsBuffer[vertStackSize].z = topZ;
+            vertsBuffer[forwardVertexIndex].z = bottomZ;
             colorsBuffer[vertStackSize] = upper;
             colorsBuffer[forwardVertexIndex] = lower;
             ++vertStackSize;
             ++forwardVertexIndex;
 
             vertsBuffer[forwardVertexIndex] = vertsBuffer[vertStackSize];
-            vertsBuffer[vertStackSize].z = ag;
-            vertsBuffer[forwardVertexIndex].z = ah;
+            vertsBuffer[vertStackSize].z = topZ;
+            vertsBuffer[forwardVertexIndex].z = bottomZ;
             colorsBuffer[vertStackSize] = upper;
             colorsBuffer[forwardVertexIndex] = lower;
             ++vertStackSize;
             ++forwardVertexIndex;
 
             vertsBuffer[forwardVertexIndex] = vertsBuffer[vertStackSize];
-            vertsBuffer[vertStackSize].z = ag;
-            vertsBuffer[forwardVertexIndex].z = ah;
+            vertsBuffer[vertStackSize].z = topZ;
+            vertsBuffer[forwardVertexIndex].z = bottomZ;
             colorsBuffer[vertStackSize] = upper;
             colorsBuffer[forwardVertexIndex] = lower;
             ++vertStackSize;
             ++forwardVertexIndex;
 
             vertsBuffer[forwardVertexIndex] = vertsBuffer[vertStackSize];
-            vertsBuffer[vertStackSize].z = ag;
-            vertsBuffer[forwardVertexIndex].z = ah;
+            vertsBuffer[vertStackSize].z = topZ;
+            vertsBuffer[forwardVertexIndex].z = bottomZ;
             colorsBuffer[vertStackSize] = upper;
             colorsBuffer[forwardVertexIndex] = lower;
             ++vertStackSize;
