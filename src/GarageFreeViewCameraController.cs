@@ -200,21 +200,21 @@ public class GarageFreeViewCameraController : MonoBehaviour
 			// drag across the full width with azimuthSpeed 10 turns the azimuth by 10.
 			if (!_randomAnimMode)
 			{
-				float num = (0f - _inputWrapper.dx) / (float)Screen.width;
-				float num2 = _inputWrapper.dy / (float)Screen.height;
-				float num3 = _inputWrapper.dz / Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height);
-				_polar -= num2 * polarSpeed;
-				_azimuth -= num * azimuthSpeed;
-				_distance -= num3 * distanceSpeed;
+				float azimuthDelta = (0f - _inputWrapper.dx) / (float)Screen.width;
+				float polarDelta = _inputWrapper.dy / (float)Screen.height;
+				float distanceDelta = _inputWrapper.dz / Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height);
+				_polar -= polarDelta * polarSpeed;
+				_azimuth -= azimuthDelta * azimuthSpeed;
+				_distance -= distanceDelta * distanceSpeed;
 				// During a zoom gesture the distance may overshoot by distanceRubber, for example
 				// 2 - 1 = 1 up to 12 + 1 = 13. Once the gesture ends, the next clamp pulls it back
 				// into range.
-				float num4 = 0f;
+				float rubber = 0f;
 				if (_inputWrapper != null && _inputWrapper.isZoomGesture())
 				{
-					num4 = distanceRubber;
+					rubber = distanceRubber;
 				}
-				_distance = Mathf.Clamp(_distance, distanceMin - num4, distanceMax + num4);
+				_distance = Mathf.Clamp(_distance, distanceMin - rubber, distanceMax + rubber);
 				_polar = Mathf.Clamp(_polar, polarMin, polarMax);
 				if (!azimuthUnbound)
 				{
