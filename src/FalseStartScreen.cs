@@ -59,22 +59,22 @@ public class FalseStartScreen : IScreen
 			cancel.isEnabled = false;
 			if ((bool)buttonText)
 			{
-				int num = 1;
-				int num2 = 1;
+				int usesLeft = 1;
+				int usesTotal = 1;
 				// Insurance boosters take precedence; the counter then shows the booster amount
 				// over a fixed 5.
 				if (!Tournament.current.boosters.Contains(BoosterData.Type.StartInsurance))
 				{
 					// With 3 free starts and falseStartCount 1 this shows "USE 3/3".
-					num = Tournament.current.tournamentData.freeFalseStart - Tournament.current.falseStartCount + 1;
-					num2 = Tournament.current.tournamentData.freeFalseStart;
+					usesLeft = Tournament.current.tournamentData.freeFalseStart - Tournament.current.falseStartCount + 1;
+					usesTotal = Tournament.current.tournamentData.freeFalseStart;
 				}
 				else
 				{
-					num = Tournament.current.boosters.Amount(BoosterData.Type.StartInsurance);
-					num2 = 5;
+					usesLeft = Tournament.current.boosters.Amount(BoosterData.Type.StartInsurance);
+					usesTotal = 5;
 				}
-				buttonText.text = string.Format(LocaleContainer.Process("USE {0}/{1}"), num, num2);
+				buttonText.text = string.Format(LocaleContainer.Process("USE {0}/{1}"), usesLeft, usesTotal);
 			}
 		}
 		else
