@@ -277,13 +277,13 @@ public partial class DecalPlacer : MonoBehaviour {
 					finger2_position = Input.mousePosition;
 				} else if (Input.GetMouseButtonUp(1) && finger2_id != -1) {
 					finger2_id = -1;
-					Vector3 foo = Input.mousePosition;
+					Vector3 mousePosition = Input.mousePosition;
 					// Right-drag of 100 pixels in total gives exp(1), about 2.72, as the scale
 					// factor.
-					scaleA = (foo.x - finger2_position.x + Input.mousePosition.y - finger2_position.y);
+					scaleA = (mousePosition.x - finger2_position.x + Input.mousePosition.y - finger2_position.y);
 				} else if (Input.GetMouseButton(1) && finger2_id != -1) {
-					Vector3 foo = Input.mousePosition;
-					scaleA = (foo.x - finger2_position.x + Input.mousePosition.y - finger2_position.y);
+					Vector3 mousePosition = Input.mousePosition;
+					scaleA = (mousePosition.x - finger2_position.x + Input.mousePosition.y - finger2_position.y);
 					finger2_position = Input.mousePosition;
 				}
 
@@ -306,8 +306,8 @@ public partial class DecalPlacer : MonoBehaviour {
 					_move            = true;
 				}
 			} else if (Settings.TvVersion) {
-				float rothorisontal = Joystick.GetAxis(UIAxesList.AxesName.LeftStickHorizontal, Joystick.JoysicId.All, Joystick.JoysticType.All);
-				float rotvertical   = Joystick.GetAxis(UIAxesList.AxesName.LeftStickVertical, Joystick.JoysicId.All, Joystick.JoysticType.All);
+				float stickHorizontal = Joystick.GetAxis(UIAxesList.AxesName.LeftStickHorizontal, Joystick.JoysicId.All, Joystick.JoysticType.All);
+				float stickVertical   = Joystick.GetAxis(UIAxesList.AxesName.LeftStickVertical, Joystick.JoysicId.All, Joystick.JoysticType.All);
 
 				switch (editState) {
 					case TvOSEditState.Move: {
@@ -315,17 +315,17 @@ public partial class DecalPlacer : MonoBehaviour {
 							// On TV a move is the stick vector doubled, taken as a screen offset
 							// from the origin.
 							_prevPosition = Vector3.zero;
-							finger1_position = new Vector3(rothorisontal, rotvertical) * 2;
+							finger1_position = new Vector3(stickHorizontal, stickVertical) * 2;
 							break;
 						}
 					case TvOSEditState.Rotate: {
-							_rotate = -1f * (rothorisontal + rotvertical) * 1.1f;
+							_rotate = -1f * (stickHorizontal + stickVertical) * 1.1f;
 							break;
 						}
 					case TvOSEditState.Scale: {
 							// Here scale is an additive step near zero, not a factor; DecalPlacer
 							// adds it directly.
-							_scale = (rothorisontal + rotvertical) * 0.02f;
+							_scale = (stickHorizontal + stickVertical) * 0.02f;
 							break;
 						}
 					case TvOSEditState.Nothing: {
