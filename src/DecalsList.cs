@@ -294,9 +294,9 @@ public class DecalsList : MonoBehaviour
 		}
 
 		// Keeps only the add button in the list; if the button is missing, null is added instead.
-		DecalsListElement addd = decalsList.Find(d => d!=null && d.name == ADD_NEW_DECAL);
+		DecalsListElement addDecalElement = decalsList.Find(d => d!=null && d.name == ADD_NEW_DECAL);
 		decalsList.Clear();
-		decalsList.Add(addd);
+		decalsList.Add(addDecalElement);
 
 		UpdatePrice();
 
