@@ -122,13 +122,13 @@ public class FixedCamera : FollowerBase
             float result = 0;
             for (int i = stack.Count; i > 0; --i)
             {
-                var smth = stack[i - 1].Get(deltaTime);
+                var sample = stack[i - 1].Get(deltaTime);
                 bool isActive = stack[i - 1].IsActive();
-                result += smth;
+                result += sample;
                 if (!isActive)
                 {
                     if (stack[i - 1].persistent)
-                        originalValueAccessor(smth);
+                        originalValueAccessor(sample);
                     stack.RemoveAt(i-1);
                 }
             }
