@@ -159,10 +159,10 @@ public class FontFilterAtlas : ScriptableObject
         // Radius and atlas size are expressed in font-texture UV units. The per-glyph map then
         // sends each glyph's source UV rectangle, padded by the radius, to its atlas-node position
         // in clip space from -1 to 1.
-        float k = (float)_filterParams.FilterRadius / (float)_fontTexture.width;
-        float l = (float)_filterParams.FilterRadius / (float)_fontTexture.height;
-        float kn = (float)_fontAtlasWidth / (float)_fontTexture.width;
-        float ln = (float)_fontAtlasHeight / (float)_fontTexture.height;
+        float radiusU = (float)_filterParams.FilterRadius / (float)_fontTexture.width;
+        float radiusV = (float)_filterParams.FilterRadius / (float)_fontTexture.height;
+        float atlasWidthU = (float)_fontAtlasWidth / (float)_fontTexture.width;
+        float atlasHeightV = (float)_fontAtlasHeight / (float)_fontTexture.height;
 
         List<Vector4> vL = new List<Vector4>();
         List<Vector4> vR = new List<Vector4>();
@@ -176,7 +176,7 @@ public class FontFilterAtlas : ScriptableObject
                 Rect r = glyphData.AtlasNode.Rect;
                 float x = r.x / _fontTexture.width;
                 float y = glyphData.AtlasNode.Rect.y / _fontTexture.height;
-                vR.Add(new Vector4(charInfo.uv.xMin - k - x, charInfo.uv.yMax - l - y, kn, ln));
+                vR.Add(new Vector4(charInfo.uv.xMin - radiusU - x, charInfo.uv.yMax - radiusV - y, atlasWidthU, atlasHeightV));
                 vL.Add(new Vector4(charInfo.uv.xMin, charInfo.uv.yMax, charInfo.uv.width, Mathf.Abs(charInfo.uv.height)));
             }
             else
