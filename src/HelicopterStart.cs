@@ -9,8 +9,8 @@ public class HelicopterStart : FollowerBase {
   public float speedPos;
   public float fov = 35f;
 
-  float poip;
-  float posp;
+  float poiProgress;
+  float positionProgress;
 
   void Start () {
     if (controlled == null) {
@@ -18,34 +18,34 @@ public class HelicopterStart : FollowerBase {
     }
     Camera.main.fieldOfView = fov;
     // Random start points make each flyover different.
-    poip = Random.Range(0f, 1f);
-    posp = Random.Range(0f, 1f);
+    poiProgress = Random.Range(0f, 1f);
+    positionProgress = Random.Range(0f, 1f);
     controlled.rotation = SetPosAndGetRotation();
   }
 
   Quaternion SetPosAndGetRotation () {
-    controlled.position = pos.GetPositionOnSpline(posp);
-    return Quaternion.LookRotation((poi.GetPositionOnSpline(poip) - controlled.position).normalized);
+    controlled.position = pos.GetPositionOnSpline(positionProgress);
+    return Quaternion.LookRotation((poi.GetPositionOnSpline(poiProgress) - controlled.position).normalized);
   }
 
   void Update () {
-    poip += speedPoi * Time.deltaTime;
-    posp += speedPos * Time.deltaTime;
+    poiProgress += speedPoi * Time.deltaTime;
+    positionProgress += speedPos * Time.deltaTime;
     // Spline parameters wrap to 0 past 1, so the path loops.
-    if (poip > 1f) {
-      poip = 0f;
+    if (poiProgress > 1f) {
+      poiProgress = 0f;
     }
-    if (posp > 1f) {
-      posp = 0f;
+    if (positionProgress > 1f) {
+      positionProgress = 0f;
     }
     
-    var qtrn = SetPosAndGetRotation();
-    var a = Quaternion.Angle(qtrn, controlled.rotation);
+    var targetRotation = SetPosAndGetRotation();
+    var a = Quaternion.Angle(targetRotation, controlled.rotation);
     // Rotation is capped at angleSpeed degrees per second; Slerp by step/angle turns exactly that
     // amount.
     if (angleSpeed * Time.deltaTime < a) {
-      qtrn = Quaternion.Slerp(controlled.rotation, qtrn, angleSpeed * Time.deltaTime / a);
+      targetRotation = Quaternion.Slerp(controlled.rotation, targetRotation, angleSpeed * Time.deltaTime / a);
     }
-    controlled.rotation = qtrn;
+    controlled.rotation = targetRotation;
   }
 }
