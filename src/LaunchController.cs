@@ -367,14 +367,13 @@ public class LaunchController : CarController {
 		foreach (var ctrl in opponentDelay.toProlong) {
 			opponent.DelController(ctrl, raceStage);
 		}
-		foreach (var tpl in opponentDelay.toPause) {
-			var ctrl = tpl;
+		foreach (var ctrl in opponentDelay.toPause) {
 			// A copy of each paused controller is made with the opponent's driver name set, and
 			// the copy is the one added back.
-			CarController ccc = Instantiate(ctrl.gameObject).GetComponent<CarController>();
-			ccc.carName = opponent.driverName;
+			CarController controllerCopy = Instantiate(ctrl.gameObject).GetComponent<CarController>();
+			controllerCopy.carName = opponent.driverName;
 			
-			opponent.AddController(ccc, raceStage);
+			opponent.AddController(controllerCopy, raceStage);
 		}
 	}
 
