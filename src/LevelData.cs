@@ -467,17 +467,17 @@ public class LevelData : MonoBehaviour, ISerializationCallbackReceiver
             Debug.Log("Not ready time: " + tType);
         }
 
-        var k = LevelDataCommon.Instance.Get(this);
+        var difficultyRange = LevelDataCommon.Instance.Get(this);
 
-        Debug.Log(string.Format("RaceDifficulty : player {0} , opponent {1}, time range {2} : {3}", currentCarTime, opponentsTime, k.from, k.to));
+        Debug.Log(string.Format("RaceDifficulty : player {0} , opponent {1}, time range {2} : {3}", currentCarTime, opponentsTime, difficultyRange.from, difficultyRange.to));
 
         // Example for a drag race with a from of -0.05 and a to of 0.15: with the player at 10.0,
         // an opponent at 10.2 is Easy, 10.1 is Hard, and 9.9 is Extreme.
-        if (currentCarTime + k.to < opponentsTime)
+        if (currentCarTime + difficultyRange.to < opponentsTime)
         {
             return RaceDifficulty.Easy;
         }
-        else if (currentCarTime + k.from < opponentsTime && opponentsTime <= currentCarTime + k.to)
+        else if (currentCarTime + difficultyRange.from < opponentsTime && opponentsTime <= currentCarTime + difficultyRange.to)
         {
             return RaceDifficulty.Hard;
         }
