@@ -443,7 +443,7 @@ public class LevelData : MonoBehaviour, ISerializationCallbackReceiver
         }
 
         // Slalom uses RaceDistance as the index; every other type uses dragDistance.
-        var dt = Settings.Instance.currentCar.DragTimes[(int)raceType == (int)RaceType.Slalom?RaceDistance:(int)dragDistance];
+        var dt = Settings.Instance.currentCar.DragTimes[raceType == RaceType.Slalom?RaceDistance:(int)dragDistance];
         var tType = Settings.TimeType.Basic;
         if (Tournament.current)
         {
@@ -489,7 +489,7 @@ public class LevelData : MonoBehaviour, ISerializationCallbackReceiver
 
     public float CurrentRaceBaseTime()
     {
-        return (float)Settings.Instance.currentCar.DragTimes[(int)raceType == (int)RaceType.Slalom?RaceDistance:(int)dragDistance].TypeTime[0];
+        return (float)Settings.Instance.currentCar.DragTimes[raceType == RaceType.Slalom?RaceDistance:(int)dragDistance].TypeTime[0];
     }
 
     public void OnBeforeSerialize()
