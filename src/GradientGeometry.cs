@@ -76,13 +76,13 @@ public class GradientGeometry
 	/// <summary>
 	/// Appends four vertices per quad at verts.size. With a gradient, each quad becomes a top pad
 	/// band, one band per pair of adjacent stops, and a bottom pad band. The uv x of every vertex
-	/// is shifted by iflag.
+	/// is shifted by uOffset.
 	/// </summary>
 	public static void AddGradientAndPadding(
 		BetterList<GradientGeometry.Quad> quads, 
 		BetterList<Vector3> verts, BetterList<Vector2> uvs, BetterList<Color32> cols,
 	    Gradient gradient, float padU, float padV,
-	    float offsetX, float offsetY, float iflag)
+	    float offsetX, float offsetY, float uOffset)
 	{
 		var quadBuffer = quads.buffer;
 		int k0 = 0, k1 = quads.size;
@@ -130,7 +130,7 @@ public class GradientGeometry
 				// Padding is given in uv units and converted to position units with the per-quad
 				// ratio. Example: padU 0.01 and dxdu 100 widen each side by 1.
 				float padUByDxdu = padU * q.dxdu;
-				float padVByDvdu = padV * q.dydv;
+				float padVByDydv = padV * q.dydv;
 				
 				// offsetX and offsetY are applied only in the plain branch below, not in the
 				// gradient branch.
@@ -139,9 +139,9 @@ public class GradientGeometry
 				float qY1 = q.y1;
 				float dy = q.y2 - q.y1;
 				
-				float qU1 = q.u1 - qPadU + iflag;
+				float qU1 = q.u1 - qPadU + uOffset;
 				float qV1 = q.v1;
-				float qU2 = q.u2 + qPadU + iflag;
+				float qU2 = q.u2 + qPadU + uOffset;
 				float qV2 = q.v2;
 				float dv = q.v2 - q.v1;
 
@@ -155,7 +155,7 @@ public class GradientGeometry
 				var prevY = prevFactor * dy + qY1;
 				
 				vertsBuffer[vi].x = qX1;
-				vertsBuffer[vi].y = prevY + padVByDvdu;
+				vertsBuffer[vi].y = prevY + padVByDydv;
 				vertsBuffer[vi].z = 0.0f;
 				uvsBuffer[vi].x = qU1;
 				uvsBuffer[vi].y = qV1 + qPadV;
@@ -176,7 +176,7 @@ public class GradientGeometry
 				colsBuffer[vi] = prevColor;
 				vi++;
 				vertsBuffer[vi].x = qX2;
-				vertsBuffer[vi].y = prevY + padVByDvdu;
+				vertsBuffer[vi].y = prevY + padVByDydv;
 				vertsBuffer[vi].z = 0.0f;
 				uvsBuffer[vi].x = qU2;
 				uvsBuffer[vi].y = qV1 + qPadV;
@@ -241,14 +241,14 @@ public class GradientGeometry
 				colsBuffer[vi] = prevColor;
 				vi++;
 				vertsBuffer[vi].x = qX1;
-				vertsBuffer[vi].y = prevY - padVByDvdu;
+				vertsBuffer[vi].y = prevY - padVByDydv;
 				vertsBuffer[vi].z = 0.0f;
 				uvsBuffer[vi].x = qU1;
 				uvsBuffer[vi].y = qV2 - qPadV;
 				colsBuffer[vi] = prevColor;
 				vi++;
 				vertsBuffer[vi].x = qX2;
-				vertsBuffer[vi].y = prevY - padVByDvdu;
+				vertsBuffer[vi].y = prevY - padVByDydv;
 				vertsBuffer[vi].z = 0.0f;
 				uvsBuffer[vi].x = qU2;
 				uvsBuffer[vi].y = qV2 - qPadV;
@@ -272,14 +272,14 @@ public class GradientGeometry
 				float qPadU = padU;
 				float qPadV = padV;
 				float padUByDxdu = padU * q.dxdu;
-				float padVByDvdu = padV * q.dydv;
+				float padVByDydv = padV * q.dydv;
 
 				// Without a gradient, the quad is only grown by the padding and shifted by the
 				// offset, as one four-vertex quad.
 				q.x1 = q.x1 - padUByDxdu + offsetX;
 				q.x2 = q.x2 + padUByDxdu + offsetX;
-				q.y1 = q.y1 + padVByDvdu + offsetY;
-				q.y2 = q.y2 - padVByDvdu + offsetY;
+				q.y1 = q.y1 + padVByDydv + offsetY;
+				q.y2 = q.y2 - padVByDydv + offsetY;
 				
 				q.u1 = q.u1 - qPadU;
 				q.u2 = q.u2 + qPadU;
@@ -289,7 +289,7 @@ public class GradientGeometry
 				vertsBuffer[vi].x = q.x1;
 				vertsBuffer[vi].y = q.y1;
 				vertsBuffer[vi].z = 0.0f;
-				uvsBuffer[vi].x = q.u1 + iflag;
+				uvsBuffer[vi].x = q.u1 + uOffset;
 				uvsBuffer[vi].y = q.v1;
 				colsBuffer[vi] = q.color;
 				vi++;
@@ -297,7 +297,7 @@ public class GradientGeometry
 				vertsBuffer[vi].x = q.x2;
 				vertsBuffer[vi].y = q.y1;
 				vertsBuffer[vi].z = 0.0f;
-				uvsBuffer[vi].x = q.u2 + iflag;
+				uvsBuffer[vi].x = q.u2 + uOffset;
 				uvsBuffer[vi].y = q.v1;
 				colsBuffer[vi] = q.color;
 				vi++;
@@ -305,7 +305,7 @@ public class GradientGeometry
 				vertsBuffer[vi].x = q.x2;
 				vertsBuffer[vi].y = q.y2;
 				vertsBuffer[vi].z = 0.0f;
-				uvsBuffer[vi].x = q.u2 + iflag;
+				uvsBuffer[vi].x = q.u2 + uOffset;
 				uvsBuffer[vi].y = q.v2;
 				colsBuffer[vi] = q.color;
 				vi++;
@@ -313,7 +313,7 @@ public class GradientGeometry
 				vertsBuffer[vi].x = q.x1;
 				vertsBuffer[vi].y = q.y2;
 				vertsBuffer[vi].z = 0.0f;
-				uvsBuffer[vi].x = q.u1 + iflag;
+				uvsBuffer[vi].x = q.u1 + uOffset;
 				uvsBuffer[vi].y = q.v2;
 				colsBuffer[vi] = q.color;
 				vi++;
