@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 class DialogsScreenShooter : MonoBehaviour
 {
-	string name;
+	string comicsName;
 	int id;
 	int id_main;
 	
@@ -21,7 +21,7 @@ class DialogsScreenShooter : MonoBehaviour
 		
 		// id restarts for each dialog, while id_main keeps counting across all of them, so file
 		// names stay unique and sorted.
-		Application.CaptureScreenshot("Screens/" + id_main + "_" + name + id + ".png" );
+		Application.CaptureScreenshot("Screens/" + id_main + "_" + comicsName + id + ".png" );
 		++id;
 		++id_main;
 	}
@@ -38,7 +38,7 @@ class DialogsScreenShooter : MonoBehaviour
 		ls.raceName = levelData.raceTitle;
 		ls.comics = comics;
 		
-		this.name = name;
+		comicsName = name;
 		id = 0;
 		
 		ls.StartScreenShoots();
