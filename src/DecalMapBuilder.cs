@@ -86,7 +86,7 @@ public class DecalMapBuilder
 		result.wrapMode = TextureWrapMode.Clamp;
 		FullScreenRenderer.setRT(result);
 		GL.Clear(false, true, new Color(0.0f, 0.0f, 0.0f, 1.0f));
-		for (int view = 0; view < 3; ++view)
+		for (int view = 0; view < (int)DecalView.Count; ++view)
 		{
 			var decalInfoList = layers.GetLayersForView(view);
 			renderDecalMeshes(decalInfoList, (DecalView)(view), 0, decalInfoList.Count, _nextLayersCacheMaterial);
@@ -132,7 +132,7 @@ public class DecalMapBuilder
 
 		FullScreenRenderer.setRT(_prevLayersCacheMap);
 		_prevLayersCacheMap.MarkRestoreExpected();
-		for (int view = 0; view < 3; ++view)
+		for (int view = 0; view < (int)DecalView.Count; ++view)
 		{
 			var decalInfoList = layers.GetLayersForView(view);
 
@@ -171,7 +171,7 @@ public class DecalMapBuilder
 			var axisY = _bodyTransform.up;
 			plane = new ProjectionPlane(origin - axisX * 0.5f * projectionPlaneWidth, axisX * projectionPlaneWidth, axisY * projectionPlaneHeight);
 		}
-		else if ((int)(decalView) == 0)
+		else if (decalView == DecalView.LEFT)
 		{
 			var axisX = -_bodyTransform.forward;
 			var axisY = _bodyTransform.up;
@@ -201,7 +201,7 @@ public class DecalMapBuilder
 	private static void SetAaOffset(Material material, DecalView decalView, ref Matrix4x4 projector)
 	{
 		Vector3 offset0, offset1;
-		if ((int)(decalView) == 0 || decalView == DecalView.RIGHT)
+		if (decalView == DecalView.LEFT || decalView == DecalView.RIGHT)
 		{
 			offset0 = new Vector3(0f, aaOffset, aaOffset);
 			offset1 = new Vector3(0f, aaOffset, -aaOffset);
