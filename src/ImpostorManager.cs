@@ -272,8 +272,7 @@ public class ImpostorManager : MonoBehaviour {
         
         // Resource paths are relative to a Resources folder, so that prefix is removed before
         // loading.
-        var rep = atlasPath.Replace("Scenes/Static/Generated/Resources/", string.Empty);
-        atlasPath = rep;
+        atlasPath = atlasPath.Replace("Scenes/Static/Generated/Resources/", string.Empty);
         _atlas      = ResourcesLoader.Load(atlasPath + "/ImpostorAtlasRGB") as Texture2D;
         _atlasAlpha = ResourcesLoader.Load(atlasPath + "/ImpostorAtlasAlpha") as Texture2D;
         
@@ -435,7 +434,7 @@ public class ImpostorManager : MonoBehaviour {
         int cameraContextCount = PostProcessor.instance == null ? 1 : PostProcessor.instance.ContextCount;
         
         // Initialize static data and create DynamicMesh
-        int[] indices = new int[240];
+        int[] indices = new int[MaxImpostorCount * 6];
 
         for (int i = 0; i < MaxImpostorCount; i++) {
             indices[i * 6 + 0] = i * 4 + 0;
