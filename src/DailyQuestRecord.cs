@@ -77,7 +77,7 @@ public class DailyQuestRecord : MonoBehaviour
 		foreach (var moneyReward in moneyRewards)
 		{
 			// Sums all money rewards; the label is hidden when the sum is zero.
-			moneyCount += (float)moneyReward.money;
+			moneyCount += moneyReward.money;
 		}
 
 		moneyLabel.text = new Money(moneyCount, 0).ToStringCommon();

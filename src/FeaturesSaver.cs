@@ -30,7 +30,7 @@ public class FeaturesSaver : CarController {
 		carInfo.Friction = car.carX.GetWheel(WheelIndex.REAR_LEFT).frictionMultiplier;
 		carInfo.GearType = (short)car.carX.gearType;
 		carInfo.Mass = desc.weight.mass / 1000f;
-		carInfo.MassPercantage = (float)desc.weight.frontPercent;
+		carInfo.MassPercantage = desc.weight.frontPercent;
 		carInfo.RpmMaxTorque = desc.engine.maxTorqueRPM / 1000f;
 		carInfo.Torque = desc.engine.maxTorque / 1000f;
 		carInfo.TyreSize = desc.frontTyre.width / 200f;
