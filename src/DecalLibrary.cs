@@ -32,7 +32,7 @@ public class DecalLibrary : MonoBehaviour
 
 				if (Application.isPlaying)
 				{
-					GameObject go = GameObject.Instantiate(_libraryPrefab) as GameObject;
+					GameObject go = GameObject.Instantiate(_libraryPrefab);
 					_instance = go.GetComponent<DecalLibrary>();
 				}
 				else

@@ -126,7 +126,7 @@ public class DecalSetList : MonoBehaviour {
 			// duplicates.
 			Transform trans = grid.transform.GetFirstChildByName(adressName, false);
 			if(!trans) {
-				trans = ((GameObject)GameObject.Instantiate(childProto)).transform;
+				trans = GameObject.Instantiate(childProto).transform;
 				trans.parent = grid.transform;
 				trans.localScale = childProto.transform.localScale;
 			}

@@ -38,7 +38,7 @@ public class Fame : MonoBehaviour
 			if(_instance == null && enable)
 			{
 				GameObject fameTemplate = ResourcesLoader.Load("Fame") as GameObject;
-				GameObject go = Instantiate(fameTemplate, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject go = Instantiate(fameTemplate, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(go); 
 				_instance = go.GetComponent<Fame>();
 			}

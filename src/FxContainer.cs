@@ -42,7 +42,7 @@ public class FxContainer
 		// Otherwise the shared object itself is played.
 		if(fx && fx.duplicate && !instances.TryGetValue(fx, out newFx)) 
 		{
-			newFx = (GameObject.Instantiate(fx.gameObject) as GameObject).GetComponent<FxSet>();
+			newFx = GameObject.Instantiate(fx.gameObject).GetComponent<FxSet>();
 			instances[fx] = newFx;
 		}
 		this.fx = newFx;

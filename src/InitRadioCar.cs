@@ -133,7 +133,7 @@ public class InitRadioCar : CarController
     {
         if (carRadioChannelFx)
         {
-            var fx = (CarRadioChannelFx)UnityEngine.Object.Instantiate(carRadioChannelFx);
+            var fx = UnityEngine.Object.Instantiate(carRadioChannelFx);
             fx.source = playerCar.gameObject;
             fx.destination = car.gameObject;
             fx.gameObject.SetActive(true);

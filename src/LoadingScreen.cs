@@ -227,7 +227,7 @@ public class LoadingScreen : MonoBehaviour {
         // if not loaded
         if( !loadingInProgress && loadingQueue.Count < 2 )
         {
-            GameObject screen = Instantiate( ScreenController.Resources_Load( screenName ) ) as GameObject;
+            GameObject screen = Instantiate( ScreenController.Resources_Load( screenName ) );
             DontDestroyOnLoad( screen );
             screen.SetActive( true );
         }
@@ -247,7 +247,7 @@ public class LoadingScreen : MonoBehaviour {
         // if not loaded
         if( !loadingInProgress && loadingQueue.Count < 2 )
         {
-            GameObject screen = Instantiate( ScreenController.Resources_Load( "LoadingScreen2" ) ) as GameObject;
+            GameObject screen = Instantiate( ScreenController.Resources_Load( "LoadingScreen2" ) );
             DontDestroyOnLoad( screen );
             screen.SetActive( true );
         }
