@@ -78,9 +78,7 @@ public class Fame : MonoBehaviour
 
 	public FameData GetFameData(int position, LevelData.RaceDifficulty difficulty)
 	{
-		FameData fame = fameData.Find(a => a.difficulty == difficulty && a.position == position);
-		
-		return fame;
+		return fameData.Find(a => a.difficulty == difficulty && a.position == position);
 	}
 
 	public void UpdateFame(List<RaceStats.DriverStats> stats, LevelData levelData)

@@ -258,8 +258,7 @@ public class GSGoupSocial : SocialBase
 
     static NetworkModel.GoogleSave GetGoogleSave()
     {
-        var save = Settings.Instance.CreateNetworkSave();
-        return save;
+        return Settings.Instance.CreateNetworkSave();
     }
 
     /// <summary>

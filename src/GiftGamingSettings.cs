@@ -51,12 +51,10 @@ public class GiftGamingSettings : ScriptableObject
     {
         // Returns the first entry whose mode matches, or null when none does; callers must handle
         // null.
-        var settingsByRaceMode = Instance.SettingsByRaceEventMode.FirstOrDefault(settingByRaceEventMode =>
+        return Instance.SettingsByRaceEventMode.FirstOrDefault(settingByRaceEventMode =>
         {
             return settingByRaceEventMode.RaceEventMode == raceEventMode;
         });
-
-        return settingsByRaceMode;
     }
 
     public static void DirtyEditor()

@@ -126,9 +126,7 @@ public class LocalMultiplayerMainScreen : IScreen
 		{
 			return;
 		}
-		var cc = carClass.carClass;
-		
-		LoadCarsByCategory(cc);
+		LoadCarsByCategory(carClass.carClass);
 	}
 	
 	// загружаем авто в соответствии с фильтром.
