@@ -157,9 +157,7 @@ public class Tournament : MonoBehaviour
             int played = current.RoundPlayed();
             if (played > 0)
             {
-                // isWon is true when some played round was lost; the tournament counts as a win
-                // only with no losses and at least racesCountToWin rounds played.
-                bool isWon = (played > current.RoundWon());
+                bool anyRoundLost = (played > current.RoundWon());
 
                 var tName = current.tournamentData.name;
                 NetworkModel.TournamentStats tstat = null;
@@ -167,7 +165,7 @@ public class Tournament : MonoBehaviour
                     tstat = new NetworkModel.TournamentStats();
 
                 tstat.TournamentsPlayed += 1;
-                if (!isWon && played >= current.tournamentData.racesCountToWin)
+                if (!anyRoundLost && played >= current.tournamentData.racesCountToWin)
                 {
                     tstat.Wins += 1;
                     if (current.tournamentData.tutorialTournament)
