@@ -50,9 +50,9 @@ public class ZipUtil {
         var loading = true;
         ThreadPool.QueueUserWorkItem(callBack =>
         {
-            var zippedBytes = UnZip(bytes);
+            var unzippedBytes = UnZip(bytes);
             if (onComplete != null) 
-                onComplete(zippedBytes);
+                onComplete(unzippedBytes);
             loading = false;
         });
         while (loading) {
