@@ -150,11 +150,11 @@ public class WheelSkidmark : MonoBehaviour
         if (_wheelAccessor.car.speedKMH > 0.001f)
         {
             // Wheel surface speed w·r in m/s, times 3.6 to match car speed in km/h.
-            float wheelSpeedMs = MsToKmh * _wheelAccessor.wheel.w * _wheelAccessor.wheel.radius;
+            float wheelSpeedKmh = MsToKmh * _wheelAccessor.wheel.w * _wheelAccessor.wheel.radius;
             float carSpeed = _wheelAccessor.car.speedKMH;                          
 
-            float maxSpeed = Mathf.Max(wheelSpeedMs, carSpeed);
-            float minSpeed = Mathf.Max(0.0001f, Mathf.Min(wheelSpeedMs, carSpeed));
+            float maxSpeed = Mathf.Max(wheelSpeedKmh, carSpeed);
+            float minSpeed = Mathf.Max(0.0001f, Mathf.Min(wheelSpeedKmh, carSpeed));
 
             // Slip ratio between wheel and car speed; alpha starts at 1.1 and reaches 1 at 1.6.
             float skidSpeedCoef = maxSpeed / minSpeed;
