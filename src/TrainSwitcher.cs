@@ -12,10 +12,10 @@ public class TrainSwitcher : MonoBehaviour
 
   void OnTriggerEnter(Collider trigger)
   {
-    var trainJumper = trigger.gameObject.GetComponent<CarDragRace>();
-    if (trainJumper)
+    var car = trigger.gameObject.GetComponent<CarDragRace>();
+    if (car)
     {
-      var controller = trainJumper.GetController<TrainJumper>();
+      var controller = car.GetController<TrainJumper>();
       if (!controller)
       {
         return;
