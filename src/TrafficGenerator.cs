@@ -617,30 +617,30 @@ public class TrafficGenerator : MonoBehaviour {
 
 	public void OnDelete(TrafficAgent agent)
 	{
-		List<TrafficAgent> acronyms;
-		if (agents.TryGetValue(agent.theWay, out acronyms))
-			acronyms.Remove(agent);
+		List<TrafficAgent> wayAgents;
+		if (agents.TryGetValue(agent.theWay, out wayAgents))
+			wayAgents.Remove(agent);
 	}
 
 	public void OnChangeWay(TrafficAgent agent, CachedSpline wayBefore)
 	{
-		List<TrafficAgent> acronyms;
-		if (agents.TryGetValue(wayBefore, out acronyms))
-			acronyms.Remove(agent);
+		List<TrafficAgent> wayAgents;
+		if (agents.TryGetValue(wayBefore, out wayAgents))
+			wayAgents.Remove(agent);
 
 		AddAgent(agent, agent.theWay);
 	}
 
 	public void AddAgent(TrafficAgent agent, CachedSpline way)
 	{
-		List<TrafficAgent> acronyms;
-		if (!agents.TryGetValue(way, out acronyms))
+		List<TrafficAgent> wayAgents;
+		if (!agents.TryGetValue(way, out wayAgents))
 		{
-			acronyms = new List<TrafficAgent>();
-			agents[way] = acronyms;
+			wayAgents = new List<TrafficAgent>();
+			agents[way] = wayAgents;
 		}
 
-		acronyms.Add(agent);
+		wayAgents.Add(agent);
 	}
 
 	private Dictionary<CachedSpline, List<TrafficAgent>> agents = new Dictionary<CachedSpline, List<TrafficAgent>>();
