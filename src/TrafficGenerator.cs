@@ -470,8 +470,8 @@ public class TrafficGenerator : MonoBehaviour {
 	private void GenerateIter(float lastCreationTime, bool checkForDelete, CarDragRace player = null)
 	{
 		Transform camTransform = Camera.main.transform;
-		float farClipPlane = (float)Mathf.Pow(Camera.main.farClipPlane, 2);
-		float trafficBlockDist = carNearZoneDist * carNearZoneDist;
+		float farClipDist2 = Mathf.Pow(Camera.main.farClipPlane, 2);
+		float trafficBlockDist2 = carNearZoneDist * carNearZoneDist;
 		instancesCreatedInFrame = 0;
 		for (int i = 0; i < toCreate.Count; i++) 
 		{
@@ -494,7 +494,7 @@ public class TrafficGenerator : MonoBehaviour {
 					// Both sides are squared distances, so a spawn is dropped when its predicted
 					// start is within carNearZoneDist of the player. The entry is removed, not
 					// delayed, so that car never appears in this cycle.
-					if (start.Distance2(carPos) < trafficBlockDist)
+					if (start.Distance2(carPos) < trafficBlockDist2)
 					{
 						toCreate.Remove(item);
 						// Removing at i shifts the next entry into slot i, so the index is stepped
@@ -567,10 +567,10 @@ public class TrafficGenerator : MonoBehaviour {
 				else
 				{
 					TrafficAgent ta = (TrafficAgent)item.Target;
-					// farClipPlane already holds the squared far clip distance, so the limit is
+					// farClipDist2 holds the squared far clip distance, so the limit is
 					// 1.5 times that squared value. The check uses the agent's local position
 					// within the traffic parent.
-					if (ta == null || (ta.transform.localPosition).Distance2(camTransform.position) > farClipPlane * 1.5f)
+					if (ta == null || (ta.transform.localPosition).Distance2(camTransform.position) > farClipDist2 * 1.5f)
 					{
 						if (ta)
 							Destroy(ta.gameObject);
