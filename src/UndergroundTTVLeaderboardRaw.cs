@@ -26,8 +26,8 @@ public class UndergroundTTVLeaderboardRaw : MonoBehaviour
 		
 		// Cuts the name at its last "(" so any suffix is dropped; names without "(" are shown
 		// whole.
-		int colorToggle = nameEntry.LastIndexOf("(");
-		string clanName = colorToggle == -1 ? nameEntry : nameEntry.Substring(0, colorToggle);
+		int suffixStart = nameEntry.LastIndexOf("(");
+		string clanName = suffixStart == -1 ? nameEntry : nameEntry.Substring(0, suffixStart);
 		infoLabel.text = string.Format(format, clanName, rank);
 
 		if (myDeviceRoot)
