@@ -73,9 +73,9 @@ public class UpgradeShopShow : IScreen {
 			}
 
 		UpgradeData2.UpgradeGrade bestGrade = UpgradeData2.UpgradeGrade.Nothing;
-		foreach (var grade in rewards){
+		foreach (var reward in rewards){
 			// This relies on the grade enum's numeric order to rank grades.
-			bestGrade = (UpgradeData2.UpgradeGrade)Mathf.Max((int)bestGrade, (int)grade.upgradeGrade);
+			bestGrade = (UpgradeData2.UpgradeGrade)Mathf.Max((int)bestGrade, (int)reward.upgradeGrade);
 		}
 
 		current.pages.SetPage(0);
