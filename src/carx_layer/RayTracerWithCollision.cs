@@ -26,7 +26,7 @@ namespace carx_layer
 			diskRadius = new float[4];
 			for(int i = 0; i <= 3; ++i)
 			{
-				diskRadius[i] = GetSafeDiam((CarX.WheelIndex)i);
+				diskRadius[i] = GetSafeRadius((CarX.WheelIndex)i);
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace carx_layer
 			return false;
 		}
 
-		float GetSafeDiam(CarX.WheelIndex idx)
+		float GetSafeRadius(CarX.WheelIndex idx)
 		{
 			float newRad = idx == CarX.WheelIndex.FrontLeft || idx == CarX.WheelIndex.FrontRight? 
 				owner.carX.frontTyreDiscDiam : owner.carX.rearTyreDiscDiam;
