@@ -1222,7 +1222,7 @@ public class TrackControl : MonoBehaviour {
 	void DrawSide(List<Joint> joints, CachedSpline track)
 	{
 		var jIt = joints.GetEnumerator();
-		var step = 5f / (int)track.Length;
+		var step = DrawStep / (int)track.Length;
 		var param = 0f;
 		while(jIt.MoveNext())
 		{
