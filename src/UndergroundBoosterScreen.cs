@@ -120,7 +120,7 @@ public class UndergroundBoosterScreen : IScreen
 					{
 						// Insurance shows remaining uses against the 5 granted on purchase, e.g.
 						// "3 / 5"; zero uses shows nothing.
-						label.text = ((amount != 0) ? $"{amount} / {5}" : string.Empty);
+						label.text = ((amount != 0) ? $"{amount} / {BoosterData.FlaseStartInsurancePack}" : string.Empty);
 					}
 				}
 				else if (owned)
@@ -248,7 +248,7 @@ public class UndergroundBoosterScreen : IScreen
 				if (boosterType == BoosterData.Type.StartInsurance)
 				{
 					// Insurance is stored with no duration or timestamp, only 5 uses.
-					currentBoosters.Add(boosterType, 0f, 5, 0L);
+					currentBoosters.Add(boosterType, 0f, BoosterData.FlaseStartInsurancePack, 0L);
 				}
 				else if (!SingleMode(boosterType))
 				{
