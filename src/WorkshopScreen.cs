@@ -308,36 +308,36 @@ public class WorkshopScreen : IScreen
 			fxCounterSprite.gameObject.SetActive(false);
 			return;
 		}
-		int num = workShopSlots.stackCards.Count - 1;
-		int num2 = 0;
-		int num3 = 0;
+		int cardsBeforeBase = workShopSlots.stackCards.Count - 1;
+		int needUpgradeValue = 0;
+		int addedValue = 0;
 		// The counter effect shows only when at least one card besides the upgraded one is
 		// stacked.
-		fxCounterSprite.gameObject.SetActive(num > 0);
+		fxCounterSprite.gameObject.SetActive(cardsBeforeBase > 0);
 		using (Stack<NetworkModel.UpgradeCard>.Enumerator enumerator = workShopSlots.stackCards.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				NetworkModel.UpgradeCard current = enumerator.Current;
 				// Stack enumeration runs from top to bottom, so the last card reached is the
-				// bottom one; num counts down to zero on it.
-				if (num-- == 0)
+				// bottom one; cardsBeforeBase counts down to zero on it.
+				if (cardsBeforeBase-- == 0)
 				{
-					num2 = UpgradeData2.NeedForUpgradeValue((UpgradeData2.UpgradeGrade)current.Grade);
+					needUpgradeValue = UpgradeData2.NeedForUpgradeValue((UpgradeData2.UpgradeGrade)current.Grade);
 				}
 				else
 				{
-					num3 += UpgradeData2.AddForUsingUpgradeValue((UpgradeData2.UpgradeGrade)current.Grade);
+					addedValue += UpgradeData2.AddForUsingUpgradeValue((UpgradeData2.UpgradeGrade)current.Grade);
 				}
 			}
 		}
 		// A zero requirement would divide by zero, so the slider is left as it was.
-		if (num2 == 0)
+		if (needUpgradeValue == 0)
 		{
 			Debug.LogError("needUpgradeValue is 0!");
 			return;
 		}
-		progressSlider.value = Mathf.Clamp01((float)num3 / (float)num2);
+		progressSlider.value = Mathf.Clamp01((float)addedValue / (float)needUpgradeValue);
 		// A full bar switches straight to Up and applies it in the same frame.
 		if (progressSlider.value == 1f)
 		{
@@ -429,13 +429,13 @@ public class WorkshopScreen : IScreen
 			}
 			else
 			{
-				float num = _timerAction.value;
+				float secondsLeft = _timerAction.value;
 				// A non-positive local value means the timer has no local time; the online value
 				// is shown and a check is requested, with the internet notice displayed until it
 				// resolves.
 				if (_timerAction.value <= 0f)
 				{
-					num = _timerAction.onlineValue;
+					secondsLeft = _timerAction.onlineValue;
 					_timerAction.Check();
 					if ((bool)internetNeeded)
 					{
@@ -450,7 +450,7 @@ public class WorkshopScreen : IScreen
 						internetNeeded.SetActive(false);
 					}
 				}
-				TimeSpan timeSpan = TimeSpan.FromSeconds(num);
+				TimeSpan timeSpan = TimeSpan.FromSeconds(secondsLeft);
 				timerTxtLabel.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
 				long timeForUpgrade = UpgradeData2.GetTimeForUpgrade((InfoCarData.CarClass)workShop.CarClass, (UpgradeData2.UpgradeGrade)workShop.UpgradingElement.Grade);
 				// Fill runs from 0 to 1 as remaining time shrinks. Example: 600 s left of 1800 s
