@@ -69,16 +69,16 @@ public class UIMeshPool
 			}
 			// Six indices per four-vertex quad, two triangles each: 16 vertices give 24 indices,
 			// or 4 quads. Capacity is assumed to be a multiple of 4.
-			int[] array = new int[(vertexCount >> 1) * 3];
+			int[] indices = new int[(vertexCount >> 1) * 3];
 			int num = 0;
-			for (int j = 0; j < array.Length; j += 6)
+			for (int j = 0; j < indices.Length; j += 6)
 			{
-				array[j] = num;
-				array[j + 1] = num + 1;
-				array[j + 2] = num + 2;
-				array[j + 3] = num + 2;
-				array[j + 4] = num + 3;
-				array[j + 5] = num;
+				indices[j] = num;
+				indices[j + 1] = num + 1;
+				indices[j + 2] = num + 2;
+				indices[j + 3] = num + 2;
+				indices[j + 4] = num + 3;
+				indices[j + 5] = num;
 				num += 4;
 			}
 			_activeVertexCount = 0;
@@ -89,7 +89,7 @@ public class UIMeshPool
 				mesh.vertices = _vertices;
 				mesh.uv = _texcoord;
 				mesh.colors32 = _colors;
-				mesh.triangles = array;
+				mesh.triangles = indices;
 				mesh.UploadMeshData(false);
 				_meshBuffer[k] = mesh;
 			}
@@ -107,41 +107,41 @@ public class UIMeshPool
 			}
 			_currentMesh = _meshBuffer[_meshIndex];
 			Vector3[] buffer = vertices.buffer;
-			Vector2[] buffer2 = texcoord.buffer;
-			Color32[] buffer3 = colors.buffer;
+			Vector2[] texcoordBuffer = texcoord.buffer;
+			Color32[] colorBuffer = colors.buffer;
 			if (recalculateBounds)
 			{
 				// Reads element 0 before looping, so vertices must be non-empty here; size must
 				// not exceed capacity, and texcoord and colors need at least as many elements.
-				float num = buffer[0].x;
-				float num2 = num;
-				float num3 = buffer[0].y;
-				float num4 = num3;
+				float minX = buffer[0].x;
+				float maxX = minX;
+				float minY = buffer[0].y;
+				float maxY = minY;
 				for (int i = 0; i < vertices.size; i++)
 				{
 					Vector3 vector = buffer[i];
 					_vertices[i] = vector;
-					_texcoord[i] = buffer2[i];
-					_colors[i] = buffer3[i];
-					if (vector.x < num)
+					_texcoord[i] = texcoordBuffer[i];
+					_colors[i] = colorBuffer[i];
+					if (vector.x < minX)
 					{
-						num = vector.x;
+						minX = vector.x;
 					}
-					else if (vector.x > num2)
+					else if (vector.x > maxX)
 					{
-						num2 = vector.x;
+						maxX = vector.x;
 					}
-					if (vector.y < num3)
+					if (vector.y < minY)
 					{
-						num3 = vector.y;
+						minY = vector.y;
 					}
-					else if (vector.y > num4)
+					else if (vector.y > maxY)
 					{
-						num4 = vector.y;
+						maxY = vector.y;
 					}
 				}
 				Bounds bounds = default(Bounds);
-				bounds.SetMinMax(new Vector3(num, num3, 0f), new Vector3(num2, num4, 0f));
+				bounds.SetMinMax(new Vector3(minX, minY, 0f), new Vector3(maxX, maxY, 0f));
 				_currentMesh.bounds = bounds;
 			}
 			else
@@ -149,8 +149,8 @@ public class UIMeshPool
 				for (int j = 0; j < vertices.size; j++)
 				{
 					_vertices[j] = buffer[j];
-					_texcoord[j] = buffer2[j];
-					_colors[j] = buffer3[j];
+					_texcoord[j] = texcoordBuffer[j];
+					_colors[j] = colorBuffer[j];
 				}
 			}
 			Vector3 vector2 = _vertices[0];
