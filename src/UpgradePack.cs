@@ -42,11 +42,11 @@ public class UpgradePack : MonoBehaviour
 		List<Reward> list = new List<Reward>();
 		foreach (PackList pack in packList)
 		{
-			float num = UnityEngine.Random.value;
+			float roll = UnityEngine.Random.value;
 			for (int i = 0; i < pack.possibleRewards.Count; i++)
 			{
-				num -= pack.possibleRewards[i].possibility;
-				if (num <= 0f)
+				roll -= pack.possibleRewards[i].possibility;
+				if (roll <= 0f)
 				{
 					Reward reward = pack.possibleRewards[i].reward;
 					for (int j = 0; j < pack.possibleRewards[i].count; j++)
@@ -58,31 +58,31 @@ public class UpgradePack : MonoBehaviour
 				}
 			}
 		}
-		List<UpgradeData2.UpgradeCategory> list2 = new List<UpgradeData2.UpgradeCategory>();
+		List<UpgradeData2.UpgradeCategory> chosenCategories = new List<UpgradeData2.UpgradeCategory>();
 		// Each entry takes that many distinct categories from one shuffle; the indexing throws if
 		// the entry is larger than the number of categories.
 		foreach (int item in numCardOfDifferentCategories)
 		{
-			List<UpgradeData2.UpgradeCategory> list3 = new List<UpgradeData2.UpgradeCategory>();
+			List<UpgradeData2.UpgradeCategory> shuffledCategories = new List<UpgradeData2.UpgradeCategory>();
 			for (UpgradeData2.UpgradeCategory upgradeCategory = UpgradeData2.UpgradeCategory.Engine; upgradeCategory < UpgradeData2.UpgradeCategory.MaxCategory; upgradeCategory++)
 			{
-				list3.Add(upgradeCategory);
+				shuffledCategories.Add(upgradeCategory);
 			}
-			list3 = list3.Shuffle();
+			shuffledCategories = shuffledCategories.Shuffle();
 			for (int i2 = 0; i2 < item; i2++)
 			{
-				list2.Add(list3[i2]);
+				chosenCategories.Add(shuffledCategories[i2]);
 			}
 		}
-		foreach (Reward item2 in list)
+		foreach (Reward reward in list)
 		{
 			// Random-category cards take the chosen categories in order; any left over keep the
 			// category they already had.
-			if (item2.type == Reward.Type.UpgradeCardRandomCategory && list2.Count > 0)
+			if (reward.type == Reward.Type.UpgradeCardRandomCategory && chosenCategories.Count > 0)
 			{
-				item2.upgradeCategory = list2[0];
-				item2.randomUpgradeCard.upgradeCategory = list2[0];
-				list2.RemoveAt(0);
+				reward.upgradeCategory = chosenCategories[0];
+				reward.randomUpgradeCard.upgradeCategory = chosenCategories[0];
+				chosenCategories.RemoveAt(0);
 			}
 		}
 		return list;
