@@ -111,9 +111,9 @@ public class WorkShopPartSelector : MonoBehaviour
 		scrollAmount = scrollView.scrollWheelFactor;
 		// Pool size caps how many distinct category and grade pairs can be shown at once; Repaint
 		// indexes past it if more have a positive count.
-		int num = 49;
-		partList = new List<UpgradePart>(num);
-		for (int i = 0; i < num; i++)
+		int poolSize = 49;
+		partList = new List<UpgradePart>(poolSize);
+		for (int i = 0; i < poolSize; i++)
 		{
 			GameObject obj = UnityEngine.Object.Instantiate(firstPart.gameObject);
 			obj.name += i;
@@ -210,7 +210,7 @@ public class WorkShopPartSelector : MonoBehaviour
 	public void Repaint()
 	{
 		InfoCarData.CarClass carClass = workShopSlots.carClass;
-		int num = 0;
+		int shownCount = 0;
 		Dictionary<UpgradeData2.UpgradeCategory, Dictionary<UpgradeData2.UpgradeGrade, int>> freeCards = this.freeCards;
 		for (UpgradeData2.UpgradeGrade upgradeGrade = UpgradeData2.UpgradeGrade.Common; upgradeGrade < UpgradeData2.UpgradeGrade.Max; upgradeGrade++)
 		{
@@ -218,50 +218,50 @@ public class WorkShopPartSelector : MonoBehaviour
 			{
 				// Remaining count is the owned cards minus those already pushed into the slots.
 				// Throws if a category lacks an entry for a grade in the loop range.
-				int num2 = freeCards[upgradeCategory][upgradeGrade] - workShopSlots.ExistInStackCount(upgradeCategory, upgradeGrade);
+				int remaining = freeCards[upgradeCategory][upgradeGrade] - workShopSlots.ExistInStackCount(upgradeCategory, upgradeGrade);
 				// The card being dragged is counted as used, so it disappears from the list while
 				// it is held.
-				bool flag = (bool)dragPart && dragPart.category == upgradeCategory && dragPart.grade == upgradeGrade;
-				if (flag)
+				bool isDragged = (bool)dragPart && dragPart.category == upgradeCategory && dragPart.grade == upgradeGrade;
+				if (isDragged)
 				{
-					num2--;
+					remaining--;
 				}
-				if (num2 > 0)
+				if (remaining > 0)
 				{
-					partList[num].isPremium = UpgradeData2.IsPremiumGrade(upgradeGrade);
-					partList[num].carClass = carClass;
-					partList[num].category = upgradeCategory;
-					partList[num].grade = upgradeGrade;
-					partList[num].count = num2;
+					partList[shownCount].isPremium = UpgradeData2.IsPremiumGrade(upgradeGrade);
+					partList[shownCount].carClass = carClass;
+					partList[shownCount].category = upgradeCategory;
+					partList[shownCount].grade = upgradeGrade;
+					partList[shownCount].count = remaining;
 					// Index is copied so each delegate binds its own card and not the loop
 					// counter's final value.
-					int index = num;
+					int index = shownCount;
 					if (Settings.TvVersion)
 					{
 						// On TV the collider stays off here; UpdateColliders turns it on for the
 						// selected toggle only.
-						partList[num].GetComponent<Collider>().enabled = false;
-						partList[num].onClick.Clear();
-						partList[num].onClick.Add(new EventDelegate(delegate
+						partList[shownCount].GetComponent<Collider>().enabled = false;
+						partList[shownCount].onClick.Clear();
+						partList[shownCount].onClick.Add(new EventDelegate(delegate
 						{
 							PartOnClick(partList[index]);
 						}));
 					}
 					else
 					{
-						partList[num].onDrag.Clear();
-						partList[num].onDrag.Add(new EventDelegate(delegate
+						partList[shownCount].onDrag.Clear();
+						partList[shownCount].onDrag.Add(new EventDelegate(delegate
 						{
 							OnStartDrag(partList[index]);
 						}));
 					}
-					partList[num].Repaint();
-					partList[num].gameObject.SetActive(true);
-					num++;
+					partList[shownCount].Repaint();
+					partList[shownCount].gameObject.SetActive(true);
+					shownCount++;
 				}
 			}
 		}
-		for (int i = num; i < partList.Count; i++)
+		for (int i = shownCount; i < partList.Count; i++)
 		{
 			partList[i].gameObject.SetActive(false);
 		}
