@@ -379,8 +379,8 @@ public class UpgradeScreen : IScreen
 		installGroup.gameObject.SetActive(!currentUpgradesCost.nothing && !needSystem);
 		// With a joystick the install button shows only while a part is being placed; with touch
 		// or mouse it is always shown.
-		bool flag = upgradeSelected || !InputWrapper.isJoystickConnected;
-		installButton.gameObject.SetActive(flag);
+		bool showInstall = upgradeSelected || !InputWrapper.isJoystickConnected;
+		installButton.gameObject.SetActive(showInstall);
 		// Race and install share a place: race shows only when there is nothing to pay for.
 		raceBtn.gameObject.SetActive(!installGroup.gameObject.activeSelf);
 		installButtonLabel.text = currentUpgradesCost.ToString(" ", true);
@@ -428,14 +428,14 @@ public class UpgradeScreen : IScreen
 		categoryNameLabel.text = ((categoryDescription == null) ? string.Empty : categoryDescription.title);
 		categoryDescriptionLabel.text = ((categoryDescription == null) ? string.Empty : categoryDescription.description);
 		RepaintCost();
-		int num = 0;
+		int freeCardCount = 0;
 		foreach (int value in upgradePartSelector.freeCards.Values)
 		{
-			num += value;
+			freeCardCount += value;
 		}
 		// A dragged part counts as one card, so "no parts" is not shown while one is held.
-		int num2 = num + ((!upgradePartSelector.dragPart) ? 0 : 1);
-		noPartsGroup.gameObject.SetActive(num2 == 0);
+		int shownCardCount = freeCardCount + ((!upgradePartSelector.dragPart) ? 0 : 1);
+		noPartsGroup.gameObject.SetActive(shownCardCount == 0);
 		noSelectLabel.gameObject.SetActive(value: false);
 		pinBlackMarket.gameObject.SetActive(pinBlackMarket.isAvailable && TutorialPresentAfterFirstSlalomWithBlackMarket.isBlackMarketShowed);
 		pinWorkShop.gameObject.SetActive(pinWorkShop.isAvailable);
@@ -628,20 +628,20 @@ public class UpgradeScreen : IScreen
 	public void SelectCategoryUpgradesMin()
 	{
 		UpgradeData2.UpgradeCategory upgradeCategory = UpgradeData2.UpgradeCategory.Engine;
-		int num = int.MaxValue;
+		int fewestFitted = int.MaxValue;
 		foreach (UpgradeData2.UpgradeCategory category in upgradeCategorySelector.categories)
 		{
 			if (UpgradeData2.GetAvailableUpgrade(category) != 0)
 			{
-				int num2 = carUpgradeSlots.fixedUpgrades.CountNot(category, UpgradeData2.UpgradeGrade.Nothing);
-				if (num2 < num)
+				int fitted = carUpgradeSlots.fixedUpgrades.CountNot(category, UpgradeData2.UpgradeGrade.Nothing);
+				if (fitted < fewestFitted)
 				{
 					upgradeCategory = category;
-					num = num2;
+					fewestFitted = fitted;
 				}
 			}
 		}
-		if (num != int.MaxValue)
+		if (fewestFitted != int.MaxValue)
 		{
 			upgradeCategorySelector.currentCategory = upgradeCategory;
 		}
@@ -661,14 +661,14 @@ public class UpgradeScreen : IScreen
 			blueprintPanelNoBuy.SetActive(value: false);
 			return;
 		}
-		bool flag = CarBlueprints.GotchaOnlyCar();
-		blueprintPanelNoBuy.SetActive(flag);
-		blueprintPanel.SetActive(!flag);
+		bool gotchaOnly = CarBlueprints.GotchaOnlyCar();
+		blueprintPanelNoBuy.SetActive(gotchaOnly);
+		blueprintPanel.SetActive(!gotchaOnly);
 		int blueprintPartsCollected = CarBlueprints.GetBlueprintPartsCollected();
 		int blueprintPartsRequired = CarBlueprints.GetBlueprintPartsRequired();
 		// Cars flagged by GotchaOnlyCar cannot buy blueprints with currency, so they show the
 		// count-only panel.
-		UILabel uILabel = (!flag) ? blueprintCountLabel : blueprintCountLabelNoBuy;
+		UILabel uILabel = (!gotchaOnly) ? blueprintCountLabel : blueprintCountLabelNoBuy;
 		uILabel.text = blueprintPartsCollected + "/" + blueprintPartsRequired;
 		if (blueprintPartsCollected >= blueprintPartsRequired)
 		{
@@ -677,7 +677,7 @@ public class UpgradeScreen : IScreen
 			return;
 		}
 		blueprintUpgradeButton.gameObject.SetActive(value: false);
-		if (flag)
+		if (gotchaOnly)
 		{
 			blueprintBuyButton.gameObject.SetActive(value: false);
 			return;
