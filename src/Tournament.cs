@@ -618,7 +618,7 @@ public class Tournament : MonoBehaviour
 			{
 				// Money is floor((1000 + 200 * classIdx) * (1 + rating / maxRating) * coef).
 				// Example: classIdx 2, rating 50 of 100, coef 1.0 gives 1400 * 1.5 = 2100.
-				moneyReward.money = (float)Mathf.Floor((1000f + 200f * carClassIdx) * (1f + playerRating / maxRaiting) * data.rewardCoef_New[i]);
+				moneyReward.money = Mathf.Floor((1000f + 200f * carClassIdx) * (1f + playerRating / maxRaiting) * data.rewardCoef_New[i]);
 			}
 
 			TournamentData.RoundReward roundReward = new TournamentData.RoundReward();

@@ -795,7 +795,7 @@ public class TrafficAgent : MonoBehaviour, IObstacle
             CachedSpline newTheWay = theWay;
             float newPos = pos;
             // Off screen the transform is stale, so a far-away sentinel point is passed to Switch.
-            Vector3 pp = visibilityState ?  (Vector3)myTransform.localPosition : -100000f*Vector3.one;
+            Vector3 pp = visibilityState ?  myTransform.localPosition : -100000f*Vector3.one;
             TrackDirection tdir = direction;
             if (routeChange.Switch(ref newTheWay, ref newPos, ref tdir, prevPos, splineSpeed, pp, ref rInf))
             {

@@ -116,7 +116,7 @@ public class UndegroundPrizeBox : MonoBehaviourCached
 			switch (_reward.type)
 			{
 			case Reward.Type.Money:
-				moneyLabel.text = new Money((float)_reward.money, 0.0).ToString(" ", true);
+				moneyLabel.text = new Money(_reward.money, 0.0).ToString(" ", true);
 				break;
 			case Reward.Type.Premium:
 				premiumLabel.text = new Money(0.0, (float)_reward.premium).ToString(" ", true);

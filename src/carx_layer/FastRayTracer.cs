@@ -35,7 +35,7 @@ namespace carx_layer
 			float ratio = (float)((p1.y - zeroLevel) / heightDif);
 			if(ratio < 0f || ratio > 1.0f)return false;
 
-			float ratio1 = (float)(1.0f - ratio);
+			float ratio1 = 1.0f - ratio;
 			rti.target.x = (float)(ratio1 * p1.x + ratio * p2.x);
 			rti.target.y = (float)(ratio1 * p1.y + ratio * p2.y);
 			rti.target.z = (float)(ratio1 * p1.z + ratio * p2.z);
