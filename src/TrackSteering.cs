@@ -168,7 +168,7 @@ public class TrackSteering : CarController, IObstacle {
 		if (state && track) {
 			if (car) {
 				gearType = ((Car)car.carX).gearType;
-				Collider collider = ((Component)car).GetComponent<Collider>();
+				Collider collider = car.GetComponent<Collider>();
 				if (collider != null) {
 					collider2steering[collider] = this;
 				}
@@ -189,7 +189,7 @@ public class TrackSteering : CarController, IObstacle {
 	public override void OnDisable() {
 		base.OnDisable();
 		if (car) {
-			Collider collider = ((Component)car).GetComponent<Collider>();
+			Collider collider = car.GetComponent<Collider>();
 			if (collider != null) {
 				collider2steering.Remove(collider);
 			}

@@ -20,13 +20,13 @@ public class UndestroyableSound : MonoBehaviour
     get
     {
       // Unity's null check also treats a destroyed AudioSource as absent.
-      return (bool) (Object) this._source && this._source.isPlaying;
+      return (bool) this._source && this._source.isPlaying;
     }
   }
 
   private void Start()
   {
-    if (!(bool) (Object) this._source)
+    if (!(bool) this._source)
       this._source = this.gameObject.AddComponent<AudioSource>();
     this._source.clip = this.sound;
     this._source.loop = this.loop;
@@ -35,12 +35,12 @@ public class UndestroyableSound : MonoBehaviour
       this._source.spatialBlend = 0.0f;
     if (this.playOnAwake)
       this.Play();
-    Object.DontDestroyOnLoad((Object) this.gameObject);
+    Object.DontDestroyOnLoad(this.gameObject);
   }
 
   public void Play()
   {
-    if (!(bool) (Object) this._source)
+    if (!(bool) this._source)
       return;
     // With sound off the clip is not started, but it still counts as played, so Update removes the
     // object on the next frame.
@@ -51,7 +51,7 @@ public class UndestroyableSound : MonoBehaviour
 
   public void Stop()
   {
-    if ((bool) (Object) this._source)
+    if ((bool) this._source)
       this._source.Stop();
   }
 
@@ -61,6 +61,6 @@ public class UndestroyableSound : MonoBehaviour
     // stays alive.
     if (this.isPlaying || !this._wasPlaying || !this.destroyAfterPlay)
       return;
-    Object.DestroyImmediate((Object) this.gameObject);
+    Object.DestroyImmediate(this.gameObject);
   }
 }

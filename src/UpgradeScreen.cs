@@ -272,7 +272,7 @@ public class UpgradeScreen : IScreen
 		if (Settings.TvVersion)
 		{
 			base.OnLoseFocus();
-			((MonoBehaviour)CarInfoDesk.Instance.backButton).GetComponent<ActionButton>().enabled = true;
+			CarInfoDesk.Instance.backButton.GetComponent<ActionButton>().enabled = true;
 		}
 		else
 		{
@@ -285,7 +285,7 @@ public class UpgradeScreen : IScreen
 		if (Settings.TvVersion)
 		{
 			base.Activate();
-			((MonoBehaviour)CarInfoDesk.Instance.backButton).GetComponent<ActionButton>().enabled = false;
+			CarInfoDesk.Instance.backButton.GetComponent<ActionButton>().enabled = false;
 		}
 		else
 		{

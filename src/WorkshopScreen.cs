@@ -397,14 +397,14 @@ public class WorkshopScreen : IScreen
 
 	private void SetCompleteTimer()
 	{
-		((Component)upLabel).gameObject.SetActive(false);
-		((Component)donateLabel).gameObject.SetActive(false);
-		((Component)menuUpButton).gameObject.SetActive(false);
-		((Component)timeGoldButton).gameObject.SetActive(false);
-		((Component)progressSprite).gameObject.SetActive(true);
-		((Component)completeBtn).gameObject.SetActive(true);
-		((Component)barAddSprite).gameObject.SetActive(false);
-		((Component)progressSlider).gameObject.SetActive(false);
+		upLabel.gameObject.SetActive(false);
+		donateLabel.gameObject.SetActive(false);
+		menuUpButton.gameObject.SetActive(false);
+		timeGoldButton.gameObject.SetActive(false);
+		progressSprite.gameObject.SetActive(true);
+		completeBtn.gameObject.SetActive(true);
+		barAddSprite.gameObject.SetActive(false);
+		progressSlider.gameObject.SetActive(false);
 		workShopSlots.ShowMiddleSlot(false);
 		if ((bool)internetNeeded)
 		{
@@ -465,14 +465,14 @@ public class WorkshopScreen : IScreen
 
 	private void SetTimer()
 	{
-		((Component)upLabel).gameObject.SetActive(false);
-		((Component)donateLabel).gameObject.SetActive(false);
-		((Component)menuUpButton).gameObject.SetActive(false);
-		((Component)timeGoldButton).gameObject.SetActive(true);
-		((Component)progressSprite).gameObject.SetActive(true);
-		((Component)completeBtn).gameObject.SetActive(false);
-		((Component)barAddSprite).gameObject.SetActive(false);
-		((Component)progressSlider).gameObject.SetActive(false);
+		upLabel.gameObject.SetActive(false);
+		donateLabel.gameObject.SetActive(false);
+		menuUpButton.gameObject.SetActive(false);
+		timeGoldButton.gameObject.SetActive(true);
+		progressSprite.gameObject.SetActive(true);
+		completeBtn.gameObject.SetActive(false);
+		barAddSprite.gameObject.SetActive(false);
+		progressSlider.gameObject.SetActive(false);
 		workShopSlots.ShowMiddleSlot(false);
 		// fixedForTimer keeps the stacked cards locked while the timer runs.
 		if ((bool)workShopSlots)
@@ -481,7 +481,7 @@ public class WorkshopScreen : IScreen
 			workShopSlots.Repaint();
 		}
 		partSelector.Enable = false;
-		ScreenController.ScreenInput.SetInput(((Component)filterCarClass).gameObject, false);
+		ScreenController.ScreenInput.SetInput(filterCarClass.gameObject, false);
 		if ((bool)internetNeeded)
 		{
 			internetNeeded.SetActive(true);
@@ -491,49 +491,49 @@ public class WorkshopScreen : IScreen
 
 	private void SetUp()
 	{
-		((Component)upLabel).gameObject.SetActive(false);
-		((Component)donateLabel).gameObject.SetActive(false);
-		((Component)menuUpButton).gameObject.SetActive(true);
-		((Component)timeGoldButton).gameObject.SetActive(false);
-		((Component)progressSprite).gameObject.SetActive(false);
-		((Component)completeBtn).gameObject.SetActive(false);
-		((Component)barAddSprite).gameObject.SetActive(true);
-		((Component)progressSlider).gameObject.SetActive(true);
-		((Component)fxCounterSprite).gameObject.SetActive(false);
+		upLabel.gameObject.SetActive(false);
+		donateLabel.gameObject.SetActive(false);
+		menuUpButton.gameObject.SetActive(true);
+		timeGoldButton.gameObject.SetActive(false);
+		progressSprite.gameObject.SetActive(false);
+		completeBtn.gameObject.SetActive(false);
+		barAddSprite.gameObject.SetActive(true);
+		progressSlider.gameObject.SetActive(true);
+		fxCounterSprite.gameObject.SetActive(false);
 		partSelector.Enable = false;
-		ScreenController.ScreenInput.SetInput(((Component)filterCarClass).gameObject, false);
+		ScreenController.ScreenInput.SetInput(filterCarClass.gameObject, false);
 		workShopSlots.ShowMiddleSlot(true);
 		EnableTopInfoDeskBackButtonForJoystick(false);
 	}
 
 	private void SetNotEmptySlots()
 	{
-		((Component)upLabel).gameObject.SetActive(false);
-		((Component)donateLabel).gameObject.SetActive(true);
-		((Component)menuUpButton).gameObject.SetActive(false);
-		((Component)timeGoldButton).gameObject.SetActive(false);
-		((Component)progressSprite).gameObject.SetActive(false);
-		((Component)completeBtn).gameObject.SetActive(false);
-		((Component)barAddSprite).gameObject.SetActive(false);
-		((Component)progressSlider).gameObject.SetActive(true);
+		upLabel.gameObject.SetActive(false);
+		donateLabel.gameObject.SetActive(true);
+		menuUpButton.gameObject.SetActive(false);
+		timeGoldButton.gameObject.SetActive(false);
+		progressSprite.gameObject.SetActive(false);
+		completeBtn.gameObject.SetActive(false);
+		barAddSprite.gameObject.SetActive(false);
+		progressSlider.gameObject.SetActive(true);
 		partSelector.Enable = true;
-		ScreenController.ScreenInput.SetInput(((Component)filterCarClass).gameObject, true);
+		ScreenController.ScreenInput.SetInput(filterCarClass.gameObject, true);
 		workShopSlots.ShowMiddleSlot(true);
 		EnableTopInfoDeskBackButtonForJoystick(false);
 	}
 
 	private void SetEmptySlots()
 	{
-		((Component)upLabel).gameObject.SetActive(true);
-		((Component)donateLabel).gameObject.SetActive(false);
-		((Component)menuUpButton).gameObject.SetActive(false);
-		((Component)timeGoldButton).gameObject.SetActive(false);
-		((Component)progressSprite).gameObject.SetActive(false);
-		((Component)completeBtn).gameObject.SetActive(false);
-		((Component)barAddSprite).gameObject.SetActive(false);
-		((Component)progressSlider).gameObject.SetActive(true);
+		upLabel.gameObject.SetActive(true);
+		donateLabel.gameObject.SetActive(false);
+		menuUpButton.gameObject.SetActive(false);
+		timeGoldButton.gameObject.SetActive(false);
+		progressSprite.gameObject.SetActive(false);
+		completeBtn.gameObject.SetActive(false);
+		barAddSprite.gameObject.SetActive(false);
+		progressSlider.gameObject.SetActive(true);
 		partSelector.Enable = true;
-		ScreenController.ScreenInput.SetInput(((Component)filterCarClass).gameObject, true);
+		ScreenController.ScreenInput.SetInput(filterCarClass.gameObject, true);
 		workShopSlots.ShowMiddleSlot(true);
 		workShopSlots.fixedForTimer = false;
 		workShopSlots.Repaint();
@@ -646,7 +646,7 @@ public class WorkshopScreen : IScreen
 		}
 		if ((bool)filterCarClass)
 		{
-			ScreenController.ScreenInput.SetInput(((Component)filterCarClass).gameObject, true);
+			ScreenController.ScreenInput.SetInput(filterCarClass.gameObject, true);
 		}
 	}
 
