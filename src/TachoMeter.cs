@@ -176,7 +176,7 @@ public class TachoMeter : MonoBehaviour {
 			// frame.
 			tachoMarking.maxRpm = needUpdateSegments ? 0 : maxRpmVal;
 			// Uses the same squared scale as the segments, so the red zone lines up with them.
-			tachoMarking.redZoneFill = GetRpmPos(((CarX.Car)playerCar.carX).engineRevLimiter);
+			tachoMarking.redZoneFill = GetRpmPos(playerCar.carX.engineRevLimiter);
 		}
 		
 		lastSegmentIdx = currentSegmentIdx;

@@ -31,7 +31,7 @@ public class TachoMeterLine : MonoBehaviour {
 		
 		tachoMarking.maxRpm = maxRpmVal;
 		// Linear here, unlike the squared scale in the segmented tachometer.
-		tachoMarking.redZoneFill = ((CarX.Car)playerCar.carX).engineRevLimiter / maxRpmVal;
+		tachoMarking.redZoneFill = playerCar.carX.engineRevLimiter / maxRpmVal;
 		
 		var bounds = tachoMarking.GetComponent<UIWidget>().CalculateBounds();
 
@@ -42,7 +42,7 @@ public class TachoMeterLine : MonoBehaviour {
         cursor.transform.localPosition = cursorPos;
         
         // Zones show only while a higher gear exists; in top gear there is nothing to shift into.
-        var hasNextGear = ((CarX.Car)playerCar.carX).gear < ((CarX.Car)playerCar.carX).numGears;
+        var hasNextGear = playerCar.carX.gear < playerCar.carX.numGears;
         if (hasNextGear) {
             redZone.width = Mathf.RoundToInt((1f - optimal / maxRpmVal) * bounds.extents.x * 2);
             greenZone.width = Mathf.RoundToInt(greenWidth / maxRpmVal * bounds.extents.x * 2);

@@ -75,7 +75,7 @@ public class TrackSteering : CarController, IObstacle {
 			// When the mode changes, the wheels are centred so no steer from the previous mode
 			// carries over.
 			if (value != _easyMode) {
-				((Car)car.carX).SetSteer(0, false);
+				car.carX.SetSteer(0, false);
 			}
 			_easyMode = value;
 		}
@@ -88,7 +88,7 @@ public class TrackSteering : CarController, IObstacle {
 		// Only an R2WD car switches to MANUAL gears during a drift. The gear type saved in
 		// SetActive is restored afterwards.
 		if (gearType == GearType.R2WD) {
-			((Car)car.carX).gearType = mode ? GearType.MANUAL : gearType;
+			car.carX.gearType = mode ? GearType.MANUAL : gearType;
 		}
 		driftMode = mode;
 	}
@@ -98,7 +98,7 @@ public class TrackSteering : CarController, IObstacle {
 		prevTrack = car.desiredTrack.trackId;
 
 		CarDesc cdsc;
-		((Car)car.carX).GetCarDesc(out cdsc);
+		car.carX.GetCarDesc(out cdsc);
 		QteCallbacks qte = gameObject.GetComponent<QteCallbacks>();
 		if (qte != null) {
 			qte.onStart  = (QteAction act) => { 
@@ -167,7 +167,7 @@ public class TrackSteering : CarController, IObstacle {
 
 		if (state && track) {
 			if (car) {
-				gearType = ((Car)car.carX).gearType;
+				gearType = car.carX.gearType;
 				Collider collider = car.GetComponent<Collider>();
 				if (collider != null) {
 					collider2steering[collider] = this;
@@ -225,7 +225,7 @@ public class TrackSteering : CarController, IObstacle {
 			rearrangeDelta = 0;
 		}
 
-		float offset = Mathf.Lerp(poiOffset.Evaluate(((Car)car.carX).speedKMH), poiOffsetForced.Evaluate(((Car)car.carX).speedKMH), amplification);
+		float offset = Mathf.Lerp(poiOffset.Evaluate(car.carX.speedKMH), poiOffsetForced.Evaluate(car.carX.speedKMH), amplification);
 
 		if (easyMode) {
 			offset = 0;
@@ -364,8 +364,8 @@ public class TrackSteering : CarController, IObstacle {
 						wheelSteer = 0;
 					}
 
-					float steer = ((Car)car.carX).GetSteer();
-					((Car)car.carX).SetSteer(steer + Time.deltaTime * steerSpeedFactor * (wheelSteer - steer), false);
+					float steer = car.carX.GetSteer();
+					car.carX.SetSteer(steer + Time.deltaTime * steerSpeedFactor * (wheelSteer - steer), false);
 
 					// When absOnly is set, rotDelta is a finished angle for this step. Otherwise
 					// it is a rate and is multiplied by dt.
@@ -379,7 +379,7 @@ public class TrackSteering : CarController, IObstacle {
 				}
 			}
 		} else {
-			((Car)car.carX).SetSteer(signedError * steeringCoeff, false);
+			car.carX.SetSteer(signedError * steeringCoeff, false);
 		}
 
 		if (!realSteer) {
@@ -466,7 +466,7 @@ public class TrackSteering : CarController, IObstacle {
 	/// </summary>
 	/// <returns>The acceleration.</returns>
 	public float Acceleration() {
-		return ((Car)car.carX).longAccel / track.Track(car.desiredTrack.trackId).Length *  asObstacleDirection;
+		return car.carX.longAccel / track.Track(car.desiredTrack.trackId).Length *  asObstacleDirection;
 	}
 
 	public float Size() {

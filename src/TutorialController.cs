@@ -81,9 +81,9 @@ public class TutorialController : CarController {
 		overRevTip    = HudTip.GetTip(HudTip.TipType.OverRev, car.playerCarId);
 		carRpm        = car.rpmInterpolator;
 		// A PARKER car reads R1 for wheel slip, every other car reads R2.
-		wheel         = ((Car)car.carX).gearType == GearType.PARKER 
-			? ((Car)car.carX).GetWheel(CarX.WheelIndex.R1) 
-			: ((Car)car.carX).GetWheel(CarX.WheelIndex.R2);
+		wheel         = car.carX.gearType == GearType.PARKER 
+			? car.carX.GetWheel(CarX.WheelIndex.R1) 
+			: car.carX.GetWheel(CarX.WheelIndex.R2);
 
 		PlayerAdviserHud adviser = null;
 
@@ -154,11 +154,11 @@ public class TutorialController : CarController {
 			greenZoneTip.isVisible = false;
 			overRevTip.isVisible = false;
 
-			if (!rpmRedy && ((Car)car.carX).gear <= 4) {
+			if (!rpmRedy && car.carX.gear <= 4) {
 				rpmRedy = (carRpm.ShiftGrade == Grade.GOOD || carRpm.rpm > (carRpm.optimal - carRpm.greenZoneWidth)) && gearSwitchedElapsed > gearTimeout;
 				if (rpmRedy) {
 					float r = wheel.w * wheel.radius;
-					float v = ((Car)car.carX).speedMPS;
+					float v = car.carX.speedMPS;
 					// The gear hint is held back while wheel surface speed runs more than 25%
 					// ahead of car speed, which means the wheels are spinning.
 					if (v / r < 0.8f) {
@@ -172,7 +172,7 @@ public class TutorialController : CarController {
 			nitroUsed = nitroUsed || car.IsNitroChargeActive;
 			// Nitro is hinted above nitroGear. At nitroGear it is hinted only after the shift and
 			// the last blocked-lane moment are old enough.
-			bool needNitro = ((Car)car.carX).gear > nitroGear || (((Car)car.carX).gear == nitroGear) && (gearSwitchedElapsed >= nitroTimeout && rearrangeElapsed >= nitroRearrangeTimeout);
+			bool needNitro = car.carX.gear > nitroGear || (car.carX.gear == nitroGear) && (gearSwitchedElapsed >= nitroTimeout && rearrangeElapsed >= nitroRearrangeTimeout);
 			nitroTip.isVisible = !nitroUsed && needNitro;
 
 			if (car.desiredTrack.trackId != lastDesiredTrack) {
@@ -191,7 +191,7 @@ public class TutorialController : CarController {
 
 		lastDesiredTrack = car.desiredTrack.trackId;
 
-		if (lastGear != ((Car)car.carX).gear) {
+		if (lastGear != car.carX.gear) {
 			// The first four real shifts send events counted from TutorialRace2Block1. The change
 			// from the starting lastGear 0 is skipped.
 			if (gearsShift < 4 && lastGear > 0) {
@@ -199,7 +199,7 @@ public class TutorialController : CarController {
 				++gearsShift;
 			}
 
-			lastGear = ((Car)car.carX).gear;
+			lastGear = car.carX.gear;
 			gearSwitchedElapsed = 0;
 			rpmRedy = false;
 			SetGearState(rpmRedy);
@@ -215,7 +215,7 @@ public class TutorialController : CarController {
 
 		bool needHintsLeft = leftTip.isVisible;
 		bool needHintsRight = rightTip.isVisible;
-		bool needHintsGear = gearTip.isVisible && !((Car)car.carX).isShifting;
+		bool needHintsGear = gearTip.isVisible && !car.carX.isShifting;
 		bool needHintsNitro = nitroTip.isVisible;
 
 		bool needGreenTip = greenZoneTip.isVisible && greenZoneTipElapsed < greenZoneTipTimeout;
@@ -276,8 +276,8 @@ public class TutorialController : CarController {
 		SloMoManager.Set(this, timeScale);
 
 		// Caps the opponent at maxAiGear so the player can keep up in the tutorial.
-		if (((Car)opponent.carX).gear > maxAiGear) {
-			((Car)opponent.carX).GearDown();
+		if (opponent.carX.gear > maxAiGear) {
+			opponent.carX.GearDown();
 		}
 	}
 
