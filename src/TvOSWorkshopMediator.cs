@@ -35,8 +35,7 @@ public class TvOSWorkshopMediator : TvOSScreenMediator
 		UpgradePart part = workshopScreen.partSelector.partList[index];
 		if (part.isActiveAndEnabled)
 		{
-			UpgradePart nav = workshopScreen.partSelector.partList[index];
-			inputController.Select(nav.gameObject);
+			inputController.Select(part.gameObject);
 		}
 	}
 
