@@ -62,12 +62,12 @@ public class TvOSUpgradeScreenMediator : TvOSScreenMediator
 	void SelectFirstPart()
 	{
 		// Sums the free part cards; with none, focus goes to the race button.
-		var a = 0;
+		var freeCardCount = 0;
 		foreach (var c in upgradeScreen.upgradePartSelector.freeCards)
 		{
-			a += c.Value;
+			freeCardCount += c.Value;
 		}
-		if (a > 0)
+		if (freeCardCount > 0)
 		{
 			inputController.Select(upgradeScreen.upgradePartSelector.toggles[0].GetComponentsInChildren<TvOSNavigation>(true)[0]);
 		}
