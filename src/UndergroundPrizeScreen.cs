@@ -541,10 +541,10 @@ public class UndergroundPrizeScreen : IScreen
 
 		infoLabel.text = string.Format(infoLabelFormat, _prizeCardCount);
 
-		ObscuredFloat summAdditionalMoney = summReward.money;
+		ObscuredFloat raceRewardMoney = summReward.money;
 
 		ObscuredFloat added = Reward.GetSumReward(additionalRewards).money;
-		moneyLabel.text = new Money(summAdditionalMoney + added, 0).ToString(" ", true).Replace("$", string.Empty);
+		moneyLabel.text = new Money(raceRewardMoney + added, 0).ToString(" ", true).Replace("$", string.Empty);
 		// иф мы имеем какое либо количество сем и открыли их - кнопка "дэли мне трофи" не кликабильна
 		if((!_showUpgradeButton || ((_prizeCardCount * _unopenedCount) > 0)))
 		{
@@ -588,8 +588,8 @@ public class UndergroundPrizeScreen : IScreen
 			var buttonSelect = shuffleAnimInfo[i].transform.GetComponent<UndegroundPrizeBox>().buttonSelect;
 			if (Settings.TvVersion == false)
 			{
-				UIKeyNavigation componentButExp = buttonSelect.GetComponent<UIKeyNavigation> ();	
-				componentButExp.enabled = _prizeCardCount > 0;
+				UIKeyNavigation keyNavigation = buttonSelect.GetComponent<UIKeyNavigation> ();	
+				keyNavigation.enabled = _prizeCardCount > 0;
 			}
 		}
 	}
