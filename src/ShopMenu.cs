@@ -224,14 +224,11 @@ public class ShopMenu : IScreen
     public void BuyItPremium()
     {
         bool hasCar = currentCar != null && Settings.Instance.HasCar(currentCar.name);
-        // Despite the name, this is true only when the player owns the car and it is not yet
-        // race-modded, so the premium button upgrades an owned street car instead of buying a new
-        // one.
-        bool hasModifiedCar = hasCar && !Settings.Instance.GetMyCar(currentCar.name).Upgrades.RaceMod;
+        bool hasStreetCar = hasCar && !Settings.Instance.GetMyCar(currentCar.name).Upgrades.RaceMod;
 
         // BuyIt returns early for any car already owned, so an owned street car must go through
         // UpgradeIt here or the premium button would do nothing.
-        if (hasModifiedCar)
+        if (hasStreetCar)
         {
             UpgradeIt();
         }
@@ -779,10 +776,7 @@ public class ShopMenu : IScreen
         bool valid = currentCar != null;
 
         bool hasCar = valid && HasCurrentCar;
-        // Despite the name, this is true for an owned car that is NOT race-modded. The owned
-        // labels below rely on that meaning: the street label for a street-only car, the premium
-        // label for a race car.
-        bool hasModifiedCar = hasCar && !HasRaceModCurrentCar;
+        bool hasStreetCar = hasCar && !HasRaceModCurrentCar;
 
         carColor.gameObject.SetActive(valid);
         if (valid)
@@ -802,12 +796,12 @@ public class ShopMenu : IScreen
 
             if (ownedLabelCommon)
             {
-                ownedLabelCommon.gameObject.SetActive(hasCar && hasModifiedCar);
+                ownedLabelCommon.gameObject.SetActive(hasCar && hasStreetCar);
             }
 
             if (ownedLabelPremium)
             {
-                ownedLabelPremium.gameObject.SetActive(hasCar && !hasModifiedCar);
+                ownedLabelPremium.gameObject.SetActive(hasCar && !hasStreetCar);
             }
 
             var carPresets = CarVisualSettings.LoadSettingsByCarName(currentCar.name);
