@@ -167,9 +167,8 @@ public class QteManager : CarController
             }
             this.ProcessActionResult(QteAction.State.Fail);
         }
-        QteAction action2 = action;
-        QteCallbacks raift = (!action.RearrangeAction()) ? null : this.rearrangeActivate;
-        action2.Start(actor, null, raift);
+        QteCallbacks extraCallback = (!action.RearrangeAction()) ? null : this.rearrangeActivate;
+        action.Start(actor, null, extraCallback);
         this.SwitchTo(action);
     }
 
