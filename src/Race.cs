@@ -263,15 +263,15 @@ public class Race : MonoBehaviour
             {
                 // startPoints has one entry per car. It was built in Start from cars.Count, so
                 // cars must not be added between building it and this loop.
-                var startingTrackNsomething = startPoints[i];
-                var trackStart = this.ResolveType<global::StartMarker>(startingTrackNsomething.ToString(), true);
+                var startTrack = startPoints[i];
+                var trackStart = this.ResolveType<global::StartMarker>(startTrack.ToString(), true);
                 if (trackStart == null)
                     trackStart = startMarker;
                 // A car past the end of the marker list gets a null marker and is placed along the
                 // track spline using its offset instead.
                 var marker = trackStart.markers.Count <= i ? null : trackStart.markers[i];
-                placeCarOnStart(cars[i], startingTrackNsomething, offsets_control[startingTrackNsomething], marker);
-                offsets_control[startingTrackNsomething]--;
+                placeCarOnStart(cars[i], startTrack, offsets_control[startTrack], marker);
+                offsets_control[startTrack]--;
                 cars[i].roadMaterials = layers;
             }
 
