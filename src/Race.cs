@@ -796,10 +796,10 @@ public class Race : MonoBehaviour
             // from trackN.
             car.SetPosition(startMarker.position, startMarker.forward);
             var primary = track.GetTrack(startMarker.position, -1, true);
-            float direction_unused;
+            float direction;
             Vector3 dirf_unused, ndirf_unused;
-			var to = track.GetTrackInfo(startMarker.position, trackN, out direction_unused, out dirf_unused, out ndirf_unused, trackInfo);
-            car.desiredTrack.primary.Set(trackN, to, direction_unused);
+			var to = track.GetTrackInfo(startMarker.position, trackN, out direction, out dirf_unused, out ndirf_unused, trackInfo);
+            car.desiredTrack.primary.Set(trackN, to, direction);
             car.desiredTrack.from.Set(primary._1, primary._2, primary._3);
         }
         else
