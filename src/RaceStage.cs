@@ -55,8 +55,8 @@ public class RaceStage : StageBase
         if (!ctrl.RaceCtrl()) return true;
 
         if (ctrl.IsFinished()) return true;
-        bool curcarPositionChanged;
-        if (ctrl.CheckFinished(track, out curcarPositionChanged))
+        bool succeeded;
+        if (ctrl.CheckFinished(track, out succeeded))
         {
             // Every controller on the same car gets finished; those not kept alive are also
             // switched off.
