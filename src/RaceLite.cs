@@ -81,10 +81,10 @@ public class RaceLite : MonoBehaviour
         car.gameObject.SetActive(true);
 		car.name = carName;
 
-		SphereCollider cameracachedGameObject = car.GetComponentInChildren<SphereCollider>();
-		if(cameracachedGameObject != null)
+		SphereCollider sphereCollider = car.GetComponentInChildren<SphereCollider>();
+		if(sphereCollider != null)
 		{
-			DestroyImmediate(cameracachedGameObject);
+			DestroyImmediate(sphereCollider);
 		}
 
 		BoxCollider bc = car.GetComponent<BoxCollider>();
