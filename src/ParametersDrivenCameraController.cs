@@ -103,7 +103,7 @@ public partial class ParametersDrivenCameraController : DragRaceCameraController
 	float _cameraShakeAngleVert, _cameraShakeAngleVertDesired;
 	float _prevBrake = 1.0f;
 	int _prevGear = 1;
-	bool _prevEngineTurboCharged = false;
+	bool _prevNitroActive = false;
 	Vector3 _finishCameraPosition = Vector3.zero;
 	
 	Transform _nearPoint, _farPoint;
@@ -184,14 +184,14 @@ public partial class ParametersDrivenCameraController : DragRaceCameraController
 			}
 			_prevGear = _car1.carX.gear;
 		
-			if( !_prevEngineTurboCharged && _car1.IsNitroChargeActive ) {
+			if( !_prevNitroActive && _car1.IsNitroChargeActive ) {
 				_nitroInertiaPoi.Start();
 				_nitroInertiaZoom.Start();
-			} else if( _prevEngineTurboCharged && !_car1.IsNitroChargeActive ) {
+			} else if( _prevNitroActive && !_car1.IsNitroChargeActive ) {
 				_nitroInertiaPoi.Stop();
 				_nitroInertiaZoom.Stop();
 			}
-			_prevEngineTurboCharged = _car1.IsNitroChargeActive;
+			_prevNitroActive = _car1.IsNitroChargeActive;
 
 			// These two corrections only apply when cameraDeltaX is negative. For example,
 			// cameraDeltaX = -2 lowers both nitro point-of-interest offsets by 0.6 and raises both
