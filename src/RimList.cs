@@ -243,17 +243,17 @@ public class RimList : MonoBehaviour
 		RebuildIcons();
 	}
 
-	int seltol = -1;
+	int lastSelected = -1;
 	void Update()
 	{
 		// Polls the toggle selector each frame and selects the rim only when its index changes;
-		// seltol starts at -1 so the first frame always selects.
-		if (seltol != toggleSelector.selected)
+		// lastSelected starts at -1 so the first frame always selects.
+		if (lastSelected != toggleSelector.selected)
 		{
 			string id = toggleSelector.toggles[toggleSelector.selected].GetComponent<RimListElement>().rimId;
 			SelectItem(id);
 			Debug.Log(id);
-			seltol = toggleSelector.selected;
+			lastSelected = toggleSelector.selected;
 		}
 	}
 
