@@ -39,9 +39,9 @@ public class RadioCarTip : MonoBehaviour {
     /// Needs Init first, since poi and uiCamera are only set there.
     /// </summary>
     private void LateUpdate() {
-        Vector3 worldP = Camera.main.WorldToScreenPoint(poi.position+offset);
-        Vector3 pp = uiCamera.ScreenToWorldPoint(worldP);
-        pp.z = z;
-        transform.position = pp;
+        Vector3 screenPoint = Camera.main.WorldToScreenPoint(poi.position+offset);
+        Vector3 uiPoint = uiCamera.ScreenToWorldPoint(screenPoint);
+        uiPoint.z = z;
+        transform.position = uiPoint;
     }
 }
