@@ -200,7 +200,7 @@ public class MapScreen : IScreen
 		current_chapter.Chapter     = cached_idx+1;
         current_chapter.MaxChapter  = Mathf.Max(mapSelector.maxAvailableMap + 1, current_chapter.MaxChapter);
 		// Clears mode slots 0 to 7; ModeProgress must hold at least 8 entries.
-		for (var mode = LevelsSequence.RaceEventMode.Story; (int)mode < 8; mode++)
+		for (var mode = LevelsSequence.RaceEventMode.Story; mode < LevelsSequence.RaceEventMode.Last; mode++)
             current_chapter.ModeProgress[(int)mode] = 0;
 
 		for (int pins_count = mapSelector.maps[cached_idx].pins.Count, i = 0; i < pins_count; i++)
