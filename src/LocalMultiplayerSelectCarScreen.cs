@@ -62,7 +62,7 @@ public class LocalMultiplayerSelectCarScreen : IScreen
 
     private void TimerContainer_OnComplete()
     {
-        LevelData level = splitCars.ChapterLevel((int) currentCarClass - 11);
+        LevelData level = splitCars.ChapterLevel((int) currentCarClass - (int)InfoCarData.CarClass.Chapter1);
         // The chapter level is copied, so adding player cars and trimming opponents below never
         // touches the source level object.
         LevelData newLevelData = Instantiate(level.gameObject).GetComponent<LevelData>();

@@ -459,7 +459,7 @@ public class MapScreen : IScreen
 	{
 		// Maps are indexed by car class offset by 11; the current class must map to an existing
 		// map index or this throws.
-		int idx = (int)InfoCarData.CurrentCarClass() - 11;
+		int idx = (int)InfoCarData.CurrentCarClass() - (int)InfoCarData.CarClass.Chapter1;
 		var tournament = mapSelector.maps[idx].GetCurrentTournament();
 		var price = tournament.GetTournamentPrice();
 		// With force set, the entry price is neither checked nor spent.

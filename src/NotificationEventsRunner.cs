@@ -65,7 +65,7 @@ public class NotificationEventsRunner
 
         // Car classes for chapters start at enum value 11. Chapter 1 maps to class 11 and chapter
         // 3 to class 13.
-        InfoCarData.CarClass carClass = (InfoCarData.CarClass)(11 + chapter - 1);
+        InfoCarData.CarClass carClass = (InfoCarData.CarClass)((int)InfoCarData.CarClass.Chapter1 + chapter - 1);
 
         List<InfoCarData.CarInfo> carInfos = InfoCarData.instance.carInfo.FindAll(c => c.carClass == carClass && !InfoCarData.IsLocked(c.id));
         // This sorts the cars from the most to the least expensive, so the first one the player
@@ -106,7 +106,7 @@ public class NotificationEventsRunner
         foreach (Reward reward in rewards) {
             // Every reward in the pack is retargeted to the current chapter's car class. The list
             // copies only the references, so the configured rewards change as well.
-            reward.carClass = (InfoCarData.CarClass)(11 + chapter - 1);
+            reward.carClass = (InfoCarData.CarClass)((int)InfoCarData.CarClass.Chapter1 + chapter - 1);
         }
         // The money in the pack scales with the chapter. For example, chapter 3 with day3Money
         // 10000 gives 30000.
