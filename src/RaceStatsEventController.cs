@@ -197,7 +197,7 @@ using UnityEngine;
             // Tournament wins get one event per round: the base win event plus RoundPlayed minus
             // 1, so round 1 uses the base event itself. This relies on the round events being
             // consecutive enum values.
-            return GameEvents.modeEvents[4, win ? 1 : 0] + (win ? Tournament.current.RoundPlayed() - 1 : 0);
+            return GameEvents.modeEvents[(int)LevelsSequence.RaceEventMode.Underground, win ? 1 : 0] + (win ? Tournament.current.RoundPlayed() - 1 : 0);
         }
 
         void PushFinish(string result)
@@ -230,7 +230,7 @@ using UnityEngine;
             {
                 // A boss win reports to Settings as well as logging, and it has no lose-specific
                 // event here.
-                case LevelsSequence.RaceEventMode.StoryBoss: Settings.Instance.OnBossWin(); GameEvents.Push(GameEvents.modeEvents[6, 1], "Chapter", Career.currentChapter.ToString(), "Car", car.carName); break;
+                case LevelsSequence.RaceEventMode.StoryBoss: Settings.Instance.OnBossWin(); GameEvents.Push(GameEvents.modeEvents[(int)LevelsSequence.RaceEventMode.StoryBoss, 1], "Chapter", Career.currentChapter.ToString(), "Car", car.carName); break;
                 case LevelsSequence.RaceEventMode.Story:
                 case LevelsSequence.RaceEventMode.Division:
                 case LevelsSequence.RaceEventMode.ProStreet:
