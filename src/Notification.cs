@@ -217,9 +217,9 @@ public class Notifications : MonoBehaviour
 
     private bool notificationsSetuped;
     /// <summary>
-    /// The array is indexed by NotificationType, and its five slots match the values before Last.
+    /// The array is indexed by NotificationType.
     /// </summary>
-    private NotificationInfo[] iosNotifications = new NotificationInfo[5];
+    private NotificationInfo[] iosNotifications = new NotificationInfo[(int)NotificationType.Last];
 
     public string notificationTitle = "Nitro Nation Stories";
     public string gasText = "Tank full of gasoline. Let`s race!";
@@ -423,7 +423,7 @@ public class Notifications : MonoBehaviour
 
     void UpdateGasIosNotification(int seconds)
     {
-        NotificationInfo inf = iosNotifications[0];
+        NotificationInfo inf = iosNotifications[(int)NotificationType.Gas];
         if (inf != null)
         {
             inf.timeStart = Time.unscaledTime;
