@@ -708,7 +708,7 @@ public class ResultScreen : IScreen
         }
 
         bool animFinished = false;
-        startAnim.Play("show", 32, string.Empty, () =>
+        startAnim.Play("show", (int)Programator.Layer.Last, string.Empty, () =>
         {
             animFinished = true;
         });
