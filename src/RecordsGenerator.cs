@@ -81,7 +81,7 @@ public class RecordsGenerator : MonoBehaviour
 
                         // Rating takes the times for distance indices 2 and 1, so at least three
                         // distances must exist.
-                        var rating = Opponents.GetRating((float)r[2].TypeTime[0], (float)r[1].TypeTime[0]);
+                        var rating = Opponents.GetRating((float)r[Opponents.Distance.Quart].TypeTime[0], (float)r[Opponents.Distance.Half].TypeTime[0]);
                         var presetId = GetPresetId(aQuota._1.Name, isRaceQuota);
                         var carModel = new NetworkModel.Car(aQuota._1.Name, presetId, upgrade2.ToNetworkModel(), r, rating);
                         var race = new NetworkModel.RaceInfo(new List<NetworkModel.RaceOpperation>());
