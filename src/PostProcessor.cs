@@ -205,7 +205,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
                     // because the scene texture is half as tall. The rotated split instead scales
                     // it by 2·(h/w)². For example, a 60° source gives tan = 1.732; × 0.5 = 0.866;
                     // atan = 40.9°.
-                    _context.sceneCamera.fieldOfView = 57.29578f * Mathf.Atan(tanScale * Mathf.Tan(_context.camera.fieldOfView * 0.017453292f));
+                    _context.sceneCamera.fieldOfView = Mathf.Rad2Deg * Mathf.Atan(tanScale * Mathf.Tan(_context.camera.fieldOfView * Mathf.Deg2Rad));
                 }
                 _context.sceneCamera.aspect = (1.0f * _context.sceneTexture.width) / _context.sceneTexture.height;
                 // Intersects with the context mask, so the flare and velocity layers, plus the
@@ -898,9 +898,9 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
 
         _brightPassMaterial.SetVector("_TexelSize", new Vector4(1.0f / BloomVirtualWidth, 1.0f / BloomVirtualHeight));
         // Maps the 128 virtual rows into the top part of the 144-row bloom target.
-        _brightPassMaterial.SetVector("vtxPreTransform", new Vector4(1.0f, 128.0f / _contextArray[0].bloomTexture1[0].height, 0, 0));
+        _brightPassMaterial.SetVector("vtxPreTransform", new Vector4(1.0f, 1.0f * BloomVirtualHeight / _contextArray[0].bloomTexture1[0].height, 0, 0));
         _blurHorzMaterial.SetVector("_TexelSize", new Vector4(1.0f / BloomVirtualWidth, 1.0f / BloomVirtualHeight));
-        _blurHorzMaterial.SetVector("uvTransform", new Vector4(1.0f, 128.0f / _contextArray[0].bloomTexture1[0].height, 0, 0));
+        _blurHorzMaterial.SetVector("uvTransform", new Vector4(1.0f, 1.0f * BloomVirtualHeight / _contextArray[0].bloomTexture1[0].height, 0, 0));
         _blurHorzMaterial.SetVector("vtxPreTransform", new Vector4(1.0f * BloomVirtualWidth / _contextArray[0].bloomTexture2.width, 1, 0, 0));
 
         _blurVertMaterial.SetVector("_TexelSize", new Vector4(1.0f / BloomVirtualWidth, 1.0f / BloomVirtualHeight));
