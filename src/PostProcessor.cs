@@ -690,7 +690,7 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
     {
         // The width and height are used as given, so odd sizes are truncated by the callers'
         // integer division; for example, 1366/4 = 341.
-        RenderTexture result = new RenderTexture((int)width, (int)height, 0, RenderTextureFormat.ARGB32);
+        RenderTexture result = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32);
         result.name = name;
         result.filterMode = FilterMode.Bilinear;
         result.wrapMode = TextureWrapMode.Clamp;
@@ -729,8 +729,8 @@ public class PostProcessor : MonoBehaviour, ISerializationCallbackReceiver
         {
             // Scales to 80% and rounds down to a multiple of 16. For example, 1920 → 1536 and 1334
             // → 1067 → 1056.
-            width = (int)((int)(((float)width * 0.8f)) & ~0xf);
-            height = (int)((int)(((float)height * 0.8f)) & ~0xf);
+            width = (int)(((float)width * 0.8f)) & ~0xf;
+            height = (int)(((float)height * 0.8f)) & ~0xf;
         }
     }
 
