@@ -325,6 +325,6 @@ public class RaceRewardsController : MonoBehaviour, IRaceRewardsController {
 	}
 
 	public float GetTotalRewardMoney() {
-		return GetRaceRewardMoney() + (float)GetAdditionalMoneyReward().money;
+		return GetRaceRewardMoney() + GetAdditionalMoneyReward().money;
 	}
 }
