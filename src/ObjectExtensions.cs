@@ -137,8 +137,7 @@ public static class ObjectExtensions
 
 	public static T GetInterface<T>(this GameObject obj) where T : class
 	{
-		T ret = null;
-		MonoBehaviour[] mbs = obj.GetComponents<MonoBehaviour>() as MonoBehaviour[];
+		MonoBehaviour[] mbs = obj.GetComponents<MonoBehaviour>();
 		foreach (MonoBehaviour mb in mbs)
 		{
 			// Returns the first MonoBehaviour on the object that implements T, in GetComponents
@@ -148,7 +147,7 @@ public static class ObjectExtensions
 				return mb as T;
 			}
 		}
-		return ret;
+		return null;
 	}
 
 	public static List<GameObject> GetAllChildrenByName(this GameObject obj, string name)
