@@ -51,7 +51,7 @@ public class OnlineLadderAI : CarController
         base.OnRaceStart();
 
         // Subscribed on every race start; SetActive does not remove this handler.
-        var rCar = (Car) car.carX;
+        var rCar = car.carX;
         rCar.onGearChange += onGearChange;
 
         overrevsCount = 0;
@@ -99,7 +99,7 @@ public class OnlineLadderAI : CarController
 
     private void ProcessWarmUp()
     {
-        ((Car) car.carX).accelerate = Mathf.Clamp((optimalRpm - ((Car) car.carX).rpm) / 500, 0, 1);
+        car.carX.accelerate = Mathf.Clamp((optimalRpm - car.carX.rpm) / 500, 0, 1);
     }
 
     /// <summary>
@@ -107,7 +107,7 @@ public class OnlineLadderAI : CarController
     /// </summary>
     private void ProcessRace()
     {
-        if (((Car) car.carX).rpm >= optimalRpm)
+        if (car.carX.rpm >= optimalRpm)
         {
             if (!inOverRev)
             {

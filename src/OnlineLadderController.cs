@@ -182,10 +182,10 @@ public class OnlineLadderController : CarController
 
         raceInfo = new NetworkModel.RaceInfo(new List<NetworkModel.RaceOpperation>());
         // The first entry records gear 1 with the rpm at the start and zero elapsed time.
-        raceInfo.Gears.Add(new NetworkModel.RaceOpperation(1, 0, ((Car)car.carX).rpm, 0));
+        raceInfo.Gears.Add(new NetworkModel.RaceOpperation(1, 0, car.carX.rpm, 0));
         raceResult = null;
         
-        var c = (Car) car.carX;
+        var c = car.carX;
         c.onGearChange += onGearChange;
         car.onNitro += onNitro;
 
@@ -265,7 +265,7 @@ public class OnlineLadderController : CarController
         {
             if (!state)
             {
-                var c = (Car) car.carX;
+                var c = car.carX;
                 c.onGearChange -= onGearChange;
                 car.onNitro -= onNitro;
 
@@ -304,7 +304,7 @@ public class OnlineLadderController : CarController
     {
         // Each entry stores the time since the last gear change, not since the race start, because
         // startTime is reset here.
-        raceInfo.Gears.Add(new NetworkModel.RaceOpperation(gear, overrevsCount, ((Car)car.carX).rpm, Time.time - startTime));
+        raceInfo.Gears.Add(new NetworkModel.RaceOpperation(gear, overrevsCount, car.carX.rpm, Time.time - startTime));
         overrevsCount = 0;
         inOverRev = false;
         optimalRpm = car.rpmInterpolator.optimal;
@@ -313,14 +313,14 @@ public class OnlineLadderController : CarController
 
     void onNitro()
     {
-        raceInfo.NitroOn = new NetworkModel.RaceOpperation(((Car) car.carX).gear, overrevsCount, ((Car) car.carX).rpm, Time.time - startTime);
+        raceInfo.NitroOn = new NetworkModel.RaceOpperation(car.carX.gear, overrevsCount, car.carX.rpm, Time.time - startTime);
     }
 
     public override void FixedUpdateImpl()
     {
         base.FixedUpdateImpl();
         
-        if (((Car) car.carX).rpm >= optimalRpm)
+        if (car.carX.rpm >= optimalRpm)
         {
             if (!inOverRev)
             {

@@ -834,7 +834,7 @@ public class Race : MonoBehaviour
 
         for (int i = 0; i < numCars; i++)
         {
-            cars[i].wheelsWithCollision = ((CarX.Car)cars[i].carX).WheelsOnRoad();
+            cars[i].wheelsWithCollision = cars[i].carX.WheelsOnRoad();
         }
 
 		logProfiler.OnLeave ();
