@@ -189,7 +189,6 @@ public class MapLevelSelector : ToggleSelector
                 var data = new List<string>();
                 data.Add("Lvl");
                 data.Add(Fame.instance.level.ToString());
-                List<string> result = data;
 
                 foreach (var mode in pin.levels.reportProgressOnComplete)
                 {
@@ -197,12 +196,12 @@ public class MapLevelSelector : ToggleSelector
                     {
                         if (tmpPin.levels && tmpPin.levels.mode == mode && tmpPin.levels.ChapterIsAvailable(false))
                         {
-                            result.Add(tmpPin.gameMode.ToString());
-                            result.Add(tmpPin.levels.GetCompletedLevels().Count.ToString());
+                            data.Add(tmpPin.gameMode.ToString());
+                            data.Add(tmpPin.levels.GetCompletedLevels().Count.ToString());
                         }
                     }
                 }
-                GameEvents.Push(evt, true, result.ToArray());
+                GameEvents.Push(evt, true, data.ToArray());
                 return true;
             }
         }

@@ -9,8 +9,7 @@ public class MapPinATV : MapPin {
     {
         get
         {
-            var avail = base.isAvailable;
-            return avail;
+            return base.isAvailable;
         }
     }
 }

@@ -60,8 +60,7 @@ public class MapPinTournament : MapPin
         {
             // secondsLeft is pinned at setup time; local unscaled time since then is subtracted,
             // so there is no need to query global time every frame.
-            float et = secondsLeft - (Time.unscaledTime - setupTime);
-            return et;
+            return secondsLeft - (Time.unscaledTime - setupTime);
         }
     }
 

@@ -286,7 +286,7 @@ public class MaterialSetuper : MonoBehaviour, ICopyConstructible<MaterialSetuper
     public void PatchMaterialRef(Dictionary<Material, Material> remap)
     {
         _targetMaterial = _targetMaterial == null
-            ? (Material) null
+            ? null
             : remap[_targetMaterial];
     }
 

@@ -376,7 +376,7 @@ public class Race : MonoBehaviour
         for(int t = 0; t < this.cars.Count; t++) {
             // Integer division already floors, so the car index divided by the width is the start
             // track slot. It stays below startTracks.Length because the width was rounded up.
-            int startPointIndex = Mathf.FloorToInt((float)((int)(t / startTrackSurjectionWidth)));
+            int startPointIndex = Mathf.FloorToInt((float)(t / startTrackSurjectionWidth));
             startpoints.Add(this.startTracks[startPointIndex]);
         }
         // Random mode shuffles only which car takes which slot. Each start track still receives

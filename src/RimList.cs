@@ -178,8 +178,7 @@ public class RimList : MonoBehaviour
 		// Matching is case-insensitive; an id not in the library leaves rim null.
 		rimId = rimId.ToLower();
 		var rim = Array.Find(CarRimsLibrary.instance.rims, (p) => p.rimId.ToLower() == rimId);
-		Money money = rim.price;
-		return money;
+		return rim.price;
 	}
 
 	public void SelectItem(string rimId)
