@@ -55,18 +55,18 @@ public class PrizeCardScreen : IScreen
 
 	private void Update()
 	{
-		int num = selectedCards.Count;
+		int selectedCount = selectedCards.Count;
 		// With 2 needed and 1 picked this asks for "1 card"; at zero or below the covers stop
 		// taking clicks and the next button appears.
-		int num2 = needCards - num;
-		bool flag = num2 <= 0;
-		title.text = ((!flag) ? string.Format((num2 > 1) ? leftLabelN : leftLabel1, num2) : allLabel);
-		nextBtn.gameObject.SetActive(flag);
+		int cardsLeft = needCards - selectedCount;
+		bool allSelected = cardsLeft <= 0;
+		title.text = ((!allSelected) ? string.Format((cardsLeft > 1) ? leftLabelN : leftLabel1, cardsLeft) : allLabel);
+		nextBtn.gameObject.SetActive(allSelected);
 		using (List<PrizeCard>.Enumerator enumerator = prizeCards.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				enumerator.Current.cover.GetComponent<Collider>().enabled = !flag;
+				enumerator.Current.cover.GetComponent<Collider>().enabled = !allSelected;
 			}
 		}
 	}
