@@ -57,32 +57,17 @@ public class NguiTests
         Assert.Equal(1, restored.selected);
         Assert.True(fresh[1].value);
         Assert.False(fresh[0].value);
+        UnityEngine.Object.DestroyImmediate(again);
 
-        UnityEngine.Object.DestroyImmediate(menu);
-    }
-
-    [Fact]
-    public void ToggleSelectorThatCollectsItsChildTogglesRestoresTheSavedSelection()
-    {
-        var menu = new GameObject("NguiTestsCollect");
-        var root = new GameObject("Selector");
-        root.transform.parent = menu.transform;
-        root.SetActive(false);
-        UIToggle[] toggles = AddToggles(root, 3);
-        var selector = root.AddComponent<ToggleSelector>();
-        selector.toggles = new List<UIToggle>(toggles);
-        root.SetActive(true);
-        selector.selected = 2;
-        UnityEngine.Object.DestroyImmediate(root);
-
-        var again = new GameObject("Selector");
-        again.transform.parent = menu.transform;
-        UIToggle[] fresh = AddToggles(again, 3);
-        var restored = again.AddComponent<ToggleSelector>();
+        // A selector given no toggles collects its children and still restores the saved selection.
+        var collecting = new GameObject("Selector");
+        collecting.transform.parent = menu.transform;
+        UIToggle[] children = AddToggles(collecting, 3);
+        var collected = collecting.AddComponent<ToggleSelector>();
         Frames.Run(2);
-        Assert.Equal(2, restored.selected);
-        Assert.True(fresh[2].value);
-        Assert.False(fresh[0].value);
+        Assert.Equal(1, collected.selected);
+        Assert.True(children[1].value);
+        Assert.False(children[0].value);
 
         UnityEngine.Object.DestroyImmediate(menu);
     }

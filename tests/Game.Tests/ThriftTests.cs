@@ -196,28 +196,7 @@ public class ThriftTests
     }
 
     [Fact]
-    public async Task TcpRequestEndsWithNoAnswerWhenThePeerClosesInsideTheAnswer()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        try
-        {
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            // The frame announces 10 bytes, but the peer sends 3 and closes.
-            Task<byte[]> peer = Peer(listener, body => Framed(10, new byte[] { 1, 2, 3 }));
-            byte[] response = new byte[1];
-            Run(new TcpRequest("127.0.0.1", port).DoRequest(new byte[] { 7 }, true, false, data => response = data));
-            Assert.Equal(new byte[] { 7 }, await peer);
-            Assert.Null(response);
-        }
-        finally
-        {
-            listener.Stop();
-        }
-    }
-
-    [Fact]
-    public async Task TcpRequestGivesNoAnswerForABadLengthOrNoPeer()
+    public async Task TcpRequestGivesNoAnswerForABadLengthAShortAnswerOrNoPeer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -227,6 +206,13 @@ public class ThriftTests
             // A length past 1 MiB is refused before anything is read.
             Task<byte[]> peer = Peer(listener, body => Framed(1048577, new byte[0]));
             byte[] response = new byte[1];
+            Run(new TcpRequest("127.0.0.1", port).DoRequest(new byte[] { 7 }, true, false, data => response = data));
+            Assert.Equal(new byte[] { 7 }, await peer);
+            Assert.Null(response);
+
+            // The frame announces 10 bytes, but the peer sends 3 and closes.
+            peer = Peer(listener, body => Framed(10, new byte[] { 1, 2, 3 }));
+            response = new byte[1];
             Run(new TcpRequest("127.0.0.1", port).DoRequest(new byte[] { 7 }, true, false, data => response = data));
             Assert.Equal(new byte[] { 7 }, await peer);
             Assert.Null(response);
