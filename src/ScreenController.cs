@@ -601,22 +601,7 @@ public class ScreenController : MonoBehaviour
 
     public T GetScreenByName<T>(string screenName, bool checkLazy = true) where T : IScreen
     {
-        string altname;
-        if (alters_dict.TryGetValue(screenName, out altname))
-            screenName = altname;
-
-        IScreen scr = null;
-        if (!this.loadedScreensByName.TryGetValue(screenName, out scr))
-        {
-            if (lazyInitialization && checkLazy)
-            {
-                scr = FindOrCreateScreen(screenName);
-                if (scr == null)
-                    Debug.LogError("Can't find screen with name " + screenName);
-            }
-        }
-
-        return (T)scr;
+        return (T)GetScreenByName(screenName, checkLazy);
     }
 
     /// <summary>
