@@ -110,11 +110,10 @@ public class CompressedTexture : ScriptableObject
             Texture texture = null;
             if (IsSD)
             {
-                // SD decodes only the downsampled image and drops both byte arrays, so this asset
-                // cannot later decode HD or decode again.
+                // SD decodes only the downsampled image and drops the wavelet chain, so this asset
+                // cannot later decode HD; the downsampled image stays for a rebuild.
                 ReleaseImageData(ref _waveletChain);
                 texture = CreateDecompressedTextureSD();
-                ReleaseImageData(ref _downsampledImage);
             }
             else
             {

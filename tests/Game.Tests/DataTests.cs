@@ -25,6 +25,12 @@ public class DataTests
         Assert.Equal(FilterMode.Point, texture.filterMode);
         Assert.Equal(pixels, texture.GetPixels().Select(c => (Color32)c).ToArray());
         Assert.Same(texture, asset.texture);
+        // A texture that is gone (an unused-assets sweep) is decoded again on the next read.
+        UnityEngine.Object.DestroyImmediate(texture);
+        CompressedTexture.IsSD = true;
+        texture = (Texture2D)asset.texture;
+        CompressedTexture.IsSD = false;
+        Assert.Equal(pixels, texture.GetPixels().Select(c => (Color32)c).ToArray());
         Assert.True(CompressedTexture.Unload(texture));
         Assert.False(texture);
     }
