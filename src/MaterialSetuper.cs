@@ -281,12 +281,12 @@ public class MaterialSetuper : MonoBehaviour, ICopyConstructible<MaterialSetuper
     }
 
     /// <summary>
-    /// Throws if a non-null target material is missing from the remap; a null target stays null.
+    /// A target material missing from the remap, or a null one, stays as it is.
     /// </summary>
     public void PatchMaterialRef(Dictionary<Material, Material> remap)
     {
-        _targetMaterial = _targetMaterial == null
-            ? null
+        _targetMaterial = _targetMaterial == null || !remap.ContainsKey(_targetMaterial)
+            ? _targetMaterial
             : remap[_targetMaterial];
     }
 

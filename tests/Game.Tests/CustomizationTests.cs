@@ -207,6 +207,32 @@ public class CustomizationTests : IDisposable
     }
 
     // The garage's car: the shower loads the hatch as the garage prefab holds it, painted by its visual settings.
+    [Fact]
+    public void ACarsMaterialCopiesReachItsSetupersAndASetuperOfAHiddenPartKeepsItsMaterial()
+    {
+        // The car as its prefab holds it: the body with its setuper, and the glass that only a hidden part shows.
+        GameObject car = Make("car", false);
+        Material paint = new Material(Shader.Find("Car")), glass = new Material(Shader.Find("Car"));
+        GameObject body = Make("body", true, car);
+        body.AddComponent<MeshRenderer>().sharedMaterial = paint;
+        var bodySetuper = body.AddComponent<MaterialSetuper>();
+        bodySetuper.SetTargetMaterial(paint);
+        Make("windows", false, car).AddComponent<MeshRenderer>().sharedMaterial = glass;
+        var glassSetuper = Make("glass", true, car).AddComponent<MaterialSetuper>();
+        glassSetuper.SetTargetMaterial(glass);
+        car.AddComponent<MaterialInstanceCreator>();
+        car.SetActive(true);
+
+        Material copy = body.GetComponent<MeshRenderer>().sharedMaterial;
+        Assert.NotSame(paint, copy);
+        Assert.Same(copy, bodySetuper.TargetMaterial);
+        Assert.Same(glass, glassSetuper.TargetMaterial);
+        // The copies go with the car.
+        UnityEngine.Object.DestroyImmediate(car);
+        Assert.False(copy);
+        Assert.True(paint);
+    }
+
     CarShower Garage()
     {
         Make("InfoCarData").AddComponent<InfoCarData>();
