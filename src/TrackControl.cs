@@ -502,8 +502,6 @@ public class TrackControl : MonoBehaviour {
 
 		progress.BuildProgress(endPosition, this, true);
 
-		trackRearranges = BuildRearranges(rearrange);
-
 		raceLength = 0;
 
 		bool rebuild = isMain == null || isMain.Length != tracks.Length;
@@ -554,6 +552,8 @@ public class TrackControl : MonoBehaviour {
 
 		direction = sumDir > 0 ? TrackDirection.FORWARD : TrackDirection.REVERSE;
 		directionMul = sumDir;
+
+		trackRearranges = BuildRearranges(rearrange);
 	}
 
 	public void CheckRaceDistance()

@@ -46,11 +46,11 @@ public class TrackTests : IDisposable
         return lane.AddComponent<Spline>();
     }
 
-    // A straight lane along x at the given z, 400 long.
-    CachedSpline MakeLane(string name, float z)
+    // A straight lane along x at the given z, from fromX to 400.
+    CachedSpline MakeLane(string name, float z, int fromX = 0)
     {
         var lane = Make(name, Vector3.zero);
-        for (int x = 0; x <= 400; x += 100)
+        for (int x = fromX; x <= 400; x += 100)
             Make("node", new Vector3(x, 0f, z), lane.transform);
         var cached = lane.AddComponent<CachedSpline>();
         cached.spline = lane.AddComponent<Spline>();
@@ -58,7 +58,8 @@ public class TrackTests : IDisposable
     }
 
     // Two lanes 4 apart along x; the start marker between them, the finish the race distance (200) along x.
-    TrackControl MakeTrack(float startX, out StartMarker start)
+    // setUp places what the scene holds before the race distance is set.
+    TrackControl MakeTrack(float startX, out StartMarker start, Action<TrackControl> setUp = null)
     {
         var root = Make("track", Vector3.zero);
         root.AddComponent<TrackProgress>();
@@ -68,6 +69,7 @@ public class TrackTests : IDisposable
         // Its own Start would take the distance from the level's settings; the tests give it.
         track.enabled = false;
         track.tracks = new[] { MakeLane("lane0", 0f), MakeLane("lane1", 4f) };
+        setUp?.Invoke(track);
         track.InitRaceDistance(200f);
         return track;
     }
@@ -142,6 +144,25 @@ public class TrackTests : IDisposable
         Assert.Equal(180f, track.GetRaceLength(), 0.1f);
         Assert.Equal(100f, track.DistanceToFinish(1, 0.75f), 0.1f);
         Assert.Equal(250f / 400f, track.PositionByDistanceToFinish(1, 50f), 0.001f);
+    }
+
+    [Fact]
+    public void APositionRearrangeOnTheFirstRaceLeadsFromTheLaneWhosePointIsFurtherFromTheFinish()
+    {
+        TrackControl track = MakeTrack(20f, out _, t =>
+        {
+            // lane1 opens at x 100: the point at x 90 is 110 from the finish on lane0, 100 on lane1 (its start).
+            t.tracks[1] = MakeLane("opening", 4f, 100);
+            var rearrange = Make("rearrange", new Vector3(90f, 0f, 2f)).AddComponent<Rearrange>();
+            rearrange.from = t.tracks[0];
+            rearrange.to = t.tracks[1];
+        });
+
+        // Driving lane0 across the zone (x 85 to 95) moves the car to the start of lane1.
+        Assert.Equal(1, track.CheckForRearrange(0, 85f / 400f, 95f / 400f, out float shifted));
+        Assert.Equal(0f, shifted, 0.001f);
+        // And not back.
+        Assert.Equal(-1, track.CheckForRearrange(1, 0f, 0.05f, out _));
     }
 
     [Fact]
