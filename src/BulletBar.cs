@@ -196,7 +196,7 @@ public class BulletBar : CarController {
         onShootHeight_v.Reset();
         onShootDistance_v.Reset();
         cam.SetHO(onShootHeight_v);
-        cam.SetHO(onShootDistance_v);
+        cam.SetDO(onShootDistance_v);
     }
 
     float time=0f;

@@ -607,7 +607,9 @@ public class ModeTests : IDisposable
         bar.damageEffect = new List<BulletBar.DamageEffect>();
         bar.camera2setup = camera;
         bar.bossHealth = health;
-        bar.onShootHeight = bar.onShootDistance = new AnimationCurve();
+        // A shot pulls the camera 3 m back for a second; its height stays.
+        bar.onShootHeight = new AnimationCurve();
+        bar.onShootDistance = new AnimationCurve(new Keyframe(0f, 3f), new Keyframe(1f, 3f));
         bar.greatZone = 0.05f;
         bar.goodZone = 0.08f;
         bar.charges = starts.Select(start => new BulletBar.Bullet
@@ -709,7 +711,13 @@ public class ModeTests : IDisposable
             // Early in the first window the sight is still wide: a miss.
             Frames.RunFor(1f);
             Assert.True(duel.CurrentState.aiming);
+            Transform view = Camera.main.transform;
+            Vector3 before = view.position - player.transform.position;
             input.OnPress(EventIds.SHOOT, true, 0f);
+            Frames.Run(1);
+            Vector3 back = view.position - player.transform.position - before;
+            Assert.Equal(0f, back.y, 0.01f);
+            Assert.Equal(3f, back.magnitude, 0.05f);
             Assert.Equal(BulletBar.ShootType.Miss, duel.CurrentState.lastShoot);
             Assert.Equal(1, duel.CurrentState.chargesLeft);
             // The second bullet left to pass is a miss too; with no charges left the boss gets away. The ending pulls
