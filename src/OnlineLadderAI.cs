@@ -72,7 +72,7 @@ public class OnlineLadderAI : CarController
                 {
                     optimalSwitches[switchIndex] = optimalSwitches[switchIndex];
                 }
-            switchIndex += raceInfo.Gears[i].Gear;
+            switchIndex = raceInfo.Gears[i].Gear;
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.IO;
+using dependency;
 using UnityEngine;
 using Xunit;
 using static ScenePart;
@@ -573,6 +574,34 @@ public class RaceTests : IDisposable
         // The player has not launched, and no AI drives the player's car.
         Assert.Null(player.GetController<AiDrag>());
         Assert.True(player.onStart);
+    }
+
+    [Fact]
+    public void TheLadderAiHoldsTheRecordedRpmThroughTheCountdownAndJoinsTheRaceOfARecordWithFiveGearChanges()
+    {
+        // The opponent's ladder race as recorded: gears 1 to 5, the start made at 3000 rpm.
+        var gears = new List<NetworkModel.RaceOpperation>();
+        for (int gear = 1; gear <= 5; gear++)
+            gears.Add(new NetworkModel.RaceOpperation(gear, 0, 2500 + 500 * gear, 2));
+        var record = new NetworkModel.RaceInfo(gears);
+        record.RegisterDependency("opponent1");
+        Race race = RaceScene(Level());
+        // The ladder's AI takes the opponent's warm-up in the countdown.
+        StageBase countdown = race.stage;
+        AiWarmUp warmUp = countdown.controllers.OfType<AiWarmUp>().Single();
+        countdown.controllers.Remove(warmUp);
+        UnityEngine.Object.DestroyImmediate(warmUp.gameObject);
+        var ai = Controller<OnlineLadderAI>(countdown, "opponent1");
+        Frames.RunFor(2f);
+
+        // The engine is held just under the recorded rpm, not at the car's own launch point (4400).
+        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+        Assert.InRange(opponent.carX.rpm, 2700f, 3000f);
+        // Once the race is on, the AI joins the opponent's race controllers; its start reads a switch slot for each
+        // recorded gear change.
+        Frames.RunFor(1.5f);
+        opponent.AddController(ai, race.stage.next);
+        record.UnregisterDependency("opponent1");
     }
 
     static Dictionary<string, GameObject> ScreenCache()
