@@ -172,8 +172,6 @@ public class UndergroundScreen : IScreen
                 afterLoseButton.AddOnClick(onExitAfterLoose);
             }
 
-			Repaint();
-
 			// idx is always at least 1 because RoundPlayed is not negative, so the idx != 0 test
 			// only matters if that ever changes.
 			int idx = tournament.RoundPlayed() + 1;
@@ -182,6 +180,8 @@ public class UndergroundScreen : IScreen
 			{
 			    lose = true;
 			}
+
+			Repaint();
 
 		    // StartCoroutine fails on an inactive object, so the animation is skipped when the
 		    // screen is hidden in the hierarchy.

@@ -878,5 +878,29 @@ public class ProgressTests : IDisposable
         Assert.False(prizes.boxes[3].opened);
         Assert.Equal(500, Settings.Instance.fund.common);
         Assert.Equal(1, Settings.Instance.GetFreeUpgradeCardsByClass(InfoCarData.CarClass.Chapter1.ToString())[UpgradeData2.UpgradeCategory.Engine][UpgradeData2.UpgradeGrade.Street]);
+
+        // In a new underground a lost round hides the bank and the next reward.
+        Settings.Instance.profile.CurrentTournament = new NetworkModel.TournamentInfo(tournamentData.name, opponents, -1);
+        opponents.ForEach(o => o.IsPlayed = o.Defeated = false);
+        Assert.Equal(Tournament.RestoreResult.Restored, Tournament.RestoreTournament(tournamentData, null));
+        controller.PopScreen();
+        Assert.Same(screen, controller.PushScreen<UndergroundScreen>());
+        Frames.Step();
+        Press(screen.raceButton);
+        Frames.Step();
+        Press(versus.raceButton);
+        stats = RaceScene(out car);
+        Frames.Step();
+        stats.OnStageStart(car);
+        stats.OnStageComplete(car, false);
+        stats.SaveStatsToProfile();
+        Assert.True(Tournament.current.RoundPlayed() > Tournament.current.RoundWon());
+        controller.PopScreen();
+        Assert.Same(screen, controller.current);
+        foreach (var box in new[] { screen.bank, screen.nextReward })
+        {
+            Assert.True(box.prizeLabelState.GetBool(Animator.StringToHash("Hide")));
+            Assert.False(box.prizeLabelState.GetBool(Animator.StringToHash("Show")));
+        }
     }
 }
