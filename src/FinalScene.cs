@@ -305,7 +305,5 @@ public class FinalScene : CarController
     {
         yield return new WaitForSeconds(time);
         StagesManager.ProcessEvent(activated);
-        // Clearing activated after the event lets a later ending run again.
-        activated = StageBase.StageEvent.None;
     }
 }

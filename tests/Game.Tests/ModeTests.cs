@@ -729,10 +729,14 @@ public class ModeTests : IDisposable
             Assert.False(duel.IsFinished());
             Frames.RunFor(10f);
             Assert.True(duel.IsFinished());
+            // A boss defeat reported after that ending runs no second one.
+            StagesManager.ProcessEvent(StageBase.StageEvent.BossDefeated);
+            Assert.Null(boss.rearrange);
 
-            // The next boss run at speed: late in its window the sight is tight, a perfect shot beats the boss. The ending
+            // The next race's boss run at speed: late in its window the sight is tight, a perfect shot beats the boss. The ending
             // drives both cars on ahead before the race is over.
             player.rigidbody.velocity = boss.rigidbody.velocity = Vector3.right * 60f * 0.44704f;
+            ending.OnRaceStart();
             duel = Duel(camera, 6, 1f);
             stage.controllers.Add(duel);
             Frames.RunFor(5.5f);
