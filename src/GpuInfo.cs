@@ -3,39 +3,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-/// <summary>
-/// Only ADRENO, MALI and POWERVR mark a device as tiled; TEGRA and Unknown do not.
-/// </summary>
-public enum GpuFamily
-{
-	Unknown		= 0x0000,
-	ADRENO		= 0x0001,
-	TEGRA		= 0x0002,
-	MALI		= 0x0003,
-	POWERVR		= 0x0004
-}
-
-public enum GpuSeries
-{
-	Unknown			= 0x0000,
-
-	Adreno_2xx		= 0x0201,
-	Adreno_3xx		= 0x0301,
-	Adreno_4xx		= 0x0401,
-	Adreno_new		= 0x04FF,
-
-	Tegra_2			= 0x0502,
-	Tegra_3			= 0x0503,
-	Tegra_4			= 0x0504,
-
-	Mali_Utgard		= 0x0605,
-	Mali_Midgard	= 0x0606,
-
-	PowerVR_5		= 0x0705,
-	PowerVR_5_XT	= 0x07FE,
-	PowerVR_6		= 0x0706
-}
-
 public class GpuInfo
 {
 	/// <summary>
@@ -66,7 +33,7 @@ public class GpuInfo
 	};
 
 	/// <summary>
-	/// If no family matches, family, series and model keep their defaults (Unknown, Unknown, -1)
+	/// If no family matches, family, series and model keep their defaults (GENERIC, Unknown, -1)
 	/// and tiled stays false.
 	/// </summary>
 	private GpuInfo()
