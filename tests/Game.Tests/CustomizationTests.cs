@@ -206,7 +206,6 @@ public class CustomizationTests : IDisposable
         Assert.True(Vector3.Distance(expected, camera.transform.position) < 0.05f, camera.transform.position.ToString());
     }
 
-    // The garage's car: the shower loads the hatch as the garage prefab holds it, painted by its visual settings.
     [Fact]
     public void ACarsMaterialCopiesReachItsSetupersAndASetuperOfAHiddenPartKeepsItsMaterial()
     {
@@ -233,6 +232,7 @@ public class CustomizationTests : IDisposable
         Assert.True(paint);
     }
 
+    // The garage's car: the shower loads the hatch as the garage prefab holds it, painted by its visual settings.
     CarShower Garage()
     {
         Make("InfoCarData").AddComponent<InfoCarData>();

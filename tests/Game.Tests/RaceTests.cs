@@ -585,23 +585,29 @@ public class RaceTests : IDisposable
             gears.Add(new NetworkModel.RaceOpperation(gear, 0, 2500 + 500 * gear, 2));
         var record = new NetworkModel.RaceInfo(gears);
         record.RegisterDependency("opponent1");
-        Race race = RaceScene(Level());
-        // The ladder's AI takes the opponent's warm-up in the countdown.
-        StageBase countdown = race.stage;
-        AiWarmUp warmUp = countdown.controllers.OfType<AiWarmUp>().Single();
-        countdown.controllers.Remove(warmUp);
-        UnityEngine.Object.DestroyImmediate(warmUp.gameObject);
-        var ai = Controller<OnlineLadderAI>(countdown, "opponent1");
-        Frames.RunFor(2f);
+        try
+        {
+            Race race = RaceScene(Level());
+            // The ladder's AI takes the opponent's warm-up in the countdown.
+            StageBase countdown = race.stage;
+            AiWarmUp warmUp = countdown.controllers.OfType<AiWarmUp>().Single();
+            countdown.controllers.Remove(warmUp);
+            UnityEngine.Object.DestroyImmediate(warmUp.gameObject);
+            var ai = Controller<OnlineLadderAI>(countdown, "opponent1");
+            Frames.RunFor(2f);
 
-        // The engine is held just under the recorded rpm, not at the car's own launch point (4400).
-        CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
-        Assert.InRange(opponent.carX.rpm, 2700f, 3000f);
-        // Once the race is on, the AI joins the opponent's race controllers; its start reads a switch slot for each
-        // recorded gear change.
-        Frames.RunFor(1.5f);
-        opponent.AddController(ai, race.stage.next);
-        record.UnregisterDependency("opponent1");
+            // The engine is held just under the recorded rpm, not at the car's own launch point (4400).
+            CarDragRace opponent = CarDragRace.holder.Resolve("opponent1");
+            Assert.InRange(opponent.carX.rpm, 2700f, 3000f);
+            // Once the race is on, the AI joins the opponent's race controllers; its start reads a switch slot for
+            // each recorded gear change.
+            Frames.RunFor(1.5f);
+            opponent.AddController(ai, race.stage.next);
+        }
+        finally
+        {
+            record.UnregisterDependency("opponent1");
+        }
     }
 
     static Dictionary<string, GameObject> ScreenCache()
